@@ -1,0 +1,4 @@
+/// <summary>
+/// Signature for command handlers. Arguments arrive already split as strings.
+/// </summary>
+public delegate void CommandHandler(string[] args);

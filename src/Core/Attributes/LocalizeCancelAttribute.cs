@@ -1,0 +1,17 @@
+using System;
+
+namespace JALNERO.Core.Attributes
+{
+	public class LocalizeCancelAttribute : Attribute
+	{
+		public string[] fieldNames;
+		
+		/// <summary>
+		/// Lists the names of fields whose localization is cancelled.
+		/// </summary>
+		public LocalizeCancelAttribute(string[] fieldNames)
+		{
+			this.fieldNames = fieldNames;
+		}
+	}
+}

@@ -1,0 +1,19 @@
+using UnityEngine;
+using JALNERO.Core.DFScript.Exceptions;
+using System.Runtime.CompilerServices;
+using JALNERO.Data.DFScript.DFScriptController;
+using JALNERO.Core.Attributes;
+using DF.Graphics;
+
+namespace JALNERO.Core.DFScript.Common
+{
+    /// <summary>
+    /// This is the base for every command. Its delay field carries no MapsToParameter, so it never
+    /// counts as a parameter.
+    /// </summary>
+    public class BaseCommand
+    {
+        [ExposeInEditor]
+        public float delay;
+    }
+}

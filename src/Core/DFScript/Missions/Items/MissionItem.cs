@@ -1,0 +1,17 @@
+using JALNERO.Core.DFScript.Missions.Triggers;
+using JALNERO.Core.DFScript.Common;
+using JALNERO.Core.GameState.Stock;
+using JALNERO.Core.Supervisor;
+using JALNERO.Data.MissionData;
+using JALNERO.Data.GameState.StateData.TacticalStateData.MissionStateData;
+using JALNERO.Core.DFScript.Missions.Items;
+
+namespace JALNERO.Core.DFScript.Missions.Items
+{
+    /// <summary>
+    /// Holds no members or behaviour yet.
+    /// </summary>
+    public class MissionItem
+    {
+    }
+}

@@ -1,0 +1,26 @@
+using System.Collections.Generic;
+using System.Xml.Serialization;
+using UnityEngine;
+using JALNERO.Core.Tactical;
+using JALNERO.Core.Tactical.Ship;
+using JALNERO.Data;
+using JALNERO.Utils;
+using JALNERO.Core;
+using JALNERO.Core.Common;
+using JALNERO.Core.Tactical.Ship.Weapons;
+using JALNERO.Core.Tactical.Ship.Data;
+using JALNERO.Core.Components;
+using System.Xml.XPath;
+
+
+/// <summary>
+/// Describes one ship subsystem slot: its type, port modules, size and prefab.
+/// </summary>
+public class Subsystem : MonoBehaviour
+{
+	public string name;
+	public SubsystemTypes type = SubsystemTypes.Turret;
+	public List<PortModuleTypes> portModuleType = new List<PortModuleTypes>();
+	public PortSizes portSize;
+	public string prefabPath;
+}

@@ -1,0 +1,10 @@
+namespace JALNERO.UI.Common.BarStats
+{
+	interface IStatItem
+	{
+		/// <summary>
+		/// Fills the item from stat data.
+		/// </summary>
+		void init(StatData statData);
+	}
+}

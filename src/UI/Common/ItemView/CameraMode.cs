@@ -1,0 +1,11 @@
+namespace JALNERO.UI.Common.ItemView
+{
+	/// <summary>
+	/// OrbitX is an automatic orbit. Custom is free positioning.
+	/// </summary>
+	public enum CameraMode
+	{
+		OrbitX,
+		Custom
+	}
+}

@@ -1,0 +1,17 @@
+using JALNERO;
+using JALNERO.Console;
+using JALNERO.PlayerInput;
+using Defective.JSON;
+using TMPro;
+using UnityEngine;
+
+namespace JALNERO.UI.Utility {
+    /// <summary>
+    /// Keeps this object and its children alive across scene loads.
+    /// </summary>
+    public class DontDestroyOnLoad : MonoBehaviour {
+        void Awake() {
+            DontDestroyOnLoad(this.gameObject);
+        }
+    }
+}

@@ -1,0 +1,16 @@
+using JALNERO;
+using JALNERO.Console;
+using JALNERO.PlayerInput;
+using Defective.JSON;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace JALNERO.UI.Widgets.Tabs {
+    /// <summary>
+    /// Marker for a panel; tabName must match the tabName of a TabButtonGroupButton.
+    /// </summary>
+    public class TabGroupTab : MonoBehaviour {
+        public string tabName;
+    }
+}
