@@ -6,7 +6,7 @@ using JALNERO.Core.GameState;
 using JALNERO.Core.Tactical;
 using JALNERO.Core.Tactical.Ship;
 using JALNERO.Core.GameState.Stock;
-using JALNERO.Data.GameState.ShipStateData.ShipTacticalStateData;
+using static JALNERO.Data.GameState.ShipStateData.ShipTacticalStateData;
 
 /**
  * An object which will check to see if its lifetime has gone past its life span, at which point it will 

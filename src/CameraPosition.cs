@@ -9,7 +9,7 @@ using JALNERO.Core.GBInput;
 using JALNERO.Core.Supervisor;
 using JALNERO.Core.Tactical.AnimationTools;
 using JALNERO.Core.Tactical.Ship;
-using JALNERO.Data.GameState.StateData.TacticalStateData;
+using static JALNERO.Data.GameState.StateData.TacticalStateData;
 using UnityEngine;
 using UnityEngine.Playables;
 

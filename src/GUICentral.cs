@@ -1,12 +1,10 @@
 using System.Collections.Generic;
 using JALNERO.Core.Events.Args;
 using JALNERO.Core.Starmap;
-using JALNERO.Core.Starmap.Placement;
+using JALNERO.Core.Tactical.Ship.AI;
 using JALNERO.Data;
-using DF.Tools;
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using UnityEngine.UI.Extensions;
 
 public class GUICentral {
 

@@ -5,7 +5,7 @@ using JALNERO.Core.Tactical.Ship;
 using JALNERO.Core.Tactical.Ship.AI;
 using JALNERO.Data;
 using JALNERO.Data.GameState;
-using JALNERO.Data.GameState.ShipStateData.ShipTacticalStateData;
+using static JALNERO.Data.GameState.ShipStateData.ShipTacticalStateData;
 using UnityEngine;
 
 

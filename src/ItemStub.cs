@@ -3,11 +3,9 @@ using UnityEngine;
 using JALNERO.Core.Tactical;
 using JALNERO.Core.Tactical.Ship;
 using JALNERO.Data;
-using JALNERO.Utils;
 using JALNERO.Core;
 using JALNERO.Core.Common;
 using JALNERO.Core.Tactical.Ship.Weapons;
-using JALNERO.Core.Tactical.Ship.Data;
 using System.Xml.XPath;
 
 

@@ -1,7 +1,6 @@
 using UnityEngine;
 using JALNERO.Core.Tactical.Ship;
 using JALNERO.Data;
-using JALNERO.Utils;
 using JALNERO.Core.Common;
 using JALNERO.Core.Tactical;
 

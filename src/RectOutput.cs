@@ -4,7 +4,7 @@ using JALNERO.Core.Tactical;
 using JALNERO.Core.Supervisor;
 using JALNERO.Data.GameState;
 using JALNERO.Core.Tactical.Ship.Weapons;
-using JALNERO.Data.GameState.ShipStateData.ShipTacticalStateData;
+using static JALNERO.Data.GameState.ShipStateData.ShipTacticalStateData;
 
 /// <summary>
 /// Empty MonoBehaviour with no logic.

@@ -4,12 +4,9 @@ using UnityEngine;
 using JALNERO.Core.Tactical;
 using JALNERO.Core.Tactical.Ship;
 using JALNERO.Data;
-using JALNERO.Utils;
 using JALNERO.Core;
 using JALNERO.Core.Common;
 using JALNERO.Core.Tactical.Ship.Weapons;
-using JALNERO.Core.Tactical.Ship.Data;
-using JALNERO.Core.Components;
 using System.Xml.XPath;
 
 

@@ -11,8 +11,7 @@ using JALNERO.Core.Tactical;
 using JALNERO.Core.Tactical.Effects;
 using JALNERO.Core.GameState;
 using JALNERO.Core.GameState.Stock;
-using JALNERO.Core.GameState.Interface;
-using JALNERO.Data.GameState.ShipStateData.ShipTacticalStateData;
+using static JALNERO.Data.GameState.ShipStateData.ShipTacticalStateData;
 using System;
 
 

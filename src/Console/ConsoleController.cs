@@ -328,12 +328,12 @@ namespace JALNERO.Console {
         }
 
         /// <summary>
-        /// Only valid in Battle mode. It marks the playable mission Complete; lose does the same
+        /// Only valid in Tactical mode. It marks the playable mission Complete; lose does the same
         /// with Failed.
         /// </summary>
         private void win(string[] args) {
             SupervisorService.GameMode mode = SupervisorService.GetInstance().getGameMode();
-            if (mode == SupervisorService.GameMode.Battle) {
+            if (mode == SupervisorService.GameMode.Tactical) {
                 SupervisorService.GetInstance().match.state.getTacticalSystem().getPlayableMission().setMissionState(ConditionCompletionState.Complete);
             } else {
                 appendLogLine("<color=red>FAIL: This command can only be used during a battle.</color>");
@@ -342,7 +342,7 @@ namespace JALNERO.Console {
 
         private void lose(string[] args) {
             SupervisorService.GameMode mode = SupervisorService.GetInstance().getGameMode();
-            if (mode == SupervisorService.GameMode.Battle) {
+            if (mode == SupervisorService.GameMode.Tactical) {
                 SupervisorService.GetInstance().match.state.getTacticalSystem().getPlayableMission().setMissionState(ConditionCompletionState.Failed);
             } else {
                 appendLogLine("<color=red>FAIL: This command can only be used during a battle.</color>");
@@ -370,7 +370,7 @@ namespace JALNERO.Console {
 
         private void sethull(string[] args) {
             SupervisorService.GameMode mode = SupervisorService.GetInstance().getGameMode();
-            if (mode == SupervisorService.GameMode.Battle) {
+            if (mode == SupervisorService.GameMode.Tactical) {
                 int hull = 0;
                 if (args.Length > 0 && args[0].Length > 0 && int.TryParse(args[0], out hull)) {
                     JALNERO.Core.ShipSelection.setHull(hull);
@@ -385,7 +385,7 @@ namespace JALNERO.Console {
 
         private void setfaction(string[] args) {
             SupervisorService.GameMode mode = SupervisorService.GetInstance().getGameMode();
-            if (mode == SupervisorService.GameMode.Battle) {
+            if (mode == SupervisorService.GameMode.Tactical) {
                 int factionId = 0;
                 if (args.Length > 0 && args[0].Length > 0 && int.TryParse(args[0], out factionId)) {
                     // The faction must exist before the selection is reassigned.
@@ -464,7 +464,7 @@ namespace JALNERO.Console {
 
         private void spaceload(string[] args) {
             SupervisorService.GameMode mode = SupervisorService.GetInstance().getGameMode();
-            if (mode == SupervisorService.GameMode.Battle) {
+            if (mode == SupervisorService.GameMode.Tactical) {
                 // The name is matched to displayName exactly and case-sensitively, and there is no
                 // break, so every environment with that name gets loaded. Names that contain
                 // spaces need quotes.
@@ -500,7 +500,7 @@ namespace JALNERO.Console {
 
         private void spacelights(string[] args) {
             SupervisorService.GameMode mode = SupervisorService.GetInstance().getGameMode();
-            if (mode == SupervisorService.GameMode.Battle) {
+            if (mode == SupervisorService.GameMode.Tactical) {
                 // Emits a JSON-style fragment with one entry per light whose object name starts
                 // with "SystemLight". Each entry holds the rotation as Euler angles, the colour
                 // and the intensity.

@@ -77,19 +77,6 @@ public enum PreferredAttackHemispheres
 	Ventral
 }
 
-public enum RunningLightActions
-{
-	Flash,
-	Steady,
-	Fade
-}
-
-public enum RunningLightStates
-{
-	Off,
-	On
-}
-
 public enum TargetShare
 {
 	Free,
@@ -166,6 +153,7 @@ namespace JALNERO.Core
 		Fighter,
 		Missile,
 		Projectile,
-		Turret
+		Turret,
+		Huge
 	}
 }

@@ -1,11 +1,9 @@
 using Cinemachine;
-using ProMouse;
 using System.Collections.Generic;
 using System.Linq;
 using JALNERO.Console;
 using JALNERO.Core.DFScript.Missions;
 using JALNERO.Core.DFScript.Missions.Conditions;
-using JALNERO.Core.DFScript.Missions.Transitions;
 using JALNERO.Core.GameState;
 using JALNERO.Core.GBInput;
 using JALNERO.Core.Supervisor;
@@ -13,8 +11,6 @@ using JALNERO.Core.Tactical;
 using JALNERO.Core.Tactical.PhotoMode;
 using JALNERO.Core.Tactical.Ship;
 using JALNERO.Core.Tactical.Ship.AI;
-using JALNERO.Core.Tactical.Ship.HangarSubsystem;
-using JALNERO.Core.Tactical.Systems;
 using JALNERO.Data;
 using JALNERO.Data.GameState;
 using JALNERO.Sys;
@@ -30,7 +26,7 @@ namespace JALNERO.Core {
 		private static bool verticalScrollActive = false;
 		private static ConsoleController consoleController = Service<ConsoleController>.GetInstance();
 		private static bool focusPressed = false;
-		private static State state = null;
+		private static GameState.State state = null;
 		private static MapController mapController = null;
 
 
@@ -766,7 +762,7 @@ namespace JALNERO.Core {
 			if (MousePointer.mouseMode == MouseModes.Ready) {
 
 				//special ability mode
-				if (ShipSelection.selectedAbilityTracker.Count > 0 && ShipSelection.selectedAbilityTracker[0].ability.target == AbilityTargettingOption.Self) {
+				if (ShipSelection.selectedAbilityTracker.Count > 0 && ShipSelection.selectedAbilityTracker[0].ability.target == AbilityData.Target.Ship) {
 					MousePointer.mouseHoverMode = getMousePointerForAbility(ShipSelection.selectedAbilityTracker[0].ability, true);
 				} else if (ShipSelection.selectedShips.Count > 0 && ShipSelection.getPointerItemOps()) {
 					// A jump gate is a target only with a destination and, during a mission, when

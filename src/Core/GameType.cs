@@ -10,6 +10,7 @@ namespace JALNERO.Core
 		ScenarioTest,
 		UnitTestRandomMap,
 		UnitTestHub,
-		TitleScreen
+		TitleScreen,
+		StrategicMap
 	}
 }

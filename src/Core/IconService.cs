@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using JALNERO.Core.Tactical.Ship.AI;
 using JALNERO.Data.DFScript;
-using JALNERO.Data.MissionData;
+using static JALNERO.Data.MissionData;
 
 namespace JALNERO.Core
 {

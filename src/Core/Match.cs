@@ -3,11 +3,9 @@ using JALNERO.Core.Campaign;
 using JALNERO.Core.Campaign.AI;
 using JALNERO.Core.DFScript.Campaigns;
 using JALNERO.Core.DFScript.Missions;
-using JALNERO.Core.Fleets;
 using JALNERO.Core.GameState;
 using JALNERO.Core.GameState.Stock;
 using JALNERO.Core.GameState.Stock.Shipyards;
-using JALNERO.Core.GameState.UI;
 using JALNERO.Core.Starmap;
 using JALNERO.Core.Supervisor;
 using JALNERO.Data;
@@ -316,7 +314,7 @@ namespace JALNERO.Core
             {
                 chosen = state.starMap.getRandomSystemWithStation(state.factionStates.factionDataCollection.getAllies(state.factionStates.localPlayerFaction), false);
             }
-            else if (state.campaignPackage.campaignData.startLocation == GameOptions.StartLocation.WithPlayerStation)
+            else if (state.campaignPackage.campaignData.startLocation == GameOptions.StartLocation.WithAlliedStation)
             {
                 chosen = state.starMap.getRandomSystemWithStation( new List<Faction>() {state.factionStates.localPlayerFaction}, false);
             }

@@ -5,7 +5,7 @@ using UnityEngine;
 
 using JALNERO;
 using JALNERO.Data;
-using JALNERO.Data.GameState.StateData;
+using static JALNERO.Data.GameState.StateData;
 using JALNERO.Export.UnitPrefab;
 using JALNERO.Core;
 using JALNERO.Core.Campaign;
@@ -318,11 +318,11 @@ namespace JALNERO.Core {
   }
 
   /// <summary>
-  /// Only members whose status is IDLE are removed from the selection; other members stay selected.
+  /// Only members whose status is Docked are removed from the selection; other members stay selected.
   /// </summary>
   public static void deselectSquadron(Squadron squadron){
    for(int i = 0; i < squadron.members.Count; i++){
-    if (squadron.members[i].getStatus() == ShipStatus.IDLE){
+    if (squadron.members[i].getStatus() == StockItemStatus.Docked){
      selectedShips.Remove(squadron.members[i].createdGameObject);
     }
    }
@@ -704,14 +704,14 @@ namespace JALNERO.Core {
   }
 
   /// <summary>
-  /// Normal turns the outline off and removes the ship from the temporary list; any other type
+  /// None turns the outline off and removes the ship from the temporary list; any other type
   /// outlines it until the next update.
   /// </summary>
   public static void setOutlineSingle(OperationsControl ops, SelectionTypes st) {
    Color selectionColor = getOutlineColor(st);
 
    //Normal state: return to normal color
-   if (st == SelectionTypes.Normal) {
+   if (st == SelectionTypes.None) {
     ops.highlightOff();
 
     //Remove this from the temp list
@@ -728,7 +728,7 @@ namespace JALNERO.Core {
    Color selectionColor = getOutlineColor(st);
 
    //Normal state: return to normal color
-   if (st == SelectionTypes.Normal) {
+   if (st == SelectionTypes.None) {
     ((IHighlightable)part).highlightOff();
 
     //Remove this from the temp list

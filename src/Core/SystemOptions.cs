@@ -13,7 +13,6 @@ namespace JALNERO.Core
   using Localization = JALNERO.Database.Localization.Localize;
   using UnityEngine.Localization;
   using UnityEngine.Localization.Settings; 
-  using Defective.JSON.Extensions;
 
 
   /// <summary>

@@ -44,12 +44,12 @@ namespace JALNERO.Data
 
         public override string getCommandPoolNamespace()
 		{
-            return "DF.Core.DFScript.Campaigns.Commands";
+            return "JALNERO.Core.DFScript.Campaigns.Commands";
 		}
 
         public override string getConditionsPoolNamespace()
         {
-            return "DF.Core.DFScript.Campaigns.Conditions";
+            return "JALNERO.Core.DFScript.Campaigns.Conditions";
         }
 
         //commands and conditions to use for this campaign

@@ -5,6 +5,7 @@ using JALNERO.Core.GameState;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using Path = System.IO.Path;
 using UnityEngine;
 using JALNERO.Sys;
 
@@ -52,24 +53,24 @@ namespace JALNERO.Data {
 
         /// <summary>
         /// With createNew the folder is laid out and written to disk, otherwise it is read from it.
-        /// Paths are joined with a backslash, so they follow Windows separators.
+        /// Paths are joined with '/', which every platform accepts.
         /// </summary>
         public CampaignPackage(string folderFilename, bool createNew = false) {
 
             this.path = folderFilename;
 
-            assetPath = folderFilename + "\\assetFile.dfca";
+            assetPath = folderFilename + "/assetFile.dfca";
 
-            missionPath = folderFilename + "\\missions";
+            missionPath = folderFilename + "/missions";
 
-            starmapPath = folderFilename + "\\stars.starmap";
+            starmapPath = folderFilename + "/stars.starmap";
 
-            campaignDataPath = folderFilename + "\\main.campaign";
+            campaignDataPath = folderFilename + "/main.campaign";
 
-            techTreeLegacyDataPath = folderFilename + "\\techTree.json";
-            techTreePath = folderFilename + "\\techTrees";
+            techTreeLegacyDataPath = folderFilename + "/techTree.json";
+            techTreePath = folderFilename + "/techTrees";
 
-            factionDataPath = folderFilename + "\\factions.json";
+            factionDataPath = folderFilename + "/factions.json";
 
             if(createNew) {
                 Directory.CreateDirectory(path);
@@ -334,13 +335,12 @@ namespace JALNERO.Data {
             stockCampaigns.Clear();
             customCampaigns.Clear();
             Paths paths = new Paths();
-            Dictionary<string, string> campaignPathList = paths.getCampaignPaths();
+            Dictionary<string, string> campaignPathList = paths.getCampaignPaths(true);
 
             List<string> campaignFoldersList = null;
 
             if (!Service<JALNERO.Sys.SystemService>.GetInstance().runAsDemo())
             {
-                // Indexing by key throws if getCampaignPaths has no "Stock campaigns" entry.
                 campaignFoldersList = findCampaignFolders(campaignPathList["Stock campaigns"]);
             }
             else {
@@ -481,9 +481,9 @@ namespace JALNERO.Data {
         /// later by validate. Tech trees and missions load from their own paths either way.
         /// </summary>
         private void load(string folderFilename) {
-            if(File.Exists(folderFilename + "\\main.campaign")) {
+            if(File.Exists(folderFilename + "/main.campaign")) {
 
-                List<Defective.JSON.JSONObject> retrievedList = GameData.load<CampaignData>(folderFilename + "\\main.campaign");
+                List<Defective.JSON.JSONObject> retrievedList = GameData.load<CampaignData>(folderFilename + "/main.campaign");
 
                 if(retrievedList.Count == 0) {
                     Debug.LogError("No data found in main.campaign");
@@ -501,10 +501,10 @@ namespace JALNERO.Data {
 
             refreshTechTrees();
 
-            if (File.Exists(folderFilename + "\\factions.json"))
+            if (File.Exists(folderFilename + "/factions.json"))
             {
 
-                List<Defective.JSON.JSONObject> retrievedList = GameData.load<FactionData>(folderFilename + "\\factions.json");
+                List<Defective.JSON.JSONObject> retrievedList = GameData.load<FactionData>(folderFilename + "/factions.json");
 
                 if (retrievedList.Count == 0)
                 {
@@ -523,9 +523,9 @@ namespace JALNERO.Data {
                 factionData.prepare();
             }
 
-                if(File.Exists(folderFilename + "\\stars.starmap")) {
+                if(File.Exists(folderFilename + "/stars.starmap")) {
 
-                List<Defective.JSON.JSONObject> retrievedList = GameData.load<StarmapData>(folderFilename + "\\stars.starmap");
+                List<Defective.JSON.JSONObject> retrievedList = GameData.load<StarmapData>(folderFilename + "/stars.starmap");
 
                 if (retrievedList.Count == 0)
                 {
@@ -647,7 +647,7 @@ namespace JALNERO.Data {
         public static MissionData getKillAllMission(CampaignPackage forCampaign) {
             if(killAllMission == null) {
                 Paths paths = new Paths();
-                List<Defective.JSON.JSONObject> retrievedList = GameData.load<MissionData>(paths.getCampaignPaths()["Stock campaigns"] + "\\killallmain.mission");
+                List<Defective.JSON.JSONObject> retrievedList = GameData.load<MissionData>(paths.getCampaignPaths(true)["Stock campaigns"] + "/killallmain.mission");
 
                 if (retrievedList.Count == 0)
                 {

@@ -1,11 +1,8 @@
 using JALNERO.Core.Attributes;
 using JALNERO.Core.Common.ItemDrops;
-using JALNERO.Core.Common.People;
 using JALNERO.Data;
 using JALNERO.Data.Localization;
-using DF.Localization;
 using JALNERO.UI.Common.BarStats;
-using DF.UIController;
 using UnityEngine;
 using UnityEngine.Localization;
 using UnityEngine.Localization.Settings;

@@ -5,7 +5,6 @@ using JALNERO.Core.Attributes;
 using JALNERO.Data;
 using JALNERO.Data.Localization;
 using JALNERO.UI.Common.BarStats;
-using DF.UIController;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Localization;

@@ -3,9 +3,7 @@ using System.Linq;
 using JALNERO.Core.Attributes;
 using JALNERO.Core.GameState.Stock;
 using JALNERO.Core.GameState.Stock.Interfaces;
-using JALNERO.Core.Player;
 using JALNERO.Core.Starmap;
-using JALNERO.Data.Campaign;
 using JALNERO.Data.Localization;
 using UnityEngine;
 

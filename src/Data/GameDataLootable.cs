@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using JALNERO.Core.Common.ItemDrops;
-using JALNERO.Core.Database;
 using JALNERO.Core.Common.ItemDrops;
 using UnityEngine;
 

@@ -1,6 +1,5 @@
 using System;
 using JALNERO.Core.Attributes;
-using JALNERO.Core.Common.ScheduledAction;
 using UnityEngine;
 
 namespace JALNERO.Data

@@ -1,6 +1,5 @@
 using JALNERO.Core.Attributes;
 using JALNERO.Core.Common.DropAwards;
-using JALNERO.Data.DFScript.Missions.Conditions;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -164,12 +163,12 @@ namespace JALNERO.Data
 
         public override string getCommandPoolNamespace()
         {
-            return "DF.Core.DFScript.Missions.Commands";
+            return "JALNERO.Core.DFScript.Missions.Commands";
         }
 
         public override string getConditionsPoolNamespace()
         {
-            return "DF.Core.DFScript.Missions.Conditions";
+            return "JALNERO.Core.DFScript.Missions.Conditions";
         }
 
         public override string getCommandPool()
@@ -219,7 +218,7 @@ namespace JALNERO.Data
             for (int i = 0; i < commands.Count; i++)
             {
                 // Type.GetType needs the assembly-qualified name from getCommandPool, such as
-                // "DF.Core.DFScript.Missions.Commands.X, DFCore"; a command name that does not
+                // "JALNERO.Core.DFScript.Missions.Commands.X, DFCore"; a command name that does not
                 // resolve gives null here and the GetMembers call throws.
                 var member = Type.GetType(getFullyQualifiedCommandName(commands[i].command)).GetMembers();
                 for (int x = 0; x < member.Length; x++)

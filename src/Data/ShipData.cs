@@ -69,7 +69,7 @@ namespace JALNERO.Data
 
         public bool showOnTechTree = true;
 
-        public FlightModes flightMode = FlightModes.Capital;
+        public FlightModes flightMode = FlightModes.CapitalShip;
 
         public bool canChangeWeaponTarget = false;
         
@@ -200,7 +200,7 @@ namespace JALNERO.Data
 
             for (int i = 0; i < ships.Count; i++)
             {
-                if (ships[i].flightMode == FlightModes.Capital)
+                if (ships[i].flightMode == FlightModes.CapitalShip)
                 {
                     temp.Add(ships[i]);
                 }

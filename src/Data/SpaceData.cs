@@ -18,7 +18,7 @@ namespace JALNERO.Data
 
         public static void init()
         {
-            SpaceData[] dataList = GameData.loadAll<SpaceData>(null, extension);
+            SpaceData[] dataList = GameData.loadAll<SpaceData>(null, extension).ToArray();
             foreach (SpaceData item in dataList)
             {
                 // Dictionary.Add throws when two files share a prefabName, and also when init runs

@@ -1,6 +1,5 @@
 using JALNERO.Core.Attributes;
 using JALNERO.UI.Common.BarStats;
-using JALNERO.UI.Utils;
 using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;

@@ -66,7 +66,7 @@ namespace JALNERO.Data
         public static void init()
         {
             // Loads with an empty extension, unlike SpaceData, which passes its own.
-            TurretData[] dataList = GameData.loadAll<TurretData>(null, "");
+            TurretData[] dataList = GameData.loadAll<TurretData>(null, "").ToArray();
             foreach (TurretData item in dataList)
             {
                 list.Add(item.prefabName, item);

@@ -173,14 +173,14 @@ namespace JALNERO.Database
 		public float getHullRegenPerSec()
 		{
 			// The total starts from the timed buffs, then adds every module whose trigger is
-			// ActivateWhilePresent, scaled by the effect's modifier for this ship's weight class.
+			// Unset (always on), scaled by the effect's modifier for this ship's weight class.
 			if (hullRegenPerSec == -1)
 			{
 				hullRegenPerSec = temporaryBuffTotal.hullRegenPerSec;
 				for (int i = 0; i < modules.Length; i++)
 				{
 					if (modules[i].moduleData != null &&
-						modules[i].moduleData.trigger == Module.Trigger.ActivateWhilePresent)
+						modules[i].moduleData.trigger == ModuleData.Trigger.Unset)
 					{
 						hullRegenPerSec += modules[i].moduleData.ability.effect.hullRegenPerSec *
 										   modules[i].moduleData.ability.effect.modifier
@@ -199,7 +199,7 @@ namespace JALNERO.Database
 				for (int i = 0; i < modules.Length; i++)
 				{
 					if (modules[i].moduleData != null &&
-						modules[i].moduleData.trigger == Module.Trigger.ActivateWhilePresent)
+						modules[i].moduleData.trigger == ModuleData.Trigger.Unset)
 					{
 						// Damage negation does not stack. The strongest value among the timed
 						// total and the always-on modules wins.
@@ -218,7 +218,7 @@ namespace JALNERO.Database
 				for (int i = 0; i < modules.Length; i++)
 				{
 					if (modules[i].moduleData != null &&
-						modules[i].moduleData.trigger == Module.Trigger.ActivateWhilePresent)
+						modules[i].moduleData.trigger == ModuleData.Trigger.Unset)
 					{
 						// Module multipliers stack additively by their excess over 1. For example,
 						// two modules at 1.1 and 1.2 added to a timed total of 1.0 give 1.0 + 0.1
@@ -240,7 +240,7 @@ namespace JALNERO.Database
 				for (int i = 0; i < modules.Length; i++)
 				{
 					if (modules[i].moduleData != null &&
-						modules[i].moduleData.trigger == Module.Trigger.ActivateWhilePresent)
+						modules[i].moduleData.trigger == ModuleData.Trigger.Unset)
 					{
 						accuracyBuff += modules[i].moduleData.ability.effect.accuracyBuff - 1f;
 					}
@@ -257,7 +257,7 @@ namespace JALNERO.Database
 				for (int i = 0; i < modules.Length; i++)
 				{
 					if (modules[i].moduleData != null &&
-						modules[i].moduleData.trigger == Module.Trigger.ActivateWhilePresent)
+						modules[i].moduleData.trigger == ModuleData.Trigger.Unset)
 					{
 						maxSpeedBuff += modules[i].moduleData.ability.effect.maxSpeedBuff - 1f;
 					}
@@ -273,7 +273,7 @@ namespace JALNERO.Database
 				for (int i = 0; i < modules.Length; i++)
 				{
 					if (modules[i].moduleData != null &&
-						modules[i].moduleData.trigger == Module.Trigger.ActivateWhilePresent)
+						modules[i].moduleData.trigger == ModuleData.Trigger.Unset)
 					{
 						maxTurnSpeedBuff += modules[i].moduleData.ability.effect.maxTurnSpeedBuff - 1f;
 					}
@@ -290,7 +290,7 @@ namespace JALNERO.Database
 				for (int i = 0; i < modules.Length; i++)
 				{
 					if (modules[i].moduleData != null &&
-						modules[i].moduleData.trigger == Module.Trigger.ActivateWhilePresent)
+						modules[i].moduleData.trigger == ModuleData.Trigger.Unset)
 					{
 						reloadRateBuff += modules[i].moduleData.ability.effect.reloadTimeBuff - 1f;
 					}
@@ -307,7 +307,7 @@ namespace JALNERO.Database
 				for (int i = 0; i < modules.Length; i++)
 				{
 					if (modules[i].moduleData != null &&
-						modules[i].moduleData.trigger == Module.Trigger.ActivateWhilePresent)
+						modules[i].moduleData.trigger == ModuleData.Trigger.Unset)
 					{
 						fireRateBuff += modules[i].moduleData.ability.effect.rateOfFireBuff - 1f;
 					}
@@ -329,7 +329,7 @@ namespace JALNERO.Database
 				for (int i = 0; i < modules.Length; i++)
 				{
 					if (modules[i].moduleData != null &&
-						modules[i].moduleData.trigger == Module.Trigger.ActivateWhilePresent)
+						modules[i].moduleData.trigger == ModuleData.Trigger.Unset)
 					{
 						magazineBuff += modules[i].moduleData.ability.effect.magazineBuffPercent;
 					}
@@ -353,7 +353,7 @@ namespace JALNERO.Database
 				for (int i = 0; i < modules.Length; i++)
 				{
 					if (modules[i].moduleData != null &&
-						modules[i].moduleData.trigger == Module.Trigger.ActivateWhilePresent)
+						modules[i].moduleData.trigger == ModuleData.Trigger.Unset)
 					{
 						ammoStorageBuff += modules[i].moduleData.ability.effect.ammoStorageBuffPoints;
 					}
@@ -375,7 +375,7 @@ namespace JALNERO.Database
 				for (int i = 0; i < modules.Length; i++)
 				{
 					if (modules[i].moduleData != null &&
-						modules[i].moduleData.trigger == Module.Trigger.ActivateWhilePresent)
+						modules[i].moduleData.trigger == ModuleData.Trigger.Unset)
 					{
 						capacitorBuff += modules[i].moduleData.ability.effect.capacitorBuffPercent;
 					}
@@ -402,7 +402,7 @@ namespace JALNERO.Database
 			for (int i = 0; i < modules.Length; i++)
 			{
 				if (modules[i].moduleData != null &&
-					modules[i].moduleData.trigger == Module.Trigger.ActivateWhilePresent)
+					modules[i].moduleData.trigger == ModuleData.Trigger.Unset)
 				{
 					buffTotal += modules[i].moduleData.ability.effect.hullBuff - 1f;
 				}
@@ -433,7 +433,7 @@ namespace JALNERO.Database
 				sensorRangeBuff = 0;
 				for (int i = 0; i < modules.Length; i++)
 				{
-					if (modules[i].moduleData != null && modules[i].moduleData.trigger == Module.Trigger.ActivateWhilePresent)
+					if (modules[i].moduleData != null && modules[i].moduleData.trigger == ModuleData.Trigger.Unset)
 					{
 						sensorRangeBuff += modules[i].moduleData.ability.effect.sensorBuffPercent;
 					}

@@ -294,7 +294,7 @@ namespace JALNERO.UI
 		private void updateMousePointer()
 		{
 			useStockPointer = true;
-			if (Service<SupervisorService>.GetInstance().getGameMode() == GameModes.strategic)
+			if (Service<SupervisorService>.GetInstance().getGameMode() == SupervisorService.GameMode.Manager)
 			{
 				ShipSelection.lines.enable(false);
 			}
@@ -322,7 +322,7 @@ namespace JALNERO.UI
 					break;
 				case MouseModes.Move:
 					setPointerImage(pointerTexture_move);
-					if (Service<SupervisorService>.GetInstance().getGameMode() == GameModes.strategic)
+					if (Service<SupervisorService>.GetInstance().getGameMode() == SupervisorService.GameMode.Manager)
 					{
 						ShipSelection.lines.enable(true);
 					}

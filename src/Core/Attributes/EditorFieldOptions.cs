@@ -21,7 +21,7 @@ namespace JALNERO.Core.Attributes
 		public string[] stringArrayValue;
 		public string op;
 		
-		public EditorFieldOptions(EditorFieldOption[] options)
+		public EditorFieldOptions(params EditorFieldOption[] options)
 		{
 			this.options = options;
 		}

@@ -15,7 +15,7 @@ namespace JALNERO.Core.Attributes
 			this.fieldNames = new string[] { };
 		}
 		
-		public ExposeInEditorAttribute(string[] fieldNames)
+		public ExposeInEditorAttribute(params string[] fieldNames)
 		{
 			this.fieldNames = fieldNames;
 		}

@@ -9,7 +9,7 @@ namespace JALNERO.Core.Attributes
 		/// <summary>
 		/// Lists the names of fields whose localization is cancelled.
 		/// </summary>
-		public LocalizeCancelAttribute(string[] fieldNames)
+		public LocalizeCancelAttribute(params string[] fieldNames)
 		{
 			this.fieldNames = fieldNames;
 		}

@@ -7,7 +7,6 @@ using JALNERO.UI.CampaignManager;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using DF.Base;
 
 namespace JALNERO.Core.Campaign
 {

@@ -49,7 +49,7 @@ namespace JALNERO.Core.Campaign
             }
 
             OptionsService optionsService = Service<OptionsService>.GetInstance();
-            JALNERO.Sys.MenuSystems.Options.SystemOptionData systemOptions = optionsService.systemOptions;
+            SystemOptions systemOptions = optionsService.systemOptions;
             systemOptions.updateVolumeMixer(optionsService.getAudioMixer());
 
             // The match only exists after the boot step, so this must come after the check above.
@@ -83,7 +83,7 @@ namespace JALNERO.Core.Campaign
                     PostBattleController post = new PostBattleController();
                     post.cleanUp(payloadStart.battleReport);
 
-                    starmap.updateFleetIcons();
+                    starmap.updateFleetIcons(null, null);
                     starmap.setInitialPosition(payloadStart.battleReport.location);
 
                     modalManager.activateModal(ModalManager.ModalTypes.BattleReport, payloadStart.battleReport);
@@ -111,7 +111,7 @@ namespace JALNERO.Core.Campaign
                     Service<SupervisorService>.GetInstance().events.FirePostMissionReportAvailable(payloadStart.battleReport);
 
             OptionsService optionsService = Service<OptionsService>.GetInstance();
-            JALNERO.Sys.MenuSystems.Options.SystemOptionData systemOptions = optionsService.systemOptions;
+            SystemOptions systemOptions = optionsService.systemOptions;
             systemOptions.updateVolumeMixer(optionsService.getAudioMixer());
         }
 
@@ -162,7 +162,7 @@ namespace JALNERO.Core.Campaign
         }
 
         private void managerSetUp() {
-            JALNERO.Core.GameState.Stock.StockManager.mapInit();
+            JALNERO.Core.GameState.Stock.StockManager.mapInit(new List<StarSystem>()); // all locations
 
             starmap.init(Service<SupervisorService>.GetInstance().match.state, StarmapUI.Mode.Campaign);
             Debug.Log("starmap inited");
@@ -274,7 +274,7 @@ namespace JALNERO.Core.Campaign
                     // Temporary ships and every ship of weight class Huge or above are always
                     // erased after a battle, whatever the outcome.
                     if (fleetList[j].temporary 
-                    || fleetList[j].getGameData<JALNERO.Data.ShipData>().weightClass >= Data.ShipData.WeightClasses.Huge)
+                    || fleetList[j].getGameData<JALNERO.Data.ShipData>().weightClass >= WeightClass.Huge)
                     {
                         tempStorage.Add(fleetList[j]);
                     }

@@ -49,12 +49,12 @@ namespace JALNERO.Core.CampaignManager
 
                 time = Time.realtimeSinceStartup;
                 StartCoroutine(stateData.getJSONObjectCoroutine(
-                    context: false,
-                    onComplete: (jsonData) =>
+                    isSubObject: false,
+                    callBack: (jsonData) =>
                     {
                         continueAutoSave(jsonData);
                     },
-                    threaded: true
+                    isTopLevel: true
                 ));
                 Debug.Log("Create JSON start: " + (Time.realtimeSinceStartup - time).ToString());
                 

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using JALNERO.Core.Common.Debug;
-using JALNERO.Core.Tactical.Common;
 using JALNERO.Utility;
 using UnityEngine;
 using UnityEngine.SceneManagement;

@@ -1,15 +1,12 @@
 using System.Collections.Generic;
 using JALNERO.Export.UnitPrefab;
 using JALNERO.Data;
-using Unity.Collections.LowLevel.Unsafe;
 using UnityEngine;
 using System.IO;
 using System.Linq;
 using JALNERO.Core.Supervisor;
-using JALNERO.Data.MissionDefinition;
 using JALNERO.Sys;
 using JALNERO.UI;
-using JALNERO.UI.GalaxyMap;
 
 namespace JALNERO.Core.DevTools
 {
@@ -48,7 +45,7 @@ namespace JALNERO.Core.DevTools
             systemService.boot();
 
             var supervisorService = Service<SupervisorService>.GetInstance();
-            supervisorService.setGameMode(SupervisorService.GameMode.OutOfGame, null);
+            supervisorService.setGameMode(SupervisorService.GameMode.OutOfGame, (string)null);
             supervisorService.matchInit(GameType.TitleScreen, null, null);
 
             // IFF must be initialised from the match's faction data before prefabs call

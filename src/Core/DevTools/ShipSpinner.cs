@@ -1,11 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using JALNERO.Animation;
 using JALNERO.Core.Common;
-using JALNERO.Core.Common.Camera;
 using JALNERO.Core.Tactical.Ship;
-using JALNERO.Core.Database;
 using JALNERO.Core.Starmap;
 using JALNERO.Core.Supervisor;
 using JALNERO.Data;
@@ -266,7 +263,7 @@ namespace JALNERO.Core.DevTools {
             OperationsControl oc = lastLoaded.GetComponent<OperationsControl>();
 
             shipInfo.populateShipData(oc.databaseShip.shipStock);
-            backgroundInfoListController.init(oc.databaseShip.shipData, "backgroundInfo");
+            backgroundInfoListController.init(oc.databaseShip.shipData, new string[] { "backgroundInfo" });
 
             startUnslice();
 

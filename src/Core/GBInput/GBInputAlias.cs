@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using JALNERO.Extensions.String;
 
 namespace JALNERO.Core.GBInput
 {

@@ -5,21 +5,11 @@ namespace JALNERO.Core.GameState
     using System.Collections.Generic;
     using System.Linq;
     using JALNERO.Core;
-    using JALNERO.Core.Assets;
     using JALNERO.Core.Attributes;
-    using JALNERO.Core.Camera;
-    using JALNERO.Core.Cinematic;
-    using JALNERO.Core.Environment;
     using JALNERO.Core.Events;
-    using JALNERO.Core.Interfaces;
-    using JALNERO.Core.Missions;
-    using JALNERO.Core.Packages;
-    using JALNERO.Core.Ships;
     using JALNERO.Core.Starmap;
     using JALNERO.Data;
-    using JALNERO.Data.FlightSims;
-    using JALNERO.Data.GameState.StateData;
-    using JALNERO.Data.Ships;
+    using static JALNERO.Data.GameState.StateData;
     using UnityEngine;
 
     [JSONOutputSkip("tradeCost", "displayName")]

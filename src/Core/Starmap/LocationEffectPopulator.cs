@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using JALNERO.Data;
 using JALNERO.Core.GameState;
 using UnityEngine;
-using UnityEngine.Serialization;
 
 namespace JALNERO.Core.Starmap
 {

@@ -4,7 +4,6 @@ using JALNERO.Core.GameState.Stock;
 using JALNERO.Data;
 using JALNERO.Core.GameState;
 using UnityEngine;
-using UnityEngine.Serialization;
 
 namespace JALNERO.Core.Starmap
 {

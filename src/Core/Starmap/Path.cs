@@ -1,12 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Cinemachine.Utility;
 using UnityEngine;
 using JALNERO.Data;
 using JALNERO.Core.GameState;
 using UnityEngine.EventSystems;
-using UnityEngine.Serialization;
 
 namespace JALNERO.Core.Starmap
 {

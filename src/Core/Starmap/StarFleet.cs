@@ -490,7 +490,7 @@ namespace JALNERO.Core.Starmap
 
                     // The ship takes the first status found among the fleet's current ships.
                     // Docked, erased and destroyed ships keep their own status.
-                    if (newShip.getStatus() != StockItemStatus.Docked && newShip.getStatus() != StockItemStatus.Erased && newShip.getStatus() != StockItemStatus.Destroyed && matchStatus && Service<SupervisorService>.GetInstance().getGameMode() != GameModes.BREADBOARD)
+                    if (newShip.getStatus() != StockItemStatus.Docked && newShip.getStatus() != StockItemStatus.Erased && newShip.getStatus() != StockItemStatus.Destroyed && matchStatus && Service<SupervisorService>.GetInstance().getGameMode() != SupervisorService.GameMode.OutOfGame)
                     {
                         List<StockItemStatus> statuses = getStatus();
                         if (statuses.Count > 0)

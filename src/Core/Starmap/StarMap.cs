@@ -40,7 +40,7 @@ namespace JALNERO.Core.Starmap
 	        getStarmapData.displayName = name;
 	        // Saved maps are always written as Preset, so reloading them goes through
 	        // createFromData.
-	        getStarmapData.starmapType = Data.StarmapType.Preset;
+	        getStarmapData.starmapType = StarmapType.Preset;
 
 	        getStarmapData.starSystems = new List<Data.StarmapData.StarSystemData>();
 	        for (int i = 0; i < starSystems.Count; ++i) {
@@ -111,10 +111,10 @@ namespace JALNERO.Core.Starmap
 		    systemsMinRange = 200;
 
             switch(state.campaignPackage.starmapData.starmapType) {
-                case Data.StarmapType.Preset:
+                case StarmapType.Preset:
                     createFromData(state.campaignPackage.starmapData);
                     break;
-                case Data.StarmapType.Sector:
+                case StarmapType.Sector:
                     StarSystem initsys = new StarSystem(this);
                     initsys.setName(hubNames);
                     initsys.setCoords(mapSize.x / 2, mapSize.y / 2);
@@ -136,7 +136,7 @@ namespace JALNERO.Core.Starmap
                     // shifted afterwards.
                     fixMargins();
                     break;
-                case Data.StarmapType.Hub:
+                case StarmapType.Hub:
                     StarSystem initHub = new StarSystem(this);
                     initHub.setName(hubNames);
                     initHub.setCoords(mapSize.x / 2, mapSize.y / 2);
@@ -550,7 +550,7 @@ namespace JALNERO.Core.Starmap
 	        for (int i = 0; i < stations.Count; ++i) {
 	            // Only Static weight-class ships count as stations. Contains keeps each system
 	            // listed once, even when it holds several stations.
-	            if (stations[i].getGameData<ShipData>().weightClass == Data.ShipData.ShipWeightClasses.Static) {
+	            if (stations[i].getGameData<ShipData>().weightClass == WeightClass.Station) {
 	                if (!systemsWithStations.Contains(stations[i].getLocation())) {
 	                    systemsWithStations.Add(stations[i].getLocation());
 	                }

@@ -12,7 +12,7 @@ using JALNERO.Core.GameState.Stock;
 using JALNERO.Core.GameState.Stock.Interfaces;
 using JALNERO.Core.GameState.Stock.Shipyards;
 using JALNERO.Data;
-using JALNERO.Data.StarmapData;
+using static JALNERO.Data.StarmapData;
 using JALNERO.Utility;
 using JALNERO.UI.CampaignManager;
 using System.Linq;

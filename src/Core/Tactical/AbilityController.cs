@@ -5,7 +5,6 @@ using JALNERO.Core.Tactical.Ship.AI;
 using JALNERO.Core.Events.Args;
 using JALNERO.Core.Supervisor;
 using JALNERO.Data;
-using JALNERO.Core.Tactical.Ship.AI.Missile;
 using System.Collections.Generic;
 using UnityEngine;
 

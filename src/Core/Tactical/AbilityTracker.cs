@@ -43,7 +43,7 @@ namespace JALNERO.Core.Tactical
             ability = moduleWithability.getGameData<ModuleData>().ability;
             icon = moduleWithability.getGameData<ModuleData>().icon;
             oPool = Service<Core.Common.ObjectPool>.GetInstance();
-            match = Supervisor.Service<SupervisorService>.GetInstance().match;
+            match = Service<SupervisorService>.GetInstance().match;
             mapClockService = MapClockService.GetInstance();
             // Saved timestamps later than the current map time come from a clock that was reset,
             // such as a new mission; without resetting, the ability would stay uncharged.
@@ -171,7 +171,7 @@ namespace JALNERO.Core.Tactical
                 {
                     // Spawned ships always belong to the local player, not to the carrier's
                     // faction.
-                    GameState.Stock.ShipStock spawnShip = new GameState.Stock.ShipStock(Supervisor.Service<SupervisorService>.GetInstance().match.state.loadoutManager.getDefaultLoadout(abilityToLaunch.spawnInfo.shipPresetData.shipPrefabName), Supervisor.Service<SupervisorService>.GetInstance().match.state.factionStates.localPlayerFaction, Supervisor.Service<SupervisorService>.GetInstance().match.state.getTacticalSystem(), Supervisor.Service<SupervisorService>.GetInstance().match.state);
+                    GameState.Stock.ShipStock spawnShip = new GameState.Stock.ShipStock(Service<SupervisorService>.GetInstance().match.state.loadoutManager.getDefaultLoadout(abilityToLaunch.spawnInfo.shipPresetData.shipPrefabName), Service<SupervisorService>.GetInstance().match.state.factionStates.localPlayerFaction, Service<SupervisorService>.GetInstance().match.state.getTacticalSystem(), Service<SupervisorService>.GetInstance().match.state);
 
                     if (jobQueueItem != null)
                     {
@@ -189,11 +189,11 @@ namespace JALNERO.Core.Tactical
                     // Marked temporary and locked from new orders so the player can't keep it.
                     spawnShip.temporary = true;
                     spawnShip.arrivedFrom = location;
-                    spawnShip.setFaction(Supervisor.Service<SupervisorService>.GetInstance().match.state.factionStates.localPlayerFaction);
+                    spawnShip.setFaction(Service<SupervisorService>.GetInstance().match.state.factionStates.localPlayerFaction);
                     spawnShip.allowNewOrders = false;
                     spawnShip.spawnReason = SpawnReason.Ability;
 
-                    if (abilityToLaunch.start == AbilityData.Start.Jump)
+                    if (abilityToLaunch.start == AbilityData.Start.Wormhole)
                     {
                         spawnShip.jumpQueued = true;
                         spawnShip.setStatus(StockItemStatus.Hyperspace);
@@ -208,7 +208,7 @@ namespace JALNERO.Core.Tactical
                     // activates immediately.
                     if (abilityToLaunch.spawnModuleActivate != "" && spawnShip.ops != null)
                     {
-                        GameState.Stock.ModuleStock tmpModuleStock = new GameState.Stock.ModuleStock(abilityToLaunch.spawnModuleActivate, spawnShip.getFaction(), Supervisor.Service<SupervisorService>.GetInstance().match.state);
+                        GameState.Stock.ModuleStock tmpModuleStock = new GameState.Stock.ModuleStock(abilityToLaunch.spawnModuleActivate, spawnShip.getFaction(), Service<SupervisorService>.GetInstance().match.state);
                         spawnShip.attachItem(tmpModuleStock, 0);
                         spawnShip.ops.abilityController.addAbilityTracker(tmpModuleStock).activate();
                         Debug.Log("Activating on target");
@@ -216,7 +216,7 @@ namespace JALNERO.Core.Tactical
                 }
 
                 // Notifies using the first ship, focused on its arrival wormhole.
-                if (squadron.members.Count > 0) Supervisor.Service<Events.GameEvents>.GetInstance().FireTacticalNotification(new TacticalNotificationData() { notificationType = TacticalNotificationManager.TacticalNotificationType.AbilityArrived, notificationSubject = squadron.members[0], itemName = moduleStock.getGameData<ModuleData>().getDisplayName(), focusItem = squadron.members[0].arrivedFrom.localWormhole, otherFocusItems = squadron.members, useCamera = true, instant = true });
+                if (squadron.members.Count > 0) Service<Events.GameEvents>.GetInstance().FireTacticalNotification(new TacticalNotificationData() { notificationType = TacticalNotificationManager.TacticalNotificationType.AbilityArrived, notificationSubject = squadron.members[0], itemName = moduleStock.getGameData<ModuleData>().getDisplayName(), focusItem = squadron.members[0].arrivedFrom.localWormhole, otherFocusItems = squadron.members, useCamera = true, instant = true });
             }
 
             if (abilityToLaunch.effect != null)

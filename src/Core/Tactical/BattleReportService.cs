@@ -11,7 +11,7 @@ namespace JALNERO.Core.Tactical
     /// Collects destroyed ships into the battle report for the current mission until it is
     /// finalised.
     /// </summary>
-    public class BattleReportService : Supervisor.Service<BattleReportService>
+    public class BattleReportService : Service<BattleReportService>
     {
         
         public Mission mission;
@@ -28,8 +28,8 @@ namespace JALNERO.Core.Tactical
         public BattleReportService() : base()
         {
             // Subscribed for the service's lifetime; nothing shown removes these handlers.
-            Supervisor.Service<Supervisor.SupervisorService>.GetInstance().events.ShipDestroyed += shipDestroyed;
-            Supervisor.Service<Supervisor.SupervisorService>.GetInstance().events.ShipCaptured += shipCaptured;
+            Service<Supervisor.SupervisorService>.GetInstance().events.ShipDestroyed += shipDestroyed;
+            Service<Supervisor.SupervisorService>.GetInstance().events.ShipCaptured += shipCaptured;
         }
 
         private void shipCaptured(object sender, Events.Args.GameEventArgs e)

@@ -9,7 +9,7 @@ namespace JALNERO.Core.Tactical
     /// <summary>
     /// Command points per faction, increased by one per tick up to a campaign maximum.
     /// </summary>
-    public class CommandPointService : Supervisor.Service<CommandPointService>
+    public class CommandPointService : Service<CommandPointService>
     {
         Dictionary<Faction, int> points = new Dictionary<Faction, int>();
         Ticker pointsTicker;

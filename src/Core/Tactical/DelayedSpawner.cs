@@ -16,7 +16,7 @@ namespace JALNERO.Core.Tactical
         public DelayedSpawner()
         {
             delayedItems = new List<DelayedSpawnerItem>();
-            oPool = Supervisor.Service<Core.Common.ObjectPool>.GetInstance();
+            oPool = Service<Core.Common.ObjectPool>.GetInstance();
             toRemove = new List<DelayedSpawnerItem>();
         }
 

@@ -1,7 +1,6 @@
 using UnityEngine;
 using JALNERO.Core.Supervisor;
 using JALNERO.Core.Events.Args;
-using JALNERO.Core.Sound;
 
 namespace JALNERO.Core.Tactical
 {

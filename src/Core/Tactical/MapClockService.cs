@@ -7,7 +7,7 @@ namespace JALNERO.Core.Tactical
     /// <summary>
     /// Mission clock in scaled game time, measured from start or restored from a saved value.
     /// </summary>
-    public class MapClockService : Core.Supervisor.Service<MapClockService>
+    public class MapClockService : Service<MapClockService>
     {
         float startedAt;
 

@@ -3,61 +3,33 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using JALNERO;
-using DF.Controllers;
 using UnityEngine.Localization;
 using UnityEngine.SceneManagement;
 using TMPro;
-using JALNERO.Core.Dialog;
-using JALNERO.Core.Element;
-using JALNERO.Core.DFScript.DFApplication;
 using JALNERO.Core.DFScript.Missions.Triggers;
 using JALNERO.Core.GameState;
 using JALNERO.Core.GameState.Stock;
 using JALNERO.Core.Starmap;
 using JALNERO.Core.Supervisor;
-using JALNERO.Core.Tactical.Department;
 using JALNERO.Core.Tactical.Map;
 using JALNERO.Core.Tactical.Ship;
-using JALNERO.Core.Tactical.Station;
 using JALNERO.Core.Tactical.UI;
 using JALNERO.Core.Tactical.Weapons;
 using JALNERO.Data;
 using JALNERO.Data.GameState;
-using JALNERO.Data.Tactical.Map;
 using JALNERO.Database;
 using JALNERO.Core.DFScript.Missions;
 using JALNERO.Core.Events;
 using JALNERO.Core.Events.Args;
-using JALNERO.Core.Generation;
-using JALNERO.Core.Tactical.Ship.Abilities;
-using JALNERO.Core.Tactical.Ship.Components;
-using JALNERO.Core.Tactical.Ship.Engine;
 using JALNERO.Core.Tactical.TacticalAI;
-using JALNERO.Core.Tactical.Weapons.Settings;
-using JALNERO.Core.Test;
-using JALNERO.Data.GameState.Tactical;
-using JALNERO.Data.Graphics;
-using JALNERO.Data.Missions;
-using JALNERO.Data.Missions.Messages;
-using JALNERO.Data.Ship;
-using JALNERO.Data.Tactical.Ship;
-using JALNERO.Data.Tactical.Ship.Abilities;
-using JALNERO.Data.Tactical.Ship.Components;
-using JALNERO.Data.Tactical.Station;
 using JALNERO.Database.Localization;
-using DF.Debug;
 using JALNERO.Editors.Unity.Mission;
 using JALNERO.Sys;
 using JALNERO.UI.Buttons;
 using JALNERO.UI.Tactical;
-using JALNERO.UI.Tactical.Menus.Facilities;
 using JALNERO.UI.Tactical.Notifications;
 using JALNERO.UI.Tactical.TacticalNotifications;
-using UIExtensions;
 using JALNERO.Console;
-using JALNERO.Core.Math.Geometry;
-using JALNERO.Core.Scripts.UI.Tactical.UIExtensions;
-using DF.Workflow.Achievements;
 using UnityEngine.Localization.Tables;
 
 namespace JALNERO.Core.Tactical
@@ -562,7 +534,7 @@ namespace JALNERO.Core.Tactical
         {
             // Gameplay UI is only restored while the mission is still in its tactical phase, so a
             // cutscene that ends a mission leaves the UI hidden.
-            if(currentMission != null && currentMission.missionState == Mission.MissionState.RunningTactical)
+            if(currentMission != null && currentMission.missionState == DFScript.ConditionCompletionState.Incomplete)
             {
                 showGameplayUI();
             }

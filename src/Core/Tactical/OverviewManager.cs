@@ -122,7 +122,7 @@ namespace JALNERO.Core.Tactical
         private void itemMultipleEventHandler(object sender, GameEventArgsCamera e)
         {
             // Moving the camera, or any cutscene, closes the overview.
-            if (e.actionType == GameEventArgsCamera.TypeOfAction.Move && tacticalOverviewOpen)
+            if (e.actionType == DFScript.Missions.Conditions.CameraActionType.Strafe && tacticalOverviewOpen)
             {
                 tacticalOverviewOpen = false;
 

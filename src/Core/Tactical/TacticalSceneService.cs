@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using JALNERO.Data;
 using JALNERO.Core.Tactical.Ship;
 using JALNERO.Core.GameState.Stock;
-using EnumerableExtension;
 using JALNERO.Core.Tactical.Ship.AI;
 
 namespace JALNERO.Core.Tactical {

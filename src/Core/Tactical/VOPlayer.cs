@@ -24,7 +24,7 @@ namespace JALNERO.Core.Tactical
 
         public void Awake()
         {
-            Supervisor.SupervisorService supervisor = Supervisor.Service<Supervisor.SupervisorService>.GetInstance();
+            Supervisor.SupervisorService supervisor = Service<Supervisor.SupervisorService>.GetInstance();
             f = supervisor.match.state.factionStates;
             // Unsubscribed in OnDestroy; both must stay paired or the handler outlives this
             // component.
@@ -34,7 +34,7 @@ namespace JALNERO.Core.Tactical
 
         public void OnDestroy()
         {
-            Supervisor.Service<Supervisor.SupervisorService>.GetInstance().events.MissionMessageAudio -= playMissionMessage;
+            Service<Supervisor.SupervisorService>.GetInstance().events.MissionMessageAudio -= playMissionMessage;
         }
 
         private void playMissionMessage(object sender, TutorialMessageArgs e)

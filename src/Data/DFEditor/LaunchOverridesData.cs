@@ -1,5 +1,5 @@
 using JALNERO.Core.Attributes;
-using JALNERO.Data.GameState.StateData;
+using static JALNERO.Data.GameState.StateData;
 using System.Collections.Generic;
 
 namespace JALNERO.Data.DFEditor

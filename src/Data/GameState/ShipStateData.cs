@@ -296,7 +296,7 @@ namespace JALNERO.Data.GameState
                         public Quaternion targetRotation = Quaternion.identity;
                         public Ship.Formations.FormationType formationType = Ship.Formations.FormationType.Formation;
                         public string formation = "";
-                        public FormationShapes formationShape = FormationShapes.None;
+                        public FormationShapes formationShape = FormationShapes.Wall;
                         public string jumpDestination = "";
                         /// <summary>
                         /// Avoidance is on by default. The undeletable and isMissionOrder flags

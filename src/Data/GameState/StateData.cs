@@ -1,22 +1,14 @@
 using System.Collections.Generic;
 using UnityEngine;
-using BayatGames.SaveGameFree;
-using BayatGames.SaveGameFree.Serializers;
 using JALNERO.Core;
 using JALNERO.Core.Campaign.Notifications;
 using JALNERO.Core.DFScript;
 using JALNERO.Core.DFScript.Missions;
-using JALNERO.Core.Examples;
 using JALNERO.Core.GameState;
-using JALNERO.Core.Missions;
 using JALNERO.Core.Tactical.Ship.AI;
-using JALNERO.Core.Tactical.Ship.Rules;
 using JALNERO.Core.Supervisor;
-using JALNERO.Core.Const;
 using JALNERO.Core.Attributes;
-using JALNERO.Core.Extension;
 using JALNERO.Data.DFScript;
-using JALNERO.Data.DFScript.Settings;
 
 namespace JALNERO.Data.GameState
 {
@@ -222,10 +214,10 @@ namespace JALNERO.Data.GameState
 
                     public bool weaponBehaviourOverridden = false;
                     /// <summary>
-                    /// The weapon mode defaults to Defensive; when weaponBehaviourOverridden is
+                    /// The weapon mode defaults to FireAtWill; when weaponBehaviourOverridden is
                     /// false, this stored mode is still saved with the group.
                     /// </summary>
-                    public WeaponBehaviours weaponMode = WeaponBehaviours.Defensive;
+                    public WeaponBehaviours weaponMode = WeaponBehaviours.FireAtWill;
 
                     /// <summary>
                     /// No initializer, so the range takes the first value of

@@ -3,7 +3,6 @@ using JALNERO.Core.Starmap;
 using JALNERO.Data;
 using JALNERO.UI.Animation;
 using UnityEngine;
-using UnityEngine.Assertions;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 

@@ -2,20 +2,8 @@ using JALNERO;
 using JALNERO.Console;
 using JALNERO.Core;
 using JALNERO.Data;
-using JALNERO.Data.GamePackages;
-using JALNERO.Data.AIData;
 using JALNERO.Data.GameState;
-using JALNERO.Editors.AI;
-using JALNERO.Editors.Data;
 using JALNERO.Editors.UI.Files;
-using JALNERO.ExceptionTools;
-using JALNERO.Game;
-using JALNERO.Game.Events;
-using JALNERO.Game.Events.Logic;
-using JALNERO.UI.Fonts;
-using JALNERO.UI.Images;
-using JALNERO.UI.Strings;
-using JALNERO.PlayerInput;
 using Defective.JSON;
 using System.IO;
 using System.Collections.Generic;
@@ -24,13 +12,12 @@ using UnityEngine;
 using UnityEngine.Localization.Tables;
 using UnityEngine.UI;
 using System;
-using MoonSharp.Interpreter;
 using UnityEngine.EventSystems;
-using JALNERO.Game.Units.AttackConfig;
 using Glide;
 using GlideUtils;
 using JALNERO.Sys;
 using JALNERO.Core.Supervisor;
+using JALNERO.Menu;
 
 namespace JALNERO.UI.SystemMenus {
     /// <summary>

@@ -4,13 +4,10 @@ using JALNERO;
 using TMPro;
 using UnityEngine.UI;
 using JALNERO.Data;
-using JALNERO.Data.AIData;
 using JALNERO.Console;
 using JALNERO.Core;
-using JALNERO.Setup;
 using JALNERO.Menu;
 using JALNERO.Sys;
-using JALNERO.Editors.UI.Files;
 using JALNERO.Core.Supervisor;
 using JALNERO.UI.SystemMenus.CustomCampaigns;
 
@@ -58,7 +55,7 @@ namespace JALNERO.UI.SystemMenus {
                 if (campaignData.startInTacticalMode) {
                     gameMode = SupervisorService.GameMode.Tactical;
                 }
-                Service<SupervisorService>.GetInstance().jumpMatchInit( gameMode:gameMode, gameType:GameType.Campaign, jsonStateData:null, campaignData:campaignData );
+                Service<SupervisorService>.GetInstance().jumpMatchInit(startingMode: gameMode, gameType: GameType.Campaign, gameOptions: null, campaignData: campaignData);
             }
             catch (System.Exception e) {
                 Service<ConsoleController>.GetInstance().logException("Error initialising game state: \n" + e.Message,e);
@@ -76,7 +73,7 @@ namespace JALNERO.UI.SystemMenus {
                 if (campaignData.startInTacticalMode) {
                     gameMode = SupervisorService.GameMode.Tactical;
                 }
-                Service<SupervisorService>.GetInstance().jumpMatchInit(gameMode: gameMode, gameType: GameType.Campaign, jsonStateData: null, campaignData: campaignData );
+                Service<SupervisorService>.GetInstance().jumpMatchInit(startingMode: gameMode, gameType: GameType.Campaign, gameOptions: null, campaignData: campaignData);
             }
             catch (System.Exception e) {
                 Service<ConsoleController>.GetInstance().logException("Error initialising game state: \n" + e.Message,e);
@@ -98,7 +95,7 @@ namespace JALNERO.UI.SystemMenus {
                 if (campaignData.startInTacticalMode) {
                     gameMode = SupervisorService.GameMode.Tactical;
                 }
-                Service<SupervisorService>.GetInstance().jumpMatchInit(gameMode: gameMode, gameType: GameType.Campaign, jsonStateData: null, campaignData: campaignData);
+                Service<SupervisorService>.GetInstance().jumpMatchInit(startingMode: gameMode, gameType: GameType.Campaign, gameOptions: null, campaignData: campaignData);
             }
             catch (System.Exception e) {
                 Service<ConsoleController>.GetInstance().logException("Error initialising game state: \n" + e.Message,e);

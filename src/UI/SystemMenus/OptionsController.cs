@@ -1,7 +1,6 @@
 using JALNERO.Core;
 using JALNERO.Core.GBInput;
 using JALNERO.Database.Localization;
-using JALNERO.Service;
 using JALNERO.Sys;
 using JALNERO.UI.Widgets.Dropdown;
 using System;
@@ -249,7 +248,7 @@ namespace JALNERO.UI.SystemMenus {
 
 
             // lock the language choice outside the main menu
-            if (this.systemMenuController.operatingMode != SystemMenuController.GameOperatingMode.MENU) {
+            if (this.systemMenuController.operatingMode != SystemMenuController.OperatingMode.HomeScreen) {
                 languageLockedInfo.SetActive(true);
                 languagesDropDown.interactable = false;
             } else {

@@ -1,4 +1,3 @@
-using JALNERO.Service;
 using JALNERO.Sys;
 using JALNERO.UI.Widgets.Dropdown;
 using System.Collections.Generic;

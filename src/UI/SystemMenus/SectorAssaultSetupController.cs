@@ -6,8 +6,6 @@ using JALNERO.Core.Tactical.Ship;
 using JALNERO.Data;
 using JALNERO.Menu;
 using JALNERO.UI.Widgets.Dropdown;
-using JALNERO.UI.Widgets.VDC;
-using JALNERO.Windows;
 using System.Collections.Generic;
 using System.Linq;
 using TMPro;

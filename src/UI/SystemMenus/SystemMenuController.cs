@@ -4,10 +4,8 @@ using JALNERO.Core.GameState;
 using JALNERO.Core.Supervisor;
 using JALNERO.Sys;
 using JALNERO.UI.Utility;
-using JALNERO.UI.Widgets.VDC;
 using UnityEngine;
 using UnityEngine.Localization;
-using UnityEngine.Localization.Components;
 using UnityEngine.SceneManagement;
 
 namespace JALNERO.UI.SystemMenus

@@ -223,13 +223,13 @@ namespace JALNERO.UI.Tactical
         {
             if (anyTrackersReady())
             {
-                if (abilityTrackers[0].ability.target == _AbilityTarget.TargetedUnit && abilityTrackers[0].ability.appliesTo != _AbilityAppliesTo.ThisModuleOnly)
+                if (abilityTrackers[0].ability.target == AbilityData.Target.Ship && abilityTrackers[0].ability.appliesTo != AbilityData.AppliesTo.Self)
                 {
                     ShipSelection.selected(abilityTrackers);
-                    MousePointer.mouseMode = GameInputs.getMousePointerForAbility(abilityTrackers[0].ability);
+                    MousePointer.mouseMode = GameInputs.getMousePointerForAbility(abilityTrackers[0].ability, false);
                 }
                 else
-                    if (abilityTrackers[0].ability.target == _AbilityTarget.TargetedUnit && abilityTrackers[0].ability.appliesTo == _AbilityAppliesTo.ThisModuleOnly)
+                    if (abilityTrackers[0].ability.target == AbilityData.Target.Ship && abilityTrackers[0].ability.appliesTo == AbilityData.AppliesTo.Self)
                 {
                     for (int i = 0; i < abilityTrackers.Count; i++)
                     {

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using JALNERO.Data;
-using JALNERO.Service;
 using System.Linq;
 using JALNERO.Core.Tactical.Ship;
 using JALNERO.Core;

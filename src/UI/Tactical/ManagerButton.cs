@@ -6,12 +6,12 @@ namespace JALNERO.UI.Tactical
     internal class ManagerButton : MonoBehaviour
     {
         /// <summary>
-        /// Leaves the battle by switching the supervisor to Manager mode, passing null as the
-        /// second argument.
+        /// Leaves the battle by switching the supervisor to Manager mode, passing a null
+        /// ManagerPayload.
         /// </summary>
         public void goToManager()
         {
-            Service<SupervisorService>.GetInstance().setGameMode(SupervisorService.GameMode.Manager, null);
+            Service<SupervisorService>.GetInstance().setGameMode(SupervisorService.GameMode.Manager, (ManagerPayload)null);
         }
     }
 }

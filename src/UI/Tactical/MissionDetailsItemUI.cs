@@ -8,11 +8,9 @@ using JALNERO.Core.Tactical;
 using JALNERO.Core.Tactical.Ship;
 using JALNERO.Core.Tactical.UI;
 using JALNERO.Database.Localization;
-using JALNERO.Extensions;
 using JALNERO.UI.Animation;
 using UnityEngine;
 using UnityEngine.EventSystems;
-using UnityEngine.Serialization;
 using UnityEngine.UI;
 
 namespace JALNERO.UI.Tactical
@@ -92,7 +90,7 @@ namespace JALNERO.UI.Tactical
         }
 
         /// <summary>
-        /// Complete shows the tick and InProgress shows neither mark; every other state, failure
+        /// Complete shows the tick and Incomplete shows neither mark; every other state, failure
         /// included, shows the fail mark.
         /// </summary>
         public void setChecked(ConditionCompletionState status)
@@ -102,7 +100,7 @@ namespace JALNERO.UI.Tactical
                 checkMark.gameObject.SetActive(true);
                 checkMarkFail.gameObject.SetActive(false);
             }
-            else if (status == ConditionCompletionState.InProgress)
+            else if (status == ConditionCompletionState.Incomplete)
             {
                 checkMark.gameObject.SetActive(false);
                 checkMarkFail.gameObject.SetActive(false);

@@ -9,11 +9,9 @@ using JALNERO.Core.Tactical;
 using JALNERO.Core.Tactical.Ship;
 using JALNERO.Core.Tactical.UI;
 using JALNERO.Database.Localization;
-using JALNERO.Extensions;
 using JALNERO.UI.Animation;
 using UnityEngine;
 using UnityEngine.EventSystems;
-using UnityEngine.Serialization;
 using UnityEngine.UI;
 
 namespace JALNERO.UI.Tactical

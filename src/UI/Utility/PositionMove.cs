@@ -1,6 +1,5 @@
 using JALNERO;
 using JALNERO.Console;
-using JALNERO.PlayerInput;
 using JALNERO.UI.Utility;
 using Defective.JSON;
 using TMPro;

@@ -2,7 +2,7 @@ using JALNERO.Core.GameState;
 using JALNERO.Core.GameState.Stock;
 using JALNERO.Core.GameState.Stock.Interfaces;
 using JALNERO.Core.Starmap;
-using JALNERO.Core.Starmap.NetworkManager;
+using static JALNERO.Core.Starmap.NetworkManager;
 using JALNERO.Data;
 using JALNERO.Database.Localization;
 using JALNERO.Database.Stock.Manager;
@@ -95,7 +95,7 @@ namespace JALNERO.Core.Campaign.AI
             moveLikelihood = new AnimationCurve(new Keyframe(0, 0 * state.gameOptions.enemyMoveModifier), new Keyframe(200, 1f * state.gameOptions.enemyMoveModifier));
             // One ship can land in several lists. For example, a station with a technology slot
             // and a shipyard slot goes into both powerStations and combatStations.
-            foreach (PreferredShip ps in f.preferredShipsAndStations)
+            foreach (ShipDataReference ps in f.preferredShipsAndStations)
             {
                 ShipData d = JALNERO.Data.GameDataGlobal.find<ShipData>(ps.shipDataPrefabName);
 

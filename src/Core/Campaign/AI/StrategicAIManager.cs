@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using JALNERO.Database;
-using Facepunch.Steamworks;
 
 namespace JALNERO.Core.Campaign.AI
 {

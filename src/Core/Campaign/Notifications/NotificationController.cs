@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using JALNERO.Core.GameState;
-using JALNERO.Data.GameState.StateData;
+using static JALNERO.Data.GameState.StateData;
 
 namespace JALNERO.Core.Campaign.Notifications {
     public class NotificationController : IGameState<NotificationStateData> {

@@ -7,7 +7,7 @@ using JALNERO.Core.GameState.Stock;
 using JALNERO.Core.Starmap;
 using JALNERO.Core.Supervisor;
 using JALNERO.Data;
-using JALNERO.Data.DFScript.DFScriptController;
+using static JALNERO.Data.DFScript.DFScriptController;
 using JALNERO.UI.CampaignManager.Modals;
 using System.Collections.Generic;
 using UnityEngine.EventSystems;
@@ -356,10 +356,10 @@ namespace JALNERO.Core.DFScript.Campaigns
                 case "TutorialSetElementHighlight":
                     {
                         TutorialElementType targetType = (TutorialElementType)System.Enum.Parse(typeof(TutorialElementType), commandData.parameterData.getValue("targetType"));
-                        // Stays empty for any target type other than ControlElement and Hub; hubs
+                        // Stays empty for any target type other than TutorialElementTag and Hub; hubs
                         // use the same starmap/hub/ prefix as SelectHub.
                         string elementName = "";
-                        if (targetType == TutorialElementType.ControlElement)
+                        if (targetType == TutorialElementType.TutorialElementTag)
                         {
                             elementName = commandData.parameterData.getValue("elementName");
                         }

@@ -1,6 +1,6 @@
 using JALNERO.Core.Supervisor;
 using JALNERO.Data;
-using JALNERO.Data.DFScript.DFScriptController;
+using static JALNERO.Data.DFScript.DFScriptController;
 using System.Collections.Generic;
 using UnityEngine;
 

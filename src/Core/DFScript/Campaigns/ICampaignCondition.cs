@@ -1,4 +1,4 @@
-using JALNERO.Data.GameState.StateData;
+using static JALNERO.Data.GameState.StateData;
 
 namespace JALNERO.Core.DFScript.Campaigns
 {

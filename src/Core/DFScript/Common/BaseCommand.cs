@@ -1,9 +1,8 @@
 using UnityEngine;
 using JALNERO.Core.DFScript.Exceptions;
 using System.Runtime.CompilerServices;
-using JALNERO.Data.DFScript.DFScriptController;
+using static JALNERO.Data.DFScript.DFScriptController;
 using JALNERO.Core.Attributes;
-using DF.Graphics;
 
 namespace JALNERO.Core.DFScript.Common
 {

@@ -2,7 +2,7 @@ using System.Reflection;
 using UnityEngine;
 using JALNERO.Core.Attributes;
 using JALNERO.Core.DFScript.Exceptions;
-using JALNERO.Data.DFScript.DFScriptController;
+using static JALNERO.Data.DFScript.DFScriptController;
 
 namespace JALNERO.Core.DFScript.Common
 {

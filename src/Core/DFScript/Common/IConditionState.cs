@@ -1,5 +1,5 @@
-using JALNERO.Data.GameState.StateData.TacticalStateData;
-using JALNERO.Data.GameState.StateData.TacticalStateData.MissionStateData;
+using static JALNERO.Data.GameState.StateData.TacticalStateData;
+using static JALNERO.Data.GameState.StateData.TacticalStateData.MissionStateData;
 
 namespace JALNERO.Core.DFScript.Common
 {

@@ -1,7 +1,4 @@
 using System;
-using JALNERO.Data.Items;
-using JALNERO.Core.Characters;
-using JALNERO.Core.Components;
 using JALNERO.Core.DFScript;
 
 namespace JALNERO.Core.DFScript.Exceptions

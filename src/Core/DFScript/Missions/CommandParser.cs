@@ -709,7 +709,7 @@ namespace JALNERO.Core.DFScript.Missions
 
                         StandingOrderAttackType attackType = (StandingOrderAttackType)Enum.Parse(typeof(StandingOrderAttackType), commandData.parameterData.getValue("targetType"), true);
 
-                        if (attackType == StandingOrderAttackType.Target)
+                        if (attackType == StandingOrderAttackType.ItemGroup)
                         {
                             string missionItemGroupNameToAttack = commandData.parameterData.getValue("itemGroupToAttack");
                             MissionItemGroup missionItemGroupToAttack = mission.missionItemGroups[missionItemGroupNameToAttack];
@@ -743,7 +743,7 @@ namespace JALNERO.Core.DFScript.Missions
                             {
                                 // With no type filter, every active ship of the target faction
                                 // below station weight class is a target. Stations are left out.
-                                newOrder.setTargets(mission.location.getAllActiveShips(targetCommandFaction).Where(x => x.getGameData<ShipData>().weightClass < WeightClasses.Station).Select(x => x.ops.gameObject).ToList());
+                                newOrder.setTargets(mission.location.getAllActiveShips(targetCommandFaction).Where(x => x.getGameData<ShipData>().weightClass > WeightClass.Station).Select(x => x.ops.gameObject).ToList());
                             }
                             else
                             {
@@ -945,7 +945,7 @@ namespace JALNERO.Core.DFScript.Missions
                             commandData.parameterData.getValue("highlighted"));
 
                         Service<SupervisorService>.GetInstance().events.FireTutorialElementHighlight(
-                            elementName, highlighted);
+                            elementName, highlighted, "");
 
                         break;
                     }

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using JALNERO.Core.DFScript.Common;
 using JALNERO.Core.GameState.Stock;
-using JALNERO.Data.GameState.StateData.TacticalStateData.MissionStateData;
+using static JALNERO.Data.GameState.StateData.TacticalStateData.MissionStateData;
 
 namespace JALNERO.Core.DFScript.Missions
 {

@@ -5,26 +5,18 @@ using UnityEngine.Analytics;
 using JALNERO.Core.Common;
 using JALNERO.Core.Common.DropAwards;
 using JALNERO.Core.Common.ItemDrops;
-using JALNERO.Core.Common.Ops;
 using JALNERO.Core.DFScript.Common;
-using JALNERO.Core.DFScript.Ops;
 using JALNERO.Core.DFScript.Missions.Conditions;
-using JALNERO.Core.DFScript.Missions.Conditions.MissionConditionTypes;
-using JALNERO.Core.DFScript.Missions.Conditions.MissionConditionTypes.NearbyTargetConditions;
-using JALNERO.Core.DFScript.Missions.Conditions.MissionConditionTypes.OneShotConditions;
-using JALNERO.Core.DFScript.Missions.Conditions.MissionConditionTypes.TimedConditions;
 using JALNERO.Core.DFScript.Missions.Items;
 using JALNERO.Core.Events.Args;
 using JALNERO.Core.GameState;
-using JALNERO.Core.GameState.Issues;
 using JALNERO.Core.GameState.Stock;
 using JALNERO.Core.Starmap;
-using JALNERO.Core.Starmap.Data;
 using JALNERO.Core.Supervisor;
 using JALNERO.Core.Tactical;
 using JALNERO.Data;
-using JALNERO.Data.DFScript.DFScriptController;
-using JALNERO.Data.GameState.StateData.TacticalStateData;
+using static JALNERO.Data.DFScript.DFScriptController;
+using static JALNERO.Data.GameState.StateData.TacticalStateData;
 using JALNERO.UI.Tactical.MissionMessages;
 
 namespace JALNERO.Core.DFScript.Missions {
@@ -754,11 +746,11 @@ namespace JALNERO.Core.DFScript.Missions {
 			missionState = data.missionState;
 
 			for(int i = 0; i < data.activeObjectives.Count; i++) {
-				objectives[data.activeObjectives[i]].activate(isLoaded:true);
+				objectives[data.activeObjectives[i]].activate(withoutEvents:true);
 			}
 
 			for(int i = 0; i < data.activeTriggers.Count; i++) {
-				triggers[data.activeTriggers[i]].activate(isLoaded:true);
+				triggers[data.activeTriggers[i]].activate(withoutEvents:true);
 			}
 
 			for(int i = 0; i < data.timers.Count; i++) {

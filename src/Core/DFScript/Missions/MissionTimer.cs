@@ -2,9 +2,9 @@ using System.Linq;
 using JALNERO.Core.DFScript.Missions.Triggers;
 using JALNERO.Core.DFScript.Common;
 using JALNERO.Core.Supervisor;
-using JALNERO.Data.MissionData;
+using static JALNERO.Data.MissionData;
 using JALNERO.Core.Events.Args;
-using JALNERO.Data.GameState.StateData.TacticalStateData.MissionStateData;
+using static JALNERO.Data.GameState.StateData.TacticalStateData.MissionStateData;
 
 namespace JALNERO.Core.DFScript.Missions
 {

@@ -20,6 +20,8 @@ using UnityEngine.Timeline;
 
 namespace JALNERO.Core.Events.Args
 {
+    using Campaign = JALNERO.Core.DFScript.Campaigns.Campaign;
+
     /// <summary>
     /// Shared base payload; any property the sender does not set stays null.
     /// </summary>
@@ -179,7 +181,7 @@ namespace JALNERO.Core.Events.Args
 
     public class TacticalNotificationArgs : System.EventArgs
     {
-        public TacticalNotifications.TacticalNotificationData notification { get; set; }
+        public JALNERO.UI.Tactical.TacticalNotifications.TacticalNotificationData notification { get; set; }
     }
 
     public class GameEventArgsHighlightElement : System.EventArgs

@@ -7,7 +7,6 @@ using JALNERO.Core.GameState.Stock.Interfaces;
 using JALNERO.Core.GameState.Stock.Shipyards;
 using JALNERO.Core.Supervisor;
 using JALNERO.Core.Starmap;
-using JALNERO.Core.Tactical.BuildController;
 using JALNERO.Core.Tactical.Ship;
 using JALNERO.Core.Tactical.Ship.AI;
 using JALNERO.Core.Tactical.Map;
@@ -48,10 +47,10 @@ namespace JALNERO.Core.GameState.Stock {
         public string commandDockingAddToItemGroup = "";
         public HangarLaunchMode hangarLaunchMode = HangarLaunchMode.Hold;
 
-        public PassiveTargetAcquisitionRange passiveTargetAcquisitionRange = PassiveTargetAcquisitionRange.SensorDefault;
+        public PassiveTargetAcquisitionRange passiveTargetAcquisitionRange = PassiveTargetAcquisitionRange.Unlimited;
         public float passiveTargetAcquisitionRangeCustomValue = 0;
 
-        public CommandMovementOverride movementOverride = CommandMovementOverride.Normal;
+        public CommandMovementOverride movementOverride = CommandMovementOverride.Default;
 
         public WeaponBehaviours AIWeaponBehaviour;
         public LoadoutData loadoutData;

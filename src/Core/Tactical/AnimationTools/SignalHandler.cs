@@ -1,4 +1,3 @@
-using JALNERO.Core.Command.Scheduling;
 using JALNERO.Core.DFScript.Missions;
 using UnityEngine;
 using UnityEngine.Playables;

@@ -38,7 +38,7 @@ namespace JALNERO.Core.Tactical.Drops
         /// </summary>
         public string getByType(ItemFactory.Type type, ItemFactory.Rarity rarity)
         {
-            if (type == ItemFactory.Type.Salvage)
+            if (type == ItemFactory.Type.LootBox)
             {
                 switch (rarity)
                 {

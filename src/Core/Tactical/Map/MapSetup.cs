@@ -4,7 +4,6 @@ using System.Linq;
 namespace JALNERO.Core.Tactical.Map
 {
     using DFScript.Missions;
-	using Extensions;
 	using GameState.Stock;
 	using System;
 	using Supervisor;
@@ -140,7 +139,7 @@ namespace JALNERO.Core.Tactical.Map
 			}
 
 			// Initialise station UI
-			UIController.tacticalInit();
+			JALNERO.UI.UIController.tacticalInit();
 
 			// Initialise ship selection
 			ShipSelection.init();

@@ -1,11 +1,9 @@
-using DF.Utils;
 using Steamworks;
 using System;
 using System.Diagnostics;
 using System.IO;
 using System.Net.Http;
 using UnityEngine;
-using UnityEngine.Networking;
 using UnityEngine.UI;
 
 namespace JALNERO.Core.Tactical.PhotoMode

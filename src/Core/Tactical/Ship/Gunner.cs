@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using JALNERO;
 using JALNERO.Core.Tactical.Ship.AI;
-using JALNERO.Core.Common; using JALNERO.Core.Tactical.Effects; using UnityEngine; using JALNERO.Core.Tactical.Grouping; using JALNERO.Core.Tactical.Ship.Formations; using JALNERO.Data;
+using JALNERO.Core.Common; using JALNERO.Core.Tactical.Effects; using UnityEngine; using JALNERO.Core.Tactical.Ship.Formations; using JALNERO.Data;
 namespace JALNERO.Core.Tactical.Ship
 {
   public class Gunner : MonoBehaviour
@@ -179,10 +179,10 @@ namespace JALNERO.Core.Tactical.Ship
         }
         if (turretControl.getTarget() != null)
         {
-          if (ops.databaseShip.shipStock.getWeaponBehaviour() == WeaponBehaviour.Individual || turretControl.isUsingOrderTarget())
+          if (ops.databaseShip.shipStock.getWeaponBehaviour() == WeaponBehaviours.FireAtWill || turretControl.isUsingOrderTarget())
           {
             var weaponTargetPosition = Vector3.zero;
-            if (!ops.animationOverridesActive || ops.animationOverrides.turretAnimation == TurretFireMode.CeaseFire)
+            if (!ops.animationOverridesActive || ops.animationOverrides.turretAnimation == AnimationOverrides.TurretAnimationMode.GameControlled)
             {
               weaponTargetPosition = ops.aiControl.metrics.findWeaponTargetPosition(
                   turretControl.getTargetPoint()
@@ -214,9 +214,9 @@ namespace JALNERO.Core.Tactical.Ship
 
                     if (firePoints.Length != 0)
                     {
-                      // In AllAtOnce mode every barrel fires in one volley, and each shot uses one
+                      // In AllBarrels mode every barrel fires in one volley, and each shot uses one
                       // round. If the magazine empties partway, the remaining barrels stay silent.
-                      if (turretControl.getTurretData().fireMode == FireMode.AllAtOnce)
+                      if (turretControl.getTurretData().fireMode == FireModes.AllBarrels)
                       {
                         for (int i = 0; i < firePoints.Length; i++)
                         {

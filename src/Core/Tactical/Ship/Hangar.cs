@@ -1,12 +1,10 @@
 using JALNERO.Core.GameState;
 using JALNERO.Core.GameState.Stock;
 using JALNERO.Core.Supervisor;
-using JALNERO.Core.Tactical.Combat;
-using JALNERO.Core.Tactical.Combat.Damage;
 using JALNERO.Core.Tactical.Ship.AI;
 using JALNERO.Core.Tactical.Ship.Formations;
 using JALNERO.Data;
-using JALNERO.Data.GameState.ShipStateData.ShipTacticalStateData;
+using static JALNERO.Data.GameState.ShipStateData.ShipTacticalStateData;
 using System.Collections.Generic;
 using UnityEngine;
 

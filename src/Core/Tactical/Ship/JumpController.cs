@@ -2,7 +2,7 @@ using JALNERO.Core.GameState;
 using JALNERO.Core.Starmap;
 using JALNERO.Core.Supervisor;
 using JALNERO.Core.Tactical.Ship.AI;
-using JALNERO.Data.GameState.ShipStateData.ShipTacticalStateData;
+using static JALNERO.Data.GameState.ShipStateData.ShipTacticalStateData;
 using UnityEngine;
 namespace JALNERO.Core.Tactical.Ship
 {
@@ -149,7 +149,7 @@ namespace JALNERO.Core.Tactical.Ship
 			ops.shipControl.setMovementRateVector(ops.transform.TransformVector(new Vector3(0,0,ops.flightCharacteristicsCache.getMovementSpeed())));
             if(ops.aiControl.isIdle())
             {
-                ops.clearSpawnPoint(ops.arrivedFrom.localWormholeOps.wormholeTraffic.spawnPoint);
+                ops.clearSpawnPoint(ops.arrivedFrom.localWormholeOps.wormholeTraffic.spawnPoint, ops.radius);
             }
 			Debug.Log("Jump in complete");
 		}

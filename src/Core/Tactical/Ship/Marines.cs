@@ -3,12 +3,11 @@ using System.Collections.Generic;
 using UnityEngine;
 
 using JALNERO.Core.Events;
-using JALNERO.Core.Events.Entity;
 using JALNERO.Core.GameState;
 using JALNERO.Core.GameState.Stock;
 using JALNERO.Core.Tactical.Ship.AI;
 using JALNERO.Data;
-using JALNERO.Data.GameState.ShipStateData.ShipTacticalStateData;
+using static JALNERO.Data.GameState.ShipStateData.ShipTacticalStateData;
 using JALNERO.Utility;
 
 namespace JALNERO.Core.Tactical.Ship
@@ -56,7 +55,7 @@ namespace JALNERO.Core.Tactical.Ship
             {
                 List<OperationsControl> attackingShips = getCaptureAttackers();
 
-                if (ops.databaseShip.shipStock.commandDockingMode == ShipStock.CommandDockingMode.Capture)
+                if (ops.databaseShip.shipStock.commandDockingMode == DFScript.Missions.CommandDockingModes.Default)
                 {
                     opposingForce = 0;
 

@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.Assertions;
 using System.Collections.Generic;
 using JALNERO;
 using JALNERO.Core.Supervisor;
@@ -1113,12 +1112,12 @@ namespace JALNERO.Core.Tactical.Ship
         private void manouever()
         {
             // RotateOnly still turns the ship toward its target but never moves it forward.
-            if (databaseShip.shipStock.movementOverride == CommandMovementOverride.None || databaseShip.shipStock.movementOverride == CommandMovementOverride.RotateOnly)
+            if (databaseShip.shipStock.movementOverride == CommandMovementOverride.Default || databaseShip.shipStock.movementOverride == CommandMovementOverride.RotateOnly)
             {
                 shipControl.rotateToTarget();
             }
 
-            if (databaseShip.shipStock.movementOverride == CommandMovementOverride.None)
+            if (databaseShip.shipStock.movementOverride == CommandMovementOverride.Default)
             {
                 shipControl.approachTarget();
             }
@@ -1341,7 +1340,7 @@ namespace JALNERO.Core.Tactical.Ship
             else
             {
                 TacticalSceneService tacticalSceneService = Service<TacticalSceneService>.GetInstance();
-                if (databaseShip.shipData.explodeType == ShipData.ExplodeTypes.Normal)
+                if (databaseShip.shipData.explodeType == ShipData.ExplodeTypes.Capital)
                 {
                     //Calculate the random points to do an explosion at
                     List<Vector3> pointsToExplodeAt = new List<Vector3>();

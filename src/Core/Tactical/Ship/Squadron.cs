@@ -6,7 +6,6 @@ using JALNERO.Core.Common;
 using JALNERO.Core.GameState.Stock;
 using JALNERO.Core.Supervisor;
 using JALNERO.Data;
-using JALNERO.Data.GameState.Persistor.Documents;
 
 namespace JALNERO.Core.Tactical.Ship
 {
@@ -184,7 +183,7 @@ namespace JALNERO.Core.Tactical.Ship
                 {
                     for (int i = 0; i < members.Count; i++)
                     {
-                        if (members[i].getStatus() == StockItemStatus.Launched)
+                        if (members[i].getStatus() == StockItemStatus.Active)
                         {
                             members[i].squadron.leader = members[i];
                         }
@@ -206,7 +205,7 @@ namespace JALNERO.Core.Tactical.Ship
 
             for (int i = 0; i < members.Count; i++)
             {
-                if (members[i].getStatus() == StockItemStatus.Launched)
+                if (members[i].getStatus() == StockItemStatus.Active)
                 {
                     return members[i];
                 }

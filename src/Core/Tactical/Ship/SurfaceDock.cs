@@ -3,8 +3,7 @@ using System.Collections.Generic;
 using JALNERO.Core.GameState;
 using JALNERO.Core.GameState.Stock;
 using JALNERO.Core.Tactical.Ship.AI;
-using JALNERO.Data.GameState.ShipStateData.ShipTacticalStateData;
-using JALNERO.Data.GameState.SystemStateData.SystemSpatialStateData.SystemBodyStateData;
+using static JALNERO.Data.GameState.ShipStateData.ShipTacticalStateData;
 
 using UnityEngine;
 

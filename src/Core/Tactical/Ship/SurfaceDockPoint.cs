@@ -2,7 +2,7 @@ using JALNERO.Core.GameState.Stock;
 using System.Collections.Generic;
 using UnityEngine;
 using JALNERO.Data;
-using JALNERO.Data.GameState.ShipStateData.ShipTacticalStateData.SurfaceDockStateData;
+using static JALNERO.Data.GameState.ShipStateData.ShipTacticalStateData.SurfaceDockStateData;
 using JALNERO.Core.GameState;
 
 namespace JALNERO.Core.Tactical.Ship

@@ -231,7 +231,7 @@ namespace JALNERO.Core.Tactical.Ship
 					// Handling for animation overrides.
 					//
 					if (!ops.animationOverridesActive ||
-					    ops.animationOverrides.turretAnimation == AnimationOverrides.TurretAnimationMode.Normal)
+					    ops.animationOverrides.turretAnimation == AnimationOverrides.TurretAnimationMode.GameControlled)
 					{
 						if (aiTick.tick())
 						{

@@ -1,12 +1,7 @@
 using JALNERO;
-using JALNERO.Enums;
 using JALNERO.Core.GameState;
-using JALNERO.Core.GameState.Build;
 using JALNERO.Core.GameState.Stock;
 using JALNERO.Data;
-using JALNERO.Networking;
-using JALNERO.Supervisor;
-using JALNERO.Utils;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;

@@ -4,8 +4,7 @@ using JALNERO.Core.Events;
 using JALNERO.Core.Supervisor;
 using JALNERO.Core.Starmap;
 using JALNERO.Data;
-using DFUtilities;
-using JALNERO.Data.GameState.StateData.TacticalStateData;
+using static JALNERO.Data.GameState.StateData.TacticalStateData;
 using UnityEngine;
 
 namespace JALNERO.Core.Tactical.ShipBuild

@@ -1,11 +1,9 @@
-using JALNERO.Core.Faction;
 using JALNERO.Core.GameState;
 using JALNERO.Core.GameState.Stock;
 using JALNERO.Core.Starmap;
 using JALNERO.Core.Supervisor;
 using JALNERO.Data;
-using JALNERO.Data.GameState.StateData.TacticalStateData;
-using DFUtilities;
+using static JALNERO.Data.GameState.StateData.TacticalStateData;
 using UnityEngine;
 
 namespace JALNERO.Core.Tactical.ShipBuild

@@ -5,8 +5,6 @@ using JALNERO.Core.Starmap;
 using JALNERO.Core.Supervisor;
 using JALNERO.Core.Tactical.Ship;
 using JALNERO.Core.Tactical.Ship.AI;
-using JALNERO.Core.Tactical.Ship.Modules;
-using JALNERO.Core.Tactical.Ship.Parts;
 using JALNERO.Data;
 using UnityEngine;
 
@@ -233,7 +231,7 @@ namespace JALNERO.Core.Tactical.TacticalAI
 		{
 			// A mine order that ends current mining turns into a drop-off order; the mine order
 			// itself is dropped and not queued afterwards.
-			if (newOrder.job == Job.Mine && shipToOrder.mining.endMining())
+			if (newOrder.job == Job.Mine && shipToOrder.mining.endMining(null))
 			{
 				// drop off resources before getting new job
 				giveResourceDropoffNearestOrder(new List<OperationsControl>() {shipToOrder}, true, true);

@@ -1,9 +1,9 @@
 using System.Collections.Generic;
 using JALNERO.Core.GameState.Stock;
 using JALNERO.Core.Tactical.Ship;
+using JALNERO.Core.Tactical.Ship.AI;
 using JALNERO.Data;
 using UnityEngine;
-using UnityEngine.Assertions;
 
 namespace JALNERO.Core.Tactical.TacticalAI
 {

@@ -7,7 +7,6 @@ using JALNERO.Core.Starmap;
 using JALNERO.Core.Supervisor;
 using JALNERO.Core.Tactical.Ship;
 using JALNERO.Core.Tactical.Ship.AI;
-using JALNERO.Core.Tactical.Ship.Modules;
 using JALNERO.Data;
 using UnityEngine;
 
@@ -34,12 +33,12 @@ namespace JALNERO.Core.Tactical.TacticalAI
 		private bool initialJumpInComplete;
 
 		public  Faction faction;
-		private State state;
+		private GameState.State state;
 
 		private float advantageMultiplier = 1f;
 		private float advantageMultiplierMultiplier = 1.25f;
 
-		public Summoner(Faction f, StarSystem l, State state)
+		public Summoner(Faction f, StarSystem l, GameState.State state)
 		{
 			this.state = state;
 			gameOptions = state.gameOptions;

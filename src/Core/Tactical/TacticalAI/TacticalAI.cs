@@ -7,7 +7,6 @@ using JALNERO.Core.Supervisor;
 using JALNERO.Core.Tactical.Ship;
 using JALNERO.Core.Tactical.Ship.AI;
 using JALNERO.Data;
-using DFUtilities;
 using UnityEngine;
 
 namespace JALNERO.Core.Tactical.TacticalAI
@@ -418,7 +417,7 @@ namespace JALNERO.Core.Tactical.TacticalAI
 				{
 					for (int j = 0; j < visibleShipsByFaction[ff[i]].Count; j++)
 					{
-						if (visibleShipsByFaction[ff[i]][j].getGameData<ShipData>().flightMode == FlightModes.Normal)
+						if (visibleShipsByFaction[ff[i]][j].getGameData<ShipData>().flightMode == FlightModes.CapitalShip)
 						{
 							score += ShipStock.getCreditValue(visibleShipsByFaction[ff[i]][j]);
 						}
@@ -445,7 +444,7 @@ namespace JALNERO.Core.Tactical.TacticalAI
 				{
 					for (int j = 0; j < visibleShipsByFaction[ff[i]].Count; j++)
 					{
-						if (visibleShipsByFaction[ff[i]][j].getGameData<ShipData>().flightMode == FlightModes.Normal && !visibleShipsByFaction[ff[i]][j].getGameData<ShipData>().isStation)
+						if (visibleShipsByFaction[ff[i]][j].getGameData<ShipData>().flightMode == FlightModes.CapitalShip && !visibleShipsByFaction[ff[i]][j].getGameData<ShipData>().isStation)
 						{
 							score += ShipStock.getCreditValue(visibleShipsByFaction[ff[i]][j]);
 						}

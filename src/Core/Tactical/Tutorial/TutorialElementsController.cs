@@ -74,7 +74,7 @@ namespace JALNERO.Core.Tactical.Tutorial {
         private void triggerChangeHandler(object sender, CampaignConditionArgs e) {
             //Clear stored triggers
             if (highlightsToClearOnTriggerComplete.ContainsKey(e.campaignCondition.getRefName()) && 
-                e.campaignCondition.getConditionCompletionState() != DatabaseCampaignCondition.ConditionCompletionState.Pending) {
+                e.campaignCondition.getConditionCompletionState() != DFScript.ConditionCompletionState.Incomplete) {
                 List<TutorialElement> tutorialElementsToClearHighlights = highlightsToClearOnTriggerComplete[e.campaignCondition.getRefName()];
 
                 for (int i = 0; i < tutorialElementsToClearHighlights.Count; i++) {

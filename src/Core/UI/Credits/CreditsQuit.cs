@@ -1,11 +1,9 @@
 using JALNERO.Core.Events;
 
-using JALNERO.Menu.Interfaces;
 using JALNERO.Sys;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
-using JALNERO.Core.SFX.Sound;
 
 using JALNERO.Core.Supervisor;
 

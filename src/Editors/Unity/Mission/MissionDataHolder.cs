@@ -1,10 +1,5 @@
 using JALNERO.Core.GameState;
 using UnityEngine;
-using UnityEngine.Assertions;
-using UnityEngine.Scripting;
-using JALNERO.GameState;
-using JALNERO.Core.Logging;
-using ILogger = JALNERO.Core.Logging.ILogger;
 
 
 namespace JALNERO.Editors.Unity.Mission

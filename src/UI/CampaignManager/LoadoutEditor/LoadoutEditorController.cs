@@ -174,7 +174,7 @@ namespace JALNERO.UI.CampaignManager.LoadoutEditor
             loadouts = loadoutManager.getLoadouts(getSelectedShip().getGameData<ShipData>().prefabName);
             selectedLoadoutDataEditableCopy.shipPresetData = getSelectedShip().getShipPreset();
             loadShip();
-            portList.updateList();
+            portList.updateList(null, null);
             ReplaceMe port = FittingUIService.replaceMeFromInt(portSelected, selectedShipPorts);
             if (port != null)
             {
@@ -224,7 +224,7 @@ namespace JALNERO.UI.CampaignManager.LoadoutEditor
                 selectedLoadoutDataEditableCopy.shipPresetData.shipPrefabName = shipData.prefabName;
             }
             updateShipView();
-            loadoutListController.updateList();
+            loadoutListController.updateList(null, null);
             highlightFittings(turretOutlineColor);
             hullButton.init(shipData, null);
 
@@ -293,7 +293,7 @@ namespace JALNERO.UI.CampaignManager.LoadoutEditor
             updateStats();
 
             // Update the central loadout list
-            portList.updateList();
+            portList.updateList(null, null);
         }
 
         /// <summary>
@@ -359,9 +359,9 @@ namespace JALNERO.UI.CampaignManager.LoadoutEditor
 
                 control.unitPrefabInfo.prefabName = selectedHull.prefabName;
 
-                // Init is suppressed so the preview is built from the loadout, not from default
+                // Created as a demo item; the preview is then built from the loadout, not from default
                 // stock.
-                control.createFromNothing(fromSave: false, suppressInit: true);
+                control.createFromNothing(dontAssemble: false, asDemoItem: true);
 
                 control.databaseShip.shipStock.configureFromLoadout(selectedLoadoutDataEditableCopy);
                 control.assembler.assemble(control.databaseShip.shipStock);
@@ -464,7 +464,7 @@ namespace JALNERO.UI.CampaignManager.LoadoutEditor
             {
                 shipHullSelected(null);
             }
-            shipHullListController.updateSelectedStates();
+            shipHullListController.updateSelectedStates(null, null);
 
             setDirty(!selectedLoadoutDataEditableCopy.shipPresetData.Matches(selectedLoadoutData.shipPresetData));
 
@@ -536,14 +536,14 @@ namespace JALNERO.UI.CampaignManager.LoadoutEditor
             // Clones the preset so later edits to the copy do not change the saved loadout; the
             // dirty check that follows then clears.
             selectedLoadoutData.shipPresetData = selectedLoadoutDataEditableCopy.shipPresetData.Clone();
-            loadoutListController.updateList();
+            loadoutListController.updateList(null, null);
             setDirty(!selectedLoadoutDataEditableCopy.shipPresetData.Matches(selectedLoadoutData.shipPresetData));
         }
 
         public void removeLoadout()
         {
             supervisor.match.state.loadoutManager.deleteLoadout(selectedLoadoutData);
-            loadoutListController.updateList();
+            loadoutListController.updateList(null, null);
         }
 
         public void setHoverPort(ReplaceMe port)

@@ -60,7 +60,7 @@ namespace JALNERO.UI.CampaignManager.LoadoutEditor
             // Read on every enable, so it follows the current match state.
             loadoutManager = Service<SupervisorService>.GetInstance().match.state.loadoutManager;
 
-            loadoutListController.init(this);
+            loadoutListController.init(this, false);
             hangarEditor.SetActive(false);
             shipInfo.gameObject.SetActive(false);
             systemName.gameObject.SetActive(false);
@@ -248,7 +248,7 @@ namespace JALNERO.UI.CampaignManager.LoadoutEditor
             
             // The preview must exist before selectShip is passed displayingShip.
             updateShipView();
-            loadoutListController.updateList();
+            loadoutListController.updateList(null, null);
             
             Service<FittingUIService>.GetInstance().selectShip(displayingShip);
 

@@ -51,7 +51,7 @@ namespace JALNERO.UI.CampaignManager.Modals
         
         private void turnHandler(object sender, GameEventArgs e)
         {
-            Service<SupervisorService>.GetInstance().events.FireCampaignModalChange(ModalManager.ModalTypes.TurnProcessing);
+            Service<SupervisorService>.GetInstance().events.FireCampaignModalChange(ModalManager.ModalTypes.TurnProcessing, null);
             strategicUIAudio.playTurnInitiate();
             // Set after the modal change, so that a completion check run during that change still
             // finds no turn in progress.
@@ -84,7 +84,7 @@ namespace JALNERO.UI.CampaignManager.Modals
             if (!starmapUI.hasFleetInTransit() && !turnProcessingInProgress && gameObject.activeSelf)
             {
                 Service<SupervisorService>.GetInstance().events.FireTurnComplete();
-                Service<SupervisorService>.GetInstance().events.FireCampaignModalChange(ModalManager.ModalTypes.None);
+                Service<SupervisorService>.GetInstance().events.FireCampaignModalChange(ModalManager.ModalTypes.None, null);
 
                 // Guided mode skips the autosave.
                 if (!guidedModeEnabled)

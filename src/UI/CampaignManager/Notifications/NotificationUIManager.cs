@@ -191,7 +191,7 @@ namespace JALNERO.UI.CampaignManager.Notifications {
                 // one always gets its own row.
                 bool noDuplicateCheck = true;
                 NotificationUIItem item = null;
-                if (e.notification.notificationType == NotificationType.Arrival) {
+                if (e.notification.notificationType == NotificationType.UncontestedArrival) {
                     item = arrival_template;
                     noDuplicateCheck = false;
                 }

@@ -1,7 +1,6 @@
 using JALNERO.Core.Events.Args;
 using JALNERO.Core.GameState;
 using JALNERO.Core.GameState.Stock;
-using JALNERO.Core.GameState.Stock.Data;
 using JALNERO.Core.GameState.Stock.Interfaces;
 using JALNERO.Core.Supervisor;
 using JALNERO.Data;

@@ -8,7 +8,6 @@ using JALNERO.Core.GameState.Stock.Interfaces;
 using JALNERO.Core.Campaign.Notifications;
 using JALNERO.Core.GameState;
 using JALNERO.Core.Supervisor;
-using JALNERO.Core.Campaign.Controller;
 using JALNERO.Core;
 using JALNERO.UI.Buttons;
 using UnityEngine.Localization;

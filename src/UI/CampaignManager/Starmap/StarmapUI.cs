@@ -13,9 +13,7 @@ using JALNERO.Core.Starmap;
 using JALNERO.UI.CampaignManager.Modals;
 using JALNERO.Core.Events.Args;
 using TMPro;
-using JALNERO.UI.CampaignManager.Starmap.Exploration;
 using JALNERO.UI.Common.Starmap;
-using JALNERO.Utilities;
 using JALNERO.UI.CampaignManager.Starmap.Network;
 using System.Collections.Generic;
 using JALNERO.Core.CampaignManager.UI.Starmap.Exploration;
@@ -33,7 +31,7 @@ namespace JALNERO.UI.CampaignManager.Starmap
     {
         public ExploredAreaController exploredAreaController;
         public StarMap starMapObject;
-        GameState.State state;
+        Core.GameState.State state;
         float scale = 1f;
         public enum Mode {
             Campaign,
@@ -115,7 +113,7 @@ namespace JALNERO.UI.CampaignManager.Starmap
         /// for example after an editor click, so every step has to tolerate running twice.
         /// firstSetup must run first because the RectTransform fields it caches are read below.
         /// </summary>
-        public void init(GameState.State state, 
+        public void init(Core.GameState.State state, 
             Mode setMode = Mode.Campaign)
         {
             this.state = state;
@@ -812,7 +810,7 @@ namespace JALNERO.UI.CampaignManager.Starmap
                     // Shift-click in the starmap editor adds a system here. fixMargins can move
                     // coordinates, so the map is rebuilt with init.
                     StarSystem ss = state.starMap.addStarSystem(adjustedCoordinates.x, adjustedCoordinates.y);
-                    ss.setExplored(state.factionStates.localPlayerFaction);
+                    ss.setExplored(state.factionStates.localPlayerFaction, true);
                     state.starMap.fixMargins();
                     init(state,Mode.StarmapEditor);
                     updateVisiblityUI(state.factionStates.localPlayerFaction);

@@ -79,7 +79,7 @@ namespace JALNERO.UI.CampaignManager.TechTree
             if (!techTreeItemData.isSpacer)
             {
                 IGameDataTechUnlock techData =
-                    GameDataGlobal.findTech(techTreeItemData.techReference.gameDataPrefabName);
+                    (IGameDataTechUnlock)GameDataGlobal.findTech(techTreeItemData.techReference.gameDataPrefabName);
                 if (techData != null)
                 {
                     configurableButton.setTooltip(techData.getDescription(), false);

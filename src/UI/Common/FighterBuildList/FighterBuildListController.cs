@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using JALNERO.Core;
 using JALNERO.Core.GameState.Stock;
 using JALNERO.Core.Supervisor;
-using JALNERO.Core.TacticalMap;
 using JALNERO.Data;
 using JALNERO.UI.Common.ItemView;
 using UnityEngine;

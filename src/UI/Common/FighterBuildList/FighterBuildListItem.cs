@@ -1,4 +1,3 @@
-using DF.ExtensionMethods;
 using JALNERO.Core.GameState.Stock;
 using JALNERO.Database.Localization;
 using TMPro;

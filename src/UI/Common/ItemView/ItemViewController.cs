@@ -1,7 +1,6 @@
 using System;
 using JALNERO;
 using JALNERO.UI.Common.ItemView;
-using UIExtensions;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.Localization;
@@ -28,7 +27,7 @@ namespace JALNERO.UI.Common.ItemView {
 		public float distance = 0;
 		public Vector3 lookAt = Vector3.zero;
 
-		public CameraMode cameraMode = CameraMode.Follow;
+		public CameraMode cameraMode = CameraMode.OrbitX;
 
 		public Vector2 lastDragPosition = Vector2.zero;
 		/// <summary>
@@ -106,7 +105,7 @@ namespace JALNERO.UI.Common.ItemView {
 				rotationMomentum = 0;
 			}
 
-			if (cameraMode == CameraMode.Follow) {
+			if (cameraMode == CameraMode.OrbitX) {
 				guiItemCamera.transform.position = lookAt;
 
 				// Rebuilt from zero each frame: yaw by the rotation value, then pitch 20 degrees,

@@ -96,7 +96,7 @@ namespace JALNERO.UI.Tactical.CampaignMessages  {
         }
 
         /// <summary>
-        /// A message closes once its trigger is no longer NOT_FINISHED, or has been active and has
+        /// A message closes once its trigger is no longer Incomplete, or has been active and has
         /// now stopped; the next queued message then shows at once.
         /// </summary>
         private void checkCurrentMessageTrigger()
@@ -104,7 +104,7 @@ namespace JALNERO.UI.Tactical.CampaignMessages  {
             if (currentCampaignMessage.cm != null) { 
                 if (currentCampaignMessage.cm.relatesToTrigger != null) 
                 { 
-                    if (campaign.triggers[currentCampaignMessage.cm.relatesToTrigger.refName].getConditionCompletionState() != Campaigns.Conditions.ConditionCompletionState.NOT_FINISHED ||
+                    if (campaign.triggers[currentCampaignMessage.cm.relatesToTrigger.refName].getConditionCompletionState() != Core.DFScript.ConditionCompletionState.Incomplete ||
                         (campaign.triggers[currentCampaignMessage.cm.relatesToTrigger.refName].isActive() == false &&
                         campaign.triggers[currentCampaignMessage.cm.relatesToTrigger.refName].wasActive()))
                     {
@@ -117,7 +117,7 @@ namespace JALNERO.UI.Tactical.CampaignMessages  {
                 // While the trigger is unfinished, or the message waits for a button, the start
                 // time keeps moving forward so the timeout never fires.
                 if ((currentCampaignMessage.cm.relatesToTrigger != null &&
-                    campaign.triggers[currentCampaignMessage.cm.relatesToTrigger.refName].getConditionCompletionState() == Campaigns.Conditions.ConditionCompletionState.NOT_FINISHED) 
+                    campaign.triggers[currentCampaignMessage.cm.relatesToTrigger.refName].getConditionCompletionState() == Core.DFScript.ConditionCompletionState.Incomplete) 
                     || (currentCampaignMessage.cm.showButton && currentCampaignMessage.cm.closeOnButtonPress))
                 {
                     //reset the timer.
@@ -128,7 +128,7 @@ namespace JALNERO.UI.Tactical.CampaignMessages  {
             {
                 if (currentCampaignMessage.tm.relatesToTrigger != null) 
                 { 
-                    if (campaign.triggers[currentCampaignMessage.tm.relatesToTrigger.refName].getConditionCompletionState() != Campaigns.Conditions.ConditionCompletionState.NOT_FINISHED ||
+                    if (campaign.triggers[currentCampaignMessage.tm.relatesToTrigger.refName].getConditionCompletionState() != Core.DFScript.ConditionCompletionState.Incomplete ||
                         (campaign.triggers[currentCampaignMessage.tm.relatesToTrigger.refName].isActive() == false &&
                         campaign.triggers[currentCampaignMessage.tm.relatesToTrigger.refName].wasActive()))
                     {
@@ -139,7 +139,7 @@ namespace JALNERO.UI.Tactical.CampaignMessages  {
                 }
 
                 if ((currentCampaignMessage.tm.relatesToTrigger != null &&
-                    campaign.triggers[currentCampaignMessage.tm.relatesToTrigger.refName].getConditionCompletionState() == Campaigns.Conditions.ConditionCompletionState.NOT_FINISHED) 
+                    campaign.triggers[currentCampaignMessage.tm.relatesToTrigger.refName].getConditionCompletionState() == Core.DFScript.ConditionCompletionState.Incomplete) 
                     || (currentCampaignMessage.tm.showButton && currentCampaignMessage.tm.closeOnButtonPress))
                 {
                     //reset the timer.

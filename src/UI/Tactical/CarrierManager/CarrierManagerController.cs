@@ -562,7 +562,7 @@ namespace JALNERO.UI.Tactical.CarrierManager
                 Orders.giveOrders(hangar.hangarGroupLaunched,
                     new List<GameObject>() { hangar.ops.gameObject },
                     JALNERO.Core.Tactical.Ship.AI.Job.Dock,
-                    clearExistingOrders: true, assignOrdersToSquadrons: true, manualOrders: false);
+                    newQueue: true, givenByLocalPlayer: true, forceOrder: false);
 
                 JALNERO.Service<SupervisorService>.GetInstance().events.FireGeneralOrderGiven(hangar.hangarGroupLaunched,
                     new List<GameObject>() { hangar.ops.gameObject },

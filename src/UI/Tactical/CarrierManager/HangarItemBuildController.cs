@@ -123,7 +123,7 @@ namespace JALNERO.UI.Tactical.CarrierManager
                 this.buildImage.sprite = this.hangarItem.getFighterType().renderedSprite;
                 // The cost is worked out for this slot and fighter type on the basis that the
                 // build is paid for. It is cached for the affordability check and for any refund.
-                this.buildCostInt = assignment.getCost(this.slotId, this.hangarItem.getFighterType(), intendedForLaunch: false, wouldPayForBuild: true);
+                this.buildCostInt = assignment.getCost(this.slotId, this.hangarItem.getFighterType(), withRefund: false, ignoreContents: true);
                 this.buildCost.text = this.buildCostInt.ToString();
 
                 this.updateButtonFunds(this.hangarItem.carrierManagerController.selectedCarrier[0].getFaction());

@@ -9,7 +9,6 @@ using JALNERO.Core.GBInput;
 using JALNERO.Core;
 using JALNERO.Core.Supervisor;
 using JALNERO.Core.Events.Args;
-using JALNERO.Core.ProceduralGeneration;
 using JALNERO.Data;
 using JALNERO.UI;
 

@@ -8,7 +8,6 @@ using JALNERO.Data;
 using JALNERO.Core;
 using JALNERO.Core.Supervisor;
 using JALNERO.Core.Events.Args;
-using JALNERO.Core.Assets;
 
 namespace JALNERO.UI.Tactical.CommandPalette
 {

@@ -5,7 +5,6 @@ using JALNERO.Core.GameState.Stock;
 using JALNERO.Core.Supervisor;
 using JALNERO.Data;
 using JALNERO.Data.DFScript;
-using JALNERO.Data.Teams;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
@@ -81,7 +80,7 @@ namespace JALNERO.UI.Tactical.MissionMessages
                 // The message closes early once its trigger is no longer in the active completion
                 // state, or the trigger has been active and now isn't. The next queued message
                 // then takes its place.
-                if (mission.triggers[currentMissionMessage.mm.relatesToTrigger.refName].getConditionCompletionState() != ConditionCompleteState.active || (!mission.triggers[currentMissionMessage.mm.relatesToTrigger.refName].isActive() && mission.triggers[currentMissionMessage.mm.relatesToTrigger.refName].wasActive()))
+                if (mission.triggers[currentMissionMessage.mm.relatesToTrigger.refName].getConditionCompletionState() != Core.DFScript.ConditionCompletionState.Incomplete || (!mission.triggers[currentMissionMessage.mm.relatesToTrigger.refName].isActive() && mission.triggers[currentMissionMessage.mm.relatesToTrigger.refName].wasActive()))
                 {
                     clearMessage();
                     getNextMessageIfNeededAvailable();
@@ -91,7 +90,7 @@ namespace JALNERO.UI.Tactical.MissionMessages
 
             // While the trigger is still active, or while the message waits for a button press
             // that closes it, the start time keeps being reset, so the timeout can't hide it.
-            if((currentMissionMessage.mm.relatesToTrigger != null && mission.triggers[currentMissionMessage.mm.relatesToTrigger.refName].getConditionCompletionState() == ConditionCompleteState.active) || (currentMissionMessage.mm.showButton && currentMissionMessage.mm.closeOnButtonPress))
+            if((currentMissionMessage.mm.relatesToTrigger != null && mission.triggers[currentMissionMessage.mm.relatesToTrigger.refName].getConditionCompletionState() == Core.DFScript.ConditionCompletionState.Incomplete) || (currentMissionMessage.mm.showButton && currentMissionMessage.mm.closeOnButtonPress))
             {
                 missionMessageStartTime = Time.unscaledTime;
             }

@@ -109,7 +109,7 @@ namespace JALNERO.UI.Tactical.Modules
                         List<AbilityTracker> trackers = ShipSelection.selectedShipOps[i].abilityController.getTrackers();
                         for (int j = 0; j < trackers.Count; j++)
                         {
-                            if (trackers[j].moduleStock.getGameData<ModuleData>().trigger != ModuleData.ActivationTrigger.Passive)
+                            if (trackers[j].moduleStock.getGameData<ModuleData>().trigger != ModuleData.Trigger.Unset)
                             {
                                 if (!abilityTrackersByModuleName.ContainsKey(trackers[j].moduleStock.getPrefabName()))
                                 {

@@ -8,9 +8,7 @@ using JALNERO.Data;
 using JALNERO.Database.Localization;
 using TMPro;
 using UnityEngine;
-using UnityEngine.Serialization;
 using UnityEngine.UI;
-using UIPanelModel;
 using JALNERO.Core.Events;
 
 namespace JALNERO.UI.Tactical.ShipBuild {

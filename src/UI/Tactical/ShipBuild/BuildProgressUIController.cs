@@ -4,9 +4,7 @@ using JALNERO.Core.Tactical.ShipBuild;
 using JALNERO.Data;
 using TMPro;
 using UnityEngine;
-using UnityEngine.Serialization;
 using UnityEngine.UI;
-using UIPanelModel;
 
 namespace JALNERO.UI.Tactical.ShipBuild {
 	/// <summary>

@@ -1,11 +1,9 @@
 using JALNERO.Core.Events;
 using JALNERO.Core.Events.Args;
-using JALNERO.Core.ExtentionMethods;
 using JALNERO.Core.GameState;
 using JALNERO.Core.GameState.Stock;
 using JALNERO.Core.Supervisor;
 using JALNERO.Core.Tactical;
-using JALNERO.Core.Tactical.Modification;
 using JALNERO.Core.Tactical.Ship;
 using JALNERO.Data;
 using JALNERO.Data.Localization;

@@ -1,7 +1,5 @@
-using JALNERO.Core.ExtentionMethods;
 using JALNERO.Core.GameState;
 using JALNERO.Core.GameState.Stock;
-using JALNERO.Core.GameState.Stock.CompositeSubsystems;
 using JALNERO.Core.Tactical;
 using JALNERO.Core.Tactical.Ship;
 using JALNERO.Data;

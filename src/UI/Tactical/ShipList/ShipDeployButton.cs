@@ -1,12 +1,10 @@
 using JALNERO.Core;
 using JALNERO.Core.Events;
 using JALNERO.Core.Events.Args;
-using JALNERO.Core.ExtentionMethods;
 using JALNERO.Core.GameState;
 using JALNERO.Core.GameState.Stock;
 using JALNERO.Core.Supervisor;
 using JALNERO.Core.Tactical;
-using JALNERO.Core.Tactical.Controller;
 using JALNERO.Core.Tactical.Ship;
 using JALNERO.Data;
 using JALNERO.Data.Localization;

@@ -1,10 +1,8 @@
 using JALNERO.Core;
 using JALNERO.Core.Events;
 using JALNERO.Core.Events.Args;
-using JALNERO.Core.ExtentionMethods;
 using JALNERO.Core.GameState;
 using JALNERO.Core.GameState.Stock;
-using JALNERO.Core.Ships;
 using JALNERO.Core.Tactical.Ship;
 using JALNERO.Core.Supervisor;
 using JALNERO.Data;

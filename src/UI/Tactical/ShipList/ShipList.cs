@@ -165,7 +165,7 @@ namespace JALNERO.UI.Tactical.ShipList
                 var uiListObject = UIController.createFromTemplate<ShipButton>(shipListItemTemplate, true, false);
 
                 selectables.Add(uiListObject);
-                if ((shipStock.getStatus() == EntityStatus.Active) && (shipStock.createdGameObject != null))
+                if ((shipStock.getStatus() == StockItemStatus.Active) && (shipStock.createdGameObject != null))
                 {
                     OperationsControl controlsOps = shipStock.createdGameObject.GetComponent<OperationsControl>();
                     uiListObject.init(controlsOps);
@@ -247,7 +247,7 @@ namespace JALNERO.UI.Tactical.ShipList
                 var sgHasShips = false;
                 for (int j = 0; j < group.Count; j++)
                 {
-                    if (group[j].databaseShip.shipData.GUIButton == true && group[j].databaseShip.shipStock.getStatus() == EntityStatus.Active)
+                    if (group[j].databaseShip.shipData.GUIButton == true && group[j].databaseShip.shipStock.getStatus() == StockItemStatus.Active)
                     {
                         ShipButton indicator = getShipListButton(group[j].databaseShip.shipStock);
                         // Only buttons bound to an OperationsControl can sit in a numbered group.
@@ -303,7 +303,7 @@ namespace JALNERO.UI.Tactical.ShipList
                 {
                     // Jumping ships appear here only if a jump is queued. Numbered groups show
                     // only active ships.
-                    if (unassignedShips[i].getStatus() == EntityStatus.Active || unassignedShips[i].jumpQueued)
+                    if (unassignedShips[i].getStatus() == StockItemStatus.Active || unassignedShips[i].jumpQueued)
                     {
                         ShipButton indicator = getShipListButton(unassignedShips[i]);
                         indicator.transform.SetParent(listedGroups[selectionGroupManager.unassignedGroup].buttonGrid);

@@ -2,13 +2,12 @@ using System;
 using System.Collections.Generic;
 using JALNERO.Core;
 using JALNERO.Core.Events.Args;
-using JALNERO.Core.IFF;
 using JALNERO.Core.Supervisor;
+using JALNERO.Core.DFScript.Missions;
 using JALNERO.Core.Tactical;
 using JALNERO.Core.Tactical.Ship;
 using JALNERO.Core.Tactical.Ship.AI;
 using JALNERO.Core.Tactical.Ship.Formations;
-using JALNERO.Core.Tactical.Ship.Turrets;
 using JALNERO.Data;
 using JALNERO.UI.Utility;
 using JALNERO.UI.Utility.Line;
@@ -648,7 +647,7 @@ namespace JALNERO.UI.Tactical.ShipUI {
         public void updateSelectedState() {
             // check if this ship is behind the camera, in which case we don't need to display it at all.
             float dist = Vector3.Dot(ops.gameObject.transform.position - GameManager.mainCamera.transform.position, GameManager.mainCamera.transform.forward);
-            if (ops.databaseShip.shipData.flightMode == FlightModes.Capital) {
+            if (ops.databaseShip.shipData.flightMode == FlightModes.CapitalShip) {
                 if (isActiveFromMouse) {
                     info_detailed(true);
                     info_simple(false);
@@ -739,7 +738,7 @@ namespace JALNERO.UI.Tactical.ShipUI {
                 Color col = Color.white;
                 // Ships that never attack draw their single move path. Otherwise the attack
                 // vectors can hold several polylines.
-                if (ops.aiControl.state.attackAction == AttackActions.NeverAttack) {
+                if (ops.aiControl.state.attackAction == AttackActions.None) {
                     List<Vector3> temp = ops.aiControl.pather.getAIVectors();
                     lineVectors = new List<List<Vector3>>() {temp};
                     col = Colors.move;

@@ -9,7 +9,6 @@ using JALNERO.Core.GameState.Stock;
 using JALNERO.Data;
 using System;
 using JALNERO.Core;
-using JALNERO.Core.Ships;
 using JALNERO.Core.Events;
 using JALNERO.Core.Events.Args;
 using JALNERO;

@@ -4,7 +4,6 @@ using JALNERO.Core;
 using JALNERO.Core.Tactical.Ship;
 using TMPro;
 using JALNERO.Data;
-using JALNERO.Core.GameState.Stock.CompositeSubsystems;
 using JALNERO.Core.Tactical;
 using JALNERO.Core.Events.Args;
 

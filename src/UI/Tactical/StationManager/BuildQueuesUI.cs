@@ -61,12 +61,12 @@ namespace JALNERO.UI.Tactical.StationManager
 
         public void open()
         {
-            Service<SupervisorService>.GetInstance().events.FireTacticalModalChange(TacticalModalManager.TacticalModalTypes.BuildQueues);
+            Service<SupervisorService>.GetInstance().events.FireTacticalModalChange(TacticalModalManager.TacticalModalTypes.BuildQueues, null);
         }
 
         public void close()
         {
-            Service<SupervisorService>.GetInstance().events.FireTacticalModalChange(TacticalModalManager.TacticalModalTypes.None);
+            Service<SupervisorService>.GetInstance().events.FireTacticalModalChange(TacticalModalManager.TacticalModalTypes.None, null);
         }
 
         public void addBuildUi(ShipStock shipyard, BuildManager buildManager)

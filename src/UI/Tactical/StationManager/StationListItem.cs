@@ -43,7 +43,7 @@ namespace JALNERO.UI.Tactical.StationManager
                 foreach(KeyValuePair<int, ModuleStock> stock in station.getAllAttached<ModuleStock>())
                 {
                     // Only modules with a trigger get a tracker and a button.
-                    if (stock.Value.getGameData<ModuleData>().trigger != Trigger.None)
+                    if (stock.Value.getGameData<ModuleData>().trigger != ModuleData.Trigger.Unset)
                     {
                         Debug.Log("Adding ability tracker:" + stock.Value.getGameData<ModuleData>().displayName);
                         abilityTrackers.Add(stock.Value, new AbilityTracker(stock.Value, station.getLocation()));

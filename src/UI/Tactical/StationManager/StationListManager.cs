@@ -125,16 +125,16 @@ namespace JALNERO.UI.Tactical.StationManager
             {
                 for (int j = 0; j < stationItems[i].abilityButtons.Count; j++)
                 {
-                    // The empty key and no-argument callback clear what assignShortcuts set.
+                    // The empty key and null callback clear what assignShortcuts set.
                     stationItems[i].abilityButtons[j].configurableButton.setKeyShortcut("");
-                    stationItems[i].abilityButtons[j].configurableButton.setCallbackAction();
+                    stationItems[i].abilityButtons[j].configurableButton.setCallbackAction(null);
                 }
             }
         }
 
         public void exitShortcutsMode(object obj)
         {
-            shortcutController.exitModuleShortcutsMode();
+            shortcutController.exitModuleShortcutsMode(null);
         }
 
         /// <summary>

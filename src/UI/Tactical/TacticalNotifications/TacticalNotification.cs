@@ -8,8 +8,6 @@ using JALNERO.Core.Tactical.UI;
 using JALNERO.Data;
 using JALNERO.Database;
 using JALNERO.Database.Localization;
-using JALNERO.Extensions;
-using ModIO.UI;
 using UnityEngine;
 
 namespace JALNERO.UI.Tactical.TacticalNotifications

@@ -8,7 +8,6 @@ using JALNERO.Core.GameState.Stock;
 using JALNERO.Core.Events.Args;
 using JALNERO.Core.GameState;
 using JALNERO.Core.Events;
-using UIPanelModel;
 
 namespace JALNERO.UI.Tactical.TacticalNotifications {
 	/// <summary>

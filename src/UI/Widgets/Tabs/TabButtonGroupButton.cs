@@ -1,6 +1,5 @@
 using JALNERO;
 using JALNERO.Console;
-using JALNERO.PlayerInput;
 using Defective.JSON;
 using TMPro;
 using UnityEngine;

@@ -1,6 +1,5 @@
 using JALNERO;
 using JALNERO.Console;
-using JALNERO.PlayerInput;
 using JALNERO.UI.Widgets.Tabs;
 using Defective.JSON;
 using System.Collections.Generic;

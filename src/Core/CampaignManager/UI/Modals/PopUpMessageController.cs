@@ -73,7 +73,7 @@ namespace JALNERO.Core.CampaignManager.UI.Modals
 
 
             // hydrate the action type
-            if (messageActionType == CampaignPopUpMessageActionType.CONTINUE_SCRIPT) 
+            if (messageActionType == CampaignPopUpMessageActionType.Continue) 
             {
                 continueButton.setText(Localize.GetText(campaign.campaignData.getCommandTranslationKey(commandData.refName) + "/params/" + "messageActionType", commandData.parameterData.getValue("messageActionType")));
                 continueButton.gameObject.SetActive(true);

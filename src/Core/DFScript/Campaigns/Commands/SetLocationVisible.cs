@@ -20,7 +20,7 @@ namespace JALNERO.Core.DFScript.Campaigns.Commands
         [MapsToParameter(0)]
         [ValidationIsRequiredField]
         [EditorFieldName("Hub")]
-        public ProxyTypes.StarSystemAny location;
+        public Common.ProxyTypes.StarSystemAny location;
 
         [ExposeInEditor]
         [DustFleetEditorDoc("Sets whether this location is visible on the starmap")]

@@ -2,15 +2,11 @@ using JALNERO.Core.Attributes;
 using JALNERO.Core.DFScript.Common;
 using JALNERO.Core.Supervisor;
 using JALNERO.Data;
-using JALNERO.Sys.Navigation;
 using UnityEngine;
 using JALNERO.Sys;
 using UnityEngine.SceneManagement;
 using JALNERO.Core.DFScript.Common.ProxyTypes;
-using JALNERO.Core.Supervisor.States;
-using JALNERO.Export.Waypoints;
 using JALNERO.Data.DFScript;
-using JALNERO.UI.GalaxyMap;
 using JALNERO.Core.DFScript.Campaigns.Triggers;
 
 

@@ -1,7 +1,7 @@
 using System;
 
 using JALNERO.Data;
-using JALNERO.Data.DFScript.DFScriptController;
+using static JALNERO.Data.DFScript.DFScriptController;
 
 using JALNERO.Core.Supervisor;
 using JALNERO.Core.Events.Args;
@@ -11,7 +11,6 @@ using UnityEngine;
 using CampaignConditionStateData = JALNERO.Data.GameState.StateData.CampaignStateData.CampaignConditionStateData;
 
 using TMPro;
-using UIExtensions;
 using UnityEngine.EventSystems;
 using System.Linq;
 
@@ -140,7 +139,7 @@ namespace JALNERO.Core.DFScript.Campaigns.Conditions
             }
 
             // Set to incomplete if it already has a completion state. This will only happen on reactivations
-            if (getConditionCompletionState() != ConditionCompletionState.NotActive)
+            if (getConditionCompletionState() != ConditionCompletionState.Incomplete)
             {
                 Debug.Log("EXPERIMENTAL: reactivated condition is being set to incomplete from " + getConditionCompletionState().ToString());
                 setConditionCompletionState(ConditionCompletionState.Incomplete);

@@ -1,6 +1,6 @@
 using Assets.Script.Fleet.Attributes;
 using JALNERO.Core.Attributes;
-using JALNERO.Data.DFScript.DFScriptController;
+using static JALNERO.Data.DFScript.DFScriptController;
 
 namespace JALNERO.Core.DFScript.Campaigns.Conditions
 {

@@ -6,7 +6,7 @@ using JALNERO.Core.Supervisor;
 using JALNERO.UI.CampaignManager;
 using JALNERO.Console;
 using JALNERO.Data;
-using JALNERO.Data.DFScript.DFScriptController;
+using static JALNERO.Data.DFScript.DFScriptController;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,7 +1,7 @@
 using System;
 using JALNERO.Core.Events.Args;
 using JALNERO.Core.Supervisor;
-using JALNERO.Data.DFScript.DFScriptController;
+using static JALNERO.Data.DFScript.DFScriptController;
 
 namespace JALNERO.Core.DFScript.Campaigns.Conditions
 {

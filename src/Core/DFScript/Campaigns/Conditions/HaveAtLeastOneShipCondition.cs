@@ -3,7 +3,7 @@ using JALNERO.Core.Attributes;
 using JALNERO.Core.Events.Args;
 using JALNERO.Core.Supervisor;
 using JALNERO.Data;
-using JALNERO.Data.DFScript.DFScriptController;
+using static JALNERO.Data.DFScript.DFScriptController;
 
 namespace JALNERO.Core.DFScript.Campaigns.Conditions
 {

@@ -3,8 +3,7 @@ using JALNERO.Core.Attributes;
 using JALNERO.Data;
 using JALNERO.Console;
 using JALNERO.Core.Supervisor;
-using JALNERO.Data.DFScript.DFScriptController;
-using UIExtensions;
+using static JALNERO.Data.DFScript.DFScriptController;
 using JALNERO.Core.Events.Args;
 using JALNERO.Core.DFScript.Common.ProxyTypes;
 using UnityEngine;
@@ -53,7 +52,7 @@ namespace JALNERO.Core.DFScript.Campaigns.Conditions
 
             Service<SupervisorService>.GetInstance().events.TutorialClick += tutorialItemClickedEventHandler;
             // The message button stays highlighted for as long as this condition is active.
-            Service<SupervisorService>.GetInstance().events.FireTutorialElementHighlight(getOurTag(), true);
+            Service<SupervisorService>.GetInstance().events.FireTutorialElementHighlight(getOurTag(), true, "");
         }
 
         public override void deactivate(bool withoutEvents = false)
@@ -61,7 +60,7 @@ namespace JALNERO.Core.DFScript.Campaigns.Conditions
             onDeactivate(withoutEvents);
 
             Service<SupervisorService>.GetInstance().events.TutorialClick -= tutorialItemClickedEventHandler;
-            Service<SupervisorService>.GetInstance().events.FireTutorialElementHighlight(getOurTag(), false);
+            Service<SupervisorService>.GetInstance().events.FireTutorialElementHighlight(getOurTag(), false, "");
         }
 
         public override Boolean isTutorialCondition()

@@ -1,3 +1,4 @@
+using JALNERO.Data.DFScript;
 using JALNERO.Core.DFScript.Campaigns.Objective;
 using UnityEngine;
 

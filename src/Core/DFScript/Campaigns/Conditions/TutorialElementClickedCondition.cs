@@ -2,8 +2,7 @@ using JALNERO.Core.Attributes;
 using JALNERO.Data;
 using JALNERO.Console;
 using JALNERO.Core.Supervisor;
-using JALNERO.Data.DFScript.DFScriptController;
-using UIExtensions;
+using static JALNERO.Data.DFScript.DFScriptController;
 using JALNERO.Core.Events.Args;
 using JALNERO.Core.DFScript.Common.ProxyTypes;
 using UnityEngine;
@@ -127,7 +126,7 @@ namespace JALNERO.Core.DFScript.Campaigns.Conditions
 
             if (highlightVal)
             {
-                Service<SupervisorService>.GetInstance().events.FireTutorialElementHighlight(getOurTag(), true);
+                Service<SupervisorService>.GetInstance().events.FireTutorialElementHighlight(getOurTag(), true, "");
             }
         }
 
@@ -141,7 +140,7 @@ namespace JALNERO.Core.DFScript.Campaigns.Conditions
             if (!bool.TryParse(campaignConditionData.parameterData.getValue("highlightWhileActive"), out bool highlightVal)) highlightVal = false;
             if (highlightVal)
             {
-                Service<SupervisorService>.GetInstance().events.FireTutorialElementHighlight(getOurTag(), false);
+                Service<SupervisorService>.GetInstance().events.FireTutorialElementHighlight(getOurTag(), false, "");
             }
         }
 

@@ -1,13 +1,11 @@
 using System;
 using UnityEngine;
 using TMPro;
-using UIExtensions;
 using JALNERO.Console;
 using UnityEngine.EventSystems;
 
 using JALNERO.Core.DFScript.Common;
-using JALNERO.Data.DFScript.DFScriptController;
-using JALNERO.Data.DFDictionary;
+using static JALNERO.Data.DFScript.DFScriptController;
 using JALNERO.Database.Localization;
 
 namespace JALNERO.Core.DFScript.Campaigns.Objective

@@ -1,12 +1,11 @@
 using System;
 using UnityEngine;
 using TMPro;
-using UIExtensions;
 using JALNERO.Console;
 using UnityEngine.EventSystems;
 
 using JALNERO.Core.DFScript.Common;
-using JALNERO.Data.DFScript.DFScriptController;
+using static JALNERO.Data.DFScript.DFScriptController;
 
 
 namespace JALNERO.Core.DFScript.Campaigns.Triggers

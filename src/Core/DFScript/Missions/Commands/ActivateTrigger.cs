@@ -1,5 +1,4 @@
 using JALNERO.Core.Attributes;
-using JALNERO.Core.Interfaces;
 using JALNERO.Data.DFScript;
 using UnityEngine;
 

@@ -1,7 +1,6 @@
 using JALNERO.Core.Attributes;
-using JALNERO.Core.Interfaces;
 using JALNERO.Data.DFScript;
-using JALNERO.Data.MissionData;
+using static JALNERO.Data.MissionData;
 using UnityEngine;
 
 namespace JALNERO.Core.DFScript.Missions.Commands

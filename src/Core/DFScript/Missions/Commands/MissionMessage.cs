@@ -3,7 +3,6 @@ using JALNERO.Core.Starmap;
 using JALNERO.Data;
 using JALNERO.Data.DFScript;
 
-using DF.Talnelio.EditorCore.DFScript;
 
 using UnityEngine;
 

@@ -1,6 +1,5 @@
 using JALNERO.Core.Attributes;
 using JALNERO.Core.Starmap;
-using JALNERO.Core.Interfaces;
 using JALNERO.Data;
 using UnityEngine;
 using UnityEngine.Timeline;

@@ -1,6 +1,5 @@
 using JALNERO.Core.Attributes;
 using JALNERO.Data;
-using JALNERO.Core.Interfaces;
 
 namespace JALNERO.Core.DFScript.Missions.Commands
 {

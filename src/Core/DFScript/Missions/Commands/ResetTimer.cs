@@ -1,6 +1,6 @@
 using JALNERO.Core.Attributes;
 using JALNERO.Core.DFScript.Common;
-using JALNERO.Data.MissionData;
+using static JALNERO.Data.MissionData;
 using UnityEngine;
 
 namespace JALNERO.Core.DFScript.Missions.Commands

@@ -87,7 +87,7 @@ namespace JALNERO.Core.DFScript.Missions.Commands
         [ExposeInEditor]
         [MapsToParameter(7)]
         [DustFleetEditorDoc("For circle or random positioning, how big it should be.")]
-        [EditorShowIf("positioning","Circle","VerticalCircle","RandomRadius","Line")]
+        [EditorShowIf("positioning", new string[] {"Circle","VerticalCircle","RandomRadius","Line"})]
         public float radius;
 
         /// <summary>
@@ -97,7 +97,7 @@ namespace JALNERO.Core.DFScript.Missions.Commands
         [ExposeInEditor]
         [MapsToParameter(8)]
         [DustFleetEditorDoc("For circle or random positioning, how big it should be.")]
-        [EditorShowIf("positioning","Circle","VerticalCircle","Line")]
+        [EditorShowIf("positioning", new string[] {"Circle","VerticalCircle","Line"})]
         public float noise;
 
         /// <summary>
@@ -115,7 +115,7 @@ namespace JALNERO.Core.DFScript.Missions.Commands
         [ExposeInEditor]
         [MapsToParameter(10)]
         [DustFleetEditorDoc("Random seed for position (if needed) and rotation (if needed)")]
-        [EditorShowIf("positioning","Random","RandomRadius")]
+        [EditorShowIf("positioning", new string[] {"Random","RandomRadius"})]
         [EditorShowIf("randomiseRotation",true)]
         [EditorShowIf("noise","!=",0f)]
         public int randomSeed;

@@ -1,12 +1,10 @@
 using UnityEngine;
 using JALNERO.Core.DFScript.Common;
 using JALNERO.Data;
-using JALNERO.Data.DFScript.DFScriptController;
-using JALNERO.Core.DFScript.Conditions;
+using static JALNERO.Data.DFScript.DFScriptController;
 using JALNERO.Core.DFScript;
 using JALNERO.Core.Starmap;
 using JALNERO.Core.Attributes;
-using DF.Local;
 
 namespace JALNERO.Core.DFScript.Missions.Commands
 {

@@ -6,18 +6,14 @@ using JALNERO.Core.Supervisor;
 using JALNERO.Core.Events.Args;
 using JALNERO.Data;
 using JALNERO.Core.Tactical.Map;
-using DF.Utils.Logging;
 using JALNERO.Data.DFScript;
 
 using System.Linq;
 using JALNERO.Core.Tactical.Ship;
-using JALNERO.Data.GameState.StateData.TacticalStateData.MissionStateData;
-using JALNERO.Core.GameObjectControls;
+using static JALNERO.Data.GameState.StateData.TacticalStateData.MissionStateData;
 using System.Collections;
 
-using JALNERO.Data.AI;
 using JALNERO.Core.Tactical.Effects;
-using JALNERO.Core.Tactical.Ship.Turret;
 using JALNERO.Core.Attributes;
 
 namespace JALNERO.Core.DFScript.Missions.Conditions

@@ -1,10 +1,8 @@
 using UnityEngine;
-using JALNERO.Data.GameState.StateData.TacticalStateData;
+using static JALNERO.Data.GameState.StateData.TacticalStateData;
 using JALNERO.Core.GameState.Stock;
-using JALNERO.Core.GameController;
 using JALNERO.Core.Supervisor;
 using JALNERO;
-using JALNERO.Core.GameState.CampaignState.BattleState;
 using JALNERO.Data;
 using JALNERO.Data.DFScript;
 using JALNERO.Core;

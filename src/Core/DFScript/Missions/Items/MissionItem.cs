@@ -2,8 +2,8 @@ using JALNERO.Core.DFScript.Missions.Triggers;
 using JALNERO.Core.DFScript.Common;
 using JALNERO.Core.GameState.Stock;
 using JALNERO.Core.Supervisor;
-using JALNERO.Data.MissionData;
-using JALNERO.Data.GameState.StateData.TacticalStateData.MissionStateData;
+using static JALNERO.Data.MissionData;
+using static JALNERO.Data.GameState.StateData.TacticalStateData.MissionStateData;
 using JALNERO.Core.DFScript.Missions.Items;
 
 namespace JALNERO.Core.DFScript.Missions.Items

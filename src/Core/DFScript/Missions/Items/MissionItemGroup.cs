@@ -9,13 +9,10 @@ using JALNERO.Console;
 using JALNERO.Core.Tactical;
 using JALNERO.Core.Tactical.Ship.AI;
 using Utility;
-using JALNERO.Core.OrderManager;
 using Cinemachine;
 using JALNERO.Core.Supervisor;
-using JALNERO.Core.Tactical.AI;
 using JALNERO.Core.GameState;
-using JALNERO.Data.GameState.StateData.TacticalStateData.MissionStateData;
-using JALNERO.Data.Events;
+using static JALNERO.Data.GameState.StateData.TacticalStateData.MissionStateData;
 
 namespace JALNERO.Core.DFScript.Missions.Items
 {
@@ -29,7 +26,7 @@ namespace JALNERO.Core.DFScript.Missions.Items
         public JALNERO.Data.ItemGroupData missionItemGroupData;
         public List<ShipStock> createdShips;
         public List<ShipStock> newlyCreatedShips;
-        private State state;
+        private GameState.State state;
         private bool isValidArrivalSystem;
         /// <summary>
         /// Maps each item to its preset after the loadout defaults for its prefab have been
@@ -44,7 +41,7 @@ namespace JALNERO.Core.DFScript.Missions.Items
         public float passiveTargetAcquisitionRangeCustomValue;
         private Tactical.Ship.AI.WeaponBehaviours weaponMode;
 
-        public MissionItemGroup(Mission mission, ItemGroupData data, State state) {
+        public MissionItemGroup(Mission mission, ItemGroupData data, GameState.State state) {
             this.state = state;
             this.mission = mission;
             this.missionItemGroupData = data;

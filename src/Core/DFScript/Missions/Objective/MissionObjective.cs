@@ -2,8 +2,8 @@ using JALNERO.Core.DFScript.Missions.Triggers;
 using JALNERO.Core.DFScript.Common;
 using JALNERO.Core.GameState.Stock;
 using JALNERO.Core.Supervisor;
-using JALNERO.Data.MissionData;
-using JALNERO.Data.DFScript.DFScriptController;
+using static JALNERO.Data.MissionData;
+using static JALNERO.Data.DFScript.DFScriptController;
 using JALNERO.Database.Localization;
 
 namespace JALNERO.Core.DFScript.Missions.Objective

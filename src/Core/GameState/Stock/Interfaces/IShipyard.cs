@@ -113,6 +113,11 @@ namespace JALNERO.Core.GameState.Stock.Interfaces
 		StarSystem getLocation();
 		Faction getFaction();
 		void setFaction(Faction newFaction);
+
+		/// <summary>
+		/// Takes the faction again from whatever decides it, such as the owners of the location.
+		/// </summary>
+		void updateFaction();
 		Sprite getImage();
 
 		/**

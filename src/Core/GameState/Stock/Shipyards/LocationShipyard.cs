@@ -47,7 +47,7 @@ namespace JALNERO.Core.GameState.Stock.Shipyards
         /// The faction changes only when the system has exactly one owner; otherwise the previous
         /// faction is kept.
         /// </summary>
-        public void updateFaction()
+        public override void updateFaction()
         {
             List<Faction> factions = this.location.getOwners();
             if (factions.Count == 1)

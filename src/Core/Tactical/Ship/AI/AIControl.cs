@@ -17,7 +17,7 @@ using JALNERO.Core.Tactical.Ship.AI.Pathing;
 using JALNERO.Core.Tactical.Ship.Formations;
 using JALNERO.Core.Tactical.TacticalAI;
 using JALNERO.Data;
-using JALNERO.Data.GameState.ShipStateData.ShipTacticalStateData;
+using static JALNERO.Data.GameState.ShipStateData.ShipTacticalStateData;
 using UnityEngine;
 
 namespace JALNERO.Core.Tactical.Ship.AI {
@@ -222,7 +222,7 @@ namespace JALNERO.Core.Tactical.Ship.AI {
 		}
 
 		/// <summary>
-		/// Ships of the local player's faction hold station, and only MediumLight or heavier ones
+		/// Ships of the local player's faction hold station, and only Corvette or heavier ones
 		/// also rotate. Every other faction manoeuvres freely. findTarget uses this to choose its
 		/// range rule.
 		/// </summary>
@@ -232,7 +232,7 @@ namespace JALNERO.Core.Tactical.Ship.AI {
 
 			if (ops.databaseShip.shipStock.getFaction() == Service<SupervisorService>.GetInstance().match.state.factionStates.localPlayerFaction)
 			{
-				if (ops.databaseShip.shipData.weightClass >= ShipData.WeightClass.MediumLight)
+				if (ops.databaseShip.shipData.weightClass <= WeightClass.Corvette)
 				{
 					newBehaviour = ManeouverBehaviours.HoldStationAndRotate;
 				}
@@ -511,7 +511,7 @@ namespace JALNERO.Core.Tactical.Ship.AI {
 					OperationsControl target = null;
 					if (ops.databaseShip.shipStock.getWeaponBehaviour() != WeaponBehaviours.HoldFire)
 					{
-						if (!ops.animationOverridesActive || ops.animationOverrides.turretAnimation == AnimationOverrides.TurretAnimations.None)
+						if (!ops.animationOverridesActive || ops.animationOverrides.turretAnimation == AnimationOverrides.TurretAnimationMode.GameControlled)
 						{
 							if (ops.databaseShip.shipStock.canAttack())
 							{

@@ -1,5 +1,3 @@
-using JALNERO.Core.Tactical.Ship.Data;
-using JALNERO.Core.Tactical.Ship.Modules;
 using JALNERO.Export.UnitPrefab;
 using System;
 using System.Collections.Generic;

@@ -4,20 +4,12 @@ using System.Collections.Generic;
 using UnityEngine;
 using System.Linq;
 using System;
-using JALNERO.Core.Extensions;
 using JALNERO.Core.GameState.Stock;
 using JALNERO.Core.GameState;
 using JALNERO.Core.Tactical.Ship;
 using JALNERO.Core.Tactical.Ship.AI;
-using JALNERO.Core.Tactical.Ship.System;
-using JALNERO.Core.Tactical.Ship.Turret;
 using JALNERO.Core.Tactical.TacticalAI;
-using JALNERO.Core.Tactical.TacticalAI.HangarOrders;
-using JALNERO.Core.Tactical.TacticalMap.SystemObject.Units;
-using JALNERO.Core.Tactical.Assembly;
-using JALNERO.Core.Tactical.Assembly.Ship;
-using JALNERO.Data.GameState.ShipStateData.ShipTacticalStateData.AIStateData;
-using JALNERO.Debugging;
+using static JALNERO.Data.GameState.ShipStateData.ShipTacticalStateData.AIStateData;
 using System.Diagnostics;
 
 namespace JALNERO.Core.Tactical.Ship.AI

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System;
 using UnityEngine;
 using System.Linq;
-using JALNERO.Data.GameState.ShipStateData.ShipTacticalStateData.AIStateData;
+using static JALNERO.Data.GameState.ShipStateData.ShipTacticalStateData.AIStateData;
 using JALNERO.Core.GameState;
 
 namespace JALNERO.Core.Tactical.Ship.AI

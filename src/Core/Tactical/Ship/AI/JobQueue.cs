@@ -1,6 +1,5 @@
-using JALNERO.Data.GameState.ShipStateData.ShipTacticalStateData.AIStateData;
+using static JALNERO.Data.GameState.ShipStateData.ShipTacticalStateData.AIStateData;
 using JALNERO.Core.GameState;
-using JALNERO.UI.GlobalOrders;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 
-using JALNERO.Data.GameState.ShipStateData.ShipTacticalStateData.AIStateData.JobQueueStateData;
+using static JALNERO.Data.GameState.ShipStateData.ShipTacticalStateData.AIStateData.JobQueueStateData;
 using JALNERO.Core.GameState;
 using JALNERO.Core.GameState.Stock;
 using JALNERO.Core.Supervisor;

@@ -1,4 +1,4 @@
-using JALNERO.Data.GameState.ShipStateData.ShipTacticalStateData.AIStateData;
+using static JALNERO.Data.GameState.ShipStateData.ShipTacticalStateData.AIStateData;
 using JALNERO.Core.GameState;
 
 using UnityEngine;

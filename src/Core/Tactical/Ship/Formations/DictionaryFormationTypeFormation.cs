@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using JALNERO.Core.Tactical.Ship.AI;
-using JALNERO.Core.Missions;
 
 namespace JALNERO.Core.Tactical.Ship.Formations
 {

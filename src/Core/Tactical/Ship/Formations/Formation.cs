@@ -82,7 +82,7 @@ namespace JALNERO.Core.Tactical.Ship.Formations
 
             List<Vector3> posList = new List<Vector3>(positionsInFormation.Values);
 
-            formationCenter = Utility.VectorAverage.get(posList);
+            formationCenter = global::Utility.VectorAverage.get(posList);
         }
 
         public Vector3 getFormationCenter()

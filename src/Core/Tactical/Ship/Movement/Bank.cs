@@ -1,9 +1,6 @@
 using JALNERO.Data;
 using JALNERO.Data.GameState;
-using JALNERO.Data.GameState.ShipStateData.ShipTacticalStateData;
-using JALNERO.Enums;
-using JALNERO.GameState;
-using JALNERO.Supervisor;
+using static JALNERO.Data.GameState.ShipStateData.ShipTacticalStateData;
 using UnityEngine;
 
 namespace JALNERO.Core.Tactical.Ship.Movement {

@@ -89,7 +89,7 @@ namespace JALNERO.Core.Tactical.UI.StationManager {
             foreach (KeyValuePair<ShipData, int> pair in currentCountsByType) {
                 // Fighter weight class and above are skipped for both the excess list and the
                 // total count.
-                if (pair.Key.weightClass >= Data.WeightClass.Figher) {
+                if (pair.Key.weightClass >= WeightClass.Fighter) {
                     continue;
                 }
                 // A type missing from the starting fleet throws KeyNotFoundException, since the

@@ -3,7 +3,6 @@ using JALNERO.UI.Common;
 using JALNERO.UI.Interfaces;
 using JALNERO.Data;
 using JALNERO.Core.Supervisor;
-using JALNERO.Service;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;

@@ -1,6 +1,5 @@
 using JALNERO.UI.Interfaces;
 using JALNERO.Core;
-using JALNERO.Core.GameArea;
 using JALNERO.Core.GameState.Stock;
 using JALNERO.Data;
 using JALNERO.Service;

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using JALNERO.Service;
 using JALNERO.UI.Animation;
 using UnityEngine.Localization;
 using JALNERO.Database.Localization;

@@ -6,8 +6,6 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using JALNERO.UI.Animation;
-using DF.UIUtils;
-using DF.Extensions;
 using JALNERO.UI.Interfaces;
 
 namespace JALNERO.UI.CampaignManager.Fitting.Loadouts

@@ -1,11 +1,9 @@
 using JALNERO.Core;
 using JALNERO.Core.Events;
 using JALNERO.Core.GameState.Stock;
-using JALNERO.Core.Interfaces;
 using JALNERO.Core.Tactical.Ship;
 using JALNERO.Data;
 using JALNERO.Database.Localization;
-using DF.Interfaces;
 using JALNERO.UI.Interfaces;
 using UnityEngine;
 using UnityEngine.EventSystems;

@@ -1,9 +1,7 @@
 using JALNERO.Core.Events.Args;
 using System.Collections.Generic;
 using UnityEngine;
-using JALNERO.Service;
 using JALNERO.Core.Starmap;
-using JALNERO.UI.CampaignManager.Starmap.Hubs;
 using JALNERO.Core.GameState;
 using JALNERO.Data.DFScript;
 

@@ -10,7 +10,6 @@ namespace JALNERO.UI.CampaignManager.Starmap.HubData
     using UnityEngine;
     using UnityEngine.UI;
 
-    using Service = DF.Service<JALNERO.Core.IconService>;
 
     /// <summary>
     /// Class for each faction's container in the Star System Hub Data panel.

@@ -12,7 +12,7 @@ namespace JALNERO.UI.CampaignManager.Starmap.HubData
     using UnityEngine.EventSystems;
     using UnityEngine.UI;
 
-    using Service = DF.Service<JALNERO.Core.IconService>;
+    using Service = JALNERO.Service<JALNERO.Core.IconService>;
 
     /// <summary>
     /// UI Container for a single ship in a StarFleet. Part of the Fleet Dropper system.

@@ -8,7 +8,6 @@ namespace JALNERO.UI.CampaignManager.Starmap.HubData
     using UnityEngine;
     using UnityEngine.EventSystems;
 
-    using Service = DF.Service<JALNERO.Core.IconService>;
 
     /// <summary>
     /// Script for handling the dragging logic of a FleetItem.

@@ -16,7 +16,6 @@ using JALNERO.UI.Buttons;
 using JALNERO.UI.Widgets.Tabs;
 using JALNERO.UI.Common.Starmap;
 using JALNERO.UI.CampaignManager.Modals;
-using JALNERO.UI.CampaignManager.Starmap.HubData.ProductionData;
 using JALNERO.UI.CampaignManager.Starmap.Hubs;
 
 namespace JALNERO.UI.CampaignManager.Starmap.HubData

@@ -12,7 +12,6 @@ using JALNERO.UI.Common.Starmap;
 using JALNERO.UI.Buttons;
 using JALNERO.UI.Animation;
 
-using JALNERO.UI.CampaignManager.Starmap.Hubs;
 
 namespace JALNERO.UI.CampaignManager.Starmap.HubData
 {

@@ -14,7 +14,6 @@ using JALNERO.UI.Common.Starmap;
 using JALNERO.UI.Buttons;
 using JALNERO.UI.Animation;
 
-using JALNERO.UI.CampaignManager.Starmap.Hubs;
 using JALNERO.Database.Localization;
 using JALNERO.Core.Attributes;
 

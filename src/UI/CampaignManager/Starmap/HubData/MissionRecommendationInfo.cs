@@ -8,7 +8,6 @@ using JALNERO.Database.Localization;
 
 using JALNERO.UI;
 
-using JALNERO.Menu.Campaign;
 
 namespace JALNERO.UI.CampaignManager.Starmap.HubData
 {

@@ -1,12 +1,10 @@
 using JALNERO.Data;
 using JALNERO.Database.Localization;
 using JALNERO.Core.Common.DropAwards;
-using JALNERO.Service;
 using System;   
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using JALNERO.UI.CampaignManager.Starmap.Hubs;
 using UnityEngine.UI;
 using UnityEngine.Localization;
 using TMPro;

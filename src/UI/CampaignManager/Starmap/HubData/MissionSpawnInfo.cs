@@ -1,12 +1,9 @@
 using JALNERO.Data;
 using JALNERO.Database.Localization;
 using UnityEngine;
-using JALNERO.UI.CampaignManager.Starmap.Hubs;
 using JALNERO.Core.Starmap;
 using UnityEngine.Localization;
-using JALNERO.Service;
 using JALNERO.Core.Supervisor;
-using JALNERO.Core.GameState.Allegiance;
 using TMPro;
 
 namespace JALNERO.UI.CampaignManager.Starmap.HubData

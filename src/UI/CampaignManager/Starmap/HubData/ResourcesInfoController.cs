@@ -1,9 +1,7 @@
 using JALNERO.Data;
 using JALNERO.Core.Starmap;
 using JALNERO.Database.Localization;
-using JALNERO.Service;
 using UnityEngine;
-using JALNERO.UI.CampaignManager.Starmap.Hubs;
 using UnityEngine.UI;
 using TMPro;
 

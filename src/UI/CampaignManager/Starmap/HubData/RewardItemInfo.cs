@@ -1,9 +1,7 @@
 using JALNERO.Data;
 using JALNERO.Database.Localization;
 using JALNERO.Core.Common.DropAwards;
-using JALNERO.Service;
 using UnityEngine;
-using JALNERO.UI.CampaignManager.Starmap.Hubs;
 using UnityEngine.UI;
 using UnityEngine.Localization;
 using TMPro;

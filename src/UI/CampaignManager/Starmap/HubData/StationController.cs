@@ -1,12 +1,9 @@
 using JALNERO.Data;
 using JALNERO.Database.Localization;
-using JALNERO.Service;
 using JALNERO.Core;
 using System;   
 using UnityEngine;
-using JALNERO.UI.CampaignManager.Starmap.Hubs;
 using UnityEngine.UI;
-using JALNERO.Core.GameState.Allegiance;
 using JALNERO.Core.Starmap;
 using JALNERO.UI.CampaignManager.Modals;
 using JALNERO.UI.CampaignManager.Shipyard;

@@ -1,4 +1,3 @@
-using JALNERO.Core.Extensions;
 using JALNERO.UI.Buttons;
 using JALNERO.UI.CampaignManager.Fitting.PortList;
 using JALNERO.UI.Common.BarStats;

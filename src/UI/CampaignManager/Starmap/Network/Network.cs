@@ -1,6 +1,5 @@
 using JALNERO.Core.Campaign;
 using JALNERO.Core.Campaign.Notifications;
-using JALNERO.Core.Extensions;
 using JALNERO.Core.Starmap;
 using JALNERO.Data;
 using System.Collections.Generic;

@@ -16,6 +16,8 @@ using JALNERO.Data;
 using JALNERO.Database;
 using JALNERO.Database.Localization;
 using JALNERO.Core.Supervisor;
+using JALNERO.Core.Tactical.Ship.AI;
+using GBInput = JALNERO.Core.GBInput;
 
 namespace JALNERO.UI.Tactical.ShipList.Ship 
 {

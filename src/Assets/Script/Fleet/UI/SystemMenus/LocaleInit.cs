@@ -6,12 +6,10 @@ using UnityEngine.Localization.Settings;
 using JALNERO;
 using JALNERO.Data;
 using JALNERO.Sys;
-using Assets.Script.Strategic;
 
 using UnityEngine.Localization.Tables;
 using JALNERO.Database.Localization;
 using JALNERO.Core.Starmap;
-using DF.Multiplayer;
 
 namespace Assets.Script.Fleet.UI.SystemMenus
 {

@@ -1,8 +1,8 @@
+using JALNERO;
 using JALNERO.Core.Supervisor;
 using JALNERO.Core.Tactical;
 using JALNERO.Menu;
 using JALNERO.Sys;
-using DFUtils;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -111,13 +111,13 @@ namespace Assets.Script.Fleet.UI.Tactical
                 // Joins the paths with a backslash separator.
                 SupervisorService.recoverToMission = Service<SupervisorService>.GetInstance().match.state.campaignPackage.path + "\\" + FindObjectOfType<MapController>().currentMission.missionData.refName;
 
-                Service<SupervisorService>.GetInstance().setGameMode(SupervisorService.GameMode.OutOfGame, null);
+                Service<SupervisorService>.GetInstance().setGameMode(SupervisorService.GameMode.OutOfGame, (string)null);
 
                 SceneManager.LoadScene("scenes/editor");
             }
             else
             {
-                Service<SupervisorService>.GetInstance().setGameMode(SupervisorService.GameMode.Manager, null);
+                Service<SupervisorService>.GetInstance().setGameMode(SupervisorService.GameMode.Manager, (ManagerPayload)null);
             }
         }
 

@@ -1,5 +1,4 @@
 using JALNERO.Core.Supervisor;
-using DF.Misc;
 using System.Collections.Generic;
 using UnityEngine;
 

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using JALNERO.Core.Tactical.Ship;
-using JALNERO.Data.GameState.ShipStateData;
+using static JALNERO.Data.GameState.ShipStateData;
 using UnityEngine;
 
 namespace JALNERO.Core.GameState.Stock.Item.Ship

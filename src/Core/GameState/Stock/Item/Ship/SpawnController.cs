@@ -1,10 +1,8 @@
 using JALNERO.Core.Tactical.Ship;
 using JALNERO.Data;
-using JALNERO.Data.Factions;
 using JALNERO.Core.Supervisor;
 using JALNERO.Core.Tactical.Ship.AI;
 using JALNERO.Core.Tactical.Ship.Formations;
-using JALNERO.Core.UserInterface.Generic;
 using UnityEngine;
 
 namespace JALNERO.Core.GameState.Stock.Item.Ship
@@ -51,7 +49,7 @@ namespace JALNERO.Core.GameState.Stock.Item.Ship
                 ship.arrivedFrom = null;
             }
 
-            if (method == SceneAddMethod.NoPositionChange)
+            if (method == SceneAddMethod.AtPosition)
             {
                 pos = ship.position;
                 rot = ship.rotation;

@@ -2,6 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 
 using UnityEngine;
+using JALNERO.Core.Tactical.Ship.Formations;
 
 namespace JALNERO.Core.Tactical.Ship.AI.Pathing
 {
@@ -109,7 +110,7 @@ namespace JALNERO.Core.Tactical.Ship.AI.Pathing
                                 }
                                 else
                                 {
-                                    if (otherOps.databaseShip.shipData.flightMode == ShipFlightMode.atmosphericFlight)
+                                    if (otherOps.databaseShip.shipData.flightMode == FlightModes.Fighter)
                                     {
                                         // A faster turning ship that is already moving is left to
                                         // steer clear on its own.

@@ -1,5 +1,3 @@
-using JALNERO.Core.Tactical.Ship.Displayers;
-using JALNERO.Core.Tactical.Ship.Equipment;
 using JALNERO.Core.Tactical.Ship.Formations;
 using System;
 using System.Collections.Generic;
@@ -909,7 +907,7 @@ namespace JALNERO.Core.Tactical.Ship.AI.Pathing {
     }
    }
 
-   List<JobQueueItem> tempJQI = aiControl.jobQueue.getAll();
+   List<JobQueueItem> tempJQI = aiControl.jobQueue.getAll().ToList();
    for (int i = 0; i < tempJQI.Count; i++) {
     if (tempJQI[i].aiMoveAction == MoveActions.ToPosition) {
      returnValue.Add(tempJQI[i].targetPosition);

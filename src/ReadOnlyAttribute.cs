@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace JALNERO
+{
+    /// <summary>
+    /// Marks a serialized field as shown but not editable in the inspector.
+    /// </summary>
+    public class ReadOnlyAttribute : PropertyAttribute
+    {
+    }
+}

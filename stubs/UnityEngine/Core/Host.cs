@@ -1,0 +1,47 @@
+// Stand-in engine host: what the player and the tests use to drive the engine stand-in (not the engine's code).
+using System;
+using System.IO;
+using UnityEngine.SceneManagement;
+
+namespace UnityEngine.StandIn
+{
+    public static class Host
+    {
+        /// Set by Application.Quit.
+        public static bool QuitRequested { get; set; }
+
+        /// Registers the builder run when a scene of that name loads (build index = order of registration).
+        public static void RegisterScene(string name, Action<Scene> builder)
+        {
+            SceneManager.builders.RemoveAll(b => b.Key == name);
+            SceneManager.builders.Add(new System.Collections.Generic.KeyValuePair<string, Action<Scene>>(name, builder));
+        }
+
+        /// Runs one frame: pending scene loads, Start, FixedUpdate, Update, coroutines, Invoke, LateUpdate,
+        /// end-of-frame coroutines, then the destruction of destroyed objects.
+        public static void RunFrame() { Runtime.RunFrame(); }
+        public static void RunFrames(int n) { for (int i = 0; i < n; i++) Runtime.RunFrame(); }
+
+        /// The key is down (GetKey, GetKeyDown) during the next frame and up (GetKeyUp) the frame after.
+        public static void PressKey(KeyCode key) { Input.pending.Add(key); }
+        /// Input.inputString for the next frame.
+        public static void SetInputString(string s) { Input.pendingString = s ?? ""; }
+        public static void SetMousePosition(Vector3 position) { Input.mousePosition = position; }
+
+        public static void SetPersistentDataPath(string path)
+        {
+            Directory.CreateDirectory(path);
+            Application.persistentPath = path;
+        }
+
+        /// Destroys every object and scene, forgets registered scenes, input and time.
+        public static void Reset()
+        {
+            Runtime.Reset();
+            SceneManager.Reset();
+            Input.Reset();
+            Time.Reset();
+            QuitRequested = false;
+        }
+    }
+}

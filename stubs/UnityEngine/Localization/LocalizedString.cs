@@ -1,0 +1,61 @@
+// Stand-in for the Unity Localization package's LocalizedString, LocalizedStringTable and TableReference (not the package's code).
+// No string table holds any entry, so lookups answer as the package does for a missing entry.
+using System;
+using UnityEngine.Localization.Tables;
+
+namespace UnityEngine.Localization
+{
+    [Serializable]
+    public class TableReference
+    {
+        public string TableCollectionName { get; }
+
+        public TableReference(string tableCollectionName) { TableCollectionName = tableCollectionName; }
+
+        public static implicit operator TableReference(string tableCollectionName)
+        {
+            return tableCollectionName == null ? null : new TableReference(tableCollectionName);
+        }
+
+        public override string ToString() { return TableCollectionName; }
+    }
+
+    [Serializable]
+    public class LocalizedStringTable
+    {
+        public TableReference TableReference { get; set; }
+
+        public LocalizedStringTable() { }
+
+        public LocalizedStringTable(TableReference tableReference) { TableReference = tableReference; }
+
+        public StringTable GetTable()
+        {
+            StringTable table = new StringTable();
+            table.name = TableReference == null ? "" : TableReference.TableCollectionName;
+            return table;
+        }
+    }
+
+    [Serializable]
+    public class LocalizedString
+    {
+        private readonly string table;
+        private readonly string entry;
+
+        public LocalizedString() { }
+
+        public LocalizedString(string tableReference, string entryReference)
+        {
+            table = tableReference;
+            entry = entryReference;
+        }
+
+        public bool IsEmpty { get { return string.IsNullOrEmpty(table) && string.IsNullOrEmpty(entry); } }
+
+        public string GetLocalizedString()
+        {
+            return "No translation found for '" + entry + "' in " + table;
+        }
+    }
+}
