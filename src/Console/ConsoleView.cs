@@ -33,7 +33,7 @@ namespace JALNERO.Console {
         }
 
         /// <summary>
-        /// Runs the submitted line and empties the field; a blank line only empties it.
+        /// Runs the submitted line and empties the field, keeping it focused; a blank line is ignored.
         /// </summary>
         public void runCommand(string line) {
             if (line == null || line.Trim() == "") {
@@ -41,6 +41,8 @@ namespace JALNERO.Console {
             }
             inputField.text = "";
             console.runCommandString(line);
+            // Submitting drops the field's focus; it is taken again for the next line.
+            inputField.ActivateInputField();
         }
 
         private void onVisibilityChanged(bool visible) {

@@ -24,6 +24,11 @@ namespace JALNERO.UI
         private static List<TabController> rootPanels = new List<TabController>();
 
         /// <summary>
+        /// The latest copy placed after each template.
+        /// </summary>
+        private static Dictionary<GameObject, GameObject> lastCopies = new Dictionary<GameObject, GameObject>();
+
+        /// <summary>
         /// Loads the icons once per match set-up; a second call reloads them.
         /// </summary>
         public static void init()
@@ -104,7 +109,7 @@ namespace JALNERO.UI
         /// <summary>
         /// Copies the template under the template's parent and makes the copy active. With
         /// cloneAfterTemplateObject the copy goes straight after the template and the copies made
-        /// before it, otherwise to the end of the parent. With animate its animations are played.
+        /// from it before, otherwise to the end of the parent. With animate its animations are played.
         /// </summary>
         public static GameObject createFromTemplate(GameObject template, bool cloneAfterTemplateObject = false, bool animate = false)
         {
@@ -113,13 +118,21 @@ namespace JALNERO.UI
 
             if (cloneAfterTemplateObject && template.transform.parent != null)
             {
-                Transform parent = template.transform.parent;
-                int index = template.transform.GetSiblingIndex() + 1;
-                while (index < parent.childCount && parent.GetChild(index) != copy.transform && parent.GetChild(index).name == copy.name)
+                // After the last copy still standing beside the template, so copies keep the
+                // order they were made in.
+                GameObject lastCopy;
+                Transform after = template.transform;
+                if (lastCopies.TryGetValue(template, out lastCopy) && lastCopy != null && lastCopy.transform.parent == template.transform.parent)
                 {
-                    index++;
+                    after = lastCopy.transform;
+                }
+                int index = after.GetSiblingIndex() + 1;
+                if (copy.transform.GetSiblingIndex() < index)
+                {
+                    index--;
                 }
                 copy.transform.SetSiblingIndex(index);
+                lastCopies[template] = copy;
             }
 
             if (animate)

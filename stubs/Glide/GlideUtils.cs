@@ -15,7 +15,7 @@ namespace GlideUtils
 
     public static class GlideColor
     {
-        public static Tween TweenColor(this Tweener tweener, object target, string property, Color to, float duration, float delay = 0)
+        public static Tween TweenColor(this Tweener tweener, object target, string property, Color to, float duration)
         {
             return tweener.Add(new Tween(target, new System.Collections.Generic.Dictionary<string, object> { { property, to } }));
         }

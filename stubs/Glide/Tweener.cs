@@ -12,7 +12,7 @@ namespace Glide
         private readonly List<Tween> tweens = new List<Tween>();
 
         // Tweens the members of target named like dests' members to dests' values.
-        public Tween Tween(object target, object dests, float duration, float delay = 0)
+        public Tween Tween(object target, object dests, float duration, float delay)
         {
             Dictionary<string, object> values = new Dictionary<string, object>();
             if (dests != null)
@@ -26,7 +26,7 @@ namespace Glide
         }
 
         // A tween that changes nothing and only completes.
-        public Tween Timer(float duration, float delay = 0)
+        public Tween Timer(float duration)
         {
             return Add(new Tween(null, new Dictionary<string, object>()));
         }

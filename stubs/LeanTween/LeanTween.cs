@@ -142,6 +142,7 @@ public class LeanTween : MonoBehaviour
 
     private static LTDescr Start(GameObject target, float to, Action apply)
     {
+        EnsureRunner();
         LTDescr tween = new LTDescr();
         tween.id = ++lastId;
         tween.target = target;
@@ -149,14 +150,16 @@ public class LeanTween : MonoBehaviour
         tween.to = to;
         tween.apply = apply;
         tweens.Add(tween);
-        EnsureRunner();
         return tween;
     }
 
+    // The runner only goes when the whole engine world is torn down, so tweens left from before
+    // are dropped with it.
     private static void EnsureRunner()
     {
         if (runner == null)
         {
+            tweens.Clear();
             GameObject go = new GameObject("~LeanTween");
             DontDestroyOnLoad(go);
             runner = go.AddComponent<LeanTween>();

@@ -16,7 +16,7 @@ namespace Steamworks
             get { return false; }
         }
 
-        public static void Init(uint appid, bool asyncCallbacks = true)
+        public static void Init(uint appid, bool asyncCallbacks)
         {
             throw new Exception("Steam is not running (app id " + appid + ")");
         }

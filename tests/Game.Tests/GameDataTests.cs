@@ -8,17 +8,13 @@ namespace Game.Tests
     public class GameDataTests
     {
         [Fact]
-        public void WeightClassTableLoadsThroughGameData()
+        public void WeightClassTableParsesThroughGameData()
         {
-            WeightClassData.list.Clear();
-            WeightClassData.listByEnum.Clear();
+            var station = GameData.loadAll<WeightClassData>().Single(d => d.enumName == WeightClass.Station);
 
-            WeightClassData.init();
-
-            WeightClassData station = WeightClassData.getFromEnum(WeightClass.Station);
             Assert.Equal("WeightClasses/station", station.prefabName);
+            Assert.Equal("Station", station.displayName);
             Assert.Equal(500, station.xpValue);
-            Assert.Same(station, WeightClassData.list["WeightClasses/station"]);
         }
     }
 }

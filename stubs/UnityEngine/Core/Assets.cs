@@ -2,23 +2,19 @@
 // Art is not shipped: loading art answers a blank placeholder of the asked type; a prefab path answers null.
 using System;
 using System.Collections.Generic;
-using System.Linq;
+using System.Reflection;
 
 namespace UnityEngine
 {
     public static class Resources
     {
-        static readonly Type[] artTypes =
-        {
-            typeof(Sprite), typeof(Texture), typeof(Texture2D), typeof(RenderTexture), typeof(Cubemap), typeof(Material),
-            typeof(Shader), typeof(AudioClip), typeof(Mesh),
-        };
-
-        // art types of the stand-in (here and those added beside it) have a parameterless constructor; a GameObject never answers
+        // art (any asset type of the stand-in with a parameterless constructor) answers a blank placeholder named after the
+        // path; a GameObject or component (a prefab) never answers
         static Object Placeholder(string path, Type type)
         {
-            if (type == null || type == typeof(Object) || type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type)) return null;
-            if (!artTypes.Contains(type) && (type.Assembly != typeof(Object).Assembly || type.IsAbstract)) return null;
+            if (type == typeof(Object) || type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type)
+                || type.Assembly != typeof(Object).Assembly || type.IsAbstract
+                || type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) == null) return null;
             var o = (Object)Activator.CreateInstance(type, true);
             int slash = path.LastIndexOf('/');
             o.name = slash >= 0 ? path.Substring(slash + 1) : path;

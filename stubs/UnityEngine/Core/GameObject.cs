@@ -105,11 +105,15 @@ namespace UnityEngine
 
         public void SendMessage(string methodName, object value)
         {
+            bool received = false;
             foreach (var mb in GetComponents<MonoBehaviour>())
             {
                 var m = Runtime.FindMethod(mb.GetType(), methodName);
-                if (m != null) Runtime.Call(mb, m, m.GetParameters().Length == 0 ? null : new[] { value });
+                if (m == null) continue;
+                received = true;
+                Runtime.Call(mb, m, m.GetParameters().Length == 0 ? null : new[] { value });
             }
+            if (!received) Debug.LogError("SendMessage " + methodName + " has no receiver!");
         }
 
         // ---- find ----

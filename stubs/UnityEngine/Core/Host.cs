@@ -10,7 +10,7 @@ namespace UnityEngine.StandIn
         /// Set by Application.Quit.
         public static bool QuitRequested { get; set; }
 
-        /// Registers the builder run when a scene of that name loads (build index = order of registration).
+        /// Registers the builder run when a scene of that name (or a path ending in it) loads; Scene.buildIndex is the order of registration.
         public static void RegisterScene(string name, Action<Scene> builder)
         {
             SceneManager.builders.RemoveAll(b => b.Key == name);
@@ -24,6 +24,8 @@ namespace UnityEngine.StandIn
 
         /// The key is down (GetKey, GetKeyDown) during the next frame and up (GetKeyUp) the frame after.
         public static void PressKey(KeyCode key) { Input.pending.Add(key); }
+        /// From the next frame the key is held (GetKey; GetKeyDown on the first frame) until released (GetKeyUp the frame after).
+        public static void HoldKey(KeyCode key, bool down) { if (down) Input.held.Add(key); else Input.held.Remove(key); }
         /// Input.inputString for the next frame.
         public static void SetInputString(string s) { Input.pendingString = s ?? ""; }
         public static void SetMousePosition(Vector3 position) { Input.mousePosition = position; }

@@ -1,36 +1,39 @@
 // Stand-in for the Unity engine's UnityEngine.Input and KeyCode (not the engine's code).
 // There is no device: keys, typed text and the mouse are what the host set for the frame.
 using System.Collections.Generic;
-using UnityEngine.StandIn;
 
 namespace UnityEngine
 {
     public static class Input
     {
-        internal static readonly HashSet<KeyCode> pending = new HashSet<KeyCode>();
+        internal static readonly HashSet<KeyCode> pending = new HashSet<KeyCode>(), held = new HashSet<KeyCode>();
         internal static string pendingString = "";
-        static HashSet<KeyCode> down = new HashSet<KeyCode>(), up = new HashSet<KeyCode>();
+        static HashSet<KeyCode> current = new HashSet<KeyCode>(), down = new HashSet<KeyCode>(), up = new HashSet<KeyCode>();
 
         public static Vector3 mousePosition { get; internal set; }
         public static string inputString { get; private set; } = "";
         public static bool anyKeyDown { get { return down.Count > 0; } }
 
+        // keys pressed for one frame and keys held by the host make this frame's state; down and up follow from the last frame's
         internal static void BeginFrame()
         {
-            up = down;
-            down = new HashSet<KeyCode>(pending);
+            var previous = current;
+            current = new HashSet<KeyCode>(held);
+            current.UnionWith(pending);
             pending.Clear();
+            down = new HashSet<KeyCode>(current); down.ExceptWith(previous);
+            up = new HashSet<KeyCode>(previous); up.ExceptWith(current);
             inputString = pendingString;
             pendingString = "";
         }
         internal static void Reset()
         {
-            pending.Clear(); pendingString = "";
-            down = new HashSet<KeyCode>(); up = new HashSet<KeyCode>();
+            pending.Clear(); held.Clear(); pendingString = "";
+            current = new HashSet<KeyCode>(); down = new HashSet<KeyCode>(); up = new HashSet<KeyCode>();
             inputString = ""; mousePosition = Vector3.zero;
         }
 
-        public static bool GetKey(KeyCode key) { return down.Contains(key); }
+        public static bool GetKey(KeyCode key) { return current.Contains(key); }
         public static bool GetKeyDown(KeyCode key) { return down.Contains(key); }
         public static bool GetKeyUp(KeyCode key) { return up.Contains(key); }
         public static bool GetMouseButton(int button) { return GetKey(KeyCode.Mouse0 + button); }

@@ -1,6 +1,5 @@
 // Stand-in for the Unity engine's physics: Physics, colliders, Rigidbody, RaycastHit (not the engine's code).
 // There is no physics world here: every query answers no hit.
-using System;
 
 namespace UnityEngine
 {

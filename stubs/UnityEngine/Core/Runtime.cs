@@ -62,8 +62,12 @@ namespace UnityEngine.StandIn
         }
         static MethodInfo Hook(Type t, string name)
         {
-            var m = FindMethod(t, name);
-            return m != null && m.GetParameters().Length == 0 ? m : null;
+            for (; t != null && t != typeof(MonoBehaviour); t = t.BaseType)
+            {
+                var m = t.GetMethod(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null);
+                if (m != null) return m;
+            }
+            return null;
         }
         static Hooks HooksOf(Type t)
         {
@@ -124,14 +128,14 @@ namespace UnityEngine.StandIn
         {
             if (deferLifecycle > 0) return;
             // walk the subtree in hierarchy order, only where the active state follows from this change
-            foreach (var t in Subtree(g.transformValue, active))
+            foreach (var t in Subtree(g.transformValue))
                 foreach (var mb in t.go.components.OfType<MonoBehaviour>().ToArray())
                 {
                     if (mb.destroyed) continue;
                     if (active) Activate(mb); else Deactivate(mb);
                 }
         }
-        static IEnumerable<Transform> Subtree(Transform t, bool active)
+        static IEnumerable<Transform> Subtree(Transform t)
         {
             var list = new List<Transform>();
             void Walk(Transform x)
@@ -231,7 +235,7 @@ namespace UnityEngine.StandIn
         {
             invokes.Add(new InvokeEntry { target = mb, method = method, at = Time.time + time });
         }
-        internal static void CancelInvoke(MonoBehaviour mb, string method) { invokes.RemoveAll(i => i.target == mb && (method == null || i.method == method)); }
+        internal static void CancelInvoke(MonoBehaviour mb, string method) { invokes.RemoveAll(i => ReferenceEquals(i.target, mb) && (method == null || i.method == method)); }
         static void RunInvokes()
         {
             foreach (var i in invokes.ToArray())
@@ -257,7 +261,7 @@ namespace UnityEngine.StandIn
             if (o is GameObject g)
             {
                 if (g.activeInHierarchy)
-                    foreach (var t in Subtree(g.transformValue, false))
+                    foreach (var t in Subtree(g.transformValue))
                         foreach (var mb in t.go.components.OfType<MonoBehaviour>()) if (!mb.destroyed) Deactivate(mb);
                 DestroyTree(g);
                 g.transformValue.parentValue?.children.Remove(g.transformValue);

@@ -103,6 +103,7 @@ namespace UnityEngine.SceneManagement
             if (mode == LoadSceneMode.Single)
                 foreach (var s in scenes.ToArray())
                     if (s != data && s != Runtime.DontDestroyScene) Unload(s);
+            if (mode == LoadSceneMode.Single) active = data;
             var scene = new Scene(data);
             var previous = loadingScene;
             loadingScene = data;
@@ -118,7 +119,6 @@ namespace UnityEngine.SceneManagement
                 loadingScene = previous;
             }
             data.isLoaded = true;
-            if (mode == LoadSceneMode.Single) active = data;
             Runtime.ActivateTree(Roots(data));
             try { sceneLoaded?.Invoke(scene, mode); } catch (Exception e) { Debug.LogException(e); }
         }

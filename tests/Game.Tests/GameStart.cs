@@ -1,0 +1,38 @@
+using JALNERO;
+using JALNERO.Console;
+using JALNERO.Core.Supervisor;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.StandIn;
+
+namespace Game.Tests
+{
+    /// Starts the game as the player does: its scene builders, the main menu, frames.
+    public static class GameStart
+    {
+        public static void mainMenu()
+        {
+            Host.Reset();
+            Service<SupervisorService>.Init();
+            Service<ConsoleController>.GetInstance().amVisible = false;
+            Player.Scenes.register();
+            SceneManager.LoadScene(Player.Scenes.mainMenu);
+            Host.RunFrames(3);
+        }
+
+        /// Types a line into the focused input field, as the player passes stdin.
+        public static void type(string line)
+        {
+            Host.SetInputString(line + "\n");
+            Host.RunFrames(2);
+        }
+
+        public static void pressConsoleKey()
+        {
+            Host.HoldKey(KeyCode.LeftControl, true);
+            Host.PressKey(KeyCode.BackQuote);
+            Host.RunFrames(2);
+            Host.HoldKey(KeyCode.LeftControl, false);
+        }
+    }
+}
