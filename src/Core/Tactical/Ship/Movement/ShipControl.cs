@@ -257,7 +257,7 @@ namespace JALNERO.Core.Tactical.Ship.Movement {
         /// more than approachAngle away from it, and at the last waypoint the speed it can still
         /// stop from.
         /// </summary>
-        private float getHelmForWaypoint(Waypoint waypoint, float movementSpeed, float movementAcceleration) {
+        private float getHelmForWaypoint(Waypoint waypoint, bool stopsHere, float movementSpeed, float movementAcceleration) {
             if (waypoint == null || movementSpeed <= 0) {
                 return 0;
             }
@@ -270,7 +270,7 @@ namespace JALNERO.Core.Tactical.Ship.Movement {
             if (waypoint.approachAngle > 0 && toWaypoint != Vector3.zero && Vector3.Angle(ops.transform.forward, toWaypoint) > waypoint.approachAngle) {
                 helm = Mathf.Min(helm, waypoint.outsideApproachAngleSpeedLimit);
             }
-            if (waypoint == ops.aiControl.pather.getLastWaypoint() && stopsAtLastWaypoint()) {
+            if (stopsHere) {
                 // Speed from which the ship can still stop in the distance left, e.g. 100 units at
                 // 8 units/s² gives 40 units/s. Without inertia it can stop at once.
                 if (movementAcceleration > 0) {
@@ -315,21 +315,16 @@ namespace JALNERO.Core.Tactical.Ship.Movement {
                     myTransform.position = waypoint.getPosition() + ops.aiControl.snapPositionInterpolateOffset;
                 } else {
                     carried = false;
-                    helmSpeedNormalised = getHelmForWaypoint(waypoint, movementSpeed, movementAcceleration);
+                    bool stopsHere = waypoint != null && waypoint == ops.aiControl.pather.getLastWaypoint() && stopsAtLastWaypoint();
+                    helmSpeedNormalised = getHelmForWaypoint(waypoint, stopsHere, movementSpeed, movementAcceleration);
                     helmSpeed = helmSpeedNormalised * movementSpeed;
                     runSteps(deltaTime => {
                         if (waypoint == null) {
                             targetMotionVector = Vector3.zero;
                         } else {
-                            // Fighters and missiles thrust along their nose; capital ships head
-                            // straight for the waypoint whichever way they face. A moving waypoint
-                            // adds its own velocity, so followers keep pace.
-                            Vector3 direction;
-                            if (ops.shipData.flightMode == FlightModes.CapitalShip) {
-                                direction = (waypoint.getPosition() - myTransform.position).normalized;
-                            } else {
-                                direction = myTransform.forward;
-                            }
+                            // The ship heads for the waypoint whichever way it faces. A moving
+                            // waypoint adds its own velocity, so followers keep pace.
+                            Vector3 direction = (waypoint.getPosition() - myTransform.position).normalized;
                             targetMotionVector = direction * helmSpeed + waypoint.movementRateVector;
                         }
                         if (movementAcceleration > 0) {
@@ -338,6 +333,18 @@ namespace JALNERO.Core.Tactical.Ship.Movement {
                             movementRateVector = targetMotionVector;
                         }
                         myTransform.position += movementRateVector * deltaTime;
+                        if (stopsHere) {
+                            // Arrived once the waypoint is within this step at a speed the ship
+                            // can stop from in one step: it then sits on the waypoint with only
+                            // the waypoint's own velocity, rather than dithering around it.
+                            float relativeRate = (movementRateVector - waypoint.movementRateVector).magnitude;
+                            bool canStopNow = movementAcceleration <= 0 || relativeRate <= movementAcceleration * deltaTime;
+                            float reach = (movementAcceleration > 0 ? Mathf.Max(relativeRate, movementAcceleration * deltaTime) : relativeRate) * deltaTime;
+                            if (canStopNow && Vector3.Distance(myTransform.position, waypoint.getPosition()) <= reach) {
+                                myTransform.position = waypoint.getPosition();
+                                movementRateVector = waypoint.movementRateVector;
+                            }
+                        }
                         frameTime += deltaTime;
                     });
                 }
