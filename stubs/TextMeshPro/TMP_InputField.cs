@@ -1,65 +1,6 @@
 // Stand-in for TextMeshPro's TMPro.TMP_InputField (not the package's code).
-// Setting text to a new value raises onValueChanged. A field that has been activated (or selected) takes the text
-// typed each frame (Input.inputString): characters are added, a backspace removes the last one, and Enter ends the
-// edit, which gives up the focus and raises onEndEdit with the text.
-using System;
-using UnityEngine;
-using UnityEngine.Events;
-
+// It takes typed text like the UI input field stand-in it extends.
 namespace TMPro
 {
-    public class TMP_InputField : UnityEngine.UI.Selectable
-    {
-        [Serializable]
-        public class SubmitEvent : UnityEvent<string> { }
-
-        [Serializable]
-        public class OnChangeEvent : UnityEvent<string> { }
-
-        public SubmitEvent onEndEdit { get; set; } = new SubmitEvent();
-        public OnChangeEvent onValueChanged { get; set; } = new OnChangeEvent();
-
-        private string current = "";
-        [NonSerialized] private bool focused;
-
-        public void ActivateInputField() { focused = true; }
-
-        public override void Select()
-        {
-            base.Select();
-            ActivateInputField();
-        }
-
-        public void SetTextWithoutNotify(string input) { current = input ?? ""; }
-
-        public string text
-        {
-            get { return current; }
-            set
-            {
-                string v = value ?? "";
-                if (current == v) return;
-                current = v;
-                onValueChanged.Invoke(current);
-            }
-        }
-
-        private void LateUpdate()
-        {
-            if (!focused || !IsInteractable()) return;
-            foreach (char c in Input.inputString)
-            {
-                if (c == '\n' || c == '\r')
-                {
-                    focused = false;
-                    onEndEdit.Invoke(current);
-                    return;
-                }
-                if (c == '\b') { if (current.Length > 0) text = current.Substring(0, current.Length - 1); }
-                else text = current + c;
-            }
-        }
-
-        private void OnDisable() { focused = false; }
-    }
+    public class TMP_InputField : UnityEngine.UI.InputField { }
 }

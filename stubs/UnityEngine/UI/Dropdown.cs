@@ -37,6 +37,11 @@ namespace UnityEngine.UI
             }
         }
 
+        public void SetValueWithoutNotify(int input)
+        {
+            current = options.Count == 0 ? 0 : Mathf.Clamp(input, 0, options.Count - 1);
+        }
+
         public void AddOptions(List<string> labels)
         {
             foreach (string label in labels) options.Add(new OptionData(label));

@@ -31,6 +31,8 @@ namespace UnityEngine.UI
             ActivateInputField();
         }
 
+        public void SetTextWithoutNotify(string input) { current = input ?? ""; }
+
         public string text
         {
             get { return current; }
