@@ -84,6 +84,7 @@ namespace JALNERO.Core
       antiAliasing = original.antiAliasing;
       shadowMode = original.shadowMode;
       shadowResolution = original.shadowResolution;
+      vSyncCount = original.vSyncCount;
 
       // Sound settings
       locale = original.locale;
@@ -92,6 +93,7 @@ namespace JALNERO.Core
       messageVoiceVolume = original.messageVoiceVolume;
       unitVoiceVolume = original.unitVoiceVolume;
       musicVolume = original.musicVolume;
+      titleMusicVolume = original.titleMusicVolume;
       ambientVolume = original.ambientVolume;
       uiVolume = original.uiVolume;
       setupVolumeCurve();

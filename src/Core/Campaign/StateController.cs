@@ -103,7 +103,7 @@ namespace JALNERO.Core.Campaign
             elapsedTime = Time.realtimeSinceStartup;
             yield return null;
 
-            List<JALNERO.Core.GameState.Stock.Interfaces.IShipyard> shipyards = state.campaignPackage.factionData.getShipyards(state.starMap.starSystems);
+            List<JALNERO.Core.GameState.Stock.Interfaces.IShipyard> shipyards = state.campaignPackage.factionData.getShipyards(state.starMap.starSystems, null, true);
             Debug.Log("Get shipyards: " + (Time.realtimeSinceStartup - elapsedTime).ToString());
             elapsedTime = Time.realtimeSinceStartup;
             yield return null;

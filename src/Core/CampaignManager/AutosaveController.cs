@@ -48,6 +48,10 @@ namespace JALNERO.Core.CampaignManager
                 Debug.Log("Collect data: " + (Time.realtimeSinceStartup - time).ToString());
 
                 time = Time.realtimeSinceStartup;
+                // Set before the coroutine starts, which may finish the whole save at once; it is
+                // cleared only at the end of finishAutosave, so a save that never completes blocks
+                // every later autosave.
+                autoSaveInProgress = true;
                 StartCoroutine(stateData.getJSONObjectCoroutine(
                     isSubObject: false,
                     callBack: (jsonData) =>
@@ -57,10 +61,6 @@ namespace JALNERO.Core.CampaignManager
                     isTopLevel: true
                 ));
                 Debug.Log("Create JSON start: " + (Time.realtimeSinceStartup - time).ToString());
-                
-                // Set after the coroutine starts; it is cleared only at the end of finishAutosave,
-                // so a save that never completes blocks every later autosave.
-                autoSaveInProgress = true;
                 return true;
             }
             else

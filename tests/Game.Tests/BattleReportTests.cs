@@ -1,0 +1,80 @@
+using System.Linq;
+using JALNERO;
+using JALNERO.Core.Campaign;
+using JALNERO.Core.DFScript;
+using JALNERO.Core.GameState;
+using JALNERO.Core.Starmap;
+using JALNERO.Core.Supervisor;
+using JALNERO.UI.CampaignManager;
+using JALNERO.UI.SystemMenus;
+using UnityEngine;
+using UnityEngine.StandIn;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// Battle reports built as the starmap's auto-resolve builds them, then cleaned up and announced.
+    public class BattleReportTests
+    {
+        static State newStoryCampaign()
+        {
+            GameStart.mainMenu();
+            Object.FindObjectOfType<HomeScreenMenuController>().launchStoryCampaignGame();
+            Host.RunFrames(180);
+            return Service<SupervisorService>.GetInstance().match.state;
+        }
+
+        /// The steps of MissionInfoController.autoResolveBattle.
+        static BattleReport autoResolve(StarSystem location)
+        {
+            BattleReport report = new AutoBattle(location).doIt();
+            new PostBattleController().cleanUp(report);
+            Service<SupervisorService>.GetInstance().events.FireStarmapChange(report.location);
+            Service<SupervisorService>.GetInstance().events.FirePostMissionReportAvailable(report);
+            return report;
+        }
+
+        static StarFleet playerFleet(State state, int ships)
+        {
+            return state.starMap.starSystems.SelectMany(s => s.fleets).First(f => f.getFaction() == state.factionStates.localPlayerFaction && f.shipCount() == ships);
+        }
+
+        [Fact]
+        public void AutoResolvedWinReportsEnemyLossesAndLeavesTheStoryObjectiveOpen()
+        {
+            State state = newStoryCampaign();
+            StarSystem kepler = state.starMap.findByRefName("kepler-reach");
+            playerFleet(state, 5).setLocation(kepler);
+            Assert.True(kepler.isContested());
+
+            BattleReport report = autoResolve(kepler);
+
+            Assert.True(report.autoBattle);
+            Assert.Equal(ConditionCompletionState.Complete, report.mission.missionState);
+            Assert.Equal(state.factionStates.localPlayerFaction, report.winners[0]);
+            Assert.Contains(state.factionStates.factionDataCollection.getById(1), report.losers);
+            Assert.Equal(2, report.lostEnemyShips.Count);
+            Assert.False(kepler.isContested());
+            // a contested battle is the kill-all mission, not the story mission the objective names
+            Assert.False(state.campaign.isCampaignObjectiveMission(report.mission));
+            Assert.Equal(ConditionCompletionState.Incomplete, state.campaign.objectives["objective-first-contact"].getConditionCompletionState());
+        }
+
+        [Fact]
+        public void AutoResolvedLossAtTheBastionListsThePlayerAmongTheLosers()
+        {
+            State state = newStoryCampaign();
+            StarSystem bastion = state.starMap.findByRefName("dsec-bastion");
+            playerFleet(state, 5).setLocation(bastion);
+
+            BattleReport report = autoResolve(bastion);
+
+            Assert.Equal(ConditionCompletionState.Failed, report.mission.missionState);
+            Assert.Equal(state.factionStates.factionDataCollection.getById(1), report.winners[0]);
+            Assert.Contains(state.factionStates.localPlayerFaction, report.losers);
+            Assert.Equal(5, report.lostShips[state.factionStates.localPlayerFaction].Count);
+            Assert.Single(report.lostEnemyShips);
+            Assert.Empty(bastion.getFleets(state.factionStates.localPlayerFaction, false));
+        }
+    }
+}

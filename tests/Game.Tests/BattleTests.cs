@@ -1,0 +1,159 @@
+using System.Collections.Generic;
+using System.Linq;
+using JALNERO;
+using JALNERO.Core.DFScript.Missions;
+using JALNERO.Core.GameState;
+using JALNERO.Core.GameState.Stock;
+using JALNERO.Core.Starmap;
+using JALNERO.Core.Supervisor;
+using JALNERO.Core.Tactical.Ship;
+using JALNERO.Core.Tactical.TacticalAI;
+using JALNERO.Export.UnitPrefab;
+using JALNERO.UI.SystemMenus;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.StandIn;
+using Xunit;
+using static JALNERO.Data.GameState.ShipStateData;
+
+namespace Game.Tests
+{
+    /// The real-time battle layer. Prefabs are not written, so a ship is built here as its prefab
+    /// would be (an object carrying UnitPrefabInfo, whose Awake adds and inits OperationsControl)
+    /// and then set up from its stock as SpawnController.spawn does.
+    public class BattleTests
+    {
+        static State storyCampaign()
+        {
+            GameStart.mainMenu();
+            Object.FindObjectOfType<HomeScreenMenuController>().launchStoryCampaignGame();
+            Host.RunFrames(180);
+            return Service<SupervisorService>.GetInstance().match.state;
+        }
+
+        static StarFleet playerFleet(State state)
+        {
+            return state.starMap.starSystems.SelectMany(s => s.fleets).First(f => f.getFaction() == state.factionStates.localPlayerFaction);
+        }
+
+        /// The player's ships that can fly, in the system of their first fleet, which becomes the battle's.
+        static List<ShipStock> playerShips(State state)
+        {
+            StarFleet fleet = playerFleet(state);
+            state.setTacticalSystem(fleet.location);
+            return fleet.ships.Where(s => s.getGameData<JALNERO.Data.ShipData>().flightCharacteristics.movementSpeed > 0).ToList();
+        }
+
+        static OperationsControl spawn(ShipStock ship)
+        {
+            GameObject go = new GameObject("ship");
+            go.SetActive(false);
+            go.AddComponent<UnitPrefabInfo>().prefabName = ship.getPrefabName();
+            go.SetActive(true);
+            OperationsControl ops = go.GetComponent<OperationsControl>();
+            ship.createdGameObject = go;
+            ship.ops = ops;
+            ops.createFromStock(ship);
+            ship.setStatus(StockItemStatus.Active);
+            Host.RunFrames(2);
+            return ops;
+        }
+
+        static void moveTo(OperationsControl ops, Vector3 position)
+        {
+            Orders.givePositionOrders(new List<OperationsControl> { ops }, position);
+        }
+
+        [Fact]
+        public void BattleFromTheStarmapSetsTheLocationAndPreloadsUpToThePoolWarmUp()
+        {
+            State state = storyCampaign();
+            SupervisorService supervisor = Service<SupervisorService>.GetInstance();
+            StarSystem location = playerFleet(state).location;
+
+            supervisor.setGameMode(SupervisorService.GameMode.Tactical, new TacticalPayload(location));
+            Host.RunFrames(120);
+
+            Assert.Same(location, state.getTacticalSystem());
+            Assert.False(SceneManager.GetSceneByName("manager").isLoaded);
+            Assert.Equal(SupervisorService.GameMode.Switching, supervisor.getGameMode());
+            // every ship, turret, weapon and effect asset has been tried; the pool warm-up is next
+            Assert.True(supervisor.preloadStatus.getProgress() >= 0.75f);
+        }
+
+        [Fact]
+        public void ShipOrderedToAPointTurnsFliesThereAndStops()
+        {
+            State state = storyCampaign();
+            List<ShipStock> ships = playerShips(state);
+            OperationsControl ops = spawn(ships[0]);
+            Vector3 target = new Vector3(300, 0, 0);
+
+            moveTo(ops, target);
+            Host.RunFrames(1500);
+
+            Assert.True(Vector3.Distance(ops.transform.position, target) <= 2f);
+            Assert.Equal(0f, ops.shipControl.movementRate);
+            Assert.True(Vector3.Angle(ops.transform.forward, Vector3.right) < 1f);
+            Assert.Equal(ops.transform.position, ships[0].position);
+        }
+
+        [Fact]
+        public void ShipFacingAwayFromItsWaypointFliesSlowerUntilItFacesIt()
+        {
+            State state = storyCampaign();
+            List<ShipStock> ships = playerShips(state);
+            OperationsControl ops = spawn(ships[0]);
+
+            moveTo(ops, new Vector3(0, 0, -1000));
+            Host.RunFrames(30);
+            float turningHelm = ops.shipControl.getHelmSpeed();
+            Host.RunFrames(600);
+
+            Assert.True(turningHelm > 0 && turningHelm < ops.shipControl.getMovementSpeed());
+            Assert.Equal(ops.shipControl.getMovementSpeed(), ops.shipControl.getHelmSpeed());
+        }
+
+        [Fact]
+        public void MovementOverridesLetAShipTurnOnlyOrHoldIt()
+        {
+            State state = storyCampaign();
+            List<ShipStock> ships = playerShips(state);
+            OperationsControl rotating = spawn(ships[0]);
+            OperationsControl immobile = spawn(ships[1]);
+            immobile.transform.position = new Vector3(0, 0, 500);
+            rotating.databaseShip.shipStock.movementOverride = CommandMovementOverride.RotateOnly;
+            immobile.databaseShip.shipStock.movementOverride = CommandMovementOverride.Immobilised;
+
+            moveTo(rotating, new Vector3(300, 0, 0));
+            moveTo(immobile, new Vector3(300, 0, 500));
+            Host.RunFrames(600);
+
+            Assert.Equal(Vector3.zero, rotating.transform.position);
+            Assert.True(Vector3.Angle(rotating.transform.forward, Vector3.right) < 1f);
+            Assert.Equal(new Vector3(0, 0, 500), immobile.transform.position);
+            Assert.Equal(Vector3.forward, immobile.transform.forward);
+        }
+
+        [Fact]
+        public void FlightStateSavedMidFlightRestoresOnAnotherShipThroughJson()
+        {
+            State state = storyCampaign();
+            List<ShipStock> ships = playerShips(state);
+            OperationsControl saved = spawn(ships[0]);
+            moveTo(saved, new Vector3(0, 0, 1000));
+            Host.RunFrames(200);
+
+            ShipTacticalStateData data = new ShipTacticalStateData();
+            data.parse(saved.exportStateData().getJSONObject(true));
+            OperationsControl restored = spawn(ships[1]);
+            restored.importStateData(data);
+
+            Assert.True(saved.shipControl.movementRate > 0);
+            Assert.Equal(saved.shipControl.movementRateVector, restored.shipControl.movementRateVector);
+            Assert.Equal(saved.shipControl.movementRate, restored.shipControl.movementRate);
+            Assert.Equal(saved.shipControl.getHelmSpeed(), restored.shipControl.getHelmSpeed());
+            Assert.Equal(saved.shipControl.lastDistanceMoved, restored.shipControl.lastDistanceMoved);
+        }
+    }
+}

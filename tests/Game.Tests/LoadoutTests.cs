@@ -1,0 +1,82 @@
+using System.Linq;
+using JALNERO.Core.GameState;
+using JALNERO.Core.GameState.Stock;
+using JALNERO.Data;
+using JALNERO.Database.Stock.Manager;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class LoadoutTests
+    {
+        /// The loadout list's "new" button: a deleteable loadout copying the ship's fitting.
+        static LoadoutData createNew(State state, ShipStock ship)
+        {
+            LoadoutData loadout = state.loadoutManager.addLoadout(ship.getGameData<ShipData>());
+            loadout.shipPresetData = ship.getShipPreset();
+            loadout.deleteable = true;
+            return loadout;
+        }
+
+        /// The loadout editor: edits go to a copy, saving clones the copy's preset into the loadout.
+        static void editAndSave(LoadoutData loadout, string turret, int port)
+        {
+            LoadoutData copy = loadout.Clone();
+            copy.shipPresetData.setEquipmentById(GameDataGlobal.find<TurretData>(turret), port);
+            loadout.shipPresetData = copy.shipPresetData.Clone();
+        }
+
+        [Fact]
+        public void ApplyingACheaperLoadoutRefitsTheShipAndRefundsTheDifference()
+        {
+            State state = StoryCampaign.start();
+            ShipStock ship = StoryCampaign.home(state).getAllShips(StoryCampaign.player(state)).First(s => s.getPrefabName() == "Prefabs/Units/Ships/Knight");
+            LoadoutData loadout = createNew(state, ship);
+            editAndSave(loadout, "Turrets/pointDefence", 1);
+            int before = StoryCampaign.funds(state);
+
+            // The loadout selector: the cost difference goes to funds, then the ship is refitted.
+            state.factionStates.addToFunds(ship.getFaction().factionId, state.loadoutManager.getCostDifference(ship.getShipPreset(), loadout), false);
+            ship.configureFromLoadout(loadout);
+
+            Assert.Equal(before + 800 - 400, StoryCampaign.funds(state));
+            Assert.Equal("Turrets/pointDefence", ship.getAttachment<TurretStock>(1).getPrefabName());
+            Assert.Equal("Turrets/lightLaser", ship.getAttachment<TurretStock>(0).getPrefabName());
+            Assert.True(state.loadoutManager.compare(loadout.shipPresetData, ship.getShipPreset()));
+        }
+
+        [Fact]
+        public void QueuedBuildKeepsTheLoadoutAsOrdered()
+        {
+            State state = StoryCampaign.start();
+            ShipStock station = StoryCampaign.home(state).getStation(StoryCampaign.player(state));
+            ShipStock knight = StoryCampaign.home(state).getAllShips(StoryCampaign.player(state)).First(s => s.getPrefabName() == "Prefabs/Units/Ships/Knight");
+            LoadoutData loadout = createNew(state, knight);
+            editAndSave(loadout, "Turrets/missileLauncher", 1);
+            new Transactions(state).doShipBuild(knight.getGameData<ShipData>(), loadout, station.shipyard, 1, true);
+
+            editAndSave(loadout, "Turrets/pointDefence", 1);
+            StoryCampaign.turn();
+
+            ShipStock built = StoryCampaign.home(state).getAllShips(StoryCampaign.player(state)).Last(s => s.getPrefabName() == "Prefabs/Units/Ships/Knight");
+            Assert.NotSame(knight, built);
+            Assert.Equal("Turrets/missileLauncher", built.getAttachment<TurretStock>(1).getPrefabName());
+        }
+
+        [Fact]
+        public void TheLastLoadoutOfAHullCannotBeDeletedAndADeletedDefaultIsReplaced()
+        {
+            State state = StoryCampaign.start();
+            string hull = "Prefabs/Units/Ships/Knight";
+            LoadoutData standard = state.loadoutManager.getDefaultLoadout(hull);
+
+            Assert.False(state.loadoutManager.deleteLoadout(standard));
+
+            LoadoutData extra = state.loadoutManager.addLoadout(GameDataGlobal.find<ShipData>(hull));
+            state.loadoutManager.setDefault(extra);
+            Assert.True(state.loadoutManager.deleteLoadout(extra));
+            Assert.Same(standard, state.loadoutManager.getDefaultLoadout(hull));
+            Assert.Single(state.loadoutManager.getLoadouts(hull));
+        }
+    }
+}

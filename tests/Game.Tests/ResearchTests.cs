@@ -1,0 +1,110 @@
+using System.Linq;
+using System.Reflection;
+using JALNERO.Core.GameState;
+using JALNERO.Core.GameState.Stock;
+using JALNERO.Data;
+using JALNERO.UI.CampaignManager.Modals;
+using JALNERO.UI.CampaignManager.TechTree;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class ResearchTests
+    {
+        /// A tree item as the tech tree shows it, clicked through the tree's own click handler.
+        static bool click(State state, string refName, bool researchable = true)
+        {
+            GameObject treeObject = new GameObject("Tech Tree");
+            treeObject.SetActive(false);
+            TechTreeUIItem item = new GameObject(refName).AddComponent<TechTreeUIItem>();
+            item.techTreeItemData = state.tech.getAllTechTreeItems().Single(x => x.refName == refName);
+            item.isResearchable = researchable;
+            typeof(TechTreeUIItem).GetField("techTreeUi", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(item, treeObject.AddComponent<TechTreeUI>());
+            TechTreeClickHandler handler = new TechTreeClickHandler();
+            handler.init(state, null);
+            handler.techTreeItemClick(item);
+            return item.getResearchedState();
+        }
+
+        /// The module editor's insert: the slot is cleared, a new module fitted and its cost paid.
+        static void fitModule(State state, ShipStock station, int slot, string prefabName)
+        {
+            ModuleData module = GameDataGlobal.find<ModuleData>(prefabName);
+            station.clearPort(slot);
+            station.attachItem(new ModuleStock(module.getPrefabName(), station.getFaction(), state), slot);
+            state.factionStates.addToFunds(station.getFaction().factionId, -module.tradeCost, false);
+        }
+
+        [Fact]
+        public void ResearchLabFittedToTheStationEarnsResearchEachTurn()
+        {
+            State state = StoryCampaign.start();
+            Faction me = StoryCampaign.player(state);
+            ShipStock station = StoryCampaign.home(state).getStation(me);
+            Assert.Contains(state.tech.getAllUnlockedModules(me), m => m.prefabName == "Modules/researchLab");
+            int before = StoryCampaign.funds(state);
+
+            fitModule(state, station, 9, "Modules/researchLab");
+
+            Assert.Equal(before - 1500, StoryCampaign.funds(state));
+            Assert.Equal("Modules/researchLab", station.getAttachment<ModuleStock>(9).getPrefabName());
+            Assert.Equal(0, state.factionStates.getResearch(me.factionId));
+            StoryCampaign.turn();
+            Assert.Equal(25, state.factionStates.getResearch(me.factionId));
+
+            station.getAttachment<ModuleStock>(9).isPowered = false;
+            StoryCampaign.turn();
+            Assert.Equal(25, state.factionStates.getResearch(me.factionId));
+        }
+
+        [Fact]
+        public void ResearchingAHullFromTheTreeSpendsResearchAndOpensItAtTheShipyard()
+        {
+            State state = StoryCampaign.start();
+            Faction me = StoryCampaign.player(state);
+            ShipData recon = GameDataGlobal.find<ShipData>("Prefabs/Units/Ships/recon-frigate");
+            Assert.False(state.tech.isUnlocked(me, recon));
+            state.factionStates.setResearch(me.factionId, 30, true);
+
+            Assert.True(click(state, "recon-frigate"));
+
+            Assert.True(state.tech.isUnlocked(me, recon));
+            Assert.Equal(5, state.factionStates.getResearch(me.factionId));
+            var yard = StoryCampaign.home(state).getStation(me).shipyard;
+            Assert.Contains(yard.getBuildData(false), b => b.weightClass == recon.weightClass);
+        }
+
+        [Fact]
+        public void TreeRefusesTechThatIsUnaffordableUnreachableOrOwned()
+        {
+            State state = StoryCampaign.start();
+            Faction me = StoryCampaign.player(state);
+            state.factionStates.setResearch(me.factionId, 39, true);
+
+            Assert.False(click(state, "repair-bay"));
+            Assert.False(click(state, "recon-frigate", researchable: false));
+            Assert.False(click(state, "research-lab"));
+            Assert.Equal(39, state.factionStates.getResearch(me.factionId));
+            Assert.False(state.tech.isUnlocked(me, GameDataGlobal.find<ModuleData>("Modules/repairBay")));
+        }
+
+        [Fact]
+        public void TechLevelsSurviveExportAndImport()
+        {
+            State state = StoryCampaign.start();
+            Faction me = StoryCampaign.player(state);
+            ModuleData bay = GameDataGlobal.find<ModuleData>("Modules/repairBay");
+            state.tech.add(me, bay);
+            state.tech.add(me, bay);
+
+            var saved = state.tech.exportStateData();
+            state.tech.importStateData(saved);
+
+            Assert.Equal(2, state.tech.getLevel(me, bay));
+            Assert.True(state.tech.isUnlocked(me, bay));
+            Assert.True(state.tech.isUnlocked(me, GameDataGlobal.find<ShipData>("Prefabs/Units/Ships/Knight")));
+            Assert.False(state.tech.isUnlocked(me, GameDataGlobal.find<ShipData>("Prefabs/Units/Ships/recon-frigate")));
+        }
+    }
+}
