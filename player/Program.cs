@@ -1,19 +1,26 @@
 // The start: does the engine's part and no more. It sets the paths, registers the scene builders,
 // loads the first scene, runs frames, and passes the lines typed on stdin to the game as keyboard
-// input: "`" (or "ctrl+`") is the console key, any other line is typed text ended with Return.
+// input: "`" (or "ctrl+`") is the console key, "click NAME" clicks the active button of that name or
+// label, any other line is typed text ended with Return.
 using System;
 using System.Collections.Concurrent;
 using System.IO;
+using System.Linq;
 using System.Threading;
+using TMPro;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.StandIn;
+using UnityEngine.UI;
 
 namespace Player
 {
     public static class Program
     {
         const int framesPerLine = 30;
+        // The title fades in over its first two seconds; input waits for it, as a player would.
+        const int framesBeforeInput = 120;
         const int framesAfterInput = 120;
 
         public static int Main(string[] args)
@@ -32,7 +39,7 @@ namespace Player
             reader.IsBackground = true;
             reader.Start();
 
-            int framesSinceLine = 0;
+            int framesSinceLine = framesPerLine - framesBeforeInput;
             int framesLeft = -1;
             while (!Host.QuitRequested && framesLeft != 0)
             {
@@ -68,10 +75,29 @@ namespace Player
                 Host.RunFrame();
                 Host.HoldKey(KeyCode.LeftControl, false);
             }
+            else if (key.StartsWith("click "))
+            {
+                click(line.Trim().Substring("click ".Length));
+            }
             else
             {
                 Host.SetInputString(line + "\n");
+                Host.PressKey(KeyCode.Return);
             }
+        }
+
+        /// A left click on the first active button whose name or label is the given text.
+        static void click(string name)
+        {
+            Button button = UnityEngine.Object.FindObjectsOfType<Button>().FirstOrDefault(b =>
+                string.Equals(b.name, name, StringComparison.OrdinalIgnoreCase)
+                || string.Equals(b.gameObject.GetComponentInChildren<TextMeshProUGUI>()?.text, name, StringComparison.OrdinalIgnoreCase));
+            if (button == null)
+            {
+                Debug.LogWarning("No button '" + name + "' to click");
+                return;
+            }
+            button.OnPointerClick(new PointerEventData(EventSystem.current));
         }
     }
 }

@@ -1,6 +1,7 @@
 // The scenes' builders: each creates only the objects that the game's code finds in that scene (by
 // type, tag or name) or is handed in a serialized field, with the components they need. Nothing is drawn.
 using JALNERO.Console;
+using JALNERO.Editors.UI.Files;
 using JALNERO.Core.Campaign;
 using JALNERO.Core.CampaignManager;
 using JALNERO.Core.Supervisor;
@@ -9,6 +10,8 @@ using JALNERO.UI.SystemMenus;
 using JALNERO.UI.SystemMenus.CustomCampaigns;
 using TMPro;
 using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.Localization;
 using UnityEngine.SceneManagement;
 using UnityEngine.StandIn;
 using UnityEngine.UI;
@@ -28,8 +31,9 @@ namespace Player
             Host.RegisterScene("credits", scene => { });
         }
 
-        /// Title screen: the title menu (boots the game), the home screen's launch handlers with
-        /// their fader and custom campaign list, the console view and the Steam client.
+        /// Title screen: the title menu (boots the game), the home screen's launch buttons with
+        /// their fader and custom campaign list, the system menus (load), the console view and the
+        /// Steam client.
         static void buildMainMenu(Scene scene)
         {
             GameObject root = inactive("Main Menu");
@@ -46,6 +50,13 @@ namespace Player
             home.demoPromoScreen = child(home.gameObject, "Demo Promo Screen");
             home.fader = fader(root);
             home.customCampaignListController = customCampaignList(root, home);
+            button(home.gameObject, "Story", home.launchStoryCampaignGame);
+            button(home.gameObject, "Prelude", home.launchPreludeCampaignGame);
+            button(home.gameObject, "Custom", home.openCustomMenu);
+            button(home.gameObject, "Credits", home.launchCredits);
+            button(home.gameObject, "Quit", home.quitGame);
+            SystemMenuController menu = systemMenus(root, SystemMenuController.OperatingMode.HomeScreen, home);
+            button(home.gameObject, "Load", menu.goLoad);
 
             consoleView(root);
             root.SetActive(true);
@@ -85,6 +96,58 @@ namespace Player
             Fader f = go.AddComponent<Fader>();
             f.fadeImage = go.AddComponent<Image>();
             return f;
+        }
+
+        /// The system menus: the menu state machine, the pause menu, and the save controller with its
+        /// fader and file box.
+        public static SystemMenuController systemMenus(GameObject parent, SystemMenuController.OperatingMode mode, HomeScreenMenuController home)
+        {
+            GameObject root = child(parent, "System Menus");
+            SystemMenuController menu = child(root, "System Menu").AddComponent<SystemMenuController>();
+            menu.operatingMode = mode;
+            menu.homeScreenMenuController = home;
+            menu.demoSplash = child(root, "Demo Splash");
+            menu.menuStrings = new LocalizedStringTable();
+
+            GameObject pauseObject = child(root, "Pause Menu");
+            pauseObject.SetActive(false);
+            PauseMenuController pause = pauseObject.AddComponent<PauseMenuController>();
+            pause.systemMenuController = menu;
+            pause.saveButton = button(pauseObject, "Save", menu.goSave);
+            pause.loadButton = button(pauseObject, "Load", menu.goLoad);
+            pause.restartButton = button(pauseObject, "Restart", null);
+            pause.titleQuitButton = button(pauseObject, "Quit To Title", null);
+            pause.editorQuitButton = button(pauseObject, "Quit To Editor", null);
+            pause.photoModeButton = button(pauseObject, "Photo Mode", null);
+            pause.saveDisabledNotice = child(pauseObject, "Save Disabled");
+            pause.saveAndPhotoModeDisabledNotice = child(pauseObject, "Save And Photo Disabled");
+            pause.menu = child(pauseObject, "Menu");
+            pause.titleQuitConfirm = child(pauseObject, "Title Quit Confirm");
+            pause.desktopQuitConfirm = child(pauseObject, "Desktop Quit Confirm");
+            pause.restartMissionConfirm = child(pauseObject, "Restart Confirm");
+            pause.demoPromoButton = child(pauseObject, "Demo Promo");
+            menu.pauseMenuController = pause;
+
+            GameSaveController save = child(root, "Game Save").AddComponent<GameSaveController>();
+            save.systemMenuController = menu;
+            save.fader = fader(root);
+            GameObject boxObject = child(root, "Load Box");
+            boxObject.SetActive(false);
+            LoadBoxController box = boxObject.AddComponent<LoadBoxController>();
+            box.saveNameField = child(boxObject, "Name").AddComponent<TMP_InputField>();
+            box.itemTemplate = child(boxObject, "Item");
+            box.itemTemplate.AddComponent<Button>();
+            child(box.itemTemplate, "Label").AddComponent<TextMeshProUGUI>();
+            save.loadBoxController = box;
+            menu.gameSaveController = save;
+            return menu;
+        }
+
+        static Button button(GameObject parent, string name, UnityAction onClick)
+        {
+            Button b = child(parent, name).AddComponent<Button>();
+            if (onClick != null) b.onClick.AddListener(onClick);
+            return b;
         }
 
         static CustomCampaignListController customCampaignList(GameObject parent, HomeScreenMenuController home)

@@ -7,7 +7,7 @@ using UnityEngine.StandIn;
 
 namespace Game.Tests
 {
-    /// Starts the game as the player does: its scene builders, the main menu, frames.
+    /// Starts the game as the player does: its scene builders, the main menu, frames, a key press.
     public static class GameStart
     {
         public static void mainMenu()
@@ -18,6 +18,9 @@ namespace Game.Tests
             Player.Scenes.register();
             SceneManager.LoadScene(Player.Scenes.mainMenu);
             Host.RunFrames(3);
+            // Any key reveals the home screen's buttons.
+            Host.PressKey(KeyCode.Return);
+            Host.RunFrames(2);
         }
 
         /// Types a line into the focused input field, as the player passes stdin.

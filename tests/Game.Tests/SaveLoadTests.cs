@@ -6,13 +6,11 @@ using JALNERO.Core.CampaignManager;
 using JALNERO.Core.GameState;
 using JALNERO.Core.Supervisor;
 using JALNERO.Editors.UI.Files;
-using JALNERO.Menu;
 using JALNERO.UI.Animation;
 using JALNERO.UI.SystemMenus;
 using JALNERO.UI.Tactical.CampaignMessages;
 using TMPro;
 using UnityEngine;
-using UnityEngine.Localization;
 using UnityEngine.SceneManagement;
 using UnityEngine.StandIn;
 using UnityEngine.UI;
@@ -157,51 +155,16 @@ namespace Game.Tests
                 string.Join(",", s.fleets.Select(f => f.getRefName() + "/" + f.getFaction().factionId + "/" + f.ships.Count))));
         }
 
-        /// The in-game system menus: the menu state machine, the pause menu, the save controller with its fader and file box.
+        /// The in-game system menus, built as the player builds the title screen's, or the title screen's own.
         static SystemMenuController systemMenus(SystemMenuController.OperatingMode mode = SystemMenuController.OperatingMode.CampaignManager)
         {
-            GameObject root = new GameObject("System Menus");
+            if (mode == SystemMenuController.OperatingMode.HomeScreen)
+            {
+                return Object.FindObjectOfType<SystemMenuController>();
+            }
+            GameObject root = new GameObject("In-Game Menus");
             root.SetActive(false);
-            SystemMenuController menu = child(root, "System Menu").AddComponent<SystemMenuController>();
-            menu.operatingMode = mode;
-            menu.homeScreenMenuController = Object.FindObjectOfType<HomeScreenMenuController>();
-            menu.demoSplash = child(root, "Demo Splash");
-            menu.menuStrings = new LocalizedStringTable();
-
-            GameObject pauseObject = child(root, "Pause Menu");
-            pauseObject.SetActive(false);
-            PauseMenuController pause = pauseObject.AddComponent<PauseMenuController>();
-            pause.systemMenuController = menu;
-            pause.saveButton = child(pauseObject, "Save").AddComponent<Button>();
-            pause.loadButton = child(pauseObject, "Load").AddComponent<Button>();
-            pause.restartButton = child(pauseObject, "Restart").AddComponent<Button>();
-            pause.titleQuitButton = child(pauseObject, "Quit To Title").AddComponent<Button>();
-            pause.editorQuitButton = child(pauseObject, "Quit To Editor").AddComponent<Button>();
-            pause.photoModeButton = child(pauseObject, "Photo Mode").AddComponent<Button>();
-            pause.saveDisabledNotice = child(pauseObject, "Save Disabled");
-            pause.saveAndPhotoModeDisabledNotice = child(pauseObject, "Save And Photo Disabled");
-            pause.menu = child(pauseObject, "Menu");
-            pause.titleQuitConfirm = child(pauseObject, "Title Quit Confirm");
-            pause.desktopQuitConfirm = child(pauseObject, "Desktop Quit Confirm");
-            pause.restartMissionConfirm = child(pauseObject, "Restart Confirm");
-            pause.demoPromoButton = child(pauseObject, "Demo Promo");
-            menu.pauseMenuController = pause;
-
-            GameSaveController save = child(root, "Game Save").AddComponent<GameSaveController>();
-            save.systemMenuController = menu;
-            GameObject faderObject = child(root, "Fader");
-            save.fader = faderObject.AddComponent<Fader>();
-            save.fader.fadeImage = faderObject.AddComponent<Image>();
-            GameObject boxObject = child(root, "Load Box");
-            boxObject.SetActive(false);
-            LoadBoxController box = boxObject.AddComponent<LoadBoxController>();
-            box.saveNameField = child(boxObject, "Name").AddComponent<TMP_InputField>();
-            box.itemTemplate = child(boxObject, "Item");
-            box.itemTemplate.AddComponent<Button>();
-            child(box.itemTemplate, "Label").AddComponent<TextMeshProUGUI>();
-            save.loadBoxController = box;
-            menu.gameSaveController = save;
-
+            SystemMenuController menu = Player.Scenes.systemMenus(root, mode, null);
             root.SetActive(true);
             Host.RunFrames(2);
             return menu;
