@@ -6,9 +6,7 @@ using JALNERO.Core.GameState;
 using JALNERO.Core.Starmap;
 using JALNERO.Core.Supervisor;
 using JALNERO.UI.CampaignManager;
-using JALNERO.UI.SystemMenus;
 using UnityEngine;
-using UnityEngine.StandIn;
 using Xunit;
 
 namespace Game.Tests
@@ -16,13 +14,6 @@ namespace Game.Tests
     /// Battle reports built as the starmap's auto-resolve builds them, then cleaned up and announced.
     public class BattleReportTests
     {
-        static State newStoryCampaign()
-        {
-            GameStart.mainMenu();
-            Object.FindObjectOfType<HomeScreenMenuController>().launchStoryCampaignGame();
-            Host.RunFrames(180);
-            return Service<SupervisorService>.GetInstance().match.state;
-        }
 
         /// The steps of MissionInfoController.autoResolveBattle.
         static BattleReport autoResolve(StarSystem location)
@@ -42,7 +33,7 @@ namespace Game.Tests
         [Fact]
         public void AutoResolvedWinReportsEnemyLossesAndLeavesTheStoryObjectiveOpen()
         {
-            State state = newStoryCampaign();
+            State state = GameStart.storyCampaign();
             StarSystem kepler = state.starMap.findByRefName("kepler-reach");
             playerFleet(state, 5).setLocation(kepler);
             Assert.True(kepler.isContested());
@@ -63,7 +54,7 @@ namespace Game.Tests
         [Fact]
         public void AutoResolvedLossAtTheBastionListsThePlayerAmongTheLosers()
         {
-            State state = newStoryCampaign();
+            State state = GameStart.storyCampaign();
             StarSystem bastion = state.starMap.findByRefName("dsec-bastion");
             playerFleet(state, 5).setLocation(bastion);
 

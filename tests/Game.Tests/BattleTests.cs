@@ -9,7 +9,6 @@ using JALNERO.Core.Supervisor;
 using JALNERO.Core.Tactical.Ship;
 using JALNERO.Core.Tactical.TacticalAI;
 using JALNERO.Export.UnitPrefab;
-using JALNERO.UI.SystemMenus;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.StandIn;
@@ -23,13 +22,6 @@ namespace Game.Tests
     /// and then set up from its stock as SpawnController.spawn does.
     public class BattleTests
     {
-        static State storyCampaign()
-        {
-            GameStart.mainMenu();
-            Object.FindObjectOfType<HomeScreenMenuController>().launchStoryCampaignGame();
-            Host.RunFrames(180);
-            return Service<SupervisorService>.GetInstance().match.state;
-        }
 
         static StarFleet playerFleet(State state)
         {
@@ -67,7 +59,7 @@ namespace Game.Tests
         [Fact]
         public void BattleFromTheStarmapSetsTheLocationAndPreloadsUpToThePoolWarmUp()
         {
-            State state = storyCampaign();
+            State state = GameStart.storyCampaign();
             SupervisorService supervisor = Service<SupervisorService>.GetInstance();
             StarSystem location = playerFleet(state).location;
 
@@ -84,7 +76,7 @@ namespace Game.Tests
         [Fact]
         public void ShipOrderedToAPointTurnsFliesThereAndStops()
         {
-            State state = storyCampaign();
+            State state = GameStart.storyCampaign();
             List<ShipStock> ships = playerShips(state);
             OperationsControl ops = spawn(ships[0]);
             Vector3 target = new Vector3(300, 0, 0);
@@ -101,7 +93,7 @@ namespace Game.Tests
         [Fact]
         public void ShipFacingAwayFromItsWaypointFliesSlowerUntilItFacesIt()
         {
-            State state = storyCampaign();
+            State state = GameStart.storyCampaign();
             List<ShipStock> ships = playerShips(state);
             OperationsControl ops = spawn(ships[0]);
 
@@ -117,7 +109,7 @@ namespace Game.Tests
         [Fact]
         public void MovementOverridesLetAShipTurnOnlyOrHoldIt()
         {
-            State state = storyCampaign();
+            State state = GameStart.storyCampaign();
             List<ShipStock> ships = playerShips(state);
             OperationsControl rotating = spawn(ships[0]);
             OperationsControl immobile = spawn(ships[1]);
@@ -138,7 +130,7 @@ namespace Game.Tests
         [Fact]
         public void FlightStateSavedMidFlightRestoresOnAnotherShipThroughJson()
         {
-            State state = storyCampaign();
+            State state = GameStart.storyCampaign();
             List<ShipStock> ships = playerShips(state);
             OperationsControl saved = spawn(ships[0]);
             moveTo(saved, new Vector3(0, 0, 1000));

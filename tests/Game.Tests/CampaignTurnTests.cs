@@ -6,7 +6,6 @@ using JALNERO.Core.GameState;
 using JALNERO.Core.GameState.Stock;
 using JALNERO.Core.Starmap;
 using JALNERO.Core.Supervisor;
-using JALNERO.UI.SystemMenus;
 using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
@@ -17,10 +16,7 @@ namespace Game.Tests
     {
         static State campaign()
         {
-            GameStart.mainMenu();
-            Object.FindObjectOfType<HomeScreenMenuController>().launchStoryCampaignGame();
-            Host.RunFrames(180);
-            State state = Service<SupervisorService>.GetInstance().match.state;
+            State state = GameStart.storyCampaign();
             // The starmap view fills the power networks when it opens; the manager scene here has no view.
             state.starMap.networkManager.UpdateNetwork();
             return state;

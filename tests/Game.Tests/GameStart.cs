@@ -1,6 +1,8 @@
 using JALNERO;
 using JALNERO.Console;
+using JALNERO.Core.GameState;
 using JALNERO.Core.Supervisor;
+using JALNERO.UI.SystemMenus;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.StandIn;
@@ -21,6 +23,15 @@ namespace Game.Tests
             // Any key reveals the home screen's buttons.
             Host.PressKey(KeyCode.Return);
             Host.RunFrames(2);
+        }
+
+        /// A new story campaign, started through the title menu's own handler.
+        public static State storyCampaign()
+        {
+            mainMenu();
+            Object.FindObjectOfType<HomeScreenMenuController>().launchStoryCampaignGame();
+            Host.RunFrames(180);
+            return Service<SupervisorService>.GetInstance().match.state;
         }
 
         /// Types a line into the focused input field, as the player passes stdin.

@@ -29,7 +29,7 @@ namespace Game.Tests
         [Fact]
         public void ApplyingACheaperLoadoutRefitsTheShipAndRefundsTheDifference()
         {
-            State state = StoryCampaign.start();
+            State state = GameStart.storyCampaign();
             ShipStock ship = StoryCampaign.home(state).getAllShips(StoryCampaign.player(state)).First(s => s.getPrefabName() == "Prefabs/Units/Ships/Knight");
             LoadoutData loadout = createNew(state, ship);
             editAndSave(loadout, "Turrets/pointDefence", 1);
@@ -48,7 +48,7 @@ namespace Game.Tests
         [Fact]
         public void QueuedBuildKeepsTheLoadoutAsOrdered()
         {
-            State state = StoryCampaign.start();
+            State state = GameStart.storyCampaign();
             ShipStock station = StoryCampaign.home(state).getStation(StoryCampaign.player(state));
             ShipStock knight = StoryCampaign.home(state).getAllShips(StoryCampaign.player(state)).First(s => s.getPrefabName() == "Prefabs/Units/Ships/Knight");
             LoadoutData loadout = createNew(state, knight);
@@ -66,7 +66,7 @@ namespace Game.Tests
         [Fact]
         public void TheLastLoadoutOfAHullCannotBeDeletedAndADeletedDefaultIsReplaced()
         {
-            State state = StoryCampaign.start();
+            State state = GameStart.storyCampaign();
             string hull = "Prefabs/Units/Ships/Knight";
             LoadoutData standard = state.loadoutManager.getDefaultLoadout(hull);
 

@@ -39,7 +39,7 @@ namespace Game.Tests
         [Fact]
         public void ResearchLabFittedToTheStationEarnsResearchEachTurn()
         {
-            State state = StoryCampaign.start();
+            State state = GameStart.storyCampaign();
             Faction me = StoryCampaign.player(state);
             ShipStock station = StoryCampaign.home(state).getStation(me);
             Assert.Contains(state.tech.getAllUnlockedModules(me), m => m.prefabName == "Modules/researchLab");
@@ -61,7 +61,7 @@ namespace Game.Tests
         [Fact]
         public void ResearchingAHullFromTheTreeSpendsResearchAndOpensItAtTheShipyard()
         {
-            State state = StoryCampaign.start();
+            State state = GameStart.storyCampaign();
             Faction me = StoryCampaign.player(state);
             ShipData recon = GameDataGlobal.find<ShipData>("Prefabs/Units/Ships/recon-frigate");
             Assert.False(state.tech.isUnlocked(me, recon));
@@ -78,7 +78,7 @@ namespace Game.Tests
         [Fact]
         public void TreeRefusesTechThatIsUnaffordableUnreachableOrOwned()
         {
-            State state = StoryCampaign.start();
+            State state = GameStart.storyCampaign();
             Faction me = StoryCampaign.player(state);
             state.factionStates.setResearch(me.factionId, 39, true);
 
@@ -92,7 +92,7 @@ namespace Game.Tests
         [Fact]
         public void TechLevelsSurviveExportAndImport()
         {
-            State state = StoryCampaign.start();
+            State state = GameStart.storyCampaign();
             Faction me = StoryCampaign.player(state);
             ModuleData bay = GameDataGlobal.find<ModuleData>("Modules/repairBay");
             state.tech.add(me, bay);

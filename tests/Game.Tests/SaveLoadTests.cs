@@ -122,10 +122,7 @@ namespace Game.Tests
         static State newCampaign()
         {
             Host.SetPersistentDataPath(Path.Combine(Path.GetTempPath(), "tb-saves-" + System.Guid.NewGuid().ToString("N")));
-            GameStart.mainMenu();
-            Object.FindObjectOfType<HomeScreenMenuController>().launchStoryCampaignGame();
-            Host.RunFrames(180);
-            State state = Service<SupervisorService>.GetInstance().match.state;
+            State state = GameStart.storyCampaign();
             campaignMessages().init(state.campaign);
             return state;
         }

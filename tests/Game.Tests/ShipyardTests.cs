@@ -6,24 +6,15 @@ using JALNERO.Core.Starmap;
 using JALNERO.Core.Supervisor;
 using JALNERO.Data;
 using JALNERO.Database.Stock.Manager;
-using JALNERO.UI.SystemMenus;
 using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
 
 namespace Game.Tests
 {
-    /// A story campaign started through the menu, and turns run as the end-turn button runs them.
+    /// Turns run as the end-turn button runs them, and the story campaign's player and home.
     public static class StoryCampaign
     {
-        public static State start()
-        {
-            GameStart.mainMenu();
-            Object.FindObjectOfType<HomeScreenMenuController>().launchStoryCampaignGame();
-            Host.RunFrames(180);
-            return Service<SupervisorService>.GetInstance().match.state;
-        }
-
         /// Fires the turn and runs frames until its processing reports complete (at most 120).
         public static void turn()
         {
@@ -50,7 +41,7 @@ namespace Game.Tests
         [Fact]
         public void ShipOrderedAtThePlayersStationIsPaidUpFrontAndDeliveredOverTurns()
         {
-            State state = StoryCampaign.start();
+            State state = GameStart.storyCampaign();
             var yard = state.factionStates.factionDataCollection.getShipyards(state.starMap.starSystems, StoryCampaign.player(state)).Single();
             ShipData knight = GameDataGlobal.find<ShipData>("Prefabs/Units/Ships/Knight");
             LoadoutData loadout = state.loadoutManager.getDefaultLoadout(knight.getPrefabName());
@@ -73,7 +64,7 @@ namespace Game.Tests
         [Fact]
         public void StationOrderedAtALocationShipyardIsBuiltByTurnProcessing()
         {
-            State state = StoryCampaign.start();
+            State state = GameStart.storyCampaign();
             StarSystem empty = StoryCampaign.emptySystem(state);
             new Transactions(state).doShipPurchase(GameDataGlobal.find<ShipData>("Prefabs/Units/Ships/utility"), StoryCampaign.player(state), empty);
             empty.shipyard.updateFaction();
@@ -91,7 +82,7 @@ namespace Game.Tests
         [Fact]
         public void ShipyardsFollowTheirLocationOrStation()
         {
-            State state = StoryCampaign.start();
+            State state = GameStart.storyCampaign();
             Faction me = StoryCampaign.player(state);
             Faction enemy = state.factionStates.factionDataCollection.getEnemies(me)[0];
             StarSystem empty = StoryCampaign.emptySystem(state);
@@ -117,7 +108,7 @@ namespace Game.Tests
         [Fact]
         public void UnpoweredShipyardModuleHoldsTheBuild()
         {
-            State state = StoryCampaign.start();
+            State state = GameStart.storyCampaign();
             ShipStock station = StoryCampaign.home(state).getStation(StoryCampaign.player(state));
             var yard = station.shipyard;
             ShipData knight = GameDataGlobal.find<ShipData>("Prefabs/Units/Ships/Knight");
@@ -138,7 +129,7 @@ namespace Game.Tests
         [Fact]
         public void CancelRefundsOneHullAndRushDeliversAtOnce()
         {
-            State state = StoryCampaign.start();
+            State state = GameStart.storyCampaign();
             Faction me = StoryCampaign.player(state);
             var yard = StoryCampaign.home(state).getStation(me).shipyard;
             ShipData knight = GameDataGlobal.find<ShipData>("Prefabs/Units/Ships/Knight");
