@@ -22,16 +22,10 @@ namespace Game.Tests
             return state;
         }
 
-        /// Fires the turn as the turn button does and runs frames (moving fleets as the manager does) until it is processed.
+        /// A turn, moving fleets each frame as the manager does.
         static void turn(ManagerController manager = null)
         {
-            bool done = false;
-            System.EventHandler<JALNERO.Core.Events.Args.GameEventArgs> complete = (o, e) => done = true;
-            Service<SupervisorService>.GetInstance().events.TurnProcessingComplete += complete;
-            Service<SupervisorService>.GetInstance().events.FireTurn();
-            for (int i = 0; i < 600 && !done; i++) frame(manager);
-            Service<SupervisorService>.GetInstance().events.TurnProcessingComplete -= complete;
-            Assert.True(done, "turn processing did not complete");
+            Assert.True(GameStart.turn(600, () => { if (manager != null) manager.updateFleets(); }), "turn processing did not complete");
         }
 
         static void frame(ManagerController manager)

@@ -34,6 +34,24 @@ namespace Game.Tests
             return Service<SupervisorService>.GetInstance().match.state;
         }
 
+        /// Fires the turn as the end-turn button does and runs frames (eachFrame after each) until
+        /// its processing reports complete, at most maxFrames; answers whether it completed.
+        public static bool turn(int maxFrames = 600, System.Action eachFrame = null)
+        {
+            bool done = false;
+            System.EventHandler<JALNERO.Core.Events.Args.GameEventArgs> complete = (s, e) => done = true;
+            var events = Service<SupervisorService>.GetInstance().events;
+            events.TurnProcessingComplete += complete;
+            events.FireTurn();
+            for (int i = 0; i < maxFrames && !done; i++)
+            {
+                Host.RunFrame();
+                eachFrame?.Invoke();
+            }
+            events.TurnProcessingComplete -= complete;
+            return done;
+        }
+
         /// Types a line into the focused input field, as the player passes stdin.
         public static void type(string line)
         {

@@ -213,16 +213,7 @@ namespace Game.Tests
 
         static void endTurn()
         {
-            bool done = false;
-            System.EventHandler<JALNERO.Core.Events.Args.GameEventArgs> complete = (s, e) => done = true;
-            Service<SupervisorService>.GetInstance().events.TurnProcessingComplete += complete;
-            Service<SupervisorService>.GetInstance().events.FireTurn();
-            for (int i = 0; i < 600 && !done; i++)
-            {
-                Host.RunFrames(1);
-            }
-            Service<SupervisorService>.GetInstance().events.TurnProcessingComplete -= complete;
-            Assert.True(done);
+            Assert.True(GameStart.turn());
         }
 
         [Fact]

@@ -1,13 +1,10 @@
 using System.Linq;
-using JALNERO;
 using JALNERO.Core.GameState;
 using JALNERO.Core.GameState.Stock;
 using JALNERO.Core.Starmap;
-using JALNERO.Core.Supervisor;
 using JALNERO.Data;
 using JALNERO.Database.Stock.Manager;
 using UnityEngine;
-using UnityEngine.StandIn;
 using Xunit;
 
 namespace Game.Tests
@@ -15,17 +12,8 @@ namespace Game.Tests
     /// Turns run as the end-turn button runs them, and the story campaign's player and home.
     public static class StoryCampaign
     {
-        /// Fires the turn and runs frames until its processing reports complete (at most 120).
-        public static void turn()
-        {
-            bool done = false;
-            System.EventHandler<JALNERO.Core.Events.Args.GameEventArgs> h = (s, e) => done = true;
-            var events = Service<SupervisorService>.GetInstance().events;
-            events.TurnProcessingComplete += h;
-            events.FireTurn();
-            for (int i = 0; i < 120 && !done; i++) Host.RunFrame();
-            events.TurnProcessingComplete -= h;
-        }
+        /// A turn, given at most 120 frames to process.
+        public static void turn() => GameStart.turn(120);
 
         public static Faction player(State state) => state.factionStates.localPlayerFaction;
 
