@@ -26,7 +26,7 @@ namespace Player
         public static int Main(string[] args)
         {
             Host.SetPersistentDataPath(Environment.GetEnvironmentVariable("GAME_PERSISTENT_PATH")
-                ?? Path.Combine(Path.GetTempPath(), "dustfleet-player"));
+                ?? Path.Combine(Path.GetTempPath(), "jalnero-player"));
             Scenes.register();
             SceneManager.LoadScene(Scenes.mainMenu);
 

@@ -197,7 +197,7 @@ namespace Player
             return go;
         }
 
-        static GameObject child(GameObject parent, string name)
+        public static GameObject child(GameObject parent, string name)
         {
             GameObject go = new GameObject(name);
             go.transform.SetParent(parent.transform, false);

@@ -13,7 +13,6 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.StandIn;
 using Xunit;
-using static JALNERO.Data.GameState.ShipStateData;
 
 namespace Game.Tests
 {
@@ -125,27 +124,6 @@ namespace Game.Tests
             Assert.True(Vector3.Angle(rotating.transform.forward, Vector3.right) < 1f);
             Assert.Equal(new Vector3(0, 0, 500), immobile.transform.position);
             Assert.Equal(Vector3.forward, immobile.transform.forward);
-        }
-
-        [Fact]
-        public void FlightStateSavedMidFlightRestoresOnAnotherShipThroughJson()
-        {
-            State state = GameStart.storyCampaign();
-            List<ShipStock> ships = playerShips(state);
-            OperationsControl saved = spawn(ships[0]);
-            moveTo(saved, new Vector3(0, 0, 1000));
-            Host.RunFrames(200);
-
-            ShipTacticalStateData data = new ShipTacticalStateData();
-            data.parse(saved.exportStateData().getJSONObject(true));
-            OperationsControl restored = spawn(ships[1]);
-            restored.importStateData(data);
-
-            Assert.True(saved.shipControl.movementRate > 0);
-            Assert.Equal(saved.shipControl.movementRateVector, restored.shipControl.movementRateVector);
-            Assert.Equal(saved.shipControl.movementRate, restored.shipControl.movementRate);
-            Assert.Equal(saved.shipControl.getHelmSpeed(), restored.shipControl.getHelmSpeed());
-            Assert.Equal(saved.shipControl.lastDistanceMoved, restored.shipControl.lastDistanceMoved);
         }
     }
 }

@@ -58,35 +58,6 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void PlayerFleetOrderedToLinkedSystemWaitsForTheTurnThenArrives()
-        {
-            State state = campaign();
-            JALNERO.Data.Faction player = state.factionStates.localPlayerFaction;
-            StarSystem from = state.starMap.findByRefName("sol-gate");
-            StarSystem to = state.starMap.findByRefName("kepler-reach");
-            StarFleet fleet = from.fleets.First(f => f.getFaction() == player && f.canHyperspace());
-            ManagerController manager = fleetMover();
-
-            // As the starmap's set-course handler does.
-            Path path = state.starMap.getPathTo(from, to, player);
-            Assert.Equal(new IPathNode[] { from, to }, path.nodes);
-            fleet.setJourney(path);
-            for (int i = 0; i < 60; i++) frame(manager);
-            Assert.Same(from, fleet.location);
-
-            turn(manager);
-            Assert.Same(to, fleet.location);
-            Assert.True(fleet.isInTransit());
-            for (int i = 0; i < 300 && fleet.getPath() != null; i++) frame(manager);
-
-            Assert.Null(fleet.getPath());
-            Assert.False(fleet.isInTransit());
-            Assert.Contains(fleet, to.fleets);
-            Assert.DoesNotContain(fleet, from.fleets);
-            Assert.Same(from, fleet.previousLocation);
-        }
-
-        [Fact]
         public void StrategicAITakesItsTurnAndSpends()
         {
             State state = campaign();
@@ -135,6 +106,8 @@ namespace Game.Tests
             StarFleet fleet = sol.fleets.First(f => f.getFaction() == state.factionStates.localPlayerFaction && f.canHyperspace());
             ManagerController manager = fleetMover();
             fleet.setJourney(state.starMap.getPathTo(sol, tannhauser, null));
+            for (int i = 0; i < 60; i++) frame(manager);
+            Assert.Same(sol, fleet.location);
 
             turn(manager);
             for (int i = 0; i < 300; i++) frame(manager);
@@ -147,6 +120,8 @@ namespace Game.Tests
             Assert.Same(tannhauser, fleet.location);
             Assert.Same(kepler, fleet.previousLocation);
             Assert.Null(fleet.getPath());
+            Assert.Contains(fleet, tannhauser.fleets);
+            Assert.DoesNotContain(fleet, kepler.fleets);
         }
     }
 }

@@ -25,11 +25,12 @@ namespace Game.Tests
             Host.RunFrames(2);
         }
 
-        /// A new story campaign, started through the title menu's own handler.
-        public static State storyCampaign()
+        /// A new story campaign (or the prelude), started through the title menu's own handler.
+        public static State storyCampaign(bool prelude = false)
         {
             mainMenu();
-            Object.FindObjectOfType<HomeScreenMenuController>().launchStoryCampaignGame();
+            var home = Object.FindObjectOfType<HomeScreenMenuController>();
+            if (prelude) home.launchPreludeCampaignGame(); else home.launchStoryCampaignGame();
             Host.RunFrames(180);
             return Service<SupervisorService>.GetInstance().match.state;
         }

@@ -9,6 +9,7 @@ using UnityEngine.Localization;
 using UnityEngine.StandIn;
 using UnityEngine.UI;
 using Xunit;
+using static Player.Scenes;
 
 namespace Game.Tests
 {
@@ -119,13 +120,6 @@ namespace Game.Tests
             o.uiVolumeSlider = child(go, "UI").AddComponent<Slider>();
             go.SetActive(true);
             return o;
-        }
-
-        static GameObject child(GameObject parent, string name)
-        {
-            GameObject go = new GameObject(name);
-            go.transform.SetParent(parent.transform, false);
-            return go;
         }
     }
 }

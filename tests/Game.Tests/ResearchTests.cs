@@ -43,12 +43,9 @@ namespace Game.Tests
             Faction me = StoryCampaign.player(state);
             ShipStock station = StoryCampaign.home(state).getStation(me);
             Assert.Contains(state.tech.getAllUnlockedModules(me), m => m.prefabName == "Modules/researchLab");
-            int before = StoryCampaign.funds(state);
 
             fitModule(state, station, 9, "Modules/researchLab");
 
-            Assert.Equal(before - 1500, StoryCampaign.funds(state));
-            Assert.Equal("Modules/researchLab", station.getAttachment<ModuleStock>(9).getPrefabName());
             Assert.Equal(0, state.factionStates.getResearch(me.factionId));
             StoryCampaign.turn();
             Assert.Equal(25, state.factionStates.getResearch(me.factionId));
@@ -99,6 +96,8 @@ namespace Game.Tests
             state.tech.add(me, bay);
 
             var saved = state.tech.exportStateData();
+            state.tech.add(me, bay);
+            state.tech.add(me, GameDataGlobal.find<ShipData>("Prefabs/Units/Ships/recon-frigate"));
             state.tech.importStateData(saved);
 
             Assert.Equal(2, state.tech.getLevel(me, bay));

@@ -15,6 +15,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.StandIn;
 using UnityEngine.UI;
 using Xunit;
+using static Player.Scenes;
 
 namespace Game.Tests
 {
@@ -189,13 +190,6 @@ namespace Game.Tests
             GameObject go = child(parent, name);
             go.AddComponent<TextMeshProUGUI>();
             return go.AddComponent<TextPrinter>();
-        }
-
-        static GameObject child(GameObject parent, string name)
-        {
-            GameObject go = new GameObject(name);
-            go.transform.SetParent(parent.transform, false);
-            return go;
         }
     }
 }

@@ -26,16 +26,6 @@ namespace Game.Tests
     /// Campaign scripts (turn-based) and mission scripts (mission clock) as a new game runs them.
     public class ScriptTests
     {
-        /// A new game from the menu: the story campaign or the prelude.
-        static State newCampaign(bool story)
-        {
-            GameStart.mainMenu();
-            var home = Object.FindObjectOfType<HomeScreenMenuController>();
-            if (story) home.launchStoryCampaignGame(); else home.launchPreludeCampaignGame();
-            Host.RunFrames(180);
-            return Service<SupervisorService>.GetInstance().match.state;
-        }
-
         /// Starts the system's mission as the tactical map does: clock, battle report, mission.
         static Mission startMission(State state, StarSystem system)
         {
@@ -75,7 +65,7 @@ namespace Game.Tests
         [Fact]
         public void StoryCampaignStartTriggerAddsTheFirstObjectiveToMustComplete()
         {
-            CampaignScript campaign = newCampaign(true).campaign;
+            CampaignScript campaign = GameStart.storyCampaign().campaign;
 
             Assert.Equal(ConditionCompletionState.Complete, campaign.triggers["trigger-campaign-start"].getConditionCompletionState());
             Assert.False(campaign.triggers["trigger-campaign-start"].isActive());
@@ -87,7 +77,7 @@ namespace Game.Tests
         [Fact]
         public void WinningTheStoryMissionCompletesItsObjectiveAndTheCampaign()
         {
-            State state = newCampaign(true);
+            State state = GameStart.storyCampaign();
             StarSystem kepler = state.starMap.starSystems.First(s => s.refName == "kepler-reach");
             Mission mission = startMission(state, kepler);
             Assert.Equal("story-first-contact", mission.missionData.refName);
@@ -115,7 +105,7 @@ namespace Game.Tests
         [Fact]
         public void DrillClockStartsAfterItsDelayAndFailsTheMissionAndThePrelude()
         {
-            State state = newCampaign(false);
+            State state = GameStart.storyCampaign(prelude: true);
             StarSystem range = state.starMap.starSystems.First(s => s.refName == "prelude-range");
             Mission mission = startMission(state, range);
             MissionTimer clock = mission.missionTimers["timer-drill"];
@@ -142,7 +132,7 @@ namespace Game.Tests
         [Fact]
         public void MissionSavedBeforeItsDelayedCommandResumesTheDrillClockAfterLoading()
         {
-            State state = newCampaign(false);
+            State state = GameStart.storyCampaign(prelude: true);
             StarSystem range = state.starMap.starSystems.First(s => s.refName == "prelude-range");
             Mission mission = startMission(state, range);
             missionMessages(mission);
@@ -177,7 +167,7 @@ namespace Game.Tests
         [Fact]
         public void CampaignProgressSurvivesExportAndImport()
         {
-            State state = newCampaign(true);
+            State state = GameStart.storyCampaign();
             var saved = state.campaign.exportStateData();
 
             var restored = new CampaignScript(state.campaign.campaignData, state);
@@ -192,7 +182,7 @@ namespace Game.Tests
         [Fact]
         public void CampaignCommandWithADelayWaitsWholeTurns()
         {
-            State state = newCampaign(true);
+            State state = GameStart.storyCampaign();
             CampaignScript campaign = state.campaign;
             // The starmap view fills the power networks the AI's turn reads; the manager scene here has none.
             state.starMap.networkManager.UpdateNetwork();
@@ -219,7 +209,7 @@ namespace Game.Tests
         [Fact]
         public void FailingAMustNotFailObjectiveLosesTheCampaign()
         {
-            CampaignScript campaign = newCampaign(true).campaign;
+            CampaignScript campaign = GameStart.storyCampaign().campaign;
             campaign.removeFromMustCompleteObjectives("objective-first-contact");
 
             campaign.commandScheduler.run(command("AddToMustNotFailObjectives", "campaignObjective", "objective-first-contact"));
@@ -240,7 +230,7 @@ namespace Game.Tests
         [Fact]
         public void SkippedCutsceneBringsScheduledMissionCommandsForward()
         {
-            State state = newCampaign(false);
+            State state = GameStart.storyCampaign(prelude: true);
             Mission mission = startMission(state, state.starMap.starSystems.First(s => s.refName == "prelude-range"));
 
             mission.cutsceneEnded(new JALNERO.Core.Events.Args.CutsceneArgs { skipTime = true, secondsRemaining = 4.5f });

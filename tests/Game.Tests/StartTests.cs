@@ -36,14 +36,10 @@ namespace Game.Tests
         [Fact]
         public void NewStoryCampaignFromTheMenuLoadsSupervisorAndManager()
         {
-            GameStart.mainMenu();
-
-            Object.FindObjectOfType<HomeScreenMenuController>().launchStoryCampaignGame();
-            Host.RunFrames(180);
+            var state = GameStart.storyCampaign();
 
             Assert.True(SceneManager.GetSceneByName("!supervisor").isLoaded);
             Assert.True(SceneManager.GetSceneByName("manager").isLoaded);
-            var state = Service<SupervisorService>.GetInstance().match.state;
             Assert.Equal("campaign/story", state.campaignPackage.campaignData.campaignId);
             Assert.Equal(SupervisorService.GameMode.Manager, Service<SupervisorService>.GetInstance().getGameMode());
             Assert.NotNull(state.factionStates.localPlayerFaction);
