@@ -85,12 +85,6 @@ namespace JALNERO.Editors.UI.Files
             this.cancelCallback = cancelCallback;
         }
 
-        public void setSortMode(SortMode sortMode)
-        {
-            this.sortMode = sortMode;
-            refresh();
-        }
-
         /// <summary>
         /// Rebuilds the list for the current folder. ByDateTime puts the newest first.
         /// </summary>
