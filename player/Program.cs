@@ -1,7 +1,7 @@
 // The start: does the engine's part and no more. It sets the paths, registers the scene builders,
 // loads the first scene, runs frames, and passes the lines typed on stdin to the game as keyboard
-// input: "`" (or "ctrl+`") is the console key, "click NAME" clicks the active button of that name or
-// label, any other line is typed text ended with Return.
+// input: "`" (or "ctrl+`") is the console key, "esc" is Escape, "click NAME" clicks the active button of
+// that name or label, any other line is typed text ended with Return.
 using System;
 using System.Collections.Concurrent;
 using System.IO;
@@ -75,19 +75,28 @@ namespace Player
                 Host.RunFrame();
                 Host.HoldKey(KeyCode.LeftControl, false);
             }
+            else if (key == "esc")
+            {
+                Host.PressKey(KeyCode.Escape);
+            }
             else if (key.StartsWith("click "))
             {
                 click(line.Trim().Substring("click ".Length));
             }
             else
             {
+                // With the console closed, a player clicks into the field on show before typing.
+                if (!JALNERO.Service<JALNERO.Console.ConsoleController>.GetInstance().amVisible)
+                {
+                    UnityEngine.Object.FindObjectsOfType<InputField>().FirstOrDefault(f => f.interactable)?.ActivateInputField();
+                }
                 Host.SetInputString(line + "\n");
                 Host.PressKey(KeyCode.Return);
             }
         }
 
         /// A left click on the first active button whose name or label is the given text.
-        static void click(string name)
+        public static void click(string name)
         {
             Button button = UnityEngine.Object.FindObjectsOfType<Button>().FirstOrDefault(b =>
                 string.Equals(b.name, name, StringComparison.OrdinalIgnoreCase)

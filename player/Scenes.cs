@@ -4,10 +4,27 @@ using JALNERO.Console;
 using JALNERO.Editors.UI.Files;
 using JALNERO.Core.Campaign;
 using JALNERO.Core.CampaignManager;
+using JALNERO.Core.CampaignManager.UI.Modals;
+using JALNERO.Core.CampaignManager.UI.Starmap.Exploration;
 using JALNERO.Core.Supervisor;
+using JALNERO.Core.Tactical.Tutorial;
 using JALNERO.Menu;
+using JALNERO.UI.Animation;
+using JALNERO.UI.Buttons;
+using JALNERO.UI.CampaignManager;
+using JALNERO.UI.CampaignManager.LoadoutEditor;
+using JALNERO.UI.CampaignManager.Modals;
+using JALNERO.UI.CampaignManager.Shipyard;
+using JALNERO.UI.CampaignManager.Starmap;
+using JALNERO.UI.CampaignManager.Starmap.EditorInfo;
+using JALNERO.UI.CampaignManager.Starmap.HubData;
+using JALNERO.UI.CampaignManager.Starmap.Hubs;
+using JALNERO.UI.CampaignManager.Starmap.Network;
 using JALNERO.UI.SystemMenus;
 using JALNERO.UI.SystemMenus.CustomCampaigns;
+using JALNERO.UI.Tactical.CampaignMessages;
+using JALNERO.UI.Widgets.Tabs;
+using System.Collections.Generic;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Events;
@@ -81,13 +98,319 @@ namespace Player
             root.SetActive(true);
         }
 
-        /// Campaign manager: the components that run the campaign and need no drawn UI.
+        /// Campaign screen: the turn and autosave controllers, the manager with its starmap, tabs,
+        /// objectives, campaign messages and modals, the end-turn button, the fog camera and the
+        /// system menus (pause, save, load).
         static void buildManager(Scene scene)
         {
             GameObject root = inactive("Manager");
             child(root, "State Controller").AddComponent<StateController>();
-            child(root, "Autosave").AddComponent<AutosaveController>();
+            AutosaveController autosave = child(root, "Autosave").AddComponent<AutosaveController>();
+            GameObject fogCamera = child(root, "Fog Overlay Camera");
+            fogCamera.tag = "FogOverlayCamera";
+            fogCamera.AddComponent<Camera>();
+            fogCamera.SetActive(false);
+
+            GameObject canvas = rect(root, "Canvas");
+            canvas.AddComponent<Canvas>();
+            canvas.AddComponent<CanvasScaler>();
+            StrategicUIAudio audio = child(canvas, "Strategic UI Audio").AddComponent<StrategicUIAudio>();
+            audio.audioSource = audio.gameObject.AddComponent<AudioSource>();
+
+            ManagerController manager = child(canvas, "Manager Controller").AddComponent<ManagerController>();
+            TabGroup panels = child(canvas, "Panels").AddComponent<TabGroup>();
+            GameObject starmapTab = rect(panels.gameObject, "Starmap");
+            starmapTab.AddComponent<TabGroupTab>().tabName = "Starmap";
+            manager.starmap = starmapUI(starmapTab, audio);
+            manager.mainTabController = child(canvas, "Tabs").AddComponent<TabButtonGroup>();
+            manager.mainTabController.tabGroup = panels;
+            tabButton(manager.mainTabController.gameObject, "Starmap");
+            manager.starMapButton = child(canvas, "Starmap Button");
+            manager.skirmishGoButton = child(canvas, "Skirmish Go Button");
+            manager.objectives = objectiveDetails(canvas);
+            manager.campaignMessageManager = campaignMessages(canvas);
+            manager.modalManager = modals(canvas, manager.starmap, autosave, audio);
+            manager.starmap.modalManager = manager.modalManager;
+            button(canvas, "End Turn", manager.turnButtonHandler);
+
+            SystemMenuController menu = systemMenus(canvas, SystemMenuController.OperatingMode.CampaignManager, null);
+            popUpButtons(manager.modalManager, menu);
             root.SetActive(true);
+        }
+
+        /// The starmap view: the view, the map with its background and hub, link and route
+        /// containers, the hub template, the selected-hub marker, the network status icon template
+        /// and the explored-area overlay.
+        static StarmapUI starmapUI(GameObject parent, StrategicUIAudio audio)
+        {
+            GameObject go = rect(parent, "Starmap UI");
+            StarmapUI starmap = go.AddComponent<StarmapUI>();
+            starmap.strategicUIAudio = audio;
+            starmap.starmapView = rect(go, "View");
+            starmap.starmap = rect(starmap.starmapView, "Map");
+            starmap.background = rect(starmap.starmap, "Background");
+            starmap.background.AddComponent<Image>();
+            starmap.linksContainer = rect(starmap.starmap, "Links");
+            starmap.routeLinesContainer = rect(starmap.starmap, "Routes");
+            starmap.hubsContainer = rect(starmap.starmap, "Hubs");
+            starmap.hubTemplate = rect(starmap.hubsContainer, "Hub");
+            Hub hub = starmap.hubTemplate.AddComponent<Hub>();
+            hub.nameLabel = child(hub.gameObject, "Name").AddComponent<TextMeshProUGUI>();
+            hub.starImage = child(hub.gameObject, "Star").AddComponent<Image>();
+            hub.fleetIconContainer = child(hub.gameObject, "Fleets").transform;
+            hub.inaccessibleIcon = child(hub.gameObject, "Inaccessible");
+            hub.lowPowerIcon = child(hub.gameObject, "Low Power");
+            starmap.selectedHubIcon = rect(starmap.starmap, "Selected Hub");
+            starmap.noStarmapLoadedLabel = child(go, "No Starmap Loaded");
+            starmap.fleetIconTemplate = child(go, "Fleet Icon").AddComponent<Image>();
+            starmap.fleetIconHyperspaceTemplate = child(go, "Fleet Icon Hyperspace").AddComponent<Image>();
+            starmap.stationTemplate = child(go, "Station Icon").AddComponent<Image>();
+            starmap.stationWithSensorsTemplate = child(go, "Station With Sensors Icon").AddComponent<Image>();
+            foreach (Image icon in new[] { starmap.fleetIconTemplate, starmap.fleetIconHyperspaceTemplate, starmap.stationTemplate, starmap.stationWithSensorsTemplate })
+            {
+                icon.gameObject.SetActive(false);
+            }
+
+            GameObject status = rect(starmap.starmap, "Network Status");
+            NetworkStatusIcon icon2 = status.AddComponent<NetworkStatusIcon>();
+            icon2.borderOk = child(status, "Border Ok").AddComponent<Image>();
+            icon2.borderBad = child(status, "Border Bad").AddComponent<Image>();
+            icon2.networkOkText = child(status, "Ok");
+            icon2.networkBadText = child(status, "Bad");
+            icon2.powerDescriptionText = child(status, "Power").AddComponent<TextMeshProUGUI>();
+            icon2.strategicStringTable = new LocalizedStringTable("Strategic");
+            icon2.details = child(status, "Details");
+            starmap.networkStatusIconTemplate = icon2;
+
+            EditorInfoManager editorInfo = child(go, "Editor Info").AddComponent<EditorInfoManager>();
+            editorInfo.editorActuatorList = child(editorInfo.gameObject, "Actuators").AddComponent<ActuatorList>();
+            editorInfo.editorCommandList = child(editorInfo.gameObject, "Commands").AddComponent<CommandList>();
+            starmap.editorInfoManager = editorInfo;
+            GameObject fog = rect(go, "Explored Area");
+            starmap.exploredAreaController = fog.AddComponent<ExploredAreaController>();
+            starmap.exploredAreaController.fogOverlayImage = child(fog, "Fog Overlay").AddComponent<RawImage>();
+            return starmap;
+        }
+
+        static TabButtonGroupButton tabButton(GameObject group, string tabName)
+        {
+            TabButtonGroupButton b = child(group, tabName).AddComponent<TabButtonGroupButton>();
+            b.tabName = tabName;
+            b.activeState = child(b.gameObject, "On");
+            b.inactiveState = child(b.gameObject, "Off");
+            return b;
+        }
+
+        static ObjectiveDetailsUI objectiveDetails(GameObject parent)
+        {
+            GameObject go = child(parent, "Objectives");
+            ObjectiveDetailsUI objectives = go.AddComponent<ObjectiveDetailsUI>();
+            objectives.campaignTitle = printer(go, "Title");
+            GameObject row = child(go, "Objective");
+            objectives.odTemplate = row.AddComponent<ObjectiveDetailsItemUI>();
+            objectives.odTemplate.objectiveDetailsUI = objectives;
+            objectives.odTemplate.description = printer(row, "Description");
+            return objectives;
+        }
+
+        /// The campaign's message box and tutorial message box.
+        public static CampaignMessageManager campaignMessages(GameObject parent)
+        {
+            GameObject go = child(parent, "Campaign Messages");
+            CampaignMessageManager m = go.AddComponent<CampaignMessageManager>();
+            m.messageBox = child(go, "Message Box");
+            m.tutorialMessageBox = child(go, "Tutorial Box");
+            m.title = printer(m.messageBox, "Title");
+            m.description = printer(m.messageBox, "Description");
+            m.icon = child(m.messageBox, "Icon").AddComponent<Image>();
+            m.messageButtonContainer = child(m.messageBox, "Button");
+            m.messageButtonText = printer(m.messageButtonContainer, "Text");
+            m.tutorialDescription = printer(m.tutorialMessageBox, "Description");
+            m.tutorialButtonContainer = child(m.tutorialMessageBox, "Button");
+            m.tutorialButtonText = printer(m.tutorialButtonContainer, "Text");
+            return m;
+        }
+
+        /// The modal manager with its overlays and the modals it opens, each inactive until opened.
+        static ModalManager modals(GameObject parent, StarmapUI starmap, AutosaveController autosave, StrategicUIAudio audio)
+        {
+            GameObject go = child(parent, "Modals");
+            ModalManager modals = go.AddComponent<ModalManager>();
+            modals.modalOverlay = child(go, "Overlay");
+            modals.modalOverlayInvisible = child(go, "Overlay Invisible");
+            modals.modalOverlay.SetActive(false);
+            modals.modalOverlayInvisible.SetActive(false);
+
+            TurnProcessingController turn = modal<TurnProcessingController>(go, "Turn Processing");
+            turn.modalManager = modals;
+            turn.starmapUI = starmap;
+            turn.autosaveController = autosave;
+            turn.strategicUIAudio = audio;
+            modals.turnProcessingController = turn;
+            modals.battleReportController = battleReport(go, modals);
+            modals.popUpMessageController = popUpMessage(go);
+            modals.shipyardController = modal<ShipyardController>(go, "Shipyard");
+            modals.missionInfoController = modal<MissionInfoController>(go, "Mission Info");
+            modals.techTreeController = modal<TechTreeController>(go, "Tech Tree");
+            modals.loadoutEditorController = modal<LoadoutEditorController>(go, "Loadout Editor");
+            return modals;
+        }
+
+        static T modal<T>(GameObject parent, string name) where T : Component
+        {
+            GameObject go = child(parent, name);
+            go.SetActive(false);
+            return go.AddComponent<T>();
+        }
+
+        /// The battle report's three pages (mission, battle, salvage) and their buttons.
+        static BattleReportController battleReport(GameObject parent, ModalManager modals)
+        {
+            BattleReportController report = modal<BattleReportController>(parent, "Battle Report");
+            GameObject go = report.gameObject;
+
+            GameObject missionPage = child(go, "Mission Report");
+            MissionReportUI mission = missionPage.AddComponent<MissionReportUI>();
+            mission.systemName = printer(missionPage, "System");
+            mission.missionCompleteHeadline = printer(missionPage, "Headline");
+            mission.missionCompleteDescription = printer(missionPage, "Description");
+            mission.rewardListContainer = child(missionPage, "Rewards");
+            mission.rewardItemTemplate = rewardItem(mission.rewardListContainer);
+            mission.noRewardsNote = child(missionPage, "No Rewards");
+            mission.listItems = new List<RewardItem>();
+            button(missionPage, "Next", report.showBattleReport);
+            report.missionReport = mission;
+
+            GameObject battlePage = child(go, "Battle Report");
+            BattleReportUI battle = battlePage.AddComponent<BattleReportUI>();
+            battle.systemName = printer(battlePage, "System");
+            battle.leftDestroyedShipListContainer = child(battlePage, "Destroyed");
+            battle.rightDestroyedShipListContainer = child(battlePage, "Enemy Destroyed");
+            battle.leftDestroyedNoneLabel = child(battlePage, "Destroyed None");
+            battle.rightDestroyedNoneLabel = child(battlePage, "Enemy Destroyed None");
+            battle.leftSurvivingShipListContainer = child(battlePage, "Surviving");
+            battle.rightSurvivingShipListContainer = child(battlePage, "Enemy Surviving");
+            battle.leftSurvivingNoneLabel = child(battlePage, "Surviving None");
+            battle.rightSurvivingNoneLabel = child(battlePage, "Enemy Surviving None");
+            battle.leftScrappedShipListBox = child(battlePage, "Scrapped Box");
+            battle.leftScrappedShipListContainer = child(battle.leftScrappedShipListBox, "Scrapped");
+            battle.leftScrappedNoneLabel = child(battlePage, "Scrapped None");
+            battle.leftShipListTitleBG = child(battlePage, "Title").AddComponent<Image>();
+            battle.rightShipListTitleBG = child(battlePage, "Enemy Title").AddComponent<Image>();
+            GameObject shipItem = child(battle.leftDestroyedShipListContainer, "Ship");
+            BattleReportShipItem ship = shipItem.AddComponent<BattleReportShipItem>();
+            ship.amountDestroyedLabel = child(shipItem, "Amount").AddComponent<TextMeshProUGUI>();
+            ship.backgroundImageDestroyed = child(shipItem, "Destroyed").AddComponent<Image>();
+            ship.shipImage = child(shipItem, "Image").AddComponent<Image>();
+            battle.shipListItemTemplate = shipItem;
+            battle.backButton = button(battlePage, "Back", report.showMissionReport).gameObject;
+            battle.nextButton = button(battlePage, "Next", report.showSalvageReport).gameObject;
+            battle.closeButton = button(battlePage, "Close", modals.close).gameObject;
+            battle.closeButton.AddComponent<TutorialElement>();
+            battle.listItems = new List<BattleReportShipItem>();
+            report.battleReport = battle;
+
+            GameObject salvagePage = child(go, "Salvage Report");
+            SalvageReportUI salvage = salvagePage.AddComponent<SalvageReportUI>();
+            salvage.systemName = printer(salvagePage, "System");
+            salvage.salvageItemListContainer = child(salvagePage, "Salvage");
+            salvage.salvageItemTemplate = rewardItem(salvage.salvageItemListContainer);
+            salvage.autoBattleNote = child(salvagePage, "Auto Battle Note");
+            salvage.noSalvageNote = child(salvagePage, "No Salvage");
+            salvage.revealAllButton = button(salvagePage, "Reveal All", salvage.revealAll).gameObject;
+            salvage.closeButton = button(salvagePage, "Close", modals.close).gameObject;
+            salvage.closeButton.AddComponent<TutorialElement>();
+            salvage.listItems = new List<RewardItem>();
+            report.salvageReport = salvage;
+            return report;
+        }
+
+        static GameObject rewardItem(GameObject parent)
+        {
+            GameObject go = child(parent, "Reward");
+            RewardItem item = go.AddComponent<RewardItem>();
+            item.unrevealedSide = child(go, "Unrevealed");
+            item.unrevealedImage = item.unrevealedSide.AddComponent<Image>();
+            item.revealedSide = child(go, "Revealed");
+            item.revealedShip = child(item.revealedSide, "Ship");
+            item.revealedShipImage = child(item.revealedShip, "Image").AddComponent<Image>();
+            item.revealedShipBorder = child(item.revealedShip, "Border").AddComponent<Image>();
+            item.revealedShipName = child(item.revealedShip, "Name").AddComponent<Text>();
+            item.revealedShipEffectText = child(item.revealedShip, "Effect").AddComponent<Text>();
+            item.revealedCash = child(item.revealedSide, "Cash");
+            item.revealedCashAmount = child(item.revealedCash, "Amount").AddComponent<Text>();
+            item.revealedBlueprint = child(item.revealedSide, "Blueprint");
+            item.blueprintImage = child(item.revealedBlueprint, "Image").AddComponent<Image>();
+            item.blueprintBorder = child(item.revealedBlueprint, "Border").AddComponent<Image>();
+            item.blueprintName = child(item.revealedBlueprint, "Name").AddComponent<Text>();
+            item.blueprintEffectText = child(item.revealedBlueprint, "Effect").AddComponent<Text>();
+            item.blueprintNewContainer = child(item.revealedBlueprint, "New");
+            item.revealedResearch = child(item.revealedSide, "Research");
+            item.revealedResearchAmount = child(item.revealedResearch, "Amount").AddComponent<Text>();
+            item.revealedProtomatter = child(item.revealedSide, "Protomatter");
+            item.revealedProtomatterAmount = child(item.revealedProtomatter, "Amount").AddComponent<Text>();
+            return go;
+        }
+
+        /// The campaign's pop-up message: title, body, banner and its four action buttons.
+        static PopUpMessageController popUpMessage(GameObject parent)
+        {
+            PopUpMessageController popUp = modal<PopUpMessageController>(parent, "Pop Up Message");
+            GameObject go = popUp.gameObject;
+            popUp.titleText = child(go, "Title").AddComponent<TextMeshProUGUI>();
+            popUp.bodyText = child(go, "Body").AddComponent<TextMeshProUGUI>();
+            popUp.bannerImage = child(go, "Banner").AddComponent<Image>();
+            popUp.continueButton = configurableButton(go, "Continue");
+            popUp.loadButton = configurableButton(go, "Load");
+            popUp.quitButton = configurableButton(go, "Quit");
+            popUp.quitWithCreditsButton = configurableButton(go, "Quit With Credits");
+            return popUp;
+        }
+
+        /// What the pop-up's buttons do as the editor wires them: continue closes it, load opens
+        /// the load box, quit returns to the title (through the credits when asked).
+        static void popUpButtons(ModalManager modals, SystemMenuController menu)
+        {
+            PopUpMessageController popUp = modals.popUpMessageController;
+            popUp.continueButton.button.onClick.AddListener(modals.close);
+            popUp.loadButton.button.onClick.AddListener(menu.goLoad);
+            popUp.quitButton.button.onClick.AddListener(menu.pauseMenuController.handleQuitToMenuButtonConfirm);
+            popUp.quitWithCreditsButton.button.onClick.AddListener(menu.pauseMenuController.handleQuitToCredits);
+        }
+
+        static ConfigurableButton configurableButton(GameObject parent, string name)
+        {
+            GameObject go = rect(parent, name);
+            ConfigurableButton b = go.AddComponent<ConfigurableButton>();
+            b.button = go.AddComponent<Button>();
+            b.textContainer = child(go, "Text");
+            b.text = b.textContainer.AddComponent<TextSetter>();
+            b.text.textComponentTM = b.textContainer.AddComponent<TextMeshProUGUI>();
+            b.text.textComponentTM.text = name;
+            b.iconContainer = child(go, "Icon");
+            b.buttonIcon = child(b.iconContainer, "Image").AddComponent<Image>();
+            b.buttonIconOverlay = child(b.iconContainer, "Overlay").AddComponent<Image>();
+            b.shortcutContainer = child(go, "Shortcut");
+            b.shortcutTextTM = child(b.shortcutContainer, "Key").AddComponent<TextMeshProUGUI>();
+            b.toolTip = child(go, "Tooltip").AddComponent<ConfigurableTooltip>();
+            b.toolTip.label = child(b.toolTip.gameObject, "Label").AddComponent<TextMeshProUGUI>();
+            b.highlight = rect(go, "Highlight").AddComponent<Image>();
+            b.selectedOverlay = child(go, "Selected");
+            return b;
+        }
+
+        static TextPrinter printer(GameObject parent, string name)
+        {
+            GameObject go = child(parent, name);
+            go.AddComponent<TextMeshProUGUI>();
+            return go.AddComponent<TextPrinter>();
+        }
+
+        static GameObject rect(GameObject parent, string name)
+        {
+            GameObject go = new GameObject(name, typeof(RectTransform));
+            go.transform.SetParent(parent.transform, false);
+            return go;
         }
 
         static Fader fader(GameObject parent)
@@ -113,24 +436,27 @@ namespace Player
             pauseObject.SetActive(false);
             PauseMenuController pause = pauseObject.AddComponent<PauseMenuController>();
             pause.systemMenuController = menu;
-            pause.saveButton = button(pauseObject, "Save", menu.goSave);
-            pause.loadButton = button(pauseObject, "Load", menu.goLoad);
-            pause.restartButton = button(pauseObject, "Restart", null);
-            pause.titleQuitButton = button(pauseObject, "Quit To Title", null);
-            pause.editorQuitButton = button(pauseObject, "Quit To Editor", null);
-            pause.photoModeButton = button(pauseObject, "Photo Mode", null);
+            pause.fader = fader(root);
+            pause.menu = child(pauseObject, "Menu");
+            button(pause.menu, "Resume", menu.endPause);
+            pause.saveButton = button(pause.menu, "Save", menu.goSave);
+            pause.loadButton = button(pause.menu, "Load", menu.goLoad);
+            pause.restartButton = button(pause.menu, "Restart", pause.handleRestartMissionButton);
+            pause.titleQuitButton = button(pause.menu, "Quit To Title", pause.handleQuitToMenuButton);
+            pause.editorQuitButton = button(pause.menu, "Quit To Editor", pause.handleQuitToEditorButton);
+            button(pause.menu, "Quit To Desktop", pause.handleQuitToDesktopButton);
+            pause.photoModeButton = button(pause.menu, "Photo Mode", pause.handlePhotoModeButton);
             pause.saveDisabledNotice = child(pauseObject, "Save Disabled");
             pause.saveAndPhotoModeDisabledNotice = child(pauseObject, "Save And Photo Disabled");
-            pause.menu = child(pauseObject, "Menu");
-            pause.titleQuitConfirm = child(pauseObject, "Title Quit Confirm");
-            pause.desktopQuitConfirm = child(pauseObject, "Desktop Quit Confirm");
-            pause.restartMissionConfirm = child(pauseObject, "Restart Confirm");
+            pause.titleQuitConfirm = confirm(pause, "Title Quit Confirm", pause.handleQuitToMenuButtonConfirm);
+            pause.desktopQuitConfirm = confirm(pause, "Desktop Quit Confirm", pause.handleQuitToDesktopButtonConfirm);
+            pause.restartMissionConfirm = confirm(pause, "Restart Confirm", pause.handleRestartMissionButtonConfirm);
             pause.demoPromoButton = child(pauseObject, "Demo Promo");
             menu.pauseMenuController = pause;
 
             GameSaveController save = child(root, "Game Save").AddComponent<GameSaveController>();
             save.systemMenuController = menu;
-            save.fader = fader(root);
+            save.fader = pause.fader;
             GameObject boxObject = child(root, "Load Box");
             boxObject.SetActive(false);
             LoadBoxController box = boxObject.AddComponent<LoadBoxController>();
@@ -138,9 +464,20 @@ namespace Player
             box.itemTemplate = child(boxObject, "Item");
             box.itemTemplate.AddComponent<Button>();
             child(box.itemTemplate, "Label").AddComponent<TextMeshProUGUI>();
+            button(boxObject, "Confirm", box.confirmSaveName);
+            button(boxObject, "Cancel", save.cancel);
             save.loadBoxController = box;
             menu.gameSaveController = save;
             return menu;
+        }
+
+        /// A pause menu confirm panel: its confirm button, and a cancel button back to the menu.
+        static GameObject confirm(PauseMenuController pause, string name, UnityAction onConfirm)
+        {
+            GameObject go = child(pause.gameObject, name);
+            button(go, "Confirm", onConfirm);
+            button(go, "Cancel", pause.resetToRoot);
+            return go;
         }
 
         static Button button(GameObject parent, string name, UnityAction onClick)

@@ -6,6 +6,7 @@ using JALNERO.Core.GameState;
 using JALNERO.Core.GameState.Stock;
 using JALNERO.Core.Starmap;
 using JALNERO.Core.Supervisor;
+using JALNERO.UI.CampaignManager.Modals;
 using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
@@ -14,47 +15,46 @@ namespace Game.Tests
 {
     public class CampaignTurnTests
     {
-        static State campaign()
+        static State campaign() => GameStart.storyCampaign();
+
+        static void turn()
         {
-            State state = GameStart.storyCampaign();
-            // The starmap view fills the power networks when it opens; the manager scene here has no view.
-            state.starMap.networkManager.UpdateNetwork();
-            return state;
+            Assert.True(GameStart.turn(), "turn processing did not complete");
         }
 
-        /// A turn, moving fleets each frame as the manager does.
-        static void turn(ManagerController manager = null)
-        {
-            Assert.True(GameStart.turn(600, () => { if (manager != null) manager.updateFleets(); }), "turn processing did not complete");
-        }
-
-        static void frame(ManagerController manager)
-        {
-            Host.RunFrame();
-            if (manager != null) manager.updateFleets();
-        }
-
-        /// The manager's fleet mover, without the drawn starmap its Awake sets up.
-        static ManagerController fleetMover()
-        {
-            GameObject go = new GameObject("Manager");
-            go.SetActive(false);
-            return go.AddComponent<ManagerController>();
-        }
-
+        /// The End Turn button: the turn counter moves on, the player is paid income less upkeep,
+        /// the strategic AI takes its turn and spends, and the turn ends with an autosave.
         [Fact]
-        public void TurnAdvancesCounterAndPaysPlayerIncomeLessUpkeep()
+        public void EndTurnButtonPaysIncomeRunsTheAIsTurnAndAutosaves()
         {
             State state = campaign();
             FactionStates fs = state.factionStates;
             JALNERO.Data.Faction player = fs.localPlayerFaction;
             int turnBefore = state.turn;
             int expected = fs.getFunds(player.factionId) + fs.getIncomingResources(player).total - fs.getUpkeepResourceCost(player).total;
+            Assert.Single(Service<SupervisorService>.GetInstance().match.strategicAI.strategicAIs);
+            JALNERO.Data.Faction ai = fs.factionDataCollection.getActiveFactions().Single(f => f.isAi);
+            ShipStock station = state.starMap.findByRefName("dsec-bastion").getStation(ai);
+            var modulesBefore = station.getAllAttached<ModuleStock>().Values.ToList();
+            int shipyards = state.campaignPackage.factionData.getShipyards(state.starMap.starSystems, null, true).Count(s => s.getFaction() == ai);
+            int unspent = fs.getFunds(ai.factionId) + 200 * shipyards + fs.getIncomingResources(ai).total;
+            string autosave = System.IO.Path.Combine(Application.persistentDataPath, "save", "autosave.save");
+            System.IO.File.Delete(autosave);
 
             turn();
+            Host.RunFrames(10);
 
             Assert.Equal(turnBefore + 1, state.turn);
             Assert.Equal(expected, fs.getFunds(player.factionId));
+            var built = station.getAllAttached<ModuleStock>().Values.Except(modulesBefore).ToList();
+            Assert.NotEmpty(built);
+            // Enemy shipyards pay 200 a turn, the AI pays no upkeep, and it is charged what it built at its cost multiplier.
+            int spent = built.Sum(m => Mathf.RoundToInt(m.getGameData<JALNERO.Data.ModuleData>().tradeCost * ai.aiCostMultiplier));
+            spent += state.campaignPackage.factionData.getShipyards(state.starMap.starSystems).Where(y => y.getFaction() == ai && y.getBuildOrder() != null)
+                .Sum(y => Mathf.RoundToInt(y.getBuildOrder().getBuildShipData().tradeCost * ai.aiCostMultiplier));
+            Assert.Equal(unspent - spent, fs.getFunds(ai.factionId));
+            Assert.True(System.IO.File.Exists(autosave));
+            Assert.Equal(ModalManager.ModalTypes.None, Object.FindObjectOfType<ModalManager>().GetCurrentModal());
         }
 
         [Fact]
@@ -65,19 +65,18 @@ namespace Game.Tests
             StarSystem from = state.starMap.findByRefName("sol-gate");
             StarSystem to = state.starMap.findByRefName("kepler-reach");
             StarFleet fleet = from.fleets.First(f => f.getFaction() == player && f.canHyperspace());
-            ManagerController manager = fleetMover();
 
             // As the starmap's set-course handler does.
             Path path = state.starMap.getPathTo(from, to, player);
             Assert.Equal(new IPathNode[] { from, to }, path.nodes);
             fleet.setJourney(path);
-            for (int i = 0; i < 60; i++) frame(manager);
+            Host.RunFrames(60);
             Assert.Same(from, fleet.location);
 
-            turn(manager);
+            turn();
             Assert.Same(to, fleet.location);
             Assert.True(fleet.isInTransit());
-            for (int i = 0; i < 300 && fleet.getPath() != null; i++) frame(manager);
+            for (int i = 0; i < 300 && fleet.getPath() != null; i++) Host.RunFrame();
 
             Assert.Null(fleet.getPath());
             Assert.False(fleet.isInTransit());
@@ -86,29 +85,6 @@ namespace Game.Tests
             Assert.Same(from, fleet.previousLocation);
         }
 
-        [Fact]
-        public void StrategicAITakesItsTurnAndSpends()
-        {
-            State state = campaign();
-            FactionStates fs = state.factionStates;
-            Assert.Single(Service<SupervisorService>.GetInstance().match.strategicAI.strategicAIs);
-            JALNERO.Data.Faction ai = fs.factionDataCollection.getActiveFactions().Single(f => f.isAi);
-            ShipStock station = state.starMap.findByRefName("dsec-bastion").getStation(ai);
-            var modulesBefore = station.getAllAttached<ModuleStock>().Values.ToList();
-            int shipyards = state.campaignPackage.factionData.getShipyards(state.starMap.starSystems, null, true).Count(s => s.getFaction() == ai);
-            int unspent = fs.getFunds(ai.factionId) + 200 * shipyards + fs.getIncomingResources(ai).total;
-
-            turn();
-
-            var built = station.getAllAttached<ModuleStock>().Values.Except(modulesBefore).ToList();
-            Assert.NotEmpty(built);
-            // Enemy shipyards pay 200 a turn, the AI pays no upkeep, and it is charged what it built at its cost multiplier.
-            int spent = built.Sum(m => Mathf.RoundToInt(m.getGameData<JALNERO.Data.ModuleData>().tradeCost * ai.aiCostMultiplier));
-            spent += state.campaignPackage.factionData.getShipyards(state.starMap.starSystems).Where(y => y.getFaction() == ai && y.getBuildOrder() != null)
-                .Sum(y => Mathf.RoundToInt(y.getBuildOrder().getBuildShipData().tradeCost * ai.aiCostMultiplier));
-            Assert.Equal(unspent - spent, fs.getFunds(ai.factionId));
-        }
-    
         [Fact]
         public void ContestedSystemCanBeEnteredButNotPassedThrough()
         {
@@ -133,17 +109,18 @@ namespace Game.Tests
             StarSystem kepler = state.starMap.findByRefName("kepler-reach");
             StarSystem tannhauser = state.starMap.findByRefName("tannhauser-drift");
             StarFleet fleet = sol.fleets.First(f => f.getFaction() == state.factionStates.localPlayerFaction && f.canHyperspace());
-            ManagerController manager = fleetMover();
-            fleet.setJourney(state.starMap.getPathTo(sol, tannhauser, null));
+            // A course through the contested system, which the player's own search refuses; it carries
+            // the fleet's faction, as every path the game sets does (the autosave writes it).
+            fleet.setJourney(new Path(state.starMap.getPathTo(sol, tannhauser, null).nodes, fleet.getFaction()));
 
-            turn(manager);
-            for (int i = 0; i < 300; i++) frame(manager);
+            turn();
+            Host.RunFrames(300);
             Assert.Same(kepler, fleet.location);
             Assert.False(fleet.isInTransit());
             Assert.Equal(new IPathNode[] { kepler, tannhauser }, fleet.getPath().nodes);
 
-            turn(manager);
-            for (int i = 0; i < 300; i++) frame(manager);
+            turn();
+            Host.RunFrames(300);
             Assert.Same(tannhauser, fleet.location);
             Assert.Same(kepler, fleet.previousLocation);
             Assert.Null(fleet.getPath());

@@ -34,15 +34,15 @@ namespace Game.Tests
             return Service<SupervisorService>.GetInstance().match.state;
         }
 
-        /// Fires the turn as the end-turn button does and runs frames (eachFrame after each) until
-        /// its processing reports complete, at most maxFrames; answers whether it completed.
+        /// Clicks the campaign screen's End Turn button and runs frames (eachFrame after each) until
+        /// the turn's processing reports complete, at most maxFrames; answers whether it completed.
         public static bool turn(int maxFrames = 600, System.Action eachFrame = null)
         {
             bool done = false;
             System.EventHandler<JALNERO.Core.Events.Args.GameEventArgs> complete = (s, e) => done = true;
             var events = Service<SupervisorService>.GetInstance().events;
             events.TurnProcessingComplete += complete;
-            events.FireTurn();
+            Player.Program.click("End Turn");
             for (int i = 0; i < maxFrames && !done; i++)
             {
                 Host.RunFrame();

@@ -194,8 +194,6 @@ namespace Game.Tests
         {
             State state = newCampaign(true);
             CampaignScript campaign = state.campaign;
-            // The starmap view fills the power networks the AI's turn reads; the manager scene here has none.
-            state.starMap.networkManager.UpdateNetwork();
             campaign.removeFromMustCompleteObjectives("objective-first-contact");
             var delayed = command("AddToMustCompleteObjectives", "campaignObjective", "objective-first-contact", 1.6f);
 
