@@ -52,6 +52,13 @@ namespace Game.Tests
             return done;
         }
 
+        /// Clicks the active button of that name or label, as the player's "click NAME" line does.
+        public static void click(string name)
+        {
+            Player.Program.click(name);
+            Host.RunFrames(2);
+        }
+
         /// Types a line into the focused input field, as the player passes stdin.
         public static void type(string line)
         {

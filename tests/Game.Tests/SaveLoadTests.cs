@@ -6,39 +6,45 @@ using JALNERO.Core.CampaignManager;
 using JALNERO.Core.GameState;
 using JALNERO.Core.Supervisor;
 using JALNERO.Editors.UI.Files;
-using JALNERO.UI.Animation;
 using JALNERO.UI.SystemMenus;
-using JALNERO.UI.Tactical.CampaignMessages;
-using TMPro;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.StandIn;
-using UnityEngine.UI;
 using Xunit;
 
 namespace Game.Tests
 {
     public class SaveLoadTests
     {
+        /// Escape opens the pause menu; Save, a typed name and Confirm write the file; Quit To Title
+        /// and the title's Load bring the same turn, funds and fleets back in the manager scene.
         [Fact]
-        public void SavedGameLoadsBackThroughThePauseMenuFileBox()
+        public void GameSavedFromThePauseMenuLoadsFromTheTitle()
         {
             State state = newCampaign();
             state.factionStates.setFunds(0, 4321);
             state.turn = 7;
             string fleets = summary(state);
-            SystemMenuController menu = systemMenus();
 
-            menu.activatePause();
-            menu.goSave();
-            LoadBoxController box = menu.gameSaveController.loadBoxController;
-            box.saveNameField.text = "my game";
-            box.confirmSaveName();
+            Host.PressKey(KeyCode.Escape);
+            Host.RunFrames(2);
+            GameStart.click("Save");
+            Object.FindObjectOfType<LoadBoxController>().saveNameField.Select();
+            GameStart.type("my game");
+            GameStart.click("Confirm");
             Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "save", "my game.save")));
 
-            state.factionStates.setFunds(0, 1);
-            state.turn = 1;
-            load(menu, "my game.save");
+            Host.PressKey(KeyCode.Escape);
+            Host.RunFrames(2);
+            GameStart.click("Quit To Title");
+            GameStart.click("Confirm");
+            Host.RunFrames(120);
+            Assert.True(SceneManager.GetSceneByName(Player.Scenes.mainMenu).isLoaded);
+            Host.PressKey(KeyCode.Return);
+            Host.RunFrames(2);
+            GameStart.click("Load");
+            GameStart.click("my game");
+            Host.RunFrames(240);
 
             State loaded = Service<SupervisorService>.GetInstance().match.state;
             Assert.NotSame(state, loaded);
@@ -47,23 +53,6 @@ namespace Game.Tests
             Assert.Equal(fleets, summary(loaded));
             Assert.True(SceneManager.GetSceneByName("manager").isLoaded);
             Assert.Equal(SupervisorService.GameMode.Manager, Service<SupervisorService>.GetInstance().getGameMode());
-        }
-
-        [Fact]
-        public void SavedGameLoadsFromTheHomeScreen()
-        {
-            State state = newCampaign();
-            state.factionStates.setFunds(0, 2468);
-            SystemMenuController menu = systemMenus();
-            menu.activatePause();
-            menu.goSave();
-            menu.gameSaveController.loadBoxController.confirmSaveName("from title");
-
-            GameStart.mainMenu();
-            load(systemMenus(SystemMenuController.OperatingMode.HomeScreen), "from title.save");
-
-            Assert.Equal(2468, Service<SupervisorService>.GetInstance().match.state.factionStates.getFunds(0));
-            Assert.True(SceneManager.GetSceneByName("manager").isLoaded);
         }
 
         [Fact]
@@ -117,14 +106,11 @@ namespace Game.Tests
             Assert.Contains(log, l => l.Contains("Multiple items were found in this file"));
         }
 
-        /// Starts the story campaign from the home screen, as StartTests does, in a save folder of its own,
-        /// and adds the campaign message manager that the manager scene's exportStateData finds by type.
+        /// Starts the story campaign from the home screen, as StartTests does, in a save folder of its own.
         static State newCampaign()
         {
             Host.SetPersistentDataPath(Path.Combine(Path.GetTempPath(), "tb-saves-" + System.Guid.NewGuid().ToString("N")));
-            State state = GameStart.storyCampaign();
-            campaignMessages().init(state.campaign);
-            return state;
+            return GameStart.storyCampaign();
         }
 
         /// Opens the load box from the pause menu, picks the named file and waits for the fade and the reload.
@@ -152,50 +138,10 @@ namespace Game.Tests
                 string.Join(",", s.fleets.Select(f => f.getRefName() + "/" + f.getFaction().factionId + "/" + f.ships.Count))));
         }
 
-        /// The in-game system menus, built as the player builds the title screen's, or the title screen's own.
-        static SystemMenuController systemMenus(SystemMenuController.OperatingMode mode = SystemMenuController.OperatingMode.CampaignManager)
+        /// The scene's system menus.
+        static SystemMenuController systemMenus()
         {
-            if (mode == SystemMenuController.OperatingMode.HomeScreen)
-            {
-                return Object.FindObjectOfType<SystemMenuController>();
-            }
-            GameObject root = new GameObject("In-Game Menus");
-            root.SetActive(false);
-            SystemMenuController menu = Player.Scenes.systemMenus(root, mode, null);
-            root.SetActive(true);
-            Host.RunFrames(2);
-            return menu;
-        }
-
-        static CampaignMessageManager campaignMessages()
-        {
-            GameObject go = new GameObject("Campaign Messages");
-            CampaignMessageManager m = go.AddComponent<CampaignMessageManager>();
-            m.messageBox = child(go, "Message Box");
-            m.tutorialMessageBox = child(go, "Tutorial Box");
-            m.title = printer(m.messageBox, "Title");
-            m.description = printer(m.messageBox, "Description");
-            m.icon = child(m.messageBox, "Icon").AddComponent<Image>();
-            m.messageButtonContainer = child(m.messageBox, "Button");
-            m.messageButtonText = printer(m.messageButtonContainer, "Text");
-            m.tutorialDescription = printer(m.tutorialMessageBox, "Description");
-            m.tutorialButtonContainer = child(m.tutorialMessageBox, "Button");
-            m.tutorialButtonText = printer(m.tutorialButtonContainer, "Text");
-            return m;
-        }
-
-        static TextPrinter printer(GameObject parent, string name)
-        {
-            GameObject go = child(parent, name);
-            go.AddComponent<TextMeshProUGUI>();
-            return go.AddComponent<TextPrinter>();
-        }
-
-        static GameObject child(GameObject parent, string name)
-        {
-            GameObject go = new GameObject(name);
-            go.transform.SetParent(parent.transform, false);
-            return go;
+            return Object.FindObjectOfType<SystemMenuController>();
         }
     }
 }
