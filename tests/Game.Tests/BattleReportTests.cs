@@ -5,7 +5,11 @@ using JALNERO.Core.DFScript;
 using JALNERO.Core.GameState;
 using JALNERO.Core.Starmap;
 using JALNERO.Core.Supervisor;
+using JALNERO.Core.Tactical;
 using JALNERO.UI.CampaignManager;
+using JALNERO.UI.CampaignManager.Modals;
+using UnityEngine.SceneManagement;
+using UnityEngine.StandIn;
 using UnityEngine;
 using Xunit;
 
@@ -66,6 +70,41 @@ namespace Game.Tests
             Assert.Equal(5, report.lostShips[state.factionStates.localPlayerFaction].Count);
             Assert.Single(report.lostEnemyShips);
             Assert.Empty(bastion.getFleets(state.factionStates.localPlayerFaction, false));
+        }
+
+        /// The story battle won and its report handed back to the campaign screen, as the battle
+        /// scene hands it back: the report is shown, the winning objective ends the campaign with
+        /// its pop-up, and the pop-up's quit button returns to the title.
+        [Fact]
+        public void WonStoryBattleEndsTheCampaignWithAPopUpWhoseQuitReturnsToTheTitle()
+        {
+            State state = GameStart.storyCampaign();
+            StarSystem kepler = state.starMap.findByRefName("kepler-reach");
+            SupervisorService supervisor = Service<SupervisorService>.GetInstance();
+            supervisor.setGameMode(SupervisorService.GameMode.Tactical, new TacticalPayload(kepler));
+            Host.RunFrames(60);
+            Assert.False(SceneManager.GetSceneByName("manager").isLoaded);
+            // The battle, which stops in its preload here, won, and its report handed back as
+            // the battle scene's return hands it back.
+            BattleReportService battle = Service<BattleReportService>.GetInstance();
+            battle.init(kepler.mission, kepler);
+            kepler.mission.missionState = ConditionCompletionState.Complete;
+            battle.finaliseBattleReport();
+            supervisor.setGameMode(SupervisorService.GameMode.Manager, new ManagerPayload { battleReport = battle.getBattleReport() });
+            Host.RunFrames(120);
+
+            Assert.Equal(ConditionCompletionState.Complete, state.campaign.objectives["objective-first-contact"].getConditionCompletionState());
+            Assert.Equal(JALNERO.Core.DFScript.Campaigns.ConditionState.Complete, state.campaign.campaignState);
+            ModalManager modals = Object.FindObjectOfType<ModalManager>();
+            Assert.Equal(ModalManager.ModalTypes.PopUpMessage, modals.GetCurrentModal());
+            Assert.Equal("Patrol complete", modals.popUpMessageController.titleText.text);
+            Assert.False(modals.popUpMessageController.continueButton.gameObject.activeSelf);
+            Assert.True(modals.popUpMessageController.loadButton.gameObject.activeSelf);
+
+            GameStart.click("Quit");
+            Host.RunFrames(120);
+            Assert.True(SceneManager.GetSceneByName(Player.Scenes.mainMenu).isLoaded);
+            Assert.False(SceneManager.GetSceneByName("manager").isLoaded);
         }
     }
 }
