@@ -250,7 +250,7 @@ namespace Player
             modals.battleReportController = battleReport(go, modals);
             modals.popUpMessageController = popUpMessage(go);
             modals.shipyardController = modal<ShipyardController>(go, "Shipyard");
-            modals.missionInfoController = modal<MissionInfoController>(go, "Mission Info");
+            modals.missionInfoController = missionInfo(go, modals);
             modals.techTreeController = modal<TechTreeController>(go, "Tech Tree");
             modals.loadoutEditorController = modal<LoadoutEditorController>(go, "Loadout Editor");
             return modals;
@@ -323,6 +323,59 @@ namespace Player
             salvage.listItems = new List<RewardItem>();
             report.salvageReport = salvage;
             return report;
+        }
+
+        /// A system's mission: its text, rewards, recommended tech, enemy deploy warning, and the
+        /// start mission, start battle, auto-resolve and close buttons.
+        static MissionInfoController missionInfo(GameObject parent, ModalManager modals)
+        {
+            MissionInfoController info = modal<MissionInfoController>(parent, "Mission Info");
+            GameObject go = info.gameObject;
+            info.fader = fader(go);
+            info.missionInfoContainer = child(go, "Mission");
+            info.victoryName = printer(info.missionInfoContainer, "Name");
+            info.victoryDescription = printer(info.missionInfoContainer, "Description");
+            info.missionDescriptionContainer = child(info.missionInfoContainer, "Description Box");
+            info.missionDescriptionUnavailableContainer = child(info.missionInfoContainer, "Unavailable");
+            info.missionInfoScroller = child(info.missionInfoContainer, "Scroller");
+
+            GameObject rewards = child(info.missionInfoScroller, "Rewards");
+            info.missionRewardInfo = rewards.AddComponent<MissionRewardInfo>();
+            GameObject reward = child(rewards, "Reward");
+            RewardItemInfo rewardInfo = reward.AddComponent<RewardItemInfo>();
+            rewardInfo.blueprintContainer = child(reward, "Blueprint");
+            rewardInfo.blueprintIcon = child(rewardInfo.blueprintContainer, "Icon").AddComponent<Image>();
+            rewardInfo.blueprintShipIcon = child(rewardInfo.blueprintContainer, "Ship Icon").AddComponent<Image>();
+            rewardInfo.blueprintLabel = child(rewardInfo.blueprintContainer, "Label").AddComponent<Text>();
+            rewardInfo.shipContainer = child(reward, "Ship");
+            rewardInfo.shipIcon = child(rewardInfo.shipContainer, "Icon").AddComponent<Image>();
+            rewardInfo.shipLabel = child(rewardInfo.shipContainer, "Label").AddComponent<Text>();
+            rewardInfo.resourcesContainer = child(reward, "Resources");
+            rewardInfo.resourcesLabel = child(rewardInfo.resourcesContainer, "Label").AddComponent<TextMeshProUGUI>();
+            rewardInfo.researchContainer = child(reward, "Research");
+            rewardInfo.researchLabel = child(rewardInfo.researchContainer, "Label").AddComponent<TextMeshProUGUI>();
+            rewardInfo.protomatterContainer = child(reward, "Protomatter");
+            rewardInfo.protomatterLabel = child(rewardInfo.protomatterContainer, "Label").AddComponent<TextMeshProUGUI>();
+            info.missionRewardInfo.rewardItemTemplate = reward;
+
+            GameObject recommended = child(info.missionInfoScroller, "Recommended");
+            info.missionRecommendationInfo = recommended.AddComponent<MissionRecommendationInfo>();
+            GameObject tech = child(recommended, "Tech");
+            RecommendedItemInfo techInfo = tech.AddComponent<RecommendedItemInfo>();
+            techInfo.blueprintIcon = child(tech, "Icon").AddComponent<Image>();
+            techInfo.blueprintShipIcon = child(tech, "Ship Icon").AddComponent<Image>();
+            techInfo.blueprintLabel = child(tech, "Label").AddComponent<Text>();
+            info.missionRecommendationInfo.recommendedItemTemplate = tech;
+
+            info.missionSpawnInfo = child(info.missionInfoContainer, "Enemy Deploy").AddComponent<MissionSpawnInfo>();
+            info.missionSpawnInfo.shipGeneratorDescription = info.missionSpawnInfo.gameObject.AddComponent<TextMeshProUGUI>();
+            info.missionSpawnInfo.strategicStrings = new LocalizedStringTable("Strategic");
+
+            info.startMissionButton = button(go, "Start Mission", info.launchMission).gameObject;
+            info.startBattleButton = button(go, "Start Battle", info.launchMission).gameObject;
+            info.autoResolveButton = button(go, "Auto Resolve", info.autoResolveBattle).gameObject;
+            button(go, "Close", info.close);
+            return info;
         }
 
         static GameObject rewardItem(GameObject parent)

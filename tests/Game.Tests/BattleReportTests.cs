@@ -1,6 +1,5 @@
 using System.Linq;
 using JALNERO;
-using JALNERO.Core.Campaign;
 using JALNERO.Core.DFScript;
 using JALNERO.Core.GameState;
 using JALNERO.Core.Starmap;
@@ -8,25 +7,26 @@ using JALNERO.Core.Supervisor;
 using JALNERO.Core.Tactical;
 using JALNERO.UI.CampaignManager;
 using JALNERO.UI.CampaignManager.Modals;
+using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.StandIn;
-using UnityEngine;
 using Xunit;
 
 namespace Game.Tests
 {
-    /// Battle reports built as the starmap's auto-resolve builds them, then cleaned up and announced.
+    /// Battle reports: auto-resolved from the mission info, and handed back from a battle.
     public class BattleReportTests
     {
 
-        /// The steps of MissionInfoController.autoResolveBattle.
+        /// The system's mission info opened as the starmap's mission panel opens it, and its Auto
+        /// Resolve button clicked; the report is shown.
         static BattleReport autoResolve(StarSystem location)
         {
-            BattleReport report = new AutoBattle(location).doIt();
-            new PostBattleController().cleanUp(report);
-            Service<SupervisorService>.GetInstance().events.FireStarmapChange(report.location);
-            Service<SupervisorService>.GetInstance().events.FirePostMissionReportAvailable(report);
-            return report;
+            Service<SupervisorService>.GetInstance().events.FireCampaignModalChange(ModalManager.ModalTypes.MissionInfo, location);
+            GameStart.click("Auto Resolve");
+            ModalManager modals = Object.FindObjectOfType<ModalManager>();
+            Assert.Equal(ModalManager.ModalTypes.BattleReport, modals.GetCurrentModal());
+            return modals.battleReportController.battleReport.battleReport;
         }
 
         static StarFleet playerFleet(State state, int ships)
