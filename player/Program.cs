@@ -106,7 +106,12 @@ namespace Player
                 Debug.LogWarning("No button '" + name + "' to click");
                 return;
             }
-            button.OnPointerClick(new PointerEventData(EventSystem.current));
+            // As the engine's event system does, every click handler on the button's object gets the click.
+            PointerEventData click = new PointerEventData(EventSystem.current);
+            foreach (IPointerClickHandler handler in button.GetComponents<IPointerClickHandler>())
+            {
+                handler.OnPointerClick(click);
+            }
         }
     }
 }

@@ -20,6 +20,7 @@ using JALNERO.UI.CampaignManager.Starmap.EditorInfo;
 using JALNERO.UI.CampaignManager.Starmap.HubData;
 using JALNERO.UI.CampaignManager.Starmap.Hubs;
 using JALNERO.UI.CampaignManager.Starmap.Network;
+using JALNERO.UI.CampaignManager.TechTree;
 using JALNERO.UI.SystemMenus;
 using JALNERO.UI.SystemMenus.CustomCampaigns;
 using JALNERO.UI.Tactical.CampaignMessages;
@@ -251,7 +252,7 @@ namespace Player
             modals.popUpMessageController = popUpMessage(go);
             modals.shipyardController = modal<ShipyardController>(go, "Shipyard");
             modals.missionInfoController = missionInfo(go, modals);
-            modals.techTreeController = modal<TechTreeController>(go, "Tech Tree");
+            modals.techTreeController = techTree(go, modals, audio);
             modals.loadoutEditorController = modal<LoadoutEditorController>(go, "Loadout Editor");
             return modals;
         }
@@ -376,6 +377,65 @@ namespace Player
             info.autoResolveButton = button(go, "Auto Resolve", info.autoResolveBattle).gameObject;
             button(go, "Close", info.close);
             return info;
+        }
+
+        /// The research trees: a tab per tree, the tree's rows, its item and connector templates.
+        static TechTreeController techTree(GameObject parent, ModalManager modals, StrategicUIAudio audio)
+        {
+            TechTreeController controller = modal<TechTreeController>(parent, "Tech Tree");
+            GameObject go = controller.gameObject;
+            controller.strategicUIAudio = audio;
+            controller.tabsContainer = child(go, "Tabs");
+            GameObject tab = child(controller.tabsContainer, "Tab");
+            controller.button = tab.AddComponent<TechTreeTabButton>();
+            controller.button.tabText = child(tab, "Label").AddComponent<TextMeshProUGUI>();
+            controller.button.activeGO = child(tab, "On");
+            controller.button.inActiveGO = child(tab, "Off");
+            tab.AddComponent<Button>();
+
+            GameObject tree = rect(go, "Tree");
+            TechTreeUI ui = tree.AddComponent<TechTreeUI>();
+            GameObject rows = rect(tree, "Rows");
+            ui.techTreeRowTemplate = rect(rows, "Row");
+            ui.itemTemplate = techTreeItem(tree);
+            GameObject connector = rect(rect(tree, "Connectors"), "Connector");
+            ui.techTreeConnectorTemplate = connector.AddComponent<TechTreeConnector>();
+            ui.techTreeConnectorTemplate.rt = (RectTransform)connector.transform;
+            ui.techTreeConnectorTemplate.lineWithBend = child(connector, "Bend");
+            ui.techTreeConnectorTemplate.lineWithBend.AddComponent<Image>();
+            ui.techTreeConnectorTemplate.lineStraight = child(connector, "Straight");
+            ui.techTreeConnectorTemplate.lineStraight.AddComponent<Image>();
+            controller.techTreeUi = ui;
+            button(go, "Close", modals.close);
+            return controller;
+        }
+
+        /// A tree item: a button labelled with the tech, its costs, researched mark and glow.
+        static TechTreeUIItem techTreeItem(GameObject parent)
+        {
+            ConfigurableButton b = configurableButton(parent, "Item");
+            GameObject go = b.gameObject;
+            TechTreeUIItem item = go.AddComponent<TechTreeUIItem>();
+            item.configurableButton = b;
+            item.canvasGroup = go.AddComponent<CanvasGroup>();
+            item.backgroundColour = child(go, "Background").AddComponent<Image>();
+            item.researchedImage = child(go, "Researched").AddComponent<Image>();
+            item.glow = child(go, "Glow");
+            item.costsContainer = child(go, "Costs");
+            item.researchCostContainer = child(item.costsContainer, "Research");
+            item.researchCostText = child(item.researchCostContainer, "Amount").AddComponent<TextMeshProUGUI>();
+            item.researchCostImage = child(item.researchCostContainer, "Icon").AddComponent<Image>();
+            item.resourceCostContainer = child(item.costsContainer, "Resources");
+            item.resourceCostText = child(item.resourceCostContainer, "Amount").AddComponent<TextMeshProUGUI>();
+            item.resourceCostImage = child(item.resourceCostContainer, "Icon").AddComponent<Image>();
+            item.protomatterCostContainer = child(item.costsContainer, "Protomatter");
+            item.protomatterCostText = child(item.protomatterCostContainer, "Amount").AddComponent<TextMeshProUGUI>();
+            item.protomatterCostImage = child(item.protomatterCostContainer, "Icon").AddComponent<Image>();
+            item.tutorialElement = go.AddComponent<TutorialElement>();
+            item.canAffordColor = Color.white;
+            item.cannotAffordColor = Color.red;
+            item.researchedColor = Color.green;
+            return item;
         }
 
         static GameObject rewardItem(GameObject parent)

@@ -1,29 +1,28 @@
 using System.Linq;
-using System.Reflection;
+using JALNERO;
 using JALNERO.Core.GameState;
 using JALNERO.Core.GameState.Stock;
+using JALNERO.Core.Supervisor;
 using JALNERO.Data;
 using JALNERO.UI.CampaignManager.Modals;
 using JALNERO.UI.CampaignManager.TechTree;
 using UnityEngine;
+using UnityEngine.StandIn;
 using Xunit;
 
 namespace Game.Tests
 {
     public class ResearchTests
     {
-        /// A tree item as the tech tree shows it, clicked through the tree's own click handler.
-        static bool click(State state, string refName, bool researchable = true)
+        /// The tech tree opened as the research counter opens it, and the item labelled with the
+        /// tech clicked; unreachable marks it as the tree marks an item whose parents are unresearched.
+        static bool research(State state, string label, bool unreachable = false)
         {
-            GameObject treeObject = new GameObject("Tech Tree");
-            treeObject.SetActive(false);
-            TechTreeUIItem item = new GameObject(refName).AddComponent<TechTreeUIItem>();
-            item.techTreeItemData = state.tech.getAllTechTreeItems().Single(x => x.refName == refName);
-            item.isResearchable = researchable;
-            typeof(TechTreeUIItem).GetField("techTreeUi", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(item, treeObject.AddComponent<TechTreeUI>());
-            TechTreeClickHandler handler = new TechTreeClickHandler();
-            handler.init(state, null);
-            handler.techTreeItemClick(item);
+            Service<SupervisorService>.GetInstance().events.FireCampaignModalChange(ModalManager.ModalTypes.TechTree, state);
+            Host.RunFrames(2);
+            TechTreeUIItem item = Object.FindObjectsOfType<TechTreeUIItem>().Single(i => i.configurableButton.text.textComponentTM.text == label);
+            if (unreachable) item.setResearchableState(false);
+            GameStart.click(label);
             return item.getResearchedState();
         }
 
@@ -67,7 +66,7 @@ namespace Game.Tests
             Assert.False(state.tech.isUnlocked(me, recon));
             state.factionStates.setResearch(me.factionId, 30, true);
 
-            Assert.True(click(state, "recon-frigate"));
+            Assert.True(research(state, "Recon frigate"));
 
             Assert.True(state.tech.isUnlocked(me, recon));
             Assert.Equal(5, state.factionStates.getResearch(me.factionId));
@@ -82,9 +81,10 @@ namespace Game.Tests
             Faction me = StoryCampaign.player(state);
             state.factionStates.setResearch(me.factionId, 39, true);
 
-            Assert.False(click(state, "repair-bay"));
-            Assert.False(click(state, "recon-frigate", researchable: false));
-            Assert.False(click(state, "research-lab"));
+            Assert.False(research(state, "Repair bay"));
+            Assert.False(research(state, "Recon frigate", unreachable: true));
+            // Owned already: shown researched, and not paid for again.
+            Assert.True(research(state, "Research lab"));
             Assert.Equal(39, state.factionStates.getResearch(me.factionId));
             Assert.False(state.tech.isUnlocked(me, GameDataGlobal.find<ModuleData>("Modules/repairBay")));
         }
