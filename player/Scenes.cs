@@ -173,15 +173,15 @@ namespace Player
             }
 
             GameObject status = rect(starmap.starmap, "Network Status");
-            NetworkStatusIcon icon2 = status.AddComponent<NetworkStatusIcon>();
-            icon2.borderOk = child(status, "Border Ok").AddComponent<Image>();
-            icon2.borderBad = child(status, "Border Bad").AddComponent<Image>();
-            icon2.networkOkText = child(status, "Ok");
-            icon2.networkBadText = child(status, "Bad");
-            icon2.powerDescriptionText = child(status, "Power").AddComponent<TextMeshProUGUI>();
-            icon2.strategicStringTable = new LocalizedStringTable("Strategic");
-            icon2.details = child(status, "Details");
-            starmap.networkStatusIconTemplate = icon2;
+            NetworkStatusIcon statusIcon = status.AddComponent<NetworkStatusIcon>();
+            statusIcon.borderOk = child(status, "Border Ok").AddComponent<Image>();
+            statusIcon.borderBad = child(status, "Border Bad").AddComponent<Image>();
+            statusIcon.networkOkText = child(status, "Ok");
+            statusIcon.networkBadText = child(status, "Bad");
+            statusIcon.powerDescriptionText = child(status, "Power").AddComponent<TextMeshProUGUI>();
+            statusIcon.strategicStringTable = new LocalizedStringTable("Strategic");
+            statusIcon.details = child(status, "Details");
+            starmap.networkStatusIconTemplate = statusIcon;
 
             EditorInfoManager editorInfo = child(go, "Editor Info").AddComponent<EditorInfoManager>();
             editorInfo.editorActuatorList = child(editorInfo.gameObject, "Actuators").AddComponent<ActuatorList>();
@@ -193,13 +193,12 @@ namespace Player
             return starmap;
         }
 
-        static TabButtonGroupButton tabButton(GameObject group, string tabName)
+        static void tabButton(GameObject group, string tabName)
         {
             TabButtonGroupButton b = child(group, tabName).AddComponent<TabButtonGroupButton>();
             b.tabName = tabName;
             b.activeState = child(b.gameObject, "On");
             b.inactiveState = child(b.gameObject, "Off");
-            return b;
         }
 
         static ObjectiveDetailsUI objectiveDetails(GameObject parent)

@@ -16,13 +16,18 @@ namespace Game.Tests
 {
     public class SaveLoadTests
     {
-        /// Escape opens the pause menu; Save, a typed name and Confirm write the file; Quit To Title
-        /// and the title's Load bring the same turn, funds and fleets back in the manager scene.
+        /// Funds set from the console on the campaign screen; Escape opens the pause menu; Save, a
+        /// typed name and Confirm write the file; Quit To Title and the title's Load bring the same
+        /// turn, funds and fleets back in the manager scene.
         [Fact]
         public void GameSavedFromThePauseMenuLoadsFromTheTitle()
         {
             State state = newCampaign();
-            state.factionStates.setFunds(0, 4321);
+            GameStart.pressConsoleKey();
+            GameStart.type("devtools");
+            GameStart.type("setfunds 0 4321");
+            GameStart.pressConsoleKey();
+            Assert.Equal(4321, state.factionStates.getFunds(0));
             state.turn = 7;
             string fleets = summary(state);
 
