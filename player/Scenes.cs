@@ -533,8 +533,9 @@ namespace Player
             return f;
         }
 
-        /// The system menus: the menu state machine, the pause menu, and the save controller with its
-        /// fader and file box.
+        /// The system menus: the menu state machine, the pause menu with its buttons, confirm panels
+        /// and fader, and the save controller with its file box (the Confirm button saves under the
+        /// typed name).
         public static SystemMenuController systemMenus(GameObject parent, SystemMenuController.OperatingMode mode, HomeScreenMenuController home)
         {
             GameObject root = child(parent, "System Menus");
