@@ -1,7 +1,5 @@
 using System.Linq;
 using JALNERO;
-using JALNERO.Core;
-using JALNERO.Core.Campaign;
 using JALNERO.Core.GameState;
 using JALNERO.Core.GameState.Stock;
 using JALNERO.Core.Starmap;
