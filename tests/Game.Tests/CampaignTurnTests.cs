@@ -1,11 +1,10 @@
 using System.Linq;
 using JALNERO;
-using JALNERO.Core;
-using JALNERO.Core.Campaign;
 using JALNERO.Core.GameState;
 using JALNERO.Core.GameState.Stock;
 using JALNERO.Core.Starmap;
 using JALNERO.Core.Supervisor;
+using JALNERO.UI.CampaignManager.Modals;
 using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
@@ -14,63 +13,37 @@ namespace Game.Tests
 {
     public class CampaignTurnTests
     {
-        static State campaign()
+        static State campaign() => GameStart.storyCampaign();
+
+        static void turn()
         {
-            State state = GameStart.storyCampaign();
-            // The starmap view fills the power networks when it opens; the manager scene here has no view.
-            state.starMap.networkManager.UpdateNetwork();
-            return state;
+            Assert.True(GameStart.turn(), "turn processing did not complete");
         }
 
-        /// A turn, moving fleets each frame as the manager does.
-        static void turn(ManagerController manager = null)
-        {
-            Assert.True(GameStart.turn(600, () => { if (manager != null) manager.updateFleets(); }), "turn processing did not complete");
-        }
-
-        static void frame(ManagerController manager)
-        {
-            Host.RunFrame();
-            if (manager != null) manager.updateFleets();
-        }
-
-        /// The manager's fleet mover, without the drawn starmap its Awake sets up.
-        static ManagerController fleetMover()
-        {
-            GameObject go = new GameObject("Manager");
-            go.SetActive(false);
-            return go.AddComponent<ManagerController>();
-        }
-
+        /// The End Turn button: the turn counter moves on, the player is paid income less upkeep,
+        /// the strategic AI takes its turn and spends, and the turn ends with an autosave.
         [Fact]
-        public void TurnAdvancesCounterAndPaysPlayerIncomeLessUpkeep()
+        public void EndTurnButtonPaysIncomeRunsTheAIsTurnAndAutosaves()
         {
             State state = campaign();
             FactionStates fs = state.factionStates;
             JALNERO.Data.Faction player = fs.localPlayerFaction;
             int turnBefore = state.turn;
             int expected = fs.getFunds(player.factionId) + fs.getIncomingResources(player).total - fs.getUpkeepResourceCost(player).total;
-
-            turn();
-
-            Assert.Equal(turnBefore + 1, state.turn);
-            Assert.Equal(expected, fs.getFunds(player.factionId));
-        }
-
-        [Fact]
-        public void StrategicAITakesItsTurnAndSpends()
-        {
-            State state = campaign();
-            FactionStates fs = state.factionStates;
             Assert.Single(Service<SupervisorService>.GetInstance().match.strategicAI.strategicAIs);
             JALNERO.Data.Faction ai = fs.factionDataCollection.getActiveFactions().Single(f => f.isAi);
             ShipStock station = state.starMap.findByRefName("dsec-bastion").getStation(ai);
             var modulesBefore = station.getAllAttached<ModuleStock>().Values.ToList();
             int shipyards = state.campaignPackage.factionData.getShipyards(state.starMap.starSystems, null, true).Count(s => s.getFaction() == ai);
             int unspent = fs.getFunds(ai.factionId) + 200 * shipyards + fs.getIncomingResources(ai).total;
+            string autosave = System.IO.Path.Combine(Application.persistentDataPath, "save", "autosave.save");
+            System.IO.File.Delete(autosave);
 
             turn();
+            Host.RunFrames(10);
 
+            Assert.Equal(turnBefore + 1, state.turn);
+            Assert.Equal(expected, fs.getFunds(player.factionId));
             var built = station.getAllAttached<ModuleStock>().Values.Except(modulesBefore).ToList();
             Assert.NotEmpty(built);
             // Enemy shipyards pay 200 a turn, the AI pays no upkeep, and it is charged what it built at its cost multiplier.
@@ -78,8 +51,10 @@ namespace Game.Tests
             spent += state.campaignPackage.factionData.getShipyards(state.starMap.starSystems).Where(y => y.getFaction() == ai && y.getBuildOrder() != null)
                 .Sum(y => Mathf.RoundToInt(y.getBuildOrder().getBuildShipData().tradeCost * ai.aiCostMultiplier));
             Assert.Equal(unspent - spent, fs.getFunds(ai.factionId));
+            Assert.True(System.IO.File.Exists(autosave));
+            Assert.Equal(ModalManager.ModalTypes.None, Object.FindObjectOfType<ModalManager>().GetCurrentModal());
         }
-    
+
         [Fact]
         public void ContestedSystemCanBeEnteredButNotPassedThrough()
         {
@@ -104,19 +79,20 @@ namespace Game.Tests
             StarSystem kepler = state.starMap.findByRefName("kepler-reach");
             StarSystem tannhauser = state.starMap.findByRefName("tannhauser-drift");
             StarFleet fleet = sol.fleets.First(f => f.getFaction() == state.factionStates.localPlayerFaction && f.canHyperspace());
-            ManagerController manager = fleetMover();
-            fleet.setJourney(state.starMap.getPathTo(sol, tannhauser, null));
-            for (int i = 0; i < 60; i++) frame(manager);
+            // A course through the contested system, which the player's own search refuses; it carries
+            // the fleet's faction, as every path the game sets does (the autosave writes it).
+            fleet.setJourney(new Path(state.starMap.getPathTo(sol, tannhauser, null).nodes, fleet.getFaction()));
+            Host.RunFrames(60);
             Assert.Same(sol, fleet.location);
 
-            turn(manager);
-            for (int i = 0; i < 300; i++) frame(manager);
+            turn();
+            Host.RunFrames(300);
             Assert.Same(kepler, fleet.location);
             Assert.False(fleet.isInTransit());
             Assert.Equal(new IPathNode[] { kepler, tannhauser }, fleet.getPath().nodes);
 
-            turn(manager);
-            for (int i = 0; i < 300; i++) frame(manager);
+            turn();
+            Host.RunFrames(300);
             Assert.Same(tannhauser, fleet.location);
             Assert.Same(kepler, fleet.previousLocation);
             Assert.Null(fleet.getPath());

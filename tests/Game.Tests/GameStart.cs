@@ -35,15 +35,15 @@ namespace Game.Tests
             return Service<SupervisorService>.GetInstance().match.state;
         }
 
-        /// Fires the turn as the end-turn button does and runs frames (eachFrame after each) until
-        /// its processing reports complete, at most maxFrames; answers whether it completed.
+        /// Clicks the campaign screen's End Turn button and runs frames (eachFrame after each) until
+        /// the turn's processing reports complete, at most maxFrames; answers whether it completed.
         public static bool turn(int maxFrames = 600, System.Action eachFrame = null)
         {
             bool done = false;
             System.EventHandler<JALNERO.Core.Events.Args.GameEventArgs> complete = (s, e) => done = true;
             var events = Service<SupervisorService>.GetInstance().events;
             events.TurnProcessingComplete += complete;
-            events.FireTurn();
+            Player.Program.click("End Turn");
             for (int i = 0; i < maxFrames && !done; i++)
             {
                 Host.RunFrame();
@@ -51,6 +51,13 @@ namespace Game.Tests
             }
             events.TurnProcessingComplete -= complete;
             return done;
+        }
+
+        /// Clicks the active button of that name or label, as the player's "click NAME" line does.
+        public static void click(string name)
+        {
+            Player.Program.click(name);
+            Host.RunFrames(2);
         }
 
         /// Types a line into the focused input field, as the player passes stdin.

@@ -12,8 +12,8 @@ namespace Game.Tests
     /// Turns run as the end-turn button runs them, and the story campaign's player and home.
     public static class StoryCampaign
     {
-        /// A turn, given at most 120 frames to process.
-        public static void turn() => GameStart.turn(120);
+        /// A turn, given at most 120 frames to process, that must complete.
+        public static void turn() => Xunit.Assert.True(GameStart.turn(120), "turn processing did not complete");
 
         public static Faction player(State state) => state.factionStates.localPlayerFaction;
 
