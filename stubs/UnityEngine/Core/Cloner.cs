@@ -1,7 +1,7 @@
 // Stand-in for the Unity engine's Object.Instantiate copying (not the engine's code).
 // Copies a GameObject tree with its components; serialized field values are copied (public or [SerializeField],
 // not [NonSerialized] or readonly; every field of the stand-in's own components), and references to objects
-// inside the copied tree are pointed at the copies.
+// inside the copied tree are pointed at the copies, persistent listeners of events too.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -123,6 +123,8 @@ namespace UnityEngine.StandIn
         {
             if (v == null) return null;
             if (v is Object o) return map.TryGetValue(o, out var m) ? m : o;
+            // A persistent listener on an object inside the copied tree is pointed at its copy.
+            if (v is Delegate d) return d.Target is Object target && map.TryGetValue(target, out var m2) ? Delegate.CreateDelegate(d.GetType(), m2, d.Method) : d;
             Type t = v.GetType();
             if (t.IsValueType || v is string) return v;
             if (depth >= 10) return Skip;

@@ -1,7 +1,10 @@
 // Stand-in for the Unity engine's UnityEngine.Events (UnityEvent, UnityAction) (not the engine's code).
-// Listeners added at run time are kept in order and called by Invoke.
+// Listeners added at run time are kept in order and called by Invoke, after the persistent ones (those the
+// scene's wiring set, with their argument if any), which a copy of the object keeps, pointed at the copy.
 using System;
 using System.Collections.Generic;
+using System.Reflection;
+using System.Runtime.ExceptionServices;
 
 namespace UnityEngine.Events
 {
@@ -12,8 +15,17 @@ namespace UnityEngine.Events
     public abstract class UnityEventBase
     {
         private readonly List<Delegate> listeners = new List<Delegate>();
+        // Serialized (copied by Instantiate); an argument of null means the event's own.
+        private List<Delegate> persistentCalls = new List<Delegate>();
+        private List<object> persistentArguments = new List<object>();
 
         protected void AddDelegate(Delegate call) { if (call != null) listeners.Add(call); }
+
+        internal void AddPersistent(Delegate call, object argument)
+        {
+            persistentCalls.Add(call);
+            persistentArguments.Add(argument);
+        }
 
         protected void RemoveDelegate(Delegate call)
         {
@@ -23,10 +35,23 @@ namespace UnityEngine.Events
 
         protected Delegate[] Snapshot() { return listeners.ToArray(); }
 
+        protected void InvokePersistent(object eventArgument)
+        {
+            for (int i = 0; i < persistentCalls.Count; i++)
+            {
+                Delegate d = persistentCalls[i];
+                try
+                {
+                    if (d.Method.GetParameters().Length == 0) d.DynamicInvoke();
+                    else d.DynamicInvoke(persistentArguments[i] ?? eventArgument);
+                }
+                catch (TargetInvocationException e) { ExceptionDispatchInfo.Capture(e.InnerException).Throw(); }
+            }
+        }
+
         public void RemoveAllListeners() { listeners.Clear(); }
 
-        // Listeners set in the inspector; no scene or prefab is loaded from disk, so there are none.
-        public int GetPersistentEventCount() { return 0; }
+        public int GetPersistentEventCount() { return persistentCalls.Count; }
     }
 
     [Serializable]
@@ -34,7 +59,7 @@ namespace UnityEngine.Events
     {
         public void AddListener(UnityAction call) { AddDelegate(call); }
         public void RemoveListener(UnityAction call) { RemoveDelegate(call); }
-        public void Invoke() { foreach (Delegate d in Snapshot()) ((UnityAction)d)(); }
+        public void Invoke() { InvokePersistent(null); foreach (Delegate d in Snapshot()) ((UnityAction)d)(); }
     }
 
     [Serializable]
@@ -42,6 +67,6 @@ namespace UnityEngine.Events
     {
         public void AddListener(UnityAction<T0> call) { AddDelegate(call); }
         public void RemoveListener(UnityAction<T0> call) { RemoveDelegate(call); }
-        public void Invoke(T0 arg0) { foreach (Delegate d in Snapshot()) ((UnityAction<T0>)d)(arg0); }
+        public void Invoke(T0 arg0) { InvokePersistent(arg0); foreach (Delegate d in Snapshot()) ((UnityAction<T0>)d)(arg0); }
     }
 }
