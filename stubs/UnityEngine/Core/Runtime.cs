@@ -1,9 +1,12 @@
-// Stand-in for the Unity engine's player loop: life cycle, coroutines, Invoke, destruction (not the engine's code).
+// Stand-in for the Unity engine's player loop: life cycle, coroutines, Invoke, destruction, the main thread's
+// synchronization context (not the engine's code).
 using System;
 using System.Collections;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
 using UnityEngine.SceneManagement;
 
 namespace UnityEngine.StandIn
@@ -27,6 +30,25 @@ namespace UnityEngine.StandIn
         static List<InvokeEntry> invokes = new List<InvokeEntry>();
         static List<KeyValuePair<Object, float>> pendingDestroy = new List<KeyValuePair<Object, float>>();
         internal static List<Action> pendingSceneOps = new List<Action>();
+        static MainThreadContext mainThread = new MainThreadContext();
+
+        /// The main thread's synchronization context: what is posted to it (the continuations of async
+        /// methods, an exception escaping an async void method) runs at the next frame's start, and an
+        /// exception there is logged, as the engine does.
+        sealed class MainThreadContext : SynchronizationContext
+        {
+            readonly ConcurrentQueue<KeyValuePair<SendOrPostCallback, object>> posted = new ConcurrentQueue<KeyValuePair<SendOrPostCallback, object>>();
+            public override void Post(SendOrPostCallback d, object state) { posted.Enqueue(new KeyValuePair<SendOrPostCallback, object>(d, state)); }
+            internal void Run()
+            {
+                int n = posted.Count;
+                for (int i = 0; i < n && posted.TryDequeue(out var p); i++)
+                {
+                    try { p.Key(p.Value); }
+                    catch (Exception e) { Debug.LogException(e); }
+                }
+            }
+        }
         internal static int deferLifecycle;
         internal static SceneData DontDestroyScene { get { return SceneManager.dontDestroy; } }
 
@@ -158,6 +180,8 @@ namespace UnityEngine.StandIn
         // ---- frame ----
         internal static void RunFrame()
         {
+            SynchronizationContext.SetSynchronizationContext(mainThread);
+            mainThread.Run();
             Input.BeginFrame();
             Time.Advance();
             var ops = pendingSceneOps.ToArray();
@@ -302,6 +326,7 @@ namespace UnityEngine.StandIn
             invokes = new List<InvokeEntry>();
             pendingDestroy = new List<KeyValuePair<Object, float>>();
             pendingSceneOps = new List<Action>();
+            mainThread = new MainThreadContext();
             deferLifecycle = 0;
         }
     }
