@@ -33,10 +33,12 @@ namespace JALNERO.Console {
         }
 
         /// <summary>
-        /// Runs the submitted line and empties the field, keeping it focused; a blank line is ignored.
+        /// Runs the submitted line and empties the field, keeping it focused; a blank line only keeps
+        /// the focus.
         /// </summary>
         public void runCommand(string line) {
             if (line == null || line.Trim() == "") {
+                inputField.ActivateInputField();
                 return;
             }
             inputField.text = "";
