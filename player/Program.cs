@@ -1,9 +1,11 @@
 // The start: does the engine's part and no more. It sets the paths, registers the scene builders,
 // loads the first scene, runs frames, and passes the lines typed on stdin to the game as keyboard
 // input: "`" (or "ctrl+`") is the console key, "click NAME" clicks the active button of that name or
-// label, any other line is typed text ended with Return.
+// label, "set NAME VALUE" moves the active slider, dropdown or toggle of that name, "key NAME" presses
+// that key ("esc": Escape), any other line is typed text ended with Return.
 using System;
 using System.Collections.Concurrent;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -79,6 +81,18 @@ namespace Player
             {
                 click(line.Trim().Substring("click ".Length));
             }
+            else if (key == "esc")
+            {
+                Host.PressKey(KeyCode.Escape);
+            }
+            else if (key.StartsWith("key "))
+            {
+                Host.PressKey(Enum.Parse<KeyCode>(line.Trim().Substring("key ".Length), true));
+            }
+            else if (key.StartsWith("set "))
+            {
+                set(line.Trim().Substring("set ".Length));
+            }
             else
             {
                 Host.SetInputString(line + "\n");
@@ -86,18 +100,36 @@ namespace Player
             }
         }
 
-        /// A left click on the first active button whose name or label is the given text.
+        /// A left click on the first active button whose name or label is the given text, to each of
+        /// its object's click handlers as the event system sends it.
         static void click(string name)
         {
             Button button = UnityEngine.Object.FindObjectsOfType<Button>().FirstOrDefault(b =>
                 string.Equals(b.name, name, StringComparison.OrdinalIgnoreCase)
-                || string.Equals(b.gameObject.GetComponentInChildren<TextMeshProUGUI>()?.text, name, StringComparison.OrdinalIgnoreCase));
+                || string.Equals(b.gameObject.GetComponentInChildren<TextMeshProUGUI>()?.text, name, StringComparison.OrdinalIgnoreCase)
+                || string.Equals(b.gameObject.GetComponentInChildren<Text>()?.text, name, StringComparison.OrdinalIgnoreCase));
             if (button == null)
             {
                 Debug.LogWarning("No button '" + name + "' to click");
                 return;
             }
-            button.OnPointerClick(new PointerEventData(EventSystem.current));
+            foreach (IPointerClickHandler handler in button.GetComponents<IPointerClickHandler>())
+                handler.OnPointerClick(new PointerEventData(EventSystem.current));
+        }
+
+        /// Sets the value of the first active slider, dropdown or toggle of that name, as dragging or
+        /// choosing it does.
+        static void set(string nameAndValue)
+        {
+            int split = nameAndValue.LastIndexOf(' ');
+            string name = split < 0 ? nameAndValue : nameAndValue.Substring(0, split);
+            string value = split < 0 ? "" : nameAndValue.Substring(split + 1);
+            Selectable control = UnityEngine.Object.FindObjectsOfType<Selectable>().FirstOrDefault(s =>
+                (s is Slider || s is Dropdown || s is Toggle) && string.Equals(s.name, name, StringComparison.OrdinalIgnoreCase));
+            if (control is Slider slider) slider.value = float.Parse(value, CultureInfo.InvariantCulture);
+            else if (control is Dropdown dropdown) dropdown.value = int.Parse(value);
+            else if (control is Toggle toggle) toggle.isOn = bool.Parse(value);
+            else Debug.LogWarning("No slider, dropdown or toggle '" + name + "' to set");
         }
     }
 }

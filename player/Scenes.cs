@@ -1,6 +1,11 @@
 // The scenes' builders: each creates only the objects that the game's code finds in that scene (by
 // type, tag or name) or is handed in a serialized field, with the components they need. Nothing is drawn.
+using System.Collections.Generic;
+using Assets.Script.Fleet.UI.SystemMenus;
 using JALNERO.Console;
+using JALNERO.Core.UI.Credits;
+using JALNERO.Core.UI.SystemMenus;
+using JALNERO.UI.Animation;
 using JALNERO.Editors.UI.Files;
 using JALNERO.Core.Campaign;
 using JALNERO.Core.CampaignManager;
@@ -9,6 +14,7 @@ using JALNERO.Menu;
 using JALNERO.UI.SystemMenus;
 using JALNERO.UI.SystemMenus.CustomCampaigns;
 using TMPro;
+using UnityEditor.Events;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.Localization;
@@ -28,12 +34,12 @@ namespace Player
             Host.RegisterScene("!supervisor", buildSupervisor);
             Host.RegisterScene("manager", buildManager);
             Host.RegisterScene("battle", scene => { });
-            Host.RegisterScene("credits", scene => { });
+            Host.RegisterScene("credits", buildCredits);
         }
 
-        /// Title screen: the title menu (boots the game), the home screen's launch buttons with
-        /// their fader and custom campaign list, the system menus (load), the console view and the
-        /// Steam client.
+        /// Title screen: the title menu (boots the game), the locale loader, the home screen's launch
+        /// buttons with their fader and custom campaign list, the mod browser, the system menus (load,
+        /// options, skirmish and sector assault setups), the console view and the Steam client.
         static void buildMainMenu(Scene scene)
         {
             GameObject root = inactive("Main Menu");
@@ -41,9 +47,8 @@ namespace Player
             TitleMenu title = child(root, "Title").AddComponent<TitleMenu>();
             title.logo = child(title.gameObject, "Logo");
             title.logoText = child(title.gameObject, "Logo Text");
-            title.optionsScreen = child(title.gameObject, "Options");
-            title.optionsScreen.SetActive(false);
             title.versionNumber = child(title.gameObject, "Version").AddComponent<Text>();
+            child(root, "Locale Init").AddComponent<LocaleInit>().strategicStrings = new LocalizedStringTable();
 
             HomeScreenMenuController home = child(root, "Home Screen").AddComponent<HomeScreenMenuController>();
             home.demoPromoButton = child(home.gameObject, "Demo Promo Button");
@@ -55,8 +60,24 @@ namespace Player
             button(home.gameObject, "Custom", home.openCustomMenu);
             button(home.gameObject, "Credits", home.launchCredits);
             button(home.gameObject, "Quit", home.quitGame);
+            button(home.gameObject, "Performance Test", home.launchPerformanceTest);
+            button(home.gameObject, "Web Page", child(home.gameObject, "Web Page Launcher").AddComponent<WebPageLauncher>().go);
+            GameObject browser = child(root, "Mod Browser");
+            browser.SetActive(false);
+            browser.AddComponent<CustomCampaignBrowserManager>().returnTo = home.gameObject;
+            Button mods = button(home.gameObject, "Mods", null);
+            UnityEventTools.AddBoolPersistentListener(mods.onClick, home.gameObject.SetActive, false);
+            UnityEventTools.AddBoolPersistentListener(mods.onClick, browser.SetActive, true);
             SystemMenuController menu = systemMenus(root, SystemMenuController.OperatingMode.HomeScreen, home);
             button(home.gameObject, "Load", menu.goLoad);
+            menu.optionsController = options(root, menu);
+            title.optionsController = menu.optionsController;
+            title.optionsScreen = menu.optionsController.gameObject;
+            button(home.gameObject, "Options", menu.goOptions);
+            menu.skirmishSetupController = skirmishSetup(root, menu);
+            button(home.gameObject, "Skirmish", menu.goSkirmishSetup);
+            menu.sectorAssaultSetupController = sectorAssaultSetup(root, menu, home.fader);
+            button(home.gameObject, "Sector Assault", menu.goSectorAssaultSetup);
 
             consoleView(root);
             root.SetActive(true);
@@ -88,6 +109,144 @@ namespace Player
             child(root, "State Controller").AddComponent<StateController>();
             child(root, "Autosave").AddComponent<AutosaveController>();
             root.SetActive(true);
+        }
+
+        /// The credits: the credits' brain (Escape goes back to the title) and the roll of its two lines.
+        static void buildCredits(Scene scene)
+        {
+            GameObject root = inactive("Credits");
+            root.AddComponent<CreditsBrain>();
+            Credits credits = child(root, "Roll").AddComponent<Credits>();
+            credits.creditPairs = new[] {
+                new CreditPair { roleName = "Credits", roleNameTranslation = new LocalizedString(), roleCredit = new string[0] },
+                new CreditPair { roleName = "Thanks for playing", roleNameTranslation = new LocalizedString(), roleCredit = new string[0] } };
+            credits.lines = new List<TextPrinter> {
+                child(credits.gameObject, "Role").AddComponent<TextPrinter>(),
+                child(credits.gameObject, "Names").AddComponent<TextPrinter>() };
+            credits.lines[0].gameObject.AddComponent<TextMeshProUGUI>();
+            credits.lines[1].gameObject.AddComponent<TextMeshProUGUI>();
+            root.SetActive(true);
+        }
+
+        /// The options screen: its dropdowns, volume sliders, full screen toggle, the key binding
+        /// list (category and row templates, a row's two slots open the key capture) and its buttons.
+        static OptionsController options(GameObject parent, SystemMenuController menu)
+        {
+            GameObject go = child(parent, "Options");
+            go.SetActive(false);
+            OptionsController o = go.AddComponent<OptionsController>();
+            o.systemMenuController = menu;
+            o.controlsStringTable = new LocalizedStringTable();
+            o.menuStringTable = new LocalizedStringTable();
+            GameObject bindings = child(go, "Bindings");
+            o.bindingCategoryTemplate = child(bindings, "Category");
+            o.bindingCategoryTemplate.AddComponent<Text>();
+            o.bindingItemTemplate = child(bindings, "Binding");
+            BindingItem item = o.bindingItemTemplate.AddComponent<BindingItem>();
+            item.optionsController = o;
+            item.bindingName = child(item.gameObject, "Name").AddComponent<Text>();
+            item.binding1 = child(item.gameObject, "Primary Key").AddComponent<Text>();
+            item.binding2 = child(item.gameObject, "Secondary Key").AddComponent<Text>();
+            UnityEventTools.AddIntPersistentListener(button(item.gameObject, "Primary", null).onClick, item.bindClick, 1);
+            UnityEventTools.AddIntPersistentListener(button(item.gameObject, "Secondary", null).onClick, item.bindClick, 2);
+            GameObject capture = child(go, "Key Capture");
+            capture.SetActive(false);
+            o.bindingController = capture.AddComponent<BindingController>();
+            o.bindingController.optionsController = o;
+            o.bindingController.bindingName = child(capture, "Name").AddComponent<Text>();
+            o.bindingController.keyFeedback = child(capture, "Keys").AddComponent<Text>();
+            o.languageLockedInfo = child(go, "Language Locked");
+            o.gameOptionsTab = child(go, "Game Tab");
+            o.customOptionsContainer = child(go, "Custom");
+            o.languagesDropDown = dropdown(o.gameOptionsTab, "Language", o.languageSelected);
+            o.resolutionDropDown = dropdown(go, "Resolution", o.resolutionSelected);
+            o.qualityPresetDropDown = dropdown(go, "Quality", o.qualityPresetChange);
+            o.vSyncDropDown = dropdown(o.customOptionsContainer, "VSync", o.vSyncChange);
+            o.textureResolutionDropDown = dropdown(o.customOptionsContainer, "Textures", o.textureResolutionChange);
+            o.antiAliasingDropDown = dropdown(o.customOptionsContainer, "Anti Aliasing", o.antiAliasingChange);
+            o.shadowModeDropDown = dropdown(o.customOptionsContainer, "Shadows", o.shadowChange);
+            o.shadowResolutionDropDown = dropdown(o.customOptionsContainer, "Shadow Resolution", o.shadowResolutionChange);
+            UnityEventTools.AddPersistentListener(child(go, "Full Screen").AddComponent<Toggle>().onValueChanged, o.fullScreenChange);
+            o.overallVolumeSlider = slider(go, "Overall", o.overallVolumeChange);
+            o.soundFXVolumeSlider = slider(go, "Effects", o.sfxVolumeChange);
+            o.messageVoiceVolumeSlider = slider(go, "Message Voice", o.messageVoiceVolumeChange);
+            o.unitVoiceVolumeSlider = slider(go, "Unit Voice", o.unitVoiceVolumeChange);
+            o.musicVolumeSlider = slider(go, "Music", o.musicVolumeChange);
+            o.titleMusicVolumeSlider = slider(go, "Title Music", o.titleMusicVolumeChange);
+            o.ambientVolumeSlider = slider(go, "Ambience", o.ambientVolumeChange);
+            o.uiVolumeSlider = slider(go, "UI", o.uiVolumeChange);
+            button(go, "Default Volume", o.restoreDefaultVolume);
+            button(go, "Apply", o.applyOptions);
+            Button back = button(go, "Back", o.cancel);
+            UnityEventTools.AddPersistentListener(back.onClick, menu.goTop);
+            return o;
+        }
+
+        /// The skirmish setup: the objective list (a row per objective) and launch.
+        static SkirmishSetupController skirmishSetup(GameObject parent, SystemMenuController menu)
+        {
+            GameObject go = child(parent, "Skirmish Setup");
+            go.SetActive(false);
+            SkirmishSetupController setup = go.AddComponent<SkirmishSetupController>();
+            setup.resourceValue = child(go, "Resources").AddComponent<InputField>();
+            UnityEventTools.AddPersistentListener(setup.resourceValue.onEndEdit, setup.onResourcesChange);
+            ObjectiveTypeSelectController objectives = child(go, "Objective Type").AddComponent<ObjectiveTypeSelectController>();
+            objectives.skirmishSetupController = setup;
+            objectives.objectiveTypeDropdownText = child(objectives.gameObject, "Label").AddComponent<Text>();
+            objectives.objectiveTypeList = child(objectives.gameObject, "List");
+            objectives.objectiveTypeTemplate = child(objectives.objectiveTypeList, "Objective");
+            objectives.objectiveTypeTemplate.SetActive(false);
+            JALNERO.UI.Widgets.Dropdown.MenuItem item = objectives.objectiveTypeTemplate.AddComponent<JALNERO.UI.Widgets.Dropdown.MenuItem>();
+            item.button = objectives.objectiveTypeTemplate.AddComponent<Button>();
+            item.label = child(item.gameObject, "Label").AddComponent<Text>();
+            item.dropDownLabel = objectives.objectiveTypeDropdownText;
+            setup.objectiveTypeSelectController = objectives;
+            button(go, "Launch", setup.launchGame);
+            button(go, "Back", menu.goTop);
+            return setup;
+        }
+
+        /// The sector assault setup: difficulty and sector size, the colours, the values shown and launch.
+        static SectorAssaultSetupController sectorAssaultSetup(GameObject parent, SystemMenuController menu, Fader fader)
+        {
+            GameObject go = child(parent, "Sector Assault Setup");
+            go.SetActive(false);
+            SectorAssaultSetupController setup = go.AddComponent<SectorAssaultSetupController>();
+            setup.menuStringTable = new LocalizedStringTable();
+            setup.fader = fader;
+            setup.difficultyDropDown = child(go, "Difficulty").AddComponent<TMP_Dropdown>();
+            UnityEventTools.AddPersistentListener(setup.difficultyDropDown.onValueChanged, setup.onDifficultyChange);
+            setup.sectorSizeDropDown = child(go, "Sector Size").AddComponent<TMP_Dropdown>();
+            UnityEventTools.AddPersistentListener(setup.sectorSizeDropDown.onValueChanged, setup.onSectorSizeChange);
+            setup.playerColorImage = button(go, "Hull Color", setup.toggleHullColorPicker).gameObject.AddComponent<Image>();
+            setup.playerStripeColorImage = button(go, "Stripe Color", setup.toggleStripeColorPicker).gameObject.AddComponent<Image>();
+            setup.playerColorSelector = child(go, "Hull Color Picker").AddComponent<UnityEngine.UI.Extensions.ColorPicker.ColorPickerControl>();
+            setup.playerColorSelector.gameObject.SetActive(false);
+            setup.playerStripeColorSelector = child(go, "Stripe Color Picker").AddComponent<UnityEngine.UI.Extensions.ColorPicker.ColorPickerControl>();
+            setup.playerStripeColorSelector.gameObject.SetActive(false);
+            setup.startingResourcesValue = child(go, "Starting Resources").AddComponent<TextMeshProUGUI>();
+            setup.locationResourcesValue = child(go, "Location Resources").AddComponent<TextMeshProUGUI>();
+            setup.veterancyRateValue = child(go, "Veterancy Rate").AddComponent<TextMeshProUGUI>();
+            setup.enemyBuildRateValue = child(go, "Enemy Build Rate").AddComponent<TextMeshProUGUI>();
+            setup.enemyStationBuildRateValue = child(go, "Enemy Station Build Rate").AddComponent<TextMeshProUGUI>();
+            setup.enemyAggressionValue = child(go, "Enemy Aggression").AddComponent<TextMeshProUGUI>();
+            button(go, "Launch", setup.launchGame);
+            button(go, "Back", menu.goTop);
+            return setup;
+        }
+
+        static Dropdown dropdown(GameObject parent, string name, UnityAction<int> onChange)
+        {
+            Dropdown d = child(parent, name).AddComponent<Dropdown>();
+            UnityEventTools.AddPersistentListener(d.onValueChanged, onChange);
+            return d;
+        }
+
+        static Slider slider(GameObject parent, string name, UnityAction<float> onChange)
+        {
+            Slider s = child(parent, name).AddComponent<Slider>();
+            UnityEventTools.AddPersistentListener(s.onValueChanged, onChange);
+            return s;
         }
 
         static Fader fader(GameObject parent)
@@ -146,7 +305,7 @@ namespace Player
         static Button button(GameObject parent, string name, UnityAction onClick)
         {
             Button b = child(parent, name).AddComponent<Button>();
-            if (onClick != null) b.onClick.AddListener(onClick);
+            if (onClick != null) UnityEventTools.AddPersistentListener(b.onClick, onClick);
             return b;
         }
 
@@ -161,7 +320,7 @@ namespace Player
             list.userCampaignItemTemplate = campaignItem(list.userCampaignListContainer, list);
             list.stockCampaignItemTemplate = campaignItem(list.stockCampaignListContainer, list);
             list.startButton = child(go, "Start").AddComponent<Button>();
-            list.startButton.onClick.AddListener(list.startClicked);
+            UnityEventTools.AddPersistentListener(list.startButton.onClick, list.startClicked);
             list.noCampaigns = child(go, "No Campaigns");
             list.customTab = child(go, "Custom Tab");
             return list;
@@ -177,7 +336,7 @@ namespace Player
             item.details = child(go, "Details").AddComponent<TextMeshProUGUI>();
             item.description = child(go, "Description").AddComponent<TextMeshProUGUI>();
             item.selected = child(go, "Selected");
-            go.AddComponent<Button>().onClick.AddListener(item.selectCampaign);
+            UnityEventTools.AddPersistentListener(go.AddComponent<Button>().onClick, item.selectCampaign);
             return item;
         }
 
