@@ -66,7 +66,7 @@ namespace Player
             return 0;
         }
 
-        static void type(string line)
+        public static void type(string line)
         {
             string key = line.Trim().ToLowerInvariant();
             if (key == "`" || key == "ctrl+`")

@@ -52,6 +52,14 @@ namespace Game.Tests
             return done;
         }
 
+        /// A stdin line as the player takes it ("click NAME", "set NAME VALUE", "key NAME", "esc", typed
+        /// text), then frames.
+        public static void line(string text, int frames = 2)
+        {
+            Player.Program.type(text);
+            Host.RunFrames(frames);
+        }
+
         /// Types a line into the focused input field, as the player passes stdin.
         public static void type(string line)
         {

@@ -5,9 +5,7 @@ using JALNERO.Core;
 using JALNERO.Sys;
 using JALNERO.UI.SystemMenus;
 using UnityEngine;
-using UnityEngine.Localization;
 using UnityEngine.StandIn;
-using UnityEngine.UI;
 using Xunit;
 
 namespace Game.Tests
@@ -15,22 +13,26 @@ namespace Game.Tests
     public class OptionsTests
     {
         [Fact]
-        public void OptionsAppliedInTheMenuAreSavedAndLoaded()
+        public void OptionsAppliedOnTheOptionsScreenComeBackAfterAFreshBoot()
         {
             OptionsController options = openOptions();
-            options.musicVolumeChange(0.25f);
-            options.qualityPresetChange(0);
-            options.shadowChange(1);
-            options.vSyncChange(3);
-            options.applyOptions();
-
-            SystemOptions loaded = new SystemOptions();
-            loaded.load();
-            Assert.Equal(0.25f, loaded.musicVolume);
-            Assert.Equal(-1, loaded.qualitySettingPreset);
-            Assert.Equal(1, loaded.shadowMode);
-            Assert.Equal(3, loaded.vSyncCount);
+            GameStart.line("set Music 0.25");
+            GameStart.line("set Quality 0");
+            GameStart.line("set Shadows 1");
+            GameStart.line("set VSync 3");
+            GameStart.line("click Primary");
+            string input = options.bindingController.bindingFor;
+            GameStart.line("key F5", 3);
+            GameStart.line("click Apply");
+            GameStart.line("click Back");
             Assert.Equal(ShadowQuality.HardOnly, QualitySettings.shadows);
+
+            options = openOptions(Application.persistentDataPath);
+            Assert.Equal(0.25f, options.musicVolumeSlider.value);
+            Assert.Equal(0, options.qualityPresetDropDown.value);
+            Assert.Equal(1, options.shadowModeDropDown.value);
+            Assert.Equal(3, options.vSyncDropDown.value);
+            Assert.Equal(KeyCode.F5, Service<OptionsService>.GetInstance().systemOptions.keyBindings[input].keyCode);
         }
 
         [Fact]
@@ -72,60 +74,16 @@ namespace Game.Tests
             Assert.Contains(Service<ConsoleController>.GetInstance().log, l => l.Contains("Error reading resolution settings"));
         }
 
-        /// The main menu in a settings folder of its own, with fresh options and the options screen opened.
-        static OptionsController openOptions()
+        /// The main menu in a settings folder (of its own unless given), its options loaded from there
+        /// as the boot loads them, and the options screen opened from the title's Options button.
+        static OptionsController openOptions(string folder = null)
         {
-            Host.SetPersistentDataPath(Path.Combine(Path.GetTempPath(), "tb-options-" + System.Guid.NewGuid().ToString("N")));
+            Host.SetPersistentDataPath(folder ?? Path.Combine(Path.GetTempPath(), "tb-options-" + System.Guid.NewGuid().ToString("N")));
             GameStart.mainMenu();
             Service<OptionsService>.GetInstance().systemOptions = new SystemOptions();
-
-            GameObject menuObject = new GameObject("System Menu");
-            menuObject.SetActive(false);
-            SystemMenuController menu = menuObject.AddComponent<SystemMenuController>();
-            menu.operatingMode = SystemMenuController.OperatingMode.HomeScreen;
-
-            GameObject go = new GameObject("Options");
-            go.SetActive(false);
-            OptionsController o = go.AddComponent<OptionsController>();
-            o.systemMenuController = menu;
-            o.controlsStringTable = new LocalizedStringTable();
-            o.menuStringTable = new LocalizedStringTable();
-            o.bindingCategoryTemplate = child(go, "Category");
-            o.bindingCategoryTemplate.AddComponent<Text>();
-            o.bindingItemTemplate = child(go, "Binding");
-            BindingItem item = o.bindingItemTemplate.AddComponent<BindingItem>();
-            item.optionsController = o;
-            item.bindingName = child(item.gameObject, "Name").AddComponent<Text>();
-            item.binding1 = child(item.gameObject, "Primary").AddComponent<Text>();
-            item.binding2 = child(item.gameObject, "Secondary").AddComponent<Text>();
-            o.languageLockedInfo = child(go, "Language Locked");
-            o.gameOptionsTab = child(go, "Game Tab");
-            o.customOptionsContainer = child(go, "Custom");
-            o.languagesDropDown = child(go, "Language").AddComponent<Dropdown>();
-            o.resolutionDropDown = child(go, "Resolution").AddComponent<Dropdown>();
-            o.qualityPresetDropDown = child(go, "Quality").AddComponent<Dropdown>();
-            o.vSyncDropDown = child(go, "VSync").AddComponent<Dropdown>();
-            o.textureResolutionDropDown = child(go, "Textures").AddComponent<Dropdown>();
-            o.antiAliasingDropDown = child(go, "Anti Aliasing").AddComponent<Dropdown>();
-            o.shadowModeDropDown = child(go, "Shadows").AddComponent<Dropdown>();
-            o.shadowResolutionDropDown = child(go, "Shadow Resolution").AddComponent<Dropdown>();
-            o.overallVolumeSlider = child(go, "Overall").AddComponent<Slider>();
-            o.soundFXVolumeSlider = child(go, "Effects").AddComponent<Slider>();
-            o.messageVoiceVolumeSlider = child(go, "Message Voice").AddComponent<Slider>();
-            o.unitVoiceVolumeSlider = child(go, "Unit Voice").AddComponent<Slider>();
-            o.musicVolumeSlider = child(go, "Music").AddComponent<Slider>();
-            o.titleMusicVolumeSlider = child(go, "Title Music").AddComponent<Slider>();
-            o.ambientVolumeSlider = child(go, "Ambience").AddComponent<Slider>();
-            o.uiVolumeSlider = child(go, "UI").AddComponent<Slider>();
-            go.SetActive(true);
-            return o;
-        }
-
-        static GameObject child(GameObject parent, string name)
-        {
-            GameObject go = new GameObject(name);
-            go.transform.SetParent(parent.transform, false);
-            return go;
+            Service<OptionsService>.GetInstance().systemOptions.load();
+            GameStart.line("click Options");
+            return Object.FindObjectOfType<OptionsController>();
         }
     }
 }

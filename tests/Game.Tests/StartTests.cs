@@ -1,3 +1,4 @@
+using System.IO;
 using System.Linq;
 using JALNERO;
 using JALNERO.Console;
@@ -49,6 +50,55 @@ namespace Game.Tests
             Assert.NotNull(state.factionStates.localPlayerFaction);
             Assert.True(state.starMap.starSystems.Count > 1);
             Assert.Contains(state.starMap.starSystems.SelectMany(s => s.fleets), f => f.getFaction() == state.factionStates.localPlayerFaction);
+        }
+
+        [Fact]
+        public void ZoneControlSkirmishFromItsSetupScreenLoadsManager()
+        {
+            GameStart.mainMenu();
+
+            GameStart.line("click Skirmish");
+            GameStart.line("click ZoneControl");
+            GameStart.line("click Launch", 180);
+
+            Assert.True(SceneManager.GetSceneByName("manager").isLoaded);
+            var state = Service<SupervisorService>.GetInstance().match.state;
+            Assert.Equal(JALNERO.Core.GameType.Skirmish, state.gameOptions.gameType);
+            Assert.Equal(JALNERO.Core.VictoryConditionInfo.VictoryCondition.ZoneControl, state.gameOptions.objectiveType);
+            Assert.Contains(state.starMap.starSystems.SelectMany(s => s.fleets), f => f.getName() == "Relay station");
+        }
+
+        [Fact]
+        public void SectorAssaultFromItsSetupScreenLoadsManager()
+        {
+            GameStart.mainMenu();
+
+            GameStart.line("click Sector Assault");
+            GameStart.line("set Difficulty 2");
+            GameStart.line("click Launch", 180);
+
+            Assert.True(SceneManager.GetSceneByName("manager").isLoaded);
+            var state = Service<SupervisorService>.GetInstance().match.state;
+            Assert.Equal("campaign/sectorAssault", state.campaignPackage.campaignData.campaignId);
+            Assert.Equal(10000, state.gameOptions.playerStartingValue);
+        }
+
+        /// A custom campaign folder whose main.campaign is broken is logged and left out of the list.
+        [Fact]
+        public void CampaignClickedInTheCustomListStartsBesideABrokenFolder()
+        {
+            Host.SetPersistentDataPath(Path.Combine(Path.GetTempPath(), "tb-custom-" + System.Guid.NewGuid().ToString("N")));
+            string broken = Path.Combine(Application.persistentDataPath, "customData", "campaigns", "broken");
+            Directory.CreateDirectory(broken);
+            File.WriteAllText(Path.Combine(broken, "main.campaign"), "{}");
+            GameStart.mainMenu();
+
+            GameStart.line("click Custom");
+            GameStart.line("click Station defence");
+            GameStart.line("click Start", 180);
+
+            Assert.True(SceneManager.GetSceneByName("manager").isLoaded);
+            Assert.Equal("ia/stationDefence", Service<SupervisorService>.GetInstance().match.state.campaignPackage.campaignData.campaignId);
         }
     }
 }
