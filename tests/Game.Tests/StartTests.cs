@@ -28,6 +28,8 @@ namespace Game.Tests
             ConsoleController console = Service<ConsoleController>.GetInstance();
             Assert.True(console.amVisible);
 
+            // A blank line keeps the field's focus for the lines after it.
+            GameStart.type("");
             GameStart.type("devtools");
             GameStart.type("setfunds 0 500");
             Assert.Equal(500, match.state.factionStates.getFunds(0));
