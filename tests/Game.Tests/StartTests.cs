@@ -102,5 +102,21 @@ namespace Game.Tests
             Assert.True(SceneManager.GetSceneByName("manager").isLoaded);
             Assert.Equal("ia/stationDefence", Service<SupervisorService>.GetInstance().match.state.campaignPackage.campaignData.campaignId);
         }
+
+        [Fact]
+        public void CreditsRollAndEscapeReturnsToTheTitle()
+        {
+            GameStart.mainMenu();
+
+            GameStart.line("click Credits", 120);
+            JALNERO.Menu.Credits credits = Object.FindObjectOfType<JALNERO.Menu.Credits>();
+            string first = credits.lines[0].text;
+            Host.RunFrames((int)(credits.creditTime * 60) + 1);
+            Assert.NotEqual(first, credits.lines[0].text);
+
+            GameStart.line("esc", 3);
+            Assert.True(SceneManager.GetSceneByName(Player.Scenes.mainMenu).isLoaded);
+            Assert.False(SceneManager.GetSceneByName("credits").isLoaded);
+        }
     }
 }
