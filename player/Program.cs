@@ -1,9 +1,11 @@
 // The start: does the engine's part and no more. It sets the paths, registers the scene builders,
 // loads the first scene, runs frames, and passes the lines typed on stdin to the game as keyboard
-// input: "`" (or "ctrl+`") is the console key, "esc" is Escape, "click NAME" clicks the active button of
-// that name or label, any other line is typed text ended with Return.
+// input: "`" (or "ctrl+`") is the console key, "click NAME" clicks the active button of that name or
+// label, "set NAME VALUE" moves the active slider, dropdown or toggle of that name, "key NAME" presses
+// that key ("esc": Escape), any other line is typed text ended with Return.
 using System;
 using System.Collections.Concurrent;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -64,7 +66,7 @@ namespace Player
             return 0;
         }
 
-        static void type(string line)
+        public static void type(string line)
         {
             string key = line.Trim().ToLowerInvariant();
             if (key == "`" || key == "ctrl+`")
@@ -83,6 +85,14 @@ namespace Player
             {
                 click(line.Trim().Substring("click ".Length));
             }
+            else if (key.StartsWith("key "))
+            {
+                Host.PressKey(Enum.Parse<KeyCode>(line.Trim().Substring("key ".Length), true));
+            }
+            else if (key.StartsWith("set "))
+            {
+                set(line.Trim().Substring("set ".Length));
+            }
             else
             {
                 // With the console closed, a player clicks into the field on show before typing.
@@ -95,23 +105,36 @@ namespace Player
             }
         }
 
-        /// A left click on the first active button whose name or label is the given text.
-        public static void click(string name)
+        /// A left click on the first active button whose name or label is the given text, to each of
+        /// its object's click handlers as the event system sends it.
+        static void click(string name)
         {
             Button button = UnityEngine.Object.FindObjectsOfType<Button>().FirstOrDefault(b =>
                 string.Equals(b.name, name, StringComparison.OrdinalIgnoreCase)
-                || string.Equals(b.gameObject.GetComponentInChildren<TextMeshProUGUI>()?.text, name, StringComparison.OrdinalIgnoreCase));
+                || string.Equals(b.gameObject.GetComponentInChildren<TextMeshProUGUI>()?.text, name, StringComparison.OrdinalIgnoreCase)
+                || string.Equals(b.gameObject.GetComponentInChildren<Text>()?.text, name, StringComparison.OrdinalIgnoreCase));
             if (button == null)
             {
                 Debug.LogWarning("No button '" + name + "' to click");
                 return;
             }
-            // As the engine's event system does, every click handler on the button's object gets the click.
-            PointerEventData click = new PointerEventData(EventSystem.current);
             foreach (IPointerClickHandler handler in button.GetComponents<IPointerClickHandler>())
-            {
-                handler.OnPointerClick(click);
-            }
+                handler.OnPointerClick(new PointerEventData(EventSystem.current));
+        }
+
+        /// Sets the value of the first active slider, dropdown or toggle of that name, as dragging or
+        /// choosing it does.
+        static void set(string nameAndValue)
+        {
+            int split = nameAndValue.LastIndexOf(' ');
+            string name = split < 0 ? nameAndValue : nameAndValue.Substring(0, split);
+            string value = split < 0 ? "" : nameAndValue.Substring(split + 1);
+            Selectable control = UnityEngine.Object.FindObjectsOfType<Selectable>().FirstOrDefault(s =>
+                (s is Slider || s is Dropdown || s is Toggle) && string.Equals(s.name, name, StringComparison.OrdinalIgnoreCase));
+            if (control is Slider slider) slider.value = float.Parse(value, CultureInfo.InvariantCulture);
+            else if (control is Dropdown dropdown) dropdown.value = int.Parse(value);
+            else if (control is Toggle toggle) toggle.isOn = bool.Parse(value);
+            else Debug.LogWarning("No slider, dropdown or toggle '" + name + "' to set");
         }
     }
 }

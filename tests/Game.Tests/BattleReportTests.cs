@@ -23,7 +23,7 @@ namespace Game.Tests
         static BattleReport autoResolve(StarSystem location)
         {
             Service<SupervisorService>.GetInstance().events.FireCampaignModalChange(ModalManager.ModalTypes.MissionInfo, location);
-            GameStart.click("Auto Resolve");
+            GameStart.line("click Auto Resolve");
             ModalManager modals = Object.FindObjectOfType<ModalManager>();
             Assert.Equal(ModalManager.ModalTypes.BattleReport, modals.GetCurrentModal());
             return modals.battleReportController.battleReport.battleReport;
@@ -101,7 +101,7 @@ namespace Game.Tests
             Assert.False(modals.popUpMessageController.continueButton.gameObject.activeSelf);
             Assert.True(modals.popUpMessageController.loadButton.gameObject.activeSelf);
 
-            GameStart.click("Quit");
+            GameStart.line("click Quit");
             Host.RunFrames(120);
             Assert.True(SceneManager.GetSceneByName(Player.Scenes.mainMenu).isLoaded);
             Assert.False(SceneManager.GetSceneByName("manager").isLoaded);

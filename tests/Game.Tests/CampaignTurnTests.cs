@@ -25,6 +25,7 @@ namespace Game.Tests
         [Fact]
         public void EndTurnButtonPaysIncomeRunsTheAIsTurnAndAutosaves()
         {
+            GameStart.newDataFolder();
             State state = campaign();
             FactionStates fs = state.factionStates;
             JALNERO.Data.Faction player = fs.localPlayerFaction;
@@ -37,7 +38,7 @@ namespace Game.Tests
             int shipyards = state.campaignPackage.factionData.getShipyards(state.starMap.starSystems, null, true).Count(s => s.getFaction() == ai);
             int unspent = fs.getFunds(ai.factionId) + 200 * shipyards + fs.getIncomingResources(ai).total;
             string autosave = System.IO.Path.Combine(Application.persistentDataPath, "save", "autosave.save");
-            System.IO.File.Delete(autosave);
+            Assert.False(System.IO.File.Exists(autosave));
 
             turn();
             Host.RunFrames(10);

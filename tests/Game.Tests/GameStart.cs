@@ -12,6 +12,14 @@ namespace Game.Tests
     /// Starts the game as the player does: its scene builders, the main menu, frames, a key press.
     public static class GameStart
     {
+        /// Saves and options go to a new folder of the test's own; answers its path.
+        public static string newDataFolder()
+        {
+            string folder = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "tb-" + System.Guid.NewGuid().ToString("N"));
+            Host.SetPersistentDataPath(folder);
+            return folder;
+        }
+
         public static void mainMenu()
         {
             Host.Reset();
@@ -35,29 +43,29 @@ namespace Game.Tests
             return Service<SupervisorService>.GetInstance().match.state;
         }
 
-        /// Clicks the campaign screen's End Turn button and runs frames (eachFrame after each) until
-        /// the turn's processing reports complete, at most maxFrames; answers whether it completed.
-        public static bool turn(int maxFrames = 600, System.Action eachFrame = null)
+        /// Clicks the campaign screen's End Turn button and runs frames until the turn's processing
+        /// reports complete, at most maxFrames; answers whether it completed.
+        public static bool turn(int maxFrames = 600)
         {
             bool done = false;
             System.EventHandler<JALNERO.Core.Events.Args.GameEventArgs> complete = (s, e) => done = true;
             var events = Service<SupervisorService>.GetInstance().events;
             events.TurnProcessingComplete += complete;
-            Player.Program.click("End Turn");
+            Player.Program.type("click End Turn");
             for (int i = 0; i < maxFrames && !done; i++)
             {
                 Host.RunFrame();
-                eachFrame?.Invoke();
             }
             events.TurnProcessingComplete -= complete;
             return done;
         }
 
-        /// Clicks the active button of that name or label, as the player's "click NAME" line does.
-        public static void click(string name)
+        /// A stdin line as the player takes it ("click NAME", "set NAME VALUE", "key NAME", "esc", typed
+        /// text), then frames.
+        public static void line(string text, int frames = 2)
         {
-            Player.Program.click(name);
-            Host.RunFrames(2);
+            Player.Program.type(text);
+            Host.RunFrames(frames);
         }
 
         /// Types a line into the focused input field, as the player passes stdin.

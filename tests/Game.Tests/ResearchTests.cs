@@ -22,7 +22,7 @@ namespace Game.Tests
             Host.RunFrames(2);
             TechTreeUIItem item = Object.FindObjectsOfType<TechTreeUIItem>().Single(i => i.configurableButton.text.textComponentTM.text == label);
             if (unreachable) item.setResearchableState(false);
-            GameStart.click(label);
+            GameStart.line("click " + label);
             return item.getResearchedState();
         }
 

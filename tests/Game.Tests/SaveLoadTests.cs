@@ -33,22 +33,22 @@ namespace Game.Tests
 
             Host.PressKey(KeyCode.Escape);
             Host.RunFrames(2);
-            GameStart.click("Save");
+            GameStart.line("click Save");
             Object.FindObjectOfType<LoadBoxController>().saveNameField.Select();
             GameStart.type("my game");
-            GameStart.click("Confirm");
+            GameStart.line("click Confirm");
             Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "save", "my game.save")));
 
             Host.PressKey(KeyCode.Escape);
             Host.RunFrames(2);
-            GameStart.click("Quit To Title");
-            GameStart.click("Confirm");
+            GameStart.line("click Quit To Title");
+            GameStart.line("click Confirm");
             Host.RunFrames(120);
             Assert.True(SceneManager.GetSceneByName(Player.Scenes.mainMenu).isLoaded);
             Host.PressKey(KeyCode.Return);
             Host.RunFrames(2);
-            GameStart.click("Load");
-            GameStart.click("my game");
+            GameStart.line("click Load");
+            GameStart.line("click my game");
             Host.RunFrames(240);
 
             State loaded = Service<SupervisorService>.GetInstance().match.state;
@@ -114,7 +114,7 @@ namespace Game.Tests
         /// Starts the story campaign from the home screen, as StartTests does, in a save folder of its own.
         static State newCampaign()
         {
-            Host.SetPersistentDataPath(Path.Combine(Path.GetTempPath(), "tb-saves-" + System.Guid.NewGuid().ToString("N")));
+            GameStart.newDataFolder();
             return GameStart.storyCampaign();
         }
 

@@ -1,3 +1,4 @@
+using System.IO;
 using System.Linq;
 using JALNERO;
 using JALNERO.Console;
@@ -27,6 +28,8 @@ namespace Game.Tests
             ConsoleController console = Service<ConsoleController>.GetInstance();
             Assert.True(console.amVisible);
 
+            // A blank line keeps the field's focus for the lines after it.
+            GameStart.type("");
             GameStart.type("devtools");
             GameStart.type("setfunds 0 500");
             Assert.Equal(500, match.state.factionStates.getFunds(0));
@@ -45,6 +48,71 @@ namespace Game.Tests
             Assert.NotNull(state.factionStates.localPlayerFaction);
             Assert.True(state.starMap.starSystems.Count > 1);
             Assert.Contains(state.starMap.starSystems.SelectMany(s => s.fleets), f => f.getFaction() == state.factionStates.localPlayerFaction);
+        }
+
+        [Fact]
+        public void ZoneControlSkirmishFromItsSetupScreenLoadsManager()
+        {
+            GameStart.mainMenu();
+
+            GameStart.line("click Skirmish");
+            GameStart.line("click ZoneControl");
+            GameStart.line("click Launch", 180);
+
+            Assert.True(SceneManager.GetSceneByName("manager").isLoaded);
+            var state = Service<SupervisorService>.GetInstance().match.state;
+            Assert.Equal(JALNERO.Core.GameType.Skirmish, state.gameOptions.gameType);
+            Assert.Equal(JALNERO.Core.VictoryConditionInfo.VictoryCondition.ZoneControl, state.gameOptions.objectiveType);
+            Assert.Contains(state.starMap.starSystems.SelectMany(s => s.fleets), f => f.getName() == "Relay station");
+        }
+
+        [Fact]
+        public void SectorAssaultFromItsSetupScreenLoadsManager()
+        {
+            GameStart.mainMenu();
+
+            GameStart.line("click Sector Assault");
+            GameStart.line("set Difficulty 2");
+            GameStart.line("click Launch", 180);
+
+            Assert.True(SceneManager.GetSceneByName("manager").isLoaded);
+            var state = Service<SupervisorService>.GetInstance().match.state;
+            Assert.Equal("campaign/sectorAssault", state.campaignPackage.campaignData.campaignId);
+            Assert.Equal(10000, state.gameOptions.playerStartingValue);
+        }
+
+        /// A custom campaign folder whose main.campaign is broken is logged and left out of the list.
+        [Fact]
+        public void CampaignClickedInTheCustomListStartsBesideABrokenFolder()
+        {
+            GameStart.newDataFolder();
+            string broken = Path.Combine(Application.persistentDataPath, "customData", "campaigns", "broken");
+            Directory.CreateDirectory(broken);
+            File.WriteAllText(Path.Combine(broken, "main.campaign"), "{}");
+            GameStart.mainMenu();
+
+            GameStart.line("click Custom");
+            GameStart.line("click Station defence");
+            GameStart.line("click Start", 180);
+
+            Assert.True(SceneManager.GetSceneByName("manager").isLoaded);
+            Assert.Equal("ia/stationDefence", Service<SupervisorService>.GetInstance().match.state.campaignPackage.campaignData.campaignId);
+        }
+
+        [Fact]
+        public void CreditsRollAndEscapeReturnsToTheTitle()
+        {
+            GameStart.mainMenu();
+
+            GameStart.line("click Credits", 120);
+            JALNERO.Menu.Credits credits = Object.FindObjectOfType<JALNERO.Menu.Credits>();
+            string first = credits.lines[0].text;
+            Host.RunFrames((int)(credits.creditTime * 60) + 1);
+            Assert.NotEqual(first, credits.lines[0].text);
+
+            GameStart.line("esc", 3);
+            Assert.True(SceneManager.GetSceneByName(Player.Scenes.mainMenu).isLoaded);
+            Assert.False(SceneManager.GetSceneByName("credits").isLoaded);
         }
     }
 }
