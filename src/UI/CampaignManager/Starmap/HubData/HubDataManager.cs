@@ -494,7 +494,7 @@ namespace JALNERO.UI.CampaignManager.Starmap.HubData
                     {
                         if (sfl[i].canHyperspace())
                         {
-                            sfl[i].setJourney(path);
+                            sfl[i].setJourney(new Path(new List<IPathNode>(path.nodes), path.forFaction));
                             strategicUIAudio.playSetCourse();
                         }
                     }
