@@ -93,7 +93,7 @@ namespace JALNERO.Core.Tactical.Map
 
 			// Get other ship types
 			List<ShipStock> shipsInSystemNpc = supervisor.match.state.getTacticalSystem().getAllShips(
-					supervisor.match.state.factionStates.localPlayerFaction).
+					supervisor.match.state.factionStates.localPlayerFaction, false).
 					Where(x => x.getStatus() == StockItemStatus.Active).
 					ToList();
 
