@@ -1,6 +1,10 @@
 // Stand-in for the Unity Localization package's LocalizedString, LocalizedStringTable and TableReference (not the package's code).
-// No string table holds any entry, so lookups answer as the package does for a missing entry.
+// A string table is read from StreamingAssets/Locale/<table name>.json, a JSON object of key -> string; a table with no
+// file holds no entry. A LocalizedString answers as the package does for a missing entry.
 using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Text.Json;
 using UnityEngine.Localization.Tables;
 
 namespace UnityEngine.Localization
@@ -33,6 +37,9 @@ namespace UnityEngine.Localization
         {
             StringTable table = new StringTable();
             table.name = TableReference == null ? "" : TableReference.TableCollectionName;
+            string path = Path.Combine(Application.streamingAssetsPath, "Locale", table.name + ".json");
+            if (table.name != "" && File.Exists(path))
+                table.entries = JsonSerializer.Deserialize<Dictionary<string, string>>(File.ReadAllText(path));
             return table;
         }
     }

@@ -1,5 +1,7 @@
 // Stand-in for the Unity Localization package's UnityEngine.Localization.Tables (StringTable, StringTableEntry) (not the package's code).
-// No table holds any entry: every lookup answers null, as the package does for a missing entry.
+// A table holds the entries read for it (LocalizedStringTable.GetTable); a key it does not hold answers null, as the package does.
+using System.Collections.Generic;
+
 namespace UnityEngine.Localization.Tables
 {
     public class StringTableEntry
@@ -11,6 +13,12 @@ namespace UnityEngine.Localization.Tables
 
     public class StringTable : ScriptableObject
     {
-        public StringTableEntry GetEntry(string key) { return null; }
+        internal Dictionary<string, string> entries = new Dictionary<string, string>();
+
+        public StringTableEntry GetEntry(string key)
+        {
+            string value;
+            return entries.TryGetValue(key, out value) ? new StringTableEntry(value) : null;
+        }
     }
 }
