@@ -12,7 +12,7 @@ namespace UnityEngine.Localization
     [Serializable]
     public class TableReference
     {
-        public string TableCollectionName { get; }
+        public string TableCollectionName { get; private set; }
 
         public TableReference(string tableCollectionName) { TableCollectionName = tableCollectionName; }
 
