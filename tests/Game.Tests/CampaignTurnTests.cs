@@ -6,8 +6,21 @@ using JALNERO.Core.GameState;
 using JALNERO.Core.GameState.Stock;
 using JALNERO.Core.Starmap;
 using JALNERO.Core.Supervisor;
+using JALNERO.Core.CampaignManager.UI.Starmap.Exploration;
+using JALNERO.Core.Tactical.Tutorial;
+using JALNERO.Database.Stock.Manager;
+using JALNERO.UI.Animation;
+using JALNERO.UI.CampaignManager;
+using JALNERO.UI.CampaignManager.Starmap;
+using JALNERO.UI.CampaignManager.Starmap.EditorInfo;
+using JALNERO.UI.CampaignManager.Starmap.HubData;
+using JALNERO.UI.CampaignManager.Starmap.Hubs;
+using JALNERO.UI.CampaignManager.Starmap.Network;
+using TMPro;
 using UnityEngine;
+using UnityEngine.Localization;
 using UnityEngine.StandIn;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Game.Tests
@@ -40,6 +53,53 @@ namespace Game.Tests
             GameObject go = new GameObject("Manager");
             go.SetActive(false);
             return go.AddComponent<ManagerController>();
+        }
+
+        static GameObject part(string name, GameObject parent)
+        {
+            GameObject go = new GameObject(name, typeof(RectTransform));
+            go.transform.SetParent(parent.transform, false);
+            return go;
+        }
+
+        /// The starmap screen as its prefab holds it (hubs, links, fog camera and network icon), opened on the state.
+        static StarmapUI starmapView(State state)
+        {
+            GameObject canvas = new GameObject("Canvas", typeof(RectTransform));
+            canvas.AddComponent<Canvas>();
+            canvas.AddComponent<CanvasScaler>();
+            new GameObject("Fog camera") { tag = "FogOverlayCamera" }.AddComponent<Camera>();
+            GameObject go = part("Starmap", canvas);
+            go.SetActive(false);
+            StarmapUI ui = go.AddComponent<StarmapUI>();
+            ui.starmap = part("Map", go);
+            ui.starmapView = part("View", go);
+            ui.background = part("Background", go);
+            ui.background.AddComponent<Image>();
+            ui.hubsContainer = part("Hubs", ui.starmap);
+            ui.linksContainer = part("Links", ui.starmap);
+            ui.routeLinesContainer = part("Routes", ui.starmap);
+            ui.hubTemplate = part("Hub", ui.hubsContainer);
+            ui.hubTemplate.AddComponent<Hub>();
+            ui.selectedHubIcon = part("Selected", ui.starmap);
+            ui.noStarmapLoadedLabel = part("No starmap", go);
+            ui.editorInfoManager = part("Editor info", go).AddComponent<EditorInfoManager>();
+            ui.exploredAreaController = part("Fog", go).AddComponent<ExploredAreaController>();
+            ui.exploredAreaController.fogOverlayImage = part("Fog overlay", go).AddComponent<RawImage>();
+            NetworkStatusIcon icon = part("Network status", ui.starmap).AddComponent<NetworkStatusIcon>();
+            icon.gameObject.AddComponent<ScaleChange>();
+            icon.tutorialElement = icon.gameObject.AddComponent<TutorialElement>();
+            icon.borderOk = part("Ok", icon.gameObject).AddComponent<Image>();
+            icon.borderBad = part("Bad", icon.gameObject).AddComponent<Image>();
+            icon.networkOkText = part("Ok text", icon.gameObject);
+            icon.networkBadText = part("Bad text", icon.gameObject);
+            icon.details = part("Details", icon.gameObject);
+            icon.powerDescriptionText = part("Power", icon.gameObject).AddComponent<TextMeshProUGUI>();
+            icon.strategicStringTable = new LocalizedStringTable("Strategic");
+            ui.networkStatusIconTemplate = icon;
+            go.SetActive(true);
+            ui.init(state);
+            return ui;
         }
 
         [Fact]
@@ -147,6 +207,51 @@ namespace Game.Tests
             Assert.Same(tannhauser, fleet.location);
             Assert.Same(kepler, fleet.previousLocation);
             Assert.Null(fleet.getPath());
+        }
+
+        [Fact]
+        public void TwoFleetsTickedAndSentTogetherBothArrive()
+        {
+            State state = campaign();
+            JALNERO.Data.Faction player = state.factionStates.localPlayerFaction;
+            StarSystem sol = state.starMap.findByRefName("sol-gate");
+            StarSystem kepler = state.starMap.findByRefName("kepler-reach");
+            StarFleet first = sol.fleets.First(f => f.getFaction() == player && f.canHyperspace());
+            StarFleet second = new StarFleet(sol, player);
+            second.add(first.ships.First(s => s.getGameData<JALNERO.Data.ShipData>().flightCharacteristics.movementSpeed > 0));
+            StarmapUI starmap = starmapView(state);
+            starmap.highlightStarSystem(sol);
+            GameObject panelObject = new GameObject("Hub data");
+            panelObject.SetActive(false);
+            HubDataManager panel = panelObject.AddComponent<HubDataManager>();
+            panel.starMap = starmap;
+            panel.strategicUIAudio = panelObject.AddComponent<StrategicUIAudio>();
+            panel.selectedFleets.Add(first, null);
+            panel.selectedFleets.Add(second, null);
+            ManagerController manager = fleetMover();
+
+            panel.setCourseTo(kepler);
+            turn(manager);
+            for (int i = 0; i < 300; i++) frame(manager);
+
+            Assert.Same(kepler, first.location);
+            Assert.Same(kepler, second.location);
+        }
+
+        [Fact]
+        public void TwoLinkedStationsShowTheirNetworksPowerOnTheStarmap()
+        {
+            State state = campaign();
+            JALNERO.Data.Faction player = state.factionStates.localPlayerFaction;
+            StarSystem sol = state.starMap.findByRefName("sol-gate");
+            StarSystem kepler = state.starMap.findByRefName("kepler-reach");
+            new Transactions(state).doShipPurchase(JALNERO.Data.GameDataGlobal.find<JALNERO.Data.ShipData>("Prefabs/Units/Ships/bigStation"), player, kepler);
+
+            StarmapUI starmap = starmapView(state);
+
+            NetworkStatusIcon icon = starmap.networkStarmapUIController.GetNetworkStatusIcon(sol, kepler);
+            var network = state.starMap.networkManager.cachedNetworks[player].Single(n => n.allItems.Any(x => x.location == sol));
+            Assert.Equal(string.Format("Power: {0} supplied, {1} used", network.GetTotalSupply(), network.GetTotalUsage()), icon.powerDescriptionText.text);
         }
     }
 }
