@@ -108,6 +108,35 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void PlayersShipsClickedInBattleAreSelectedForOrders()
+        {
+            State state = GameStart.storyCampaign();
+            List<ShipStock> ships = playerShips(state);
+            OperationsControl first = spawn(ships[0]);
+            OperationsControl second = spawn(ships[1]);
+            ShipSelection.init();
+
+            ShipSelection.selected(new List<GameObject> { first.gameObject, second.gameObject });
+
+            Assert.Equal(new[] { first, second }, ShipSelection.selectedShipOpsPlayer);
+            ShipSelection.selected(new List<GameObject>());
+        }
+
+        [Fact]
+        public void FirstContactBattleKeepsTheEnemyPatrolItHolds()
+        {
+            State state = GameStart.storyCampaign();
+            StarSystem kepler = state.starMap.findByRefName("kepler-reach");
+            List<ShipStock> enemies = kepler.getAllShips(state.factionStates.factionDataCollection.getEnemies(state.factionStates.localPlayerFaction)[0]);
+
+            // As the battle's map setup does on a new start.
+            kepler.getPlayableMission().hideUnpopulatedShips();
+
+            Assert.NotEmpty(enemies);
+            Assert.All(enemies, s => Assert.Equal(StockItemStatus.Active, s.getStatus()));
+        }
+
+        [Fact]
         public void MovementOverridesLetAShipTurnOnlyOrHoldIt()
         {
             State state = GameStart.storyCampaign();
@@ -147,34 +176,6 @@ namespace Game.Tests
             Assert.Equal(saved.shipControl.movementRate, restored.shipControl.movementRate);
             Assert.Equal(saved.shipControl.getHelmSpeed(), restored.shipControl.getHelmSpeed());
             Assert.Equal(saved.shipControl.lastDistanceMoved, restored.shipControl.lastDistanceMoved);
-        }
-
-        [Fact]
-        public void PlayersShipsClickedInBattleAreSelectedForOrders()
-        {
-            State state = GameStart.storyCampaign();
-            List<ShipStock> ships = playerShips(state);
-            OperationsControl first = spawn(ships[0]);
-            OperationsControl second = spawn(ships[1]);
-            ShipSelection.init();
-
-            ShipSelection.selected(new List<GameObject> { first.gameObject, second.gameObject });
-
-            Assert.Equal(new[] { first, second }, ShipSelection.selectedShipOpsPlayer);
-        }
-
-        [Fact]
-        public void FirstContactBattleKeepsTheEnemyPatrolItHolds()
-        {
-            State state = GameStart.storyCampaign();
-            StarSystem kepler = state.starMap.findByRefName("kepler-reach");
-            List<ShipStock> enemies = kepler.getAllShips(state.factionStates.factionDataCollection.getEnemies(state.factionStates.localPlayerFaction)[0]);
-
-            // As the battle's map setup does on a new start.
-            kepler.getPlayableMission().hideUnpopulatedShips();
-
-            Assert.NotEmpty(enemies);
-            Assert.All(enemies, s => Assert.Equal(StockItemStatus.Active, s.getStatus()));
         }
     }
 }
