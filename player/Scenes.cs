@@ -64,7 +64,7 @@ namespace Player
             title.logo = child(title.gameObject, "Logo");
             title.logoText = child(title.gameObject, "Logo Text");
             title.versionNumber = child(title.gameObject, "Version").AddComponent<Text>();
-            child(root, "Locale Init").AddComponent<LocaleInit>().strategicStrings = new LocalizedStringTable();
+            child(root, "Locale Init").AddComponent<LocaleInit>().strategicStrings = new LocalizedStringTable("Strategic");
 
             HomeScreenMenuController home = child(root, "Home Screen").AddComponent<HomeScreenMenuController>();
             home.demoPromoButton = child(home.gameObject, "Demo Promo Button");
@@ -193,6 +193,8 @@ namespace Player
 
             GameObject status = rect(starmap.starmap, "Network Status");
             NetworkStatusIcon statusIcon = status.AddComponent<NetworkStatusIcon>();
+            status.AddComponent<ScaleChange>();
+            statusIcon.tutorialElement = status.AddComponent<TutorialElement>();
             statusIcon.borderOk = child(status, "Border Ok").AddComponent<Image>();
             statusIcon.borderBad = child(status, "Border Bad").AddComponent<Image>();
             statusIcon.networkOkText = child(status, "Ok");
@@ -569,8 +571,8 @@ namespace Player
             go.SetActive(false);
             OptionsController o = go.AddComponent<OptionsController>();
             o.systemMenuController = menu;
-            o.controlsStringTable = new LocalizedStringTable();
-            o.menuStringTable = new LocalizedStringTable();
+            o.controlsStringTable = new LocalizedStringTable("Controls");
+            o.menuStringTable = new LocalizedStringTable("Menu");
             GameObject bindings = child(go, "Bindings");
             o.bindingCategoryTemplate = child(bindings, "Category");
             o.bindingCategoryTemplate.AddComponent<Text>();
@@ -645,7 +647,7 @@ namespace Player
             GameObject go = child(parent, "Sector Assault Setup");
             go.SetActive(false);
             SectorAssaultSetupController setup = go.AddComponent<SectorAssaultSetupController>();
-            setup.menuStringTable = new LocalizedStringTable();
+            setup.menuStringTable = new LocalizedStringTable("Menu");
             setup.fader = fader;
             setup.difficultyDropDown = child(go, "Difficulty").AddComponent<TMP_Dropdown>();
             UnityEventTools.AddPersistentListener(setup.difficultyDropDown.onValueChanged, setup.onDifficultyChange);
@@ -700,7 +702,7 @@ namespace Player
             menu.operatingMode = mode;
             menu.homeScreenMenuController = home;
             menu.demoSplash = child(root, "Demo Splash");
-            menu.menuStrings = new LocalizedStringTable();
+            menu.menuStrings = new LocalizedStringTable("Menu");
 
             GameObject pauseObject = child(root, "Pause Menu");
             pauseObject.SetActive(false);

@@ -4,7 +4,12 @@ using JALNERO.Core.GameState;
 using JALNERO.Core.GameState.Stock;
 using JALNERO.Core.Starmap;
 using JALNERO.Core.Supervisor;
+using JALNERO.Database.Stock.Manager;
+using JALNERO.UI.CampaignManager;
 using JALNERO.UI.CampaignManager.Modals;
+using JALNERO.UI.CampaignManager.Starmap;
+using JALNERO.UI.CampaignManager.Starmap.HubData;
+using JALNERO.UI.CampaignManager.Starmap.Network;
 using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
@@ -99,6 +104,51 @@ namespace Game.Tests
             Assert.Null(fleet.getPath());
             Assert.Contains(fleet, tannhauser.fleets);
             Assert.DoesNotContain(fleet, kepler.fleets);
+        }
+
+        [Fact]
+        public void TwoFleetsTickedAndSentTogetherBothArrive()
+        {
+            State state = campaign();
+            JALNERO.Data.Faction player = state.factionStates.localPlayerFaction;
+            StarSystem sol = state.starMap.findByRefName("sol-gate");
+            StarSystem kepler = state.starMap.findByRefName("kepler-reach");
+            StarFleet first = sol.fleets.First(f => f.getFaction() == player && f.canHyperspace());
+            StarFleet second = new StarFleet(sol, player);
+            second.add(first.ships.First(s => s.getGameData<JALNERO.Data.ShipData>().flightCharacteristics.movementSpeed > 0));
+            StarmapUI starmap = Object.FindObjectOfType<StarmapUI>();
+            starmap.highlightStarSystem(sol);
+            GameObject panelObject = new GameObject("Hub data");
+            panelObject.SetActive(false);
+            HubDataManager panel = panelObject.AddComponent<HubDataManager>();
+            panel.starMap = starmap;
+            panel.strategicUIAudio = panelObject.AddComponent<StrategicUIAudio>();
+            panel.selectedFleets.Add(first, null);
+            panel.selectedFleets.Add(second, null);
+
+            panel.setCourseTo(kepler);
+            turn();
+            Host.RunFrames(300);
+
+            Assert.Same(kepler, first.location);
+            Assert.Same(kepler, second.location);
+        }
+
+        [Fact]
+        public void TwoLinkedStationsShowTheirNetworksPowerOnTheStarmap()
+        {
+            State state = campaign();
+            JALNERO.Data.Faction player = state.factionStates.localPlayerFaction;
+            StarSystem sol = state.starMap.findByRefName("sol-gate");
+            StarSystem kepler = state.starMap.findByRefName("kepler-reach");
+            // As the shipyard's purchase does: buy, then announce the hub's change to the starmap.
+            new Transactions(state).doShipPurchase(JALNERO.Data.GameDataGlobal.find<JALNERO.Data.ShipData>("Prefabs/Units/Ships/bigStation"), player, kepler);
+            Service<SupervisorService>.GetInstance().events.FireStarmapHubChange(kepler);
+            StarmapUI starmap = Object.FindObjectOfType<StarmapUI>();
+
+            NetworkStatusIcon icon = starmap.networkStarmapUIController.GetNetworkStatusIcon(sol, kepler);
+            var network = state.starMap.networkManager.cachedNetworks[player].Single(n => n.allItems.Any(x => x.location == sol));
+            Assert.Equal(string.Format("Power: {0} supplied, {1} used", network.GetTotalSupply(), network.GetTotalUsage()), icon.powerDescriptionText.text);
         }
     }
 }
