@@ -10,7 +10,7 @@ namespace UnityEngine.StandIn
         /// Set by Application.Quit.
         public static bool QuitRequested { get; set; }
 
-        /// Registers the builder run when a scene of that name (or a path ending in it) loads; Scene.buildIndex is the order of registration.
+        /// Registers the builder run when a scene of that name (or a path ending in it) loads.
         public static void RegisterScene(string name, Action<Scene> builder)
         {
             SceneManager.builders.RemoveAll(b => b.Key == name);
@@ -28,7 +28,6 @@ namespace UnityEngine.StandIn
         public static void HoldKey(KeyCode key, bool down) { if (down) Input.held.Add(key); else Input.held.Remove(key); }
         /// Input.inputString for the next frame.
         public static void SetInputString(string s) { Input.pendingString = s ?? ""; }
-        public static void SetMousePosition(Vector3 position) { Input.mousePosition = position; }
 
         public static void SetPersistentDataPath(string path)
         {

@@ -12,7 +12,6 @@ namespace UnityEngine.SceneManagement
         static int nextHandle;
         public readonly int handle = ++nextHandle;
         public string name;
-        public int buildIndex = -1;
         public bool isLoaded;
     }
 
@@ -24,10 +23,8 @@ namespace UnityEngine.SceneManagement
         internal Scene(SceneData data) { this.data = data; }
 
         public string name { get { return data?.name; } }
-        public int buildIndex { get { return data?.buildIndex ?? -1; } }
         public bool isLoaded { get { return data != null && data.isLoaded; } }
         public bool IsValid() { return data != null; }
-        public GameObject[] GetRootGameObjects() { return SceneManager.Roots(data).ToArray(); }
 
         public override bool Equals(object other) { return other is Scene s && s.data == data; }
         public override int GetHashCode() { return data?.handle ?? 0; }
@@ -90,7 +87,7 @@ namespace UnityEngine.SceneManagement
         static AsyncOperation Queue(string sceneName, LoadSceneMode mode)
         {
             int index = IndexOf(sceneName);
-            var data = new SceneData { name = index >= 0 ? builders[index].Key : ShortName(sceneName), buildIndex = index };
+            var data = new SceneData { name = index >= 0 ? builders[index].Key : ShortName(sceneName) };
             scenes.Add(data);
             var op = new AsyncOperation();
             Runtime.pendingSceneOps.Add(() => { Load(data, mode, index); op.Complete(); });

@@ -15,13 +15,12 @@ namespace UnityEngine.EventSystems
 
         public static EventSystem current { get { return systems.Count > 0 ? systems[0] : null; } }
 
-        public GameObject currentSelectedGameObject { get; private set; }
-
         private void OnEnable() { systems.Add(this); }
 
         private void OnDisable() { systems.Remove(this); }
 
-        public void SetSelectedGameObject(GameObject selected) { currentSelectedGameObject = selected; }
+        // Nothing reads the selection back.
+        public void SetSelectedGameObject(GameObject selected) { }
 
         public void RaycastAll(PointerEventData eventData, List<RaycastResult> raycastResults) { raycastResults.Clear(); }
     }

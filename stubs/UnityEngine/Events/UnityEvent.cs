@@ -27,12 +27,6 @@ namespace UnityEngine.Events
             persistentArguments.Add(argument);
         }
 
-        protected void RemoveDelegate(Delegate call)
-        {
-            int i = listeners.LastIndexOf(call);
-            if (i >= 0) listeners.RemoveAt(i);
-        }
-
         protected Delegate[] Snapshot() { return listeners.ToArray(); }
 
         protected void InvokePersistent(object eventArgument)
@@ -49,8 +43,6 @@ namespace UnityEngine.Events
             }
         }
 
-        public void RemoveAllListeners() { listeners.Clear(); }
-
         public int GetPersistentEventCount() { return persistentCalls.Count; }
     }
 
@@ -58,7 +50,6 @@ namespace UnityEngine.Events
     public class UnityEvent : UnityEventBase
     {
         public void AddListener(UnityAction call) { AddDelegate(call); }
-        public void RemoveListener(UnityAction call) { RemoveDelegate(call); }
         public void Invoke() { InvokePersistent(null); foreach (Delegate d in Snapshot()) ((UnityAction)d)(); }
     }
 
@@ -66,7 +57,6 @@ namespace UnityEngine.Events
     public class UnityEvent<T0> : UnityEventBase
     {
         public void AddListener(UnityAction<T0> call) { AddDelegate(call); }
-        public void RemoveListener(UnityAction<T0> call) { RemoveDelegate(call); }
         public void Invoke(T0 arg0) { InvokePersistent(arg0); foreach (Delegate d in Snapshot()) ((UnityAction<T0>)d)(arg0); }
     }
 }

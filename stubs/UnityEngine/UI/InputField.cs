@@ -1,6 +1,5 @@
 // Stand-in for the Unity engine's UnityEngine.UI.InputField (not the engine's code).
-// Setting text to a new value raises onValueChanged. A field that has been activated (or selected) takes the text
-// typed each frame (Input.inputString): characters are added, a backspace removes the last one, and Enter ends the
+// A field that has been activated (or selected) takes the text typed each frame (Input.inputString): characters are added, a backspace removes the last one, and Enter ends the
 // edit, which gives up the focus and raises onEndEdit with the text.
 using System;
 using UnityEngine.Events;
@@ -12,11 +11,7 @@ namespace UnityEngine.UI
         [Serializable]
         public class SubmitEvent : UnityEvent<string> { }
 
-        [Serializable]
-        public class OnChangeEvent : UnityEvent<string> { }
-
         public SubmitEvent onEndEdit { get; set; } = new SubmitEvent();
-        public OnChangeEvent onValueChanged { get; set; } = new OnChangeEvent();
 
         public Text textComponent { get; set; }
 
@@ -36,13 +31,7 @@ namespace UnityEngine.UI
         public string text
         {
             get { return current; }
-            set
-            {
-                string v = value ?? "";
-                if (current == v) return;
-                current = v;
-                onValueChanged.Invoke(current);
-            }
+            set { current = value ?? ""; }
         }
 
         private void LateUpdate()

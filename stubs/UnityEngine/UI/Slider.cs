@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine's UnityEngine.UI.Slider (not the engine's code).
-// The value is kept within minValue..maxValue; a change raises onValueChanged.
+// The value is kept within 0..1; a change raises onValueChanged.
 using System;
 using UnityEngine.Events;
 
@@ -13,17 +13,12 @@ namespace UnityEngine.UI
         public SliderEvent onValueChanged { get; set; } = new SliderEvent();
 
         private float current;
-        private float min = 0f;
-        private float max = 1f;
-
-        public float minValue { get { return min; } set { min = value; Set(current); } }
-        public float maxValue { get { return max; } set { max = value; Set(current); } }
 
         public float value { get { return current; } set { Set(value); } }
 
         private void Set(float input)
         {
-            float v = Mathf.Clamp(input, min, max);
+            float v = Mathf.Clamp01(input);
             if (current == v) return;
             current = v;
             onValueChanged.Invoke(v);
