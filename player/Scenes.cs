@@ -18,16 +18,23 @@ using JALNERO.UI.Buttons;
 using JALNERO.UI.CampaignManager;
 using JALNERO.UI.CampaignManager.LoadoutEditor;
 using JALNERO.UI.CampaignManager.Modals;
+using JALNERO.UI.CampaignManager.Fitting;
 using JALNERO.UI.CampaignManager.Shipyard;
+using JALNERO.UI.CampaignManager.Shipyard.ShipList;
+using JALNERO.UI.CampaignManager.Shipyard.ShipyardList;
 using JALNERO.UI.CampaignManager.Starmap;
 using JALNERO.UI.CampaignManager.Starmap.EditorInfo;
 using JALNERO.UI.CampaignManager.Starmap.HubData;
 using JALNERO.UI.CampaignManager.Starmap.Hubs;
 using JALNERO.UI.CampaignManager.Starmap.Network;
 using JALNERO.UI.CampaignManager.TechTree;
+using JALNERO.UI.Common;
+using JALNERO.UI.Common.BarStats;
+using JALNERO.UI.Common.ItemView;
 using JALNERO.UI.SystemMenus;
 using JALNERO.UI.SystemMenus.CustomCampaigns;
 using JALNERO.UI.Tactical.CampaignMessages;
+using JALNERO.UI.Tactical.ShipList.Ship;
 using JALNERO.UI.Widgets.Tabs;
 using TMPro;
 using UnityEditor.Events;
@@ -270,11 +277,182 @@ namespace Player
             modals.turnProcessingController = turn;
             modals.battleReportController = battleReport(go, modals);
             modals.popUpMessageController = popUpMessage(go);
-            modals.shipyardController = modal<ShipyardController>(go, "Shipyard");
+            modals.shipyardController = shipyard(go, modals, audio);
             modals.missionInfoController = missionInfo(go, modals);
             modals.techTreeController = techTree(go, modals, audio);
             modals.loadoutEditorController = modal<LoadoutEditorController>(go, "Loadout Editor");
             return modals;
+        }
+
+        /// The shipyard: the player's shipyards, the designs the selected one builds, its build under
+        /// way, the chosen design's data, preview and stats, the build button and the purchase confirm.
+        static ShipyardController shipyard(GameObject parent, ModalManager modals, StrategicUIAudio audio)
+        {
+            ShipyardController yard = modal<ShipyardController>(parent, "Shipyard");
+            GameObject go = yard.gameObject;
+            yard.strategicUiAudio = audio;
+            yard.modalManager = modals;
+            yard.locationName = child(go, "Location").AddComponent<TextMeshProUGUI>();
+            yard.noneAvailableMessage = child(go, "None Available");
+
+            ShipyardListController list = child(go, "Shipyards").AddComponent<ShipyardListController>();
+            list.shipyardController = yard;
+            GameObject item = child(list.gameObject, "Shipyard");
+            list.shipyardListItemTemplate = item.AddComponent<ShipyardListItem>();
+            list.shipyardListItemTemplate.shipyardLocation = child(item, "Location").AddComponent<Text>();
+            list.shipyardListItemTemplate.shipyardImage = child(item, "Image").AddComponent<Image>();
+            list.shipyardListItemTemplate.factoryModuleTemplate = child(item, "Module").AddComponent<Image>();
+            list.shipyardListItemTemplate.selectedIcon = child(item, "Selected").AddComponent<Image>();
+            list.shipyardListItemTemplate.buildingContainer = child(item, "Building");
+            list.shipyardListItemTemplate.buildingIcon = child(list.shipyardListItemTemplate.buildingContainer, "Icon").AddComponent<Image>();
+            list.shipyardListItemTemplate.buildingProgress = child(list.shipyardListItemTemplate.buildingContainer, "Progress").AddComponent<Image>();
+            UnityEventTools.AddPersistentListener(item.AddComponent<Button>().onClick, list.shipyardListItemTemplate.clickHandler);
+
+            list.shipListContainer = child(go, "Ship List");
+            yard.shipyardShipList = list.shipyardShipList = list.shipListContainer.AddComponent<ShipyardShipList>();
+            yard.shipyardShipList.shipyardListController = list;
+            yard.shipyardShipList.shipListItemTemplate = shipButton(list.shipListContainer);
+            list.underConstructionController = underConstruction(go, list);
+            yard.shipyardListController = list;
+
+            yard.shipDataArea = child(go, "Ship Data");
+            yard.loadoutName = printer(yard.shipDataArea, "Loadout");
+            yard.hullName = printer(yard.shipDataArea, "Hull");
+            yard.shipCost = child(yard.shipDataArea, "Cost").AddComponent<TextMeshProUGUI>();
+            yard.shipIcon = child(yard.shipDataArea, "Icon").AddComponent<Image>();
+            GameObject view = rect(yard.shipDataArea, "Item View");
+            yard.itemViewController = view.AddComponent<ItemViewController>();
+            yard.itemViewController.camImageRect = (RectTransform)rect(view, "Image").transform;
+            yard.itemViewController.renderedCamImage = yard.itemViewController.camImageRect.gameObject.AddComponent<RawImage>();
+            GameObject camera = child(parent.transform.root.gameObject, "GUI Camera");
+            camera.AddComponent<Camera>().targetTexture = new RenderTexture(256, 256, 24);
+            yard.statListController = statList(yard.shipDataArea, "Stats");
+            yard.backgroundInfoListController = statList(yard.shipDataArea, "Background Info");
+            GameObject info = child(yard.shipDataArea, "Ship Info");
+            yard.shipInfo = info.AddComponent<ShipInfo>();
+            yard.shipInfo.strongList = child(info, "Strong Against").AddComponent<StrongList>();
+            yard.shipInfo.strongList.template = attributeItem(yard.shipInfo.strongList.gameObject);
+            yard.shipInfo.weaponList = child(info, "Weapons").AddComponent<WeaponList>();
+            yard.shipInfo.weaponList.template = attributeItem(yard.shipInfo.weaponList.gameObject);
+            yard.shipInfo.moduleList = child(info, "Modules").AddComponent<ModuleList>();
+            yard.shipInfo.moduleList.template = attributeItem(yard.shipInfo.moduleList.gameObject);
+            yard.shipInfo.iconList = child(info, "Icons").AddComponent<IconList>();
+            yard.shipInfo.iconList.detailsRepairIcon = child(yard.shipInfo.iconList.gameObject, "Repair");
+            yard.shipInfo.iconList.detailsHangarIcon = child(yard.shipInfo.iconList.gameObject, "Hangar");
+            yard.shipInfo.iconList.detailsAntiMissileIcon = child(yard.shipInfo.iconList.gameObject, "Anti Missile");
+            yard.shipInfo.iconList.detailsAntiAirIcon = child(yard.shipInfo.iconList.gameObject, "Anti Air");
+            yard.shipInfo.iconList.detailsHarvestIcon = child(yard.shipInfo.iconList.gameObject, "Harvest");
+            yard.shipInfo.iconList.detailsCaptureIcon = child(yard.shipInfo.iconList.gameObject, "Capture");
+
+            yard.buttonContainer = child(go, "Buttons");
+            yard.buildButton = button(yard.buttonContainer, "Build", yard.showPurchaseConfirm);
+            yard.buildButton.gameObject.AddComponent<TutorialElement>();
+            yard.buildButtonText = child(yard.buildButton.gameObject, "Text").AddComponent<TextMeshProUGUI>();
+            yard.buildButtonText.text = "Build";
+            yard.buildButtonBusyText = child(yard.buildButton.gameObject, "Busy").AddComponent<TextMeshProUGUI>();
+            yard.buildButtonAlreadyPresentText = child(yard.buildButton.gameObject, "Already Present").AddComponent<TextMeshProUGUI>();
+            yard.buildButtonInsufficientFunds = child(yard.buildButton.gameObject, "Insufficient Funds").AddComponent<TextMeshProUGUI>();
+
+            yard.purchaseConfirm = child(go, "Purchase Confirm");
+            yard.purchaseConfirm.SetActive(false);
+            yard.purchaseConfirm_shipName = printer(yard.purchaseConfirm, "Name");
+            yard.purchaseConfirm_shipImage = child(yard.purchaseConfirm, "Image").AddComponent<Image>();
+            yard.purchaseConfirmButton_shipCost = child(yard.purchaseConfirm, "Cost").AddComponent<TextMeshProUGUI>();
+            yard.purchaseConfirmSum_resources = printer(yard.purchaseConfirm, "Resources");
+            yard.purchaseConfirmSum_shipCost = printer(yard.purchaseConfirm, "Ship Cost");
+            yard.purchaseConfirmSum_remaining = printer(yard.purchaseConfirm, "Remaining");
+            yard.purchaseConfirm_amountLabel = child(yard.purchaseConfirm, "Amount").AddComponent<TextMeshProUGUI>();
+            yard.purchaseConfirm_loadoutsDropDown = child(yard.purchaseConfirm, "Loadouts").AddComponent<Dropdown>();
+            button(yard.purchaseConfirm, "+", yard.incrementCount);
+            button(yard.purchaseConfirm, "-", yard.decrementCount);
+            yard.purchaseConfirm_actions = child(yard.purchaseConfirm, "Actions");
+            yard.purchaseConfirm_purchaseButton = button(yard.purchaseConfirm_actions, "Purchase", yard.doPurchase).gameObject;
+            yard.purchaseConfirm_purchaseButton.AddComponent<TutorialElement>();
+            yard.purchaseConfirm_actionsUnavailable = child(yard.purchaseConfirm, "Actions Unavailable");
+            yard.purchaseConfirm_actionsUnavailable_funds = child(yard.purchaseConfirm_actionsUnavailable, "Insufficient Funds");
+            button(yard.purchaseConfirm, "Cancel", yard.hidePurchaseConfirm);
+            button(go, "Close", modals.close);
+            return yard;
+        }
+
+        /// A design's button in the shipyard's list: its loadout and hull names, images and mark.
+        static GameObject shipButton(GameObject parent)
+        {
+            GameObject go = child(parent, "Ship");
+            ShipButtonLarge b = go.AddComponent<ShipButtonLarge>();
+            b.loadoutName = child(go, "Loadout").AddComponent<TextMeshProUGUI>();
+            b.hullName = child(go, "Hull").AddComponent<TextMeshProUGUI>();
+            b.icon = child(go, "Icon").AddComponent<Image>();
+            b.renderedIcon = child(go, "Rendered Icon").AddComponent<Image>();
+            b.selectedImage = child(go, "Selected").AddComponent<Image>();
+            b.markNumber = child(go, "Mark").AddComponent<Text>();
+            b.lockedImageContainer = child(go, "Locked");
+            b.button = go.AddComponent<Button>();
+            go.AddComponent<TutorialElement>();
+            return go;
+        }
+
+        /// A shipyard's build under way: its progress, turns left, low-power marks, and the
+        /// complete-instantly and cancel buttons.
+        static UnderConstructionController underConstruction(GameObject parent, ShipyardListController list)
+        {
+            GameObject go = child(parent, "Under Construction");
+            UnderConstructionController c = go.AddComponent<UnderConstructionController>();
+            c.shipyardListController = list;
+            c.strategicStringTable = new LocalizedStringTable("Strategic");
+            c.buildingProgress = child(go, "Progress").AddComponent<Image>();
+            c.buildOrderOverallProgress = child(go, "Overall Progress").AddComponent<TextMeshProUGUI>();
+            c.currentShipTurnsRemaining = child(go, "Turns Remaining").AddComponent<TextMeshProUGUI>();
+            c.overallTurnsRemaining = child(go, "Overall Turns Remaining").AddComponent<TextMeshProUGUI>();
+            c.shipIcon = child(go, "Icon").AddComponent<Image>();
+            c.lowPowerOverlayIcon = child(go, "Low Power Icon");
+            c.lowPowerMessage = child(go, "Low Power");
+            c.hideWhenLowPower = child(go, "Powered");
+            c.useProtomatterButton = configurableButton(go, "Complete Instantly");
+            UnityEventTools.AddPersistentListener(c.useProtomatterButton.button.onClick, c.protomatterButtonHandler);
+            button(go, "Cancel Build", c.cancelButtonHandler);
+            return c;
+        }
+
+        /// A stat list with a template for each kind of row.
+        static StatListController statList(GameObject parent, string name)
+        {
+            GameObject go = child(parent, name);
+            StatListController list = go.AddComponent<StatListController>();
+            list.statStrings = new LocalizedStringTable("Stats");
+            list.statItemTemplate = statItem<StatItem>(go, "Item").gameObject;
+            list.statItemTextTemplate = statItem<StatItem>(go, "Item Text").gameObject;
+            list.statSectionHeaderWithStatTemplate = statItem<StatItem>(go, "Section Header With Stat").gameObject;
+            list.statSectionHeaderTemplate = statItem<StatSectionHeader>(go, "Section Header").gameObject;
+            StatItemGraph graph = statItem<StatItemGraph>(go, "Item Graph");
+            graph.graph = child(graph.gameObject, "Graph").AddComponent<Image>();
+            graph.graphExtra = child(graph.gameObject, "Graph Extra").AddComponent<Image>();
+            graph.graphLess = child(graph.gameObject, "Graph Less").AddComponent<Image>();
+            list.statItemGraphTemplate = graph.gameObject;
+            StatHeader header = statItem<StatHeader>(go, "Header");
+            header.arrowSide = child(header.gameObject, "Arrow Side").AddComponent<Image>();
+            header.arrowDown = child(header.gameObject, "Arrow Down").AddComponent<Image>();
+            list.statHeaderTemplate = header.gameObject;
+            return list;
+        }
+
+        static T statItem<T>(GameObject parent, string name) where T : AbstractStatItem
+        {
+            GameObject go = child(parent, name);
+            T item = go.AddComponent<T>();
+            item.icon = child(go, "Icon").AddComponent<Image>();
+            item.nameText = printer(go, "Name");
+            item.value = child(go, "Value").AddComponent<TextMeshProUGUI>();
+            return item;
+        }
+
+        static GameObject attributeItem(GameObject parent)
+        {
+            GameObject go = child(parent, "Item");
+            AttributeListItem item = go.AddComponent<AttributeListItem>();
+            item.icon = child(go, "Icon").AddComponent<Image>();
+            item.label = child(go, "Label").AddComponent<TextMeshProUGUI>();
+            return go;
         }
 
         static T modal<T>(GameObject parent, string name) where T : Component

@@ -4,6 +4,7 @@ using JALNERO.Core.GameState.Stock;
 using JALNERO.Core.Starmap;
 using JALNERO.Data;
 using JALNERO.Database.Stock.Manager;
+using JALNERO.UI.CampaignManager.Modals;
 using UnityEngine;
 using Xunit;
 
@@ -27,16 +28,23 @@ namespace Game.Tests
     public class ShipyardTests
     {
         [Fact]
-        public void ShipOrderedAtThePlayersStationIsPaidUpFrontAndDeliveredOverTurns()
+        public void ShipOrderedInTheShipyardAtThePlayersStationIsPaidUpFrontAndDeliveredOverTurns()
         {
             State state = GameStart.storyCampaign();
-            var yard = state.factionStates.factionDataCollection.getShipyards(state.starMap.starSystems, StoryCampaign.player(state)).Single();
+            var yard = StoryCampaign.home(state).getStation(StoryCampaign.player(state)).shipyard;
             ShipData knight = GameDataGlobal.find<ShipData>("Prefabs/Units/Ships/Knight");
             LoadoutData loadout = state.loadoutManager.getDefaultLoadout(knight.getPrefabName());
             int before = StoryCampaign.funds(state);
             int shipsBefore = yard.getLocation().getAllShips(StoryCampaign.player(state)).Count;
+            var modals = Object.FindObjectOfType<ModalManager>();
 
-            new Transactions(state).doShipBuild(knight, loadout, yard, 2, yard.includeLoadoutCosts());
+            // Opened as the station's construction button opens it. Showing the chosen design (on
+            // opening, and again after the purchase) stops at its 3D preview, whose prefab is not here.
+            Assert.Throws<System.ArgumentException>(() => modals.activateModal(ModalManager.ModalTypes.Shipyard, yard));
+            Assert.Equal(loadout, Assert.Single(modals.shipyardController.shipyardShipList.listedShips.Keys));
+            GameStart.line("click Build");
+            GameStart.line("click +");
+            Assert.Throws<System.ArgumentException>(() => GameStart.line("click Purchase"));
 
             Assert.Equal(before - 2 * state.loadoutManager.getPresetCost(loadout.shipPresetData), StoryCampaign.funds(state));
             Assert.Equal(knight.prefabName, yard.getBuildOrder().buildItemPrefabName);
