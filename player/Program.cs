@@ -118,8 +118,12 @@ namespace Player
                 Debug.LogWarning("No button '" + name + "' to click");
                 return;
             }
+            // As the event system does, an exception in a handler is logged and the game goes on.
             foreach (IPointerClickHandler handler in button.GetComponents<IPointerClickHandler>())
-                handler.OnPointerClick(new PointerEventData(EventSystem.current));
+            {
+                try { handler.OnPointerClick(new PointerEventData(EventSystem.current)); }
+                catch (Exception e) { Debug.LogException(e); }
+            }
         }
 
         /// Sets the value of the first active slider, dropdown or toggle of that name, as dragging or

@@ -36,6 +36,11 @@ using JALNERO.UI.SystemMenus.CustomCampaigns;
 using JALNERO.UI.Tactical.CampaignMessages;
 using JALNERO.UI.Tactical.ShipList.Ship;
 using JALNERO.UI.Widgets.Tabs;
+using JALNERO.UI.Common.FighterBuildList;
+using JALNERO.UI.CampaignManager.Fitting.PortList;
+using JALNERO.UI.CampaignManager.Fitting.Loadouts;
+using JALNERO.UI.CampaignManager.Fitting.Equipment;
+using JALNERO.UI.CampaignManager.Components.ShipHullList;
 using TMPro;
 using UnityEditor.Events;
 using UnityEngine;
@@ -159,6 +164,8 @@ namespace Player
             manager.modalManager = modals(canvas, manager.starmap, autosave, audio);
             manager.starmap.modalManager = manager.modalManager;
             button(canvas, "End Turn", manager.turnButtonHandler);
+            Button design = button(canvas, "Design", null);
+            UnityEventTools.AddPersistentListener(design.onClick, design.gameObject.AddComponent<DesignButtonController>().handleClick);
 
             SystemMenuController menu = systemMenus(canvas, SystemMenuController.OperatingMode.CampaignManager, null);
             popUpButtons(manager.modalManager, menu);
@@ -280,7 +287,7 @@ namespace Player
             modals.shipyardController = shipyard(go, modals, audio);
             modals.missionInfoController = missionInfo(go, modals);
             modals.techTreeController = techTree(go, modals, audio);
-            modals.loadoutEditorController = modal<LoadoutEditorController>(go, "Loadout Editor");
+            modals.loadoutEditorController = loadoutEditor(go, modals);
             return modals;
         }
 
@@ -311,7 +318,7 @@ namespace Player
             list.shipListContainer = child(go, "Ship List");
             yard.shipyardShipList = list.shipyardShipList = list.shipListContainer.AddComponent<ShipyardShipList>();
             yard.shipyardShipList.shipyardListController = list;
-            yard.shipyardShipList.shipListItemTemplate = shipButton(list.shipListContainer);
+            yard.shipyardShipList.shipListItemTemplate = shipButton(list.shipListContainer, "Ship").gameObject;
             list.underConstructionController = underConstruction(go, list);
             yard.shipyardListController = list;
 
@@ -375,23 +382,6 @@ namespace Player
             return yard;
         }
 
-        /// A design's button in the shipyard's list: its loadout and hull names, images and mark.
-        static GameObject shipButton(GameObject parent)
-        {
-            GameObject go = child(parent, "Ship");
-            ShipButtonLarge b = go.AddComponent<ShipButtonLarge>();
-            b.loadoutName = child(go, "Loadout").AddComponent<TextMeshProUGUI>();
-            b.hullName = child(go, "Hull").AddComponent<TextMeshProUGUI>();
-            b.icon = child(go, "Icon").AddComponent<Image>();
-            b.renderedIcon = child(go, "Rendered Icon").AddComponent<Image>();
-            b.selectedImage = child(go, "Selected").AddComponent<Image>();
-            b.markNumber = child(go, "Mark").AddComponent<Text>();
-            b.lockedImageContainer = child(go, "Locked");
-            b.button = go.AddComponent<Button>();
-            go.AddComponent<TutorialElement>();
-            return go;
-        }
-
         /// A shipyard's build under way: its progress, turns left, low-power marks, and the
         /// complete-instantly and cancel buttons.
         static UnderConstructionController underConstruction(GameObject parent, ShipyardListController list)
@@ -414,38 +404,6 @@ namespace Player
             return c;
         }
 
-        /// A stat list with a template for each kind of row.
-        static StatListController statList(GameObject parent, string name)
-        {
-            GameObject go = child(parent, name);
-            StatListController list = go.AddComponent<StatListController>();
-            list.statStrings = new LocalizedStringTable("Stats");
-            list.statItemTemplate = statItem<StatItem>(go, "Item").gameObject;
-            list.statItemTextTemplate = statItem<StatItem>(go, "Item Text").gameObject;
-            list.statSectionHeaderWithStatTemplate = statItem<StatItem>(go, "Section Header With Stat").gameObject;
-            list.statSectionHeaderTemplate = statItem<StatSectionHeader>(go, "Section Header").gameObject;
-            StatItemGraph graph = statItem<StatItemGraph>(go, "Item Graph");
-            graph.graph = child(graph.gameObject, "Graph").AddComponent<Image>();
-            graph.graphExtra = child(graph.gameObject, "Graph Extra").AddComponent<Image>();
-            graph.graphLess = child(graph.gameObject, "Graph Less").AddComponent<Image>();
-            list.statItemGraphTemplate = graph.gameObject;
-            StatHeader header = statItem<StatHeader>(go, "Header");
-            header.arrowSide = child(header.gameObject, "Arrow Side").AddComponent<Image>();
-            header.arrowDown = child(header.gameObject, "Arrow Down").AddComponent<Image>();
-            list.statHeaderTemplate = header.gameObject;
-            return list;
-        }
-
-        static T statItem<T>(GameObject parent, string name) where T : AbstractStatItem
-        {
-            GameObject go = child(parent, name);
-            T item = go.AddComponent<T>();
-            item.icon = child(go, "Icon").AddComponent<Image>();
-            item.nameText = printer(go, "Name");
-            item.value = child(go, "Value").AddComponent<TextMeshProUGUI>();
-            return item;
-        }
-
         static GameObject attributeItem(GameObject parent)
         {
             GameObject go = child(parent, "Item");
@@ -453,6 +411,305 @@ namespace Player
             item.icon = child(go, "Icon").AddComponent<Image>();
             item.label = child(go, "Label").AddComponent<TextMeshProUGUI>();
             return go;
+        }
+
+        /// The loadout editor: the ship's view with its camera and stats, the hull button and hull
+        /// list, the loadout list (a row per loadout, the new blank loadout button), the port list,
+        /// the equipment area with the current and new equipment and the equipment list, the port
+        /// info, the hangar panels, the name field and the rename, save, delete and close buttons.
+        static LoadoutEditorController loadoutEditor(GameObject parent, ModalManager modals)
+        {
+            LoadoutEditorController editor = modal<LoadoutEditorController>(parent, "Loadout Editor");
+            GameObject go = editor.gameObject;
+            editor.strategicStringTable = new LocalizedStringTable("Strategic");
+
+            GameObject view = rect(go, "Ship View");
+            editor.itemViewController = view.AddComponent<ItemViewController>();
+            GameObject camImage = rect(view, "Camera Image");
+            editor.itemViewController.renderedCamImage = camImage.AddComponent<RawImage>();
+            editor.itemViewController.camImageRect = (RectTransform)camImage.transform;
+            editor.shipDataArea = child(go, "Ship Data");
+            editor.statListController = statList(editor.shipDataArea, "Stats");
+            editor.designName = printer(go, "Design Name");
+            editor.dirtyIcon = child(go, "Dirty");
+            editor.defaultLoadoutIcon = child(go, "Default");
+
+            LoadoutListController loadouts = child(go, "Loadouts").AddComponent<LoadoutListController>();
+            loadouts.gameObject.SetActive(false);
+            loadouts.strategicStringTable = editor.strategicStringTable;
+            loadouts.listContainer = child(loadouts.gameObject, "List");
+            loadouts.unavailableNotice = child(loadouts.gameObject, "Unavailable");
+            loadouts.loadoutButtonTemplate = loadoutButton(loadouts.listContainer, loadouts);
+            Button create = button(loadouts.listContainer, "Create", loadouts.createNewBlank);
+            loadouts.createButton = create.gameObject;
+            editor.createButtonText = printer(create.gameObject, "Label");
+            editor.loadoutListController = loadouts;
+            UnityEventTools.AddBoolPersistentListener(button(go, "Loadout", null).onClick, loadouts.gameObject.SetActive, true);
+
+            ShipHullListController hulls = child(go, "Hull List").AddComponent<ShipHullListController>();
+            hulls.gameObject.SetActive(false);
+            hulls.dataSource = hulls.gameObject.AddComponent<LoadoutShipListDataSource>();
+            hulls.shipListItemTemplate = shipButton(hulls.gameObject, "Hull Item").gameObject;
+            hulls.loadoutEditorController = go;
+            editor.shipHullListController = hulls;
+            editor.hullButton = shipButton(go, "Hull");
+            editor.hullButton.tutorialContext = "loadoutEditor";
+            UnityEventTools.AddBoolPersistentListener(editor.hullButton.button.onClick, hulls.gameObject.SetActive, true);
+
+            EquipmentArea area = child(go, "Equipment Area").AddComponent<EquipmentArea>();
+            area.loadoutEditorController = editor;
+            area.equipmentAreaUI = child(area.gameObject, "Panel");
+            area.currentEquipmentInfo = equipmentInfo(area.equipmentAreaUI, "Current Equipment", area, true);
+            area.newEquipmentInfo = equipmentInfo(area.equipmentAreaUI, "New Equipment", area, false);
+            area.currentEquipmentInfo.otherSideContainer = area.newEquipmentInfo.gameObject;
+            button(area.equipmentAreaUI, "Close", area.close);
+            EquipmentList equipment = child(area.equipmentAreaUI, "Equipment List").AddComponent<EquipmentList>();
+            equipment.turretListItemTemplate = equipmentButton(equipment.gameObject, "Equipment", equipment, area).gameObject;
+            equipment.emptyButton = equipmentButton(equipment.gameObject, "Empty", equipment, area);
+            area.equipmentList = equipment;
+            editor.equipmentArea = area;
+            editor.equipmentList = equipment;
+
+            GameObject ports = rect(go, "Ports");
+            PortList portList = ports.AddComponent<PortList>();
+            portList.viewport = (RectTransform)rect(ports, "Viewport").transform;
+            portList.scrollRect = ports.AddComponent<ScrollRect>();
+            portList.listContainer = (RectTransform)rect(portList.viewport.gameObject, "List").transform;
+            portList.turretListContainer = child(portList.listContainer.gameObject, "Turrets");
+            portList.divider = child(portList.listContainer.gameObject, "Divider");
+            portList.moduleListContainer = child(portList.listContainer.gameObject, "Modules");
+            portList.portListItemTemplateTurret = portButton(portList.turretListContainer, "Turret Port", portList, area);
+            portList.portListItemTemplateModule = portButton(portList.moduleListContainer, "Module Port", portList, area);
+            portList.leftArrow = child(ports, "Left");
+            portList.rightArrow = child(ports, "Right");
+            GameObject line = rect(ports, "Diagram Line");
+            portList.diagramLine = line.AddComponent<DiagramLine>();
+            portList.diagramLine.lineImage = line.AddComponent<Image>();
+            portList.cameraViewportImage = (RectTransform)camImage.transform;
+            portList.fittingItemSelectorContainer = (RectTransform)rect(area.equipmentAreaUI, "Selector").transform;
+            editor.portList = portList;
+
+            editor.equippedInfo = child(go, "Port Info").AddComponent<Equipped>();
+            editor.equippedInfo.portTypeText = printer(editor.equippedInfo.gameObject, "Type");
+            editor.equippedInfo.portSubtypeText = printer(editor.equippedInfo.gameObject, "Subtype");
+            editor.equippedInfo.statStrings = new LocalizedStringTable("Stats");
+
+            editor.hangarPreviewContainer = child(go, "Hangar");
+            HangarPreviewButtonController preview = child(editor.hangarPreviewContainer, "Hangar Preview").AddComponent<HangarPreviewButtonController>();
+            preview.hangarPreviewItemTemplate = child(preview.gameObject, "Fighter").AddComponent<HangarPreviewButtonItem>();
+            preview.hangarPreviewItemTemplate.fighterImage = preview.hangarPreviewItemTemplate.gameObject.AddComponent<Image>();
+            preview.noFightersLabel = child(preview.gameObject, "No Fighters");
+            editor.hangarPreviewButtonController = preview;
+            HangarFittingListController fitting = child(editor.hangarPreviewContainer, "Hangar Fitting").AddComponent<HangarFittingListController>();
+            fitting.hangarItemTemplate = hangarItem(fitting.gameObject);
+            fitting.noItemsLabel = child(fitting.gameObject, "No Items");
+            editor.hangarFittingListController = fitting;
+
+            editor.nameField = child(go, "Name").AddComponent<TMP_InputField>();
+            editor.nameField.gameObject.SetActive(false);
+            UnityEventTools.AddVoidPersistentListener(editor.nameField.onEndEdit, editor.setSelectedLoadoutName);
+            button(go, "Rename", editor.showNameForm);
+            button(go, "Save", editor.saveLoadout);
+            editor.activeBin = button(go, "Delete", editor.removeLoadout).gameObject;
+            editor.disabledBin = child(go, "Delete Disabled");
+            button(go, "Close", modals.close);
+            return editor;
+        }
+
+        /// A loadout row: its name, hull image, cost, marks, rename field and buttons; clicking the
+        /// row selects the loadout.
+        static LoadoutButton loadoutButton(GameObject parent, LoadoutListController list)
+        {
+            GameObject go = child(parent, "Loadout Item");
+            LoadoutButton item = go.AddComponent<LoadoutButton>();
+            item.loadoutController = list;
+            item.loadoutName = printer(go, "Name");
+            item.hullImage = child(go, "Hull").AddComponent<Image>();
+            item.selectedImage = child(go, "Selected").AddComponent<Image>();
+            item.costLabel = child(go, "Cost").AddComponent<TextMeshProUGUI>();
+            item.costIcon = child(go, "Cost Icon");
+            item.defaultIcon = child(go, "Default");
+            item.nameField = child(go, "Name Field").AddComponent<InputField>();
+            UnityEventTools.AddVoidPersistentListener(item.nameField.onEndEdit, item.nameEntered);
+            item.ourButton = go.AddComponent<Button>();
+            UnityEventTools.AddPersistentListener(item.ourButton.onClick, item.selectLoadout);
+            item.deleteButton = button(go, "Delete", item.removeLoadout);
+            item.saveButton = button(go, "Save", item.saveChanges);
+            return item;
+        }
+
+        /// A large ship button: hull and loadout names, icons, mark, lock and selection marks; it
+        /// handles its own click.
+        static ShipButtonLarge shipButton(GameObject parent, string name)
+        {
+            GameObject go = rect(parent, name);
+            ShipButtonLarge b = go.AddComponent<ShipButtonLarge>();
+            b.button = go.AddComponent<Button>();
+            b.hullName = child(go, "Hull Name").AddComponent<TextMeshProUGUI>();
+            b.loadoutName = child(go, "Loadout Name").AddComponent<TextMeshProUGUI>();
+            b.icon = child(go, "Icon").AddComponent<Image>();
+            b.renderedIcon = child(go, "Rendered Icon").AddComponent<Image>();
+            b.selectedImage = child(go, "Selected").AddComponent<Image>();
+            b.markNumber = child(go, "Mark").AddComponent<Text>();
+            b.lockedImageContainer = child(go, "Locked");
+            go.AddComponent<TutorialElement>();
+            return b;
+        }
+
+        /// A port row: the port's contents; clicking it selects the port.
+        static GameObject portButton(GameObject parent, string name, PortList list, EquipmentArea area)
+        {
+            GameObject go = child(parent, name);
+            PortButton b = go.AddComponent<PortButton>();
+            go.AddComponent<Button>();
+            b.listManager = list;
+            b.equipmentAreaController = area;
+            b.selectedImage = child(go, "Selected").AddComponent<Image>();
+            b.portContentsDisplay = portContents(go);
+            return go;
+        }
+
+        /// What a port holds: name, icon, size, and the module type bars and labels.
+        static PortContentsDisplay portContents(GameObject parent)
+        {
+            GameObject go = child(parent, "Contents");
+            PortContentsDisplay p = go.AddComponent<PortContentsDisplay>();
+            p.text = child(go, "Name").AddComponent<Text>();
+            p.weaponIcon = child(go, "Icon").AddComponent<Image>();
+            p.sizeIcon = child(go, "Size").AddComponent<Image>();
+            GameObject bars = child(go, "Bars");
+            p.typeCombatBar = child(bars, "Combat");
+            p.typeSupportBar = child(bars, "Support");
+            p.typeIndustrialBar = child(bars, "Industrial");
+            p.typeShipyardBar = child(bars, "Shipyard");
+            p.typeTechnologyBar = child(bars, "Technology");
+            p.typeLabelContainer = child(go, "Labels");
+            p.typeCombatLabel = child(p.typeLabelContainer, "Combat");
+            p.typeSupportLabel = child(p.typeLabelContainer, "Support");
+            p.typeIndustrialLabel = child(p.typeLabelContainer, "Industrial");
+            p.typeShipyardLabel = child(p.typeLabelContainer, "Shipyard");
+            p.typeTechnologyLabel = child(p.typeLabelContainer, "Technology");
+            return p;
+        }
+
+        /// An equipment entry (a turret or module, or the empty choice): icons, type bars, lock and
+        /// mark; it handles its own click and hover.
+        static EquipmentButton equipmentButton(GameObject parent, string name, EquipmentList list, EquipmentArea area)
+        {
+            GameObject go = child(parent, name);
+            EquipmentButton b = go.AddComponent<EquipmentButton>();
+            b.button = go.AddComponent<Button>();
+            b.listManager = list;
+            b.equipmentAreaController = area;
+            b.equipmentIcon = child(go, "Icon").AddComponent<Image>();
+            b.sizeIcon = child(go, "Size").AddComponent<Image>();
+            b.selectedImage = child(go, "Selected").AddComponent<Image>();
+            b.lockedIconContainer = child(go, "Locked");
+            b.markContainer = child(go, "Mark");
+            b.typeCombatBar = child(go, "Combat");
+            b.typeSupportBar = child(go, "Support");
+            b.typeTechnologyBar = child(go, "Technology");
+            b.typeIndustrialBar = child(go, "Industrial");
+            b.typeShipyardBar = child(go, "Shipyard");
+            b.tutorialElement = go.AddComponent<TutorialElement>();
+            return b;
+        }
+
+        /// The current or the new equipment of the selected port: name, description, contents,
+        /// item and weapon stats, cost, and the change (current) or equip and remove (new) buttons.
+        static EquipmentInfo equipmentInfo(GameObject parent, string name, EquipmentArea area, bool isCurrent)
+        {
+            GameObject go = child(parent, name);
+            EquipmentInfo info = go.AddComponent<EquipmentInfo>();
+            info.equipmentArea = area;
+            info.isCurrentEquip = isCurrent;
+            info.strategicStringTable = new LocalizedStringTable("Strategic");
+            info.container = child(go, "Container");
+            info.nameText = printer(info.container, "Name");
+            info.descriptionText = printer(info.container, "Description");
+            info.portContentsDisplay = portContents(info.container);
+            GameObject stats = rect(info.container, "Stats");
+            info.statItemTemplate = child(stats, "Stat");
+            info.statListItemController = statList(stats, "Item Stats");
+            info.statListWeaponController = statList(stats, "Weapon Stats");
+            info.costText = child(go, "Cost").AddComponent<TextMeshProUGUI>();
+            info.costIcon = child(go, "Cost Icon").AddComponent<Image>();
+            if (isCurrent)
+            {
+                info.addButton = button(go, "Change", info.doChangeButton);
+                return info;
+            }
+            info.addButton = button(go, "Equip", info.doAttachButton);
+            info.addButtonValue = child(info.addButton.gameObject, "Value").AddComponent<TextMeshProUGUI>();
+            info.removeButton = button(go, "Remove", info.doAttachButton);
+            info.removeButtonValue = child(info.removeButton.gameObject, "Value").AddComponent<TextMeshProUGUI>();
+            return info;
+        }
+
+        /// A stat list with its row templates.
+        static StatListController statList(GameObject parent, string name)
+        {
+            GameObject go = child(parent, name);
+            StatListController list = go.AddComponent<StatListController>();
+            list.statStrings = new LocalizedStringTable("Stats");
+            list.statSectionHeaderTemplate = statItem<StatSectionHeader>(go, "Section Header");
+            list.statSectionHeaderWithStatTemplate = statItem<StatItem>(go, "Section Header With Stat");
+            list.statItemTemplate = statItem<StatItem>(go, "Item");
+            list.statItemGraphTemplate = statItem<StatItemGraph>(go, "Graph");
+            list.statItemTextTemplate = statItem<StatItem>(go, "Text");
+            list.statHeaderTemplate = statItem<StatHeader>(go, "Header");
+            return list;
+        }
+
+        /// A stat row: icon, name and value with their backgrounds, a graph's bars, a header's arrows.
+        static GameObject statItem<T>(GameObject parent, string name) where T : AbstractStatItem
+        {
+            GameObject go = child(parent, name);
+            T item = go.AddComponent<T>();
+            item.icon = child(go, "Icon").AddComponent<Image>();
+            item.nameText = printer(go, "Name");
+            item.value = child(go, "Value").AddComponent<TextMeshProUGUI>();
+            item.iconBg = child(go, "Icon Background").AddComponent<Image>();
+            item.nameTextBg = child(go, "Name Background").AddComponent<Image>();
+            item.valueBg = child(go, "Value Background").AddComponent<Image>();
+            if (item is StatItemGraph graph)
+            {
+                graph.graph = child(go, "Bar").AddComponent<Image>();
+                graph.graphExtra = child(go, "Bar Extra").AddComponent<Image>();
+                graph.graphLess = child(go, "Bar Less").AddComponent<Image>();
+            }
+            if (item is StatHeader header)
+            {
+                header.arrowSide = child(go, "Arrow Side").AddComponent<Image>();
+                header.arrowDown = child(go, "Arrow Down").AddComponent<Image>();
+            }
+            return go;
+        }
+
+        /// A hangar slot: its fighter (or none) and the fighter build list its Change button opens.
+        static HangarItemController hangarItem(GameObject parent)
+        {
+            GameObject go = child(parent, "Hangar Slot");
+            HangarItemController item = go.AddComponent<HangarItemController>();
+            item.fighterName = child(go, "Fighter Name").AddComponent<Text>();
+            item.fighterImage = child(go, "Fighter Image").AddComponent<Image>();
+            item.fighterNameUnassigned = child(go, "Unassigned Name").AddComponent<TextMeshProUGUI>();
+            item.fighterImageUnassigned = child(go, "Unassigned Image").AddComponent<Image>();
+            button(go, "Change", item.changeButtonHandler);
+            FighterBuildListController builds = child(go, "Fighters").AddComponent<FighterBuildListController>();
+            builds.noFighters = child(builds.gameObject, "No Fighters");
+            GameObject fighter = child(builds.gameObject, "Fighter");
+            FighterBuildListItem f = fighter.AddComponent<FighterBuildListItem>();
+            f.shipImage = child(fighter, "Image").AddComponent<Image>();
+            f.shipName = child(fighter, "Name").AddComponent<TextMeshProUGUI>();
+            f.shipDescription = child(fighter, "Description").AddComponent<TextMeshProUGUI>();
+            f.shipCost = child(fighter, "Cost").AddComponent<TextMeshProUGUI>();
+            f.shipOldCostContainer = child(fighter, "Old Cost");
+            f.shipOldCost = f.shipOldCostContainer.AddComponent<TextMeshProUGUI>();
+            f.buildButton = button(fighter, "Build", f.itemClickHandler);
+            builds.fighterBuildListItemTemplate = f;
+            item.fighterBuildListController = builds;
+            return item;
         }
 
         static T modal<T>(GameObject parent, string name) where T : Component

@@ -3,6 +3,7 @@ using JALNERO.Core.GameState;
 using JALNERO.Core.GameState.Stock;
 using JALNERO.Data;
 using JALNERO.Database.Stock.Manager;
+using JALNERO.UI.CampaignManager.Modals;
 using Xunit;
 
 namespace Game.Tests
@@ -24,6 +25,22 @@ namespace Game.Tests
             LoadoutData copy = loadout.Clone();
             copy.shipPresetData.setEquipmentById(GameDataGlobal.find<TurretData>(turret), port);
             loadout.shipPresetData = copy.shipPresetData.Clone();
+        }
+
+        /// The campaign screen's Design button opens the loadout editor with a row per loadout of the
+        /// unlocked hulls. Selecting the first loadout then loads its hull's ship prefab, which is not
+        /// here, so the editor goes no further (no ship view, hull list or new loadout).
+        [Fact]
+        public void TheDesignButtonOpensTheLoadoutEditorWithItsLoadouts()
+        {
+            State state = GameStart.storyCampaign();
+            GameStart.line("click Design");
+
+            ModalManager modals = UnityEngine.Object.FindObjectOfType<ModalManager>();
+            Assert.Equal(ModalManager.ModalTypes.Design, modals.GetCurrentModal());
+            Assert.True(modals.loadoutEditorController.gameObject.activeSelf);
+            Assert.Contains(modals.loadoutEditorController.loadoutListController.loadoutButtons,
+                b => b.loadoutData == state.loadoutManager.getDefaultLoadout("Prefabs/Units/Ships/Knight"));
         }
 
         [Fact]

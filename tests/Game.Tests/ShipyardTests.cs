@@ -31,7 +31,7 @@ namespace Game.Tests
         public void ShipOrderedInTheShipyardAtThePlayersStationIsPaidUpFrontAndDeliveredOverTurns()
         {
             State state = GameStart.storyCampaign();
-            var yard = StoryCampaign.home(state).getStation(StoryCampaign.player(state)).shipyard;
+            var yard = StoryCampaign.home(state).getOutfittingStation().shipyard;
             ShipData knight = GameDataGlobal.find<ShipData>("Prefabs/Units/Ships/Knight");
             LoadoutData loadout = state.loadoutManager.getDefaultLoadout(knight.getPrefabName());
             int before = StoryCampaign.funds(state);
@@ -44,7 +44,7 @@ namespace Game.Tests
             Assert.Equal(loadout, Assert.Single(modals.shipyardController.shipyardShipList.listedShips.Keys));
             GameStart.line("click Build");
             GameStart.line("click +");
-            Assert.Throws<System.ArgumentException>(() => GameStart.line("click Purchase"));
+            GameStart.line("click Purchase");
 
             Assert.Equal(before - 2 * state.loadoutManager.getPresetCost(loadout.shipPresetData), StoryCampaign.funds(state));
             Assert.Equal(knight.prefabName, yard.getBuildOrder().buildItemPrefabName);
