@@ -29,8 +29,6 @@ namespace UnityEngine.Localization
     {
         public TableReference TableReference { get; set; }
 
-        public LocalizedStringTable() { }
-
         public LocalizedStringTable(TableReference tableReference) { TableReference = tableReference; }
 
         public StringTable GetTable()
