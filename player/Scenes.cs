@@ -142,6 +142,8 @@ namespace Player
             fogCamera.tag = "FogOverlayCamera";
             fogCamera.AddComponent<Camera>();
             fogCamera.SetActive(false);
+            // The ship previews of the shipyard and the loadout editor render through this camera, found by name.
+            child(root, "GUI Camera").AddComponent<Camera>().targetTexture = new RenderTexture(256, 256, 24);
 
             GameObject canvas = rect(root, "Canvas");
             canvas.AddComponent<Canvas>();
@@ -249,7 +251,7 @@ namespace Player
         }
 
         /// The campaign's message box and tutorial message box.
-        public static CampaignMessageManager campaignMessages(GameObject parent)
+        static CampaignMessageManager campaignMessages(GameObject parent)
         {
             GameObject go = child(parent, "Campaign Messages");
             CampaignMessageManager m = go.AddComponent<CampaignMessageManager>();
@@ -327,12 +329,7 @@ namespace Player
             yard.hullName = printer(yard.shipDataArea, "Hull");
             yard.shipCost = child(yard.shipDataArea, "Cost").AddComponent<TextMeshProUGUI>();
             yard.shipIcon = child(yard.shipDataArea, "Icon").AddComponent<Image>();
-            GameObject view = rect(yard.shipDataArea, "Item View");
-            yard.itemViewController = view.AddComponent<ItemViewController>();
-            yard.itemViewController.camImageRect = (RectTransform)rect(view, "Image").transform;
-            yard.itemViewController.renderedCamImage = yard.itemViewController.camImageRect.gameObject.AddComponent<RawImage>();
-            GameObject camera = child(parent.transform.root.gameObject, "GUI Camera");
-            camera.AddComponent<Camera>().targetTexture = new RenderTexture(256, 256, 24);
+            yard.itemViewController = itemView(yard.shipDataArea);
             yard.statListController = statList(yard.shipDataArea, "Stats");
             yard.backgroundInfoListController = statList(yard.shipDataArea, "Background Info");
             GameObject info = child(yard.shipDataArea, "Ship Info");
@@ -423,11 +420,7 @@ namespace Player
             GameObject go = editor.gameObject;
             editor.strategicStringTable = new LocalizedStringTable("Strategic");
 
-            GameObject view = rect(go, "Ship View");
-            editor.itemViewController = view.AddComponent<ItemViewController>();
-            GameObject camImage = rect(view, "Camera Image");
-            editor.itemViewController.renderedCamImage = camImage.AddComponent<RawImage>();
-            editor.itemViewController.camImageRect = (RectTransform)camImage.transform;
+            editor.itemViewController = itemView(go);
             editor.shipDataArea = child(go, "Ship Data");
             editor.statListController = statList(editor.shipDataArea, "Stats");
             editor.designName = printer(go, "Design Name");
@@ -485,7 +478,7 @@ namespace Player
             GameObject line = rect(ports, "Diagram Line");
             portList.diagramLine = line.AddComponent<DiagramLine>();
             portList.diagramLine.lineImage = line.AddComponent<Image>();
-            portList.cameraViewportImage = (RectTransform)camImage.transform;
+            portList.cameraViewportImage = editor.itemViewController.camImageRect;
             portList.fittingItemSelectorContainer = (RectTransform)rect(area.equipmentAreaUI, "Selector").transform;
             editor.portList = portList;
 
@@ -536,6 +529,16 @@ namespace Player
             item.deleteButton = button(go, "Delete", item.removeLoadout);
             item.saveButton = button(go, "Save", item.saveChanges);
             return item;
+        }
+
+        /// A ship's 3D preview: the view and the image the GUI camera renders into.
+        static ItemViewController itemView(GameObject parent)
+        {
+            GameObject view = rect(parent, "Item View");
+            ItemViewController controller = view.AddComponent<ItemViewController>();
+            controller.camImageRect = (RectTransform)rect(view, "Camera Image").transform;
+            controller.renderedCamImage = controller.camImageRect.gameObject.AddComponent<RawImage>();
+            return controller;
         }
 
         /// A large ship button: hull and loadout names, icons, mark, lock and selection marks; it
@@ -1130,7 +1133,7 @@ namespace Player
         /// The system menus: the menu state machine, the pause menu with its buttons, confirm panels
         /// and fader, and the save controller with its file box (the Confirm button saves under the
         /// typed name).
-        public static SystemMenuController systemMenus(GameObject parent, SystemMenuController.OperatingMode mode, HomeScreenMenuController home)
+        static SystemMenuController systemMenus(GameObject parent, SystemMenuController.OperatingMode mode, HomeScreenMenuController home)
         {
             GameObject root = child(parent, "System Menus");
             SystemMenuController menu = child(root, "System Menu").AddComponent<SystemMenuController>();
