@@ -74,13 +74,5 @@ namespace Game.Tests
             Host.SetInputString(line + "\n");
             Host.RunFrames(2);
         }
-
-        public static void pressConsoleKey()
-        {
-            Host.HoldKey(KeyCode.LeftControl, true);
-            Host.PressKey(KeyCode.BackQuote);
-            Host.RunFrames(2);
-            Host.HoldKey(KeyCode.LeftControl, false);
-        }
     }
 }

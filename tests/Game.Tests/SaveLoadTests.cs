@@ -23,24 +23,22 @@ namespace Game.Tests
         public void GameSavedFromThePauseMenuLoadsFromTheTitle()
         {
             State state = newCampaign();
-            GameStart.pressConsoleKey();
+            GameStart.line("`");
             GameStart.type("devtools");
             GameStart.type("setfunds 0 4321");
-            GameStart.pressConsoleKey();
+            GameStart.line("`");
             Assert.Equal(4321, state.factionStates.getFunds(0));
             state.turn = 7;
             string fleets = summary(state);
 
-            Host.PressKey(KeyCode.Escape);
-            Host.RunFrames(2);
+            GameStart.line("esc");
             GameStart.line("click Save");
             Object.FindObjectOfType<LoadBoxController>().saveNameField.Select();
             GameStart.type("my game");
             GameStart.line("click Confirm");
             Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "save", "my game.save")));
 
-            Host.PressKey(KeyCode.Escape);
-            Host.RunFrames(2);
+            GameStart.line("esc");
             GameStart.line("click Quit To Title");
             GameStart.line("click Confirm");
             Host.RunFrames(120);

@@ -24,7 +24,7 @@ namespace Game.Tests
             JALNERO.Core.Match match = Service<SupervisorService>.GetInstance().match;
             Assert.Equal(JALNERO.Core.GameType.TitleScreen, match.state.gameOptions.gameType);
 
-            GameStart.pressConsoleKey();
+            GameStart.line("`");
             ConsoleController console = Service<ConsoleController>.GetInstance();
             Assert.True(console.amVisible);
 
