@@ -29,6 +29,9 @@ namespace UnityEngine.Localization
     {
         public TableReference TableReference { get; set; }
 
+        // Each table's file is read once, on its first lookup.
+        static readonly Dictionary<string, Dictionary<string, string>> read = new Dictionary<string, Dictionary<string, string>>();
+
         public LocalizedStringTable(TableReference tableReference) { TableReference = tableReference; }
 
         public StringTable GetTable()
@@ -36,8 +39,13 @@ namespace UnityEngine.Localization
             StringTable table = new StringTable();
             table.name = TableReference == null ? "" : TableReference.TableCollectionName;
             string path = Path.Combine(Application.streamingAssetsPath, "Locale", table.name + ".json");
-            if (table.name != "" && File.Exists(path))
-                table.entries = JsonSerializer.Deserialize<Dictionary<string, string>>(File.ReadAllText(path));
+            if (table.name != "")
+            {
+                Dictionary<string, string> entries;
+                if (!read.TryGetValue(path, out entries))
+                    read[path] = entries = File.Exists(path) ? JsonSerializer.Deserialize<Dictionary<string, string>>(File.ReadAllText(path)) : new Dictionary<string, string>();
+                table.entries = entries;
+            }
             return table;
         }
     }
