@@ -52,7 +52,7 @@ using UnityEngine.UI;
 
 namespace Player
 {
-    public static class Scenes
+    public static partial class Scenes
     {
         public const string mainMenu = "mainMenu";
 
