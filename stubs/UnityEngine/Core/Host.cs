@@ -26,6 +26,8 @@ namespace UnityEngine.StandIn
         public static void PressKey(KeyCode key) { Input.pending.Add(key); }
         /// From the next frame the key is held (GetKey; GetKeyDown on the first frame) until released (GetKeyUp the frame after).
         public static void HoldKey(KeyCode key, bool down) { if (down) Input.held.Add(key); else Input.held.Remove(key); }
+        /// Input.mousePosition from now on (screen pixels).
+        public static void SetMousePosition(Vector3 position) { Input.mousePosition = position; }
         /// Input.inputString for the next frame.
         public static void SetInputString(string s) { Input.pendingString = s ?? ""; }
 

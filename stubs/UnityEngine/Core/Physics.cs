@@ -1,5 +1,9 @@
 // Stand-in for the Unity engine's physics: Physics, colliders, Rigidbody, RaycastHit (not the engine's code).
-// There is no physics world here: every query answers no hit.
+// Ray, sphere and overlap queries answer against the active colliders of the loaded scenes on the layers of the mask,
+// each collider taken as its box in its object's space (a box collider's, a plain collider's bounds); hits come
+// nearest first; a ray starting inside a collider does not hit it. Box queries answer no hit.
+using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -16,18 +20,51 @@ namespace UnityEngine
 
     public static class Physics
     {
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask) { hitInfo = default(RaycastHit); return false; }
-        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask) { hitInfo = default(RaycastHit); return false; }
-        public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float maxDistance, int layerMask, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) { return new RaycastHit[0]; }
-        public static int RaycastNonAlloc(Ray ray, RaycastHit[] results, float maxDistance, int layerMask, QueryTriggerInteraction queryTriggerInteraction) { return 0; }
-        public static bool SphereCast(Vector3 origin, float radius, Vector3 direction, out RaycastHit hitInfo, float maxDistance) { hitInfo = default(RaycastHit); return false; }
+        const int defaultRaycastLayers = ~(1 << 2);
+
+        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask) { return Raycast(ray.origin, ray.direction, out hitInfo, maxDistance, layerMask); }
+        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask)
+        {
+            hitInfo = cast(origin, direction, 0, maxDistance, layerMask).FirstOrDefault();
+            return hitInfo.collider != null;
+        }
+        public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float maxDistance, int layerMask, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) { return cast(origin, direction, 0, maxDistance, layerMask).ToArray(); }
+        public static int RaycastNonAlloc(Ray ray, RaycastHit[] results, float maxDistance, int layerMask, QueryTriggerInteraction queryTriggerInteraction) { return fill(cast(ray.origin, ray.direction, 0, maxDistance, layerMask), results); }
+        public static bool SphereCast(Vector3 origin, float radius, Vector3 direction, out RaycastHit hitInfo, float maxDistance)
+        {
+            hitInfo = cast(origin, direction, radius, maxDistance, defaultRaycastLayers).FirstOrDefault();
+            return hitInfo.collider != null;
+        }
         public static RaycastHit[] BoxCastAll(Vector3 center, Vector3 halfExtents, Vector3 direction, Quaternion orientation, float maxDistance, int layerMask, QueryTriggerInteraction queryTriggerInteraction) { return new RaycastHit[0]; }
-        public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) { return new Collider[0]; }
-        public static int OverlapSphereNonAlloc(Vector3 position, float radius, Collider[] results, int layerMask) { return 0; }
+        public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) { return overlap(position, radius, layerMask).ToArray(); }
+        // a null buffer holds nothing: the count is 0
+        public static int OverlapSphereNonAlloc(Vector3 position, float radius, Collider[] results, int layerMask) { return results == null ? 0 : fill(overlap(position, radius, layerMask), results); }
         public static Collider[] OverlapBox(Vector3 center, Vector3 halfExtents, Quaternion orientation, int layerMask, QueryTriggerInteraction queryTriggerInteraction) { return new Collider[0]; }
         public static int OverlapBoxNonAlloc(Vector3 center, Vector3 halfExtents, Collider[] results, Quaternion orientation, int mask, QueryTriggerInteraction queryTriggerInteraction) { return 0; }
         public static void IgnoreCollision(Collider collider1, Collider collider2, bool ignore = true) { }
         public static void SyncTransforms() { }
+
+        static IEnumerable<Collider> colliders(int layerMask)
+        {
+            return StandIn.Runtime.FindObjects(typeof(Collider), false).Cast<Collider>().Where(c => (layerMask & (1 << c.gameObject.layer)) != 0);
+        }
+        static IEnumerable<RaycastHit> cast(Vector3 origin, Vector3 direction, float radius, float maxDistance, int layerMask)
+        {
+            var hits = new List<RaycastHit>();
+            foreach (Collider c in colliders(layerMask))
+                if (c.Cast(origin, direction.normalized, radius, maxDistance, out RaycastHit hit)) hits.Add(hit);
+            return hits.OrderBy(h => h.distance);
+        }
+        static IEnumerable<Collider> overlap(Vector3 position, float radius, int layerMask)
+        {
+            return colliders(layerMask).Select(c => new KeyValuePair<Collider, float>(c, c.Distance(position))).Where(p => p.Value <= radius).OrderBy(p => p.Value).Select(p => p.Key);
+        }
+        static int fill<T>(IEnumerable<T> found, T[] results)
+        {
+            int n = 0;
+            foreach (T t in found.Take(results.Length)) results[n++] = t;
+            return n;
+        }
     }
 
     public class Collider : Component
@@ -46,6 +83,42 @@ namespace UnityEngine
             }
         }
         internal virtual Bounds LocalBounds() { return new Bounds(Vector3.zero, Vector3.zero); }
+
+        // the ray (a sphere of that radius swept along it) against the box grown by the radius: the slab test in local space,
+        // where the distance along the ray is the world's
+        internal bool Cast(Vector3 origin, Vector3 direction, float radius, float maxDistance, out RaycastHit hit)
+        {
+            hit = default(RaycastHit);
+            Bounds b = LocalBounds();
+            Vector3 scale = transform.lossyScale;
+            b.extents += new Vector3(radius / Mathf.Abs(scale.x), radius / Mathf.Abs(scale.y), radius / Mathf.Abs(scale.z));
+            Vector3 o = transform.InverseTransformPoint(origin), d = transform.InverseTransformPoint(origin + direction) - o;
+            float near = float.NegativeInfinity, far = float.PositiveInfinity;
+            Vector3 normal = Vector3.zero;
+            for (int i = 0; i < 3; i++)
+            {
+                if (Mathf.Abs(d[i]) < 1e-9f)
+                {
+                    if (o[i] < b.min[i] || o[i] > b.max[i]) return false;
+                    continue;
+                }
+                float t1 = (b.min[i] - o[i]) / d[i], t2 = (b.max[i] - o[i]) / d[i];
+                if (t1 > t2) { float t = t1; t1 = t2; t2 = t; }
+                if (t1 > near) { near = t1; normal = Vector3.zero; normal[i] = d[i] > 0 ? -1 : 1; }
+                far = Mathf.Min(far, t2);
+            }
+            if (near < 0 || near > far || near > maxDistance) return false;
+            hit = new RaycastHit { collider = this, point = origin + direction * near, normal = transform.TransformDirection(normal), distance = near };
+            return true;
+        }
+
+        // from the point to the nearest point of the box
+        internal float Distance(Vector3 position)
+        {
+            Bounds b = LocalBounds();
+            Vector3 p = transform.InverseTransformPoint(position);
+            return Vector3.Distance(position, transform.TransformPoint(Vector3.Max(b.min, Vector3.Min(b.max, p))));
+        }
     }
 
     public class BoxCollider : Collider

@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine's Animator, AnimatorStateInfo, AnimationCurve and Keyframe (not the engine's code).
 // Curves evaluate for real (cubic Hermite between keys, using the keys' tangents; clamped outside the keys).
-// An animator holds its parameters; with no controller loaded it is in no named state.
+// An animator holds its parameters; its state follows them at once: "Idle <name>" while the bool <name> last set
+// true holds (a gate's "Open" reaches "Idle Open"), no named state otherwise.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -73,6 +74,7 @@ namespace UnityEngine
     public class Animator : Behaviour
     {
         private readonly Dictionary<string, bool> bools = new Dictionary<string, bool>();
+        private string state;
 
         public bool GetBool(string name)
         {
@@ -80,8 +82,12 @@ namespace UnityEngine
             return bools.TryGetValue(name, out v) && v;
         }
 
-        public void SetBool(string name, bool value) { bools[name] = value; }
+        public void SetBool(string name, bool value)
+        {
+            bools[name] = value;
+            if (value) state = "Idle " + name; else if (state == "Idle " + name) state = null;
+        }
 
-        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo(null); }
+        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo(state); }
     }
 }
