@@ -61,7 +61,8 @@ namespace Player
             Host.RegisterScene(mainMenu, buildMainMenu);
             Host.RegisterScene("!supervisor", buildSupervisor);
             Host.RegisterScene("manager", buildManager);
-            Host.RegisterScene("battle", scene => { });
+            Host.RegisterScene("battle", buildBattle);
+            Host.RegisterScene("battleTest2", buildPerformanceTest);
             Host.RegisterScene("credits", buildCredits);
         }
 

@@ -1,0 +1,301 @@
+// The battle's scene builders ("battle", and the performance test's "battleTest2", which boots its
+// own match): the main camera, the map controller with the battle's UI, the victory screen
+// and the system menus in the Tactical mode.
+using System.Collections.Generic;
+using Assets.Script.Fleet.UI.Tactical;
+using Assets.Scripts.DF.Core.Tactical;
+using JALNERO.Core.Tactical;
+using JALNERO.Editors.Unity.Mission;
+using JALNERO.Core.Tactical.PhotoMode;
+using JALNERO.Core.Tactical.UI;
+using JALNERO.Core.Tactical.UI.ShipList;
+using JALNERO.UI;
+using JALNERO.UI.Buttons;
+using JALNERO.UI.SystemMenus;
+using JALNERO.UI.Tactical;
+using JALNERO.UI.Tactical.MissionMessages;
+using JALNERO.UI.Tactical.Notifications;
+using JALNERO.UI.Tactical.ShipBuild;
+using JALNERO.UI.Tactical.ShipList;
+using JALNERO.UI.Tactical.ShipList.Ship;
+using JALNERO.UI.Tactical.ShipUI;
+using JALNERO.UI.Tactical.StationManager;
+using TMPro;
+using UnityEditor.Events;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.Localization;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+namespace Player
+{
+    public static partial class Scenes
+    {
+        /// The battle: the main camera (the camera script moves it), the music player, the map
+        /// controller with its UI (the canvas it hides and shows, the UI references), the mouse
+        /// pointer, the victory screen and the system menus (pause, restart, withdraw, photo mode).
+        static void buildBattle(Scene scene)
+        {
+            GameObject root = inactive("Battle");
+            GameObject cameraObject = child(root, "Main Camera");
+            cameraObject.tag = "MainCamera";
+            cameraObject.AddComponent<Camera>();
+            cameraObject.AddComponent<Skybox>();
+            MusicPlayer music = child(root, "Music").AddComponent<MusicPlayer>();
+            music.audioSource = music.gameObject.AddComponent<AudioSource>();
+            music.tracks = new List<MusicPlayer.MusicTrack>();
+
+            GameObject canvas = rect(root, "Canvas");
+            canvas.AddComponent<Canvas>();
+            canvas.AddComponent<CanvasScaler>();
+            MapController map = child(root, "Map Controller").AddComponent<MapController>();
+            map.uiRoot = canvas;
+            map.cameraScript = cameraObject.AddComponent<CameraPosition>();
+            map.tacticalStringTable = new LocalizedStringTable("Tactical");
+            map.gameplayUiReferences = gameUI(canvas);
+            MousePointer pointer = child(canvas, "Mouse Pointer").AddComponent<MousePointer>();
+            pointer.boxImage = rect(pointer.gameObject, "Box").AddComponent<Image>();
+
+            child(root, "Event System").AddComponent<EventSystem>();
+
+            SystemMenuController menu = systemMenus(canvas, SystemMenuController.OperatingMode.Tactical, null);
+            victoryScreen(canvas, menu);
+            root.SetActive(true);
+        }
+
+        /// The performance test: the battle with the story's first mission at Kepler Reach, which
+        /// the map controller starts when the scene is loaded with no match.
+        static void buildPerformanceTest(Scene scene)
+        {
+            MissionDataHolder mission = new GameObject("Mission").AddComponent<MissionDataHolder>();
+            mission.campaignData = "campaign/story";
+            mission.starSystemData = "kepler-reach";
+            mission.missionData = "story-first-contact";
+            mission.runMission = true;
+            buildBattle(scene);
+        }
+
+        /// The battle's UI references, each with its own templates and buttons.
+        static GameUIReferences gameUI(GameObject canvas)
+        {
+            GameObject go = rect(canvas, "Game UI");
+            GameUIReferences ui = go.AddComponent<GameUIReferences>();
+            ui.activeGameControls = rect(go, "Active Game Controls");
+            GameObject controls = ui.activeGameControls;
+            ui.photoModeController = photoMode(go);
+            ui.notificationManager = child(go, "Notifications").AddComponent<NotificationManager>();
+            ui.notificationManager.title = child(ui.notificationManager.gameObject, "Title").AddComponent<TextMeshProUGUI>();
+            ui.notificationManager.subtitle = child(ui.notificationManager.gameObject, "Subtitle").AddComponent<TextMeshProUGUI>();
+            ui.notificationManager.description = child(ui.notificationManager.gameObject, "Description").AddComponent<TextMeshProUGUI>();
+            ui.notificationManager.background = child(ui.notificationManager.gameObject, "Background").AddComponent<Image>();
+            ui.missionDetailsUi = missionDetails(controls, ui.notificationManager);
+            ui.missionMessageManager = missionMessages(go);
+            ui.missionTimerManager = child(go, "Mission Timer").AddComponent<MissionTimerManager>();
+            ui.missionTimerManager.timerBox = child(ui.missionTimerManager.gameObject, "Box");
+            ui.missionTimerManager.title = printer(ui.missionTimerManager.timerBox, "Title");
+            ui.missionTimerManager.timerText = child(ui.missionTimerManager.timerBox, "Time").AddComponent<Text>();
+            ui.shipListUI = shipList(controls);
+            ui.deployButtonHighlighter = deployList(controls);
+            ui.shipUiManager = rect(go, "Ship UI").AddComponent<ShipUIManager>();
+            ui.shipUiManager.shipUI_group = rect(ui.shipUiManager.gameObject, "Ships");
+            ui.shipUiManager.shipUITurret_group = rect(ui.shipUiManager.gameObject, "Turrets");
+            ui.shipUiManager.shipUILine_group = rect(ui.shipUiManager.gameObject, "Lines");
+            ui.gameSpeedController = child(controls, "Game Speed").AddComponent<GameSpeedController>();
+            ui.gameSpeedController.gameSpeedContainer = child(ui.gameSpeedController.gameObject, "Speed");
+            ui.gameSpeedController.gameSpeedValue = child(ui.gameSpeedController.gameSpeedContainer, "Value").AddComponent<TextMeshProUGUI>();
+            ui.gameSpeedController.gameSpeedEditorContainer = child(ui.gameSpeedController.gameObject, "Editor Speed");
+            ui.gameSpeedController.gameSpeedEditorValue = child(ui.gameSpeedController.gameSpeedEditorContainer, "Value").AddComponent<TextMeshProUGUI>();
+            button(ui.gameSpeedController.gameObject, "Game Speed", ui.gameSpeedController.handleButtonPress);
+            ui.shortcutController = child(controls, "Shortcuts").AddComponent<ShortcutController>();
+            ui.stationBuildListManager = stationList(controls, "Station Builds", false, ui.shortcutController);
+            ui.stationModuleListManager = stationList(controls, "Station Modules", true, ui.shortcutController);
+            ui.shortcutController.stationModulePanelController = ui.stationModuleListManager;
+            return ui;
+        }
+
+        static PhotoModeController photoMode(GameObject parent)
+        {
+            GameObject go = child(parent, "Photo Mode");
+            PhotoModeController photo = go.AddComponent<PhotoModeController>();
+            photo.photoModeUi = child(go, "UI");
+            photo.photoModeDialog = child(go, "Dialog").AddComponent<PhotoModeDialog>();
+            photo.photoModeDialog.screenshotUiImage = child(photo.photoModeDialog.gameObject, "Screenshot").AddComponent<Image>();
+            photo.fader = fader(go);
+            photo.audioSource = go.AddComponent<AudioSource>();
+            return photo;
+        }
+
+        /// The mission's title, description and a row per objective (the row template), and the
+        /// objective-complete notice.
+        static MissionDetailsUI missionDetails(GameObject parent, NotificationManager notifications)
+        {
+            GameObject go = child(parent, "Mission Details");
+            MissionDetailsUI details = go.AddComponent<MissionDetailsUI>();
+            details.missionTitle = printer(go, "Title");
+            details.missionDescription = printer(go, "Description");
+            details.notificationManager = notifications;
+            MissionDetailsItemUI item = child(go, "Objective").AddComponent<MissionDetailsItemUI>();
+            item.missionDetailsUI = details;
+            item.description = printer(item.gameObject, "Text");
+            item.checkMark = child(item.gameObject, "Check").AddComponent<Image>();
+            item.checkMarkFail = child(item.gameObject, "Fail").AddComponent<Image>();
+            item.hover = child(item.gameObject, "Hover").AddComponent<Image>();
+            details.mdTemplate = item;
+            details.objectiveNotification = child(go, "Objective Notice").AddComponent<ObjectiveNotification>();
+            details.objectiveNotification.container = child(details.objectiveNotification.gameObject, "Container");
+            details.objectiveNotification.messageText = child(details.objectiveNotification.container, "Text").AddComponent<TextMeshProUGUI>();
+            details.objectiveNotification.sfx = details.objectiveNotification.gameObject.AddComponent<AudioSource>();
+            return details;
+        }
+
+        static MissionMessageManager missionMessages(GameObject parent)
+        {
+            GameObject go = child(parent, "Mission Messages");
+            MissionMessageManager m = go.AddComponent<MissionMessageManager>();
+            m.messageBox = child(go, "Message");
+            m.title = printer(m.messageBox, "Title");
+            m.description = printer(m.messageBox, "Text");
+            m.icon = child(m.messageBox, "Icon").AddComponent<Image>();
+            m.messageButtonContainer = child(m.messageBox, "Button");
+            m.messageButtonText = printer(m.messageButtonContainer, "Label");
+            m.tutorialMessageBox = child(go, "Tutorial Message");
+            m.tutorialDescription = printer(m.tutorialMessageBox, "Text");
+            m.tutorialButtonContainer = child(m.tutorialMessageBox, "Button");
+            m.tutorialButtonText = printer(m.tutorialButtonContainer, "Label");
+            return m;
+        }
+
+        /// The player's ships in the battle: a group per selection group (the group template) with
+        /// a button per ship (the ship template).
+        static ShipList shipList(GameObject parent)
+        {
+            GameObject go = rect(parent, "Ship List");
+            ShipList list = go.AddComponent<ShipList>();
+            list.shipListItemTemplate = shipButton<ShipButton>(go, "Ship").gameObject;
+            list.selectionGroupItemTemplate = rect(go, "Selection Group");
+            SelectionGroupUI group = list.selectionGroupItemTemplate.AddComponent<SelectionGroupUI>();
+            group.label = child(group.gameObject, "Label").AddComponent<TextMeshProUGUI>();
+            group.labelVert = child(group.gameObject, "Label Vertical").AddComponent<TextMeshProUGUI>();
+            group.buttonGrid = rect(group.gameObject, "Ships").transform;
+            return list;
+        }
+
+        /// The ships waiting in hyperspace: a deploy button each (the template) and Deploy All,
+        /// on the button that the deploy highlighter marks.
+        static DeployButtonHighlighter deployList(GameObject parent)
+        {
+            GameObject go = rect(parent, "Deploy List");
+            ShipDeployList list = go.AddComponent<ShipDeployList>();
+            list.deployListPanel = go;
+            list.activeListPanel = rect(parent, "Active List");
+            ShipButtonDeployable b = shipButton<ShipButtonDeployable>(go, "Deploy Ship");
+            b.limitReachedLabel = child(b.gameObject, "Limit Reached");
+            b.limitReachedLabelMouseOver = child(b.gameObject, "Limit Reached Over");
+            list.shipListItemTemplate = b.gameObject;
+            button(go, "Deploy All", list.deployAll);
+            Button deploy = button(parent, "Deploy", list.on);
+            return deploy.gameObject.AddComponent<DeployButtonHighlighter>();
+        }
+
+        /// A ship's button: its name first (the label a click finds it by), picture, bars, icons
+        /// and the details panel with the ship's weapons, modules and what it is strong against.
+        static T shipButton<T>(GameObject parent, string name) where T : ShipButton
+        {
+            GameObject go = rect(parent, name);
+            T b = go.AddComponent<T>();
+            b.designName = child(go, "Name").AddComponent<TextMeshProUGUI>();
+            b.button = go.AddComponent<Button>();
+            b.activeButton = child(go, "Active").AddComponent<Image>();
+            b.inactiveButton = child(go, "Inactive").AddComponent<Image>();
+            b.picture = child(go, "Picture").AddComponent<Image>();
+            b.rankIcon = child(go, "Rank").AddComponent<Image>();
+            b.healthBar = child(go, "Health").AddComponent<Image>();
+            b.healthBarBG = child(go, "Health Background").AddComponent<Image>();
+            b.spinner = child(go, "Spinner").AddComponent<Image>();
+            b.selectedImage = child(go, "Selected").AddComponent<Image>();
+            b.commandPointCost = child(go, "Cost").AddComponent<Text>();
+            b.orderIcon = child(go, "Order").AddComponent<Image>();
+            b.repairIcon = child(go, "Repair");
+            b.hangarIcon = child(go, "Hangar");
+            b.antiMissileIcon = child(go, "Anti Missile");
+            b.antiAirIcon = child(go, "Anti Air");
+            b.harvestIcon = child(go, "Harvest");
+            b.captureIcon = child(go, "Capture");
+            b.detailsFolder = child(go, "Details Folder");
+            b.detailsPanel = rect(go, "Details");
+            GameObject d = b.detailsPanel;
+            b.detailsRepairIcon = child(d, "Repair");
+            b.detailsHangarIcon = child(d, "Hangar");
+            b.detailsAntiMissileIcon = child(d, "Anti Missile");
+            b.detailsAntiAirIcon = child(d, "Anti Air");
+            b.detailsHarvestIcon = child(d, "Harvest");
+            b.detailsCaptureIcon = child(d, "Capture");
+            b.detailsMarkNumber = child(d, "Mark").AddComponent<Text>();
+            b.detailsIcon = child(d, "Icon").AddComponent<Image>();
+            b.detailsRankContainer = child(d, "Rank");
+            b.detailsRankName = child(b.detailsRankContainer, "Name").AddComponent<TextMeshProUGUI>();
+            b.detailsRankIcon = child(b.detailsRankContainer, "Icon").AddComponent<Image>();
+            b.detailsStrongList = child(d, "Strong Against").AddComponent<StrongList>();
+            b.detailsStrongList.template = attributeItem(b.detailsStrongList.gameObject);
+            b.detailsModuleList = child(d, "Modules").AddComponent<JALNERO.UI.Tactical.ShipList.Ship.ModuleList>();
+            b.detailsModuleList.template = attributeItem(b.detailsModuleList.gameObject);
+            b.detailsWeaponList = child(d, "Weapons").AddComponent<WeaponList>();
+            b.detailsWeaponList.template = attributeItem(b.detailsWeaponList.gameObject);
+            return b;
+        }
+
+        /// The stations of the neighbouring systems: a row each (the row template) with its
+        /// ability buttons (modules) or its build progress (builds).
+        static StationListManager stationList(GameObject parent, string name, bool modules, ShortcutController shortcuts)
+        {
+            GameObject go = child(parent, name);
+            StationListManager list = go.AddComponent<StationListManager>();
+            list.shortcutController = shortcuts;
+            list.stationListContainer = child(go, "Stations");
+            list.emptyMessage = child(go, "Empty");
+            StationListItem item = child(list.stationListContainer, "Station").AddComponent<StationListItem>();
+            item.locationName = child(item.gameObject, "Location").AddComponent<TextMeshProUGUI>();
+            item.modulesList = modules;
+            item.buildProgress = !modules;
+            item.abilitiesContainer = child(item.gameObject, "Abilities");
+            AbilityButton ability = child(item.abilitiesContainer, "Ability").AddComponent<AbilityButton>();
+            ability.configurableButton = configurableButton(ability.gameObject, "Button");
+            ability.costContainer = child(ability.gameObject, "Cost");
+            ability.costIcon = child(ability.costContainer, "Icon").AddComponent<Image>();
+            ability.costValue = child(ability.costContainer, "Value").AddComponent<TextMeshProUGUI>();
+            item.abilityButtonTemplate = ability;
+            BuildProgressUIController progress = child(item.gameObject, "Build Progress").AddComponent<BuildProgressUIController>();
+            progress.barValue = child(progress.gameObject, "Bar").AddComponent<Image>();
+            progress.itemImage = child(progress.gameObject, "Item").AddComponent<Image>();
+            progress.busyContainer = child(progress.gameObject, "Busy");
+            progress.idleContainer = child(progress.gameObject, "Idle");
+            progress.noYardContainer = child(progress.gameObject, "No Yard");
+            progress.inactiveBg = progress.gameObject.AddComponent<CanvasGroup>();
+            item.buildProgressUIController = progress;
+            list.stationItemTemplate = item;
+            return list;
+        }
+
+        /// The victory and defeat screen: Continue returns to the campaign screen, Load opens the
+        /// load box, Restart restarts the mission, Quit asks to quit to the title.
+        static void victoryScreen(GameObject parent, SystemMenuController menu)
+        {
+            GameObject go = child(parent, "Victory Screen");
+            VictoryStateUIController victory = go.AddComponent<VictoryStateUIController>();
+            victory.fader = fader(go);
+            victory.background = child(go, "Background");
+            victory.victoryText = child(go, "Victory");
+            victory.defeatText = child(go, "Defeat");
+            victory.buttonsContainer = child(go, "Buttons");
+            victory.continueButton = button(victory.buttonsContainer, "Continue", victory.returnToManager).gameObject;
+            victory.loadButton = button(victory.buttonsContainer, "Load", menu.goLoad).gameObject;
+            victory.restartButton = button(victory.buttonsContainer, "Restart", victory.restartMission).gameObject;
+            button(victory.buttonsContainer, "Quit", menu.pauseMenuController.handleQuitToMenuButton);
+            foreach (GameObject hidden in new[] { victory.background, victory.victoryText, victory.defeatText, victory.buttonsContainer })
+            {
+                hidden.SetActive(false);
+            }
+        }
+    }
+}
