@@ -1,5 +1,7 @@
 // Stand-in for the Unity engine's asset classes and Resources (not the engine's code).
-// Art is not shipped: loading art answers a blank placeholder of the asked type; a prefab path answers null.
+// Art is not shipped: loading art answers a blank placeholder of the asked type. A prefab path answers the template
+// the builder the host registered for it (or for a prefix of it) builds on its first load; a path no builder serves
+// answers null, as a missing asset does.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -8,6 +10,28 @@ namespace UnityEngine
 {
     public static class Resources
     {
+        internal static readonly Dictionary<string, Func<string, Object>> builders = new Dictionary<string, Func<string, Object>>();
+        static readonly Dictionary<string, Object> templates = new Dictionary<string, Object>();
+
+        // the built template: the builder of the path, else of its longest registered prefix; built once, outside every
+        // scene and never woken (only its copies live)
+        static Object Template(string path)
+        {
+            if (path == null) return null;
+            if (templates.TryGetValue(path, out var built)) return built;
+            string key = null;
+            foreach (var k in builders.Keys)
+                if (path.StartsWith(k, StringComparison.Ordinal) && (key == null || k.Length > key.Length)) key = k;
+            if (key == null) return null;
+            StandIn.Runtime.buildingTemplate++;
+            try { built = builders[key](path); }
+            catch (Exception e) { Debug.LogException(e); }
+            finally { StandIn.Runtime.buildingTemplate--; }
+            templates[path] = built;
+            return built;
+        }
+        internal static void Reset() { builders.Clear(); templates.Clear(); }
+
         // art (any asset type of the stand-in with a parameterless constructor) answers a blank placeholder named after the
         // path; a GameObject or component (a prefab) never answers
         static Object Placeholder(string path, Type type)
@@ -21,13 +45,18 @@ namespace UnityEngine
             return o;
         }
 
-        public static Object Load(string path) { return null; }
-        public static T Load<T>(string path) where T : Object { return (T)Placeholder(path, typeof(T)); }
+        public static Object Load(string path) { return Template(path); }
+        public static T Load<T>(string path) where T : Object
+        {
+            Object template = Template(path);
+            if (typeof(Component).IsAssignableFrom(typeof(T))) return (template as GameObject)?.GetComponent<T>();
+            return template as T ?? (T)Placeholder(path, typeof(T));
+        }
         public static T[] LoadAll<T>(string path) where T : Object { return new T[0]; }
-        // the asset is ready at the start of the next frame; without a type only a prefab could answer, so it is null
+        // the asset is ready at the start of the next frame
         public static ResourceRequest LoadAsync(string path)
         {
-            var r = new ResourceRequest(null);
+            var r = new ResourceRequest(Template(path));
             StandIn.Runtime.pendingSceneOps.Add(r.Complete);
             return r;
         }

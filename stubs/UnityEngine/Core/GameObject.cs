@@ -12,6 +12,8 @@ namespace UnityEngine
         [NonSerialized] internal readonly List<Component> components = new List<Component>();
         [NonSerialized] internal Transform transformValue;
         [NonSerialized] internal SceneData sceneData;
+        // part of a prefab's template (Resources): outside every scene, never woken
+        [NonSerialized] internal bool template;
         bool activeSelfValue = true;
         string tagValue = "Untagged";
 

@@ -17,6 +17,14 @@ namespace UnityEngine.StandIn
             SceneManager.builders.Add(new System.Collections.Generic.KeyValuePair<string, Action<Scene>>(name, builder));
         }
 
+        /// Registers the builder of the asset Resources.Load answers for that path, or for every path starting with it
+        /// (a prefix): it is run once, on the path's first load; what it creates is the template, outside every scene
+        /// and never woken, whose copies (Instantiate) live.
+        public static void RegisterPrefab(string pathOrPrefix, Func<string, Object> builder)
+        {
+            Resources.builders[pathOrPrefix] = builder;
+        }
+
         /// Runs one frame: pending scene loads, Start, FixedUpdate, Update, coroutines, Invoke, LateUpdate,
         /// end-of-frame coroutines, then the destruction of destroyed objects.
         public static void RunFrame() { Runtime.RunFrame(); }
@@ -35,11 +43,12 @@ namespace UnityEngine.StandIn
             Application.persistentPath = path;
         }
 
-        /// Destroys every object and scene, forgets registered scenes, input and time.
+        /// Destroys every object and scene, forgets registered scenes and prefabs, input and time.
         public static void Reset()
         {
             Runtime.Reset();
             SceneManager.Reset();
+            Resources.Reset();
             Input.Reset();
             Time.Reset();
             QuitRequested = false;

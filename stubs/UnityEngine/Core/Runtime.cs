@@ -50,11 +50,14 @@ namespace UnityEngine.StandIn
             }
         }
         internal static int deferLifecycle;
+        // while above 0, new objects are a prefab's template: not registered (no Find finds them), never woken
+        internal static int buildingTemplate;
         internal static SceneData DontDestroyScene { get { return SceneManager.dontDestroy; } }
 
         // ---- registry ----
         internal static void Register(GameObject g)
         {
+            if (buildingTemplate > 0) { g.template = true; return; }
             gameObjects.Add(g);
             g.sceneData = SceneForNewObject();
         }
@@ -122,7 +125,7 @@ namespace UnityEngine.StandIn
         // ---- life cycle ----
         internal static void ComponentAdded(Component c)
         {
-            if (!(c is MonoBehaviour mb)) return;
+            if (!(c is MonoBehaviour mb) || c.go.template) return;
             behaviours.Add(mb);
             if (deferLifecycle == 0 && c.go.activeInHierarchy) Activate(mb);
         }
@@ -143,12 +146,12 @@ namespace UnityEngine.StandIn
 
         internal static void EnabledChanged(MonoBehaviour mb)
         {
-            if (deferLifecycle > 0 || !mb.go.activeInHierarchy || mb.destroyed) return;
+            if (deferLifecycle > 0 || mb.go.template || !mb.go.activeInHierarchy || mb.destroyed) return;
             if (mb.enabled) Activate(mb); else Deactivate(mb, false);
         }
         internal static void ActiveChanged(GameObject g, bool active)
         {
-            if (deferLifecycle > 0) return;
+            if (deferLifecycle > 0 || g.template) return;
             // walk the subtree in hierarchy order, only where the active state follows from this change
             foreach (var t in Subtree(g.transformValue))
                 foreach (var mb in t.go.components.OfType<MonoBehaviour>().ToArray())
@@ -328,6 +331,7 @@ namespace UnityEngine.StandIn
             pendingSceneOps = new List<Action>();
             mainThread = new MainThreadContext();
             deferLifecycle = 0;
+            buildingTemplate = 0;
         }
     }
 
