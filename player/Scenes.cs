@@ -63,6 +63,7 @@ namespace Player
             Host.RegisterScene("manager", buildManager);
             Host.RegisterScene("battle", scene => { });
             Host.RegisterScene("credits", buildCredits);
+            registerPrefabs();
         }
 
         /// Title screen: the title menu (boots the game), the locale loader, the home screen's launch
