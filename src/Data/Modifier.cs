@@ -21,6 +21,7 @@ namespace JALNERO.Data
         public float missile = 1;
         public float projectile = 1;
         public float turret = 1;
+        public float huge = 1;
         public List<VsShipData> vsShipDatas = new List<VsShipData>();
 
         public static Modifier DefaultModifier = new Modifier();

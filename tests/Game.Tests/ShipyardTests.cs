@@ -38,14 +38,14 @@ namespace Game.Tests
             int shipsBefore = yard.getLocation().getAllShips(StoryCampaign.player(state)).Count;
             var modals = Object.FindObjectOfType<ModalManager>();
 
-            // Opened as the station's construction button opens it. Showing the chosen design (on
-            // opening, and again after the purchase) stops at its 3D preview, whose prefab is not here.
-            Assert.Throws<System.ArgumentException>(() => modals.activateModal(ModalManager.ModalTypes.Shipyard, yard));
+            // Opened as the station's construction button opens it.
+            modals.activateModal(ModalManager.ModalTypes.Shipyard, yard);
             Assert.Equal(loadout, Assert.Single(modals.shipyardController.shipyardShipList.listedShips.Keys));
             GameStart.line("click Build");
             GameStart.line("click +");
             GameStart.line("click Purchase");
 
+            Assert.False(modals.shipyardController.gameObject.activeInHierarchy);
             Assert.Equal(before - 2 * state.loadoutManager.getPresetCost(loadout.shipPresetData), StoryCampaign.funds(state));
             Assert.Equal(knight.prefabName, yard.getBuildOrder().buildItemPrefabName);
             StoryCampaign.turn();
