@@ -64,6 +64,7 @@ namespace Player
             Host.RegisterScene("battle", buildBattle);
             Host.RegisterScene("battleTest2", buildPerformanceTest);
             Host.RegisterScene("credits", buildCredits);
+            registerPrefabs();
         }
 
         /// Title screen: the title menu (boots the game), the locale loader, the home screen's launch
