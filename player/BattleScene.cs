@@ -14,6 +14,7 @@ using JALNERO.UI.Buttons;
 using JALNERO.UI.SystemMenus;
 using JALNERO.UI.Tactical;
 using JALNERO.UI.Tactical.MissionMessages;
+using JALNERO.UI.Tactical.Modules;
 using JALNERO.UI.Tactical.Notifications;
 using JALNERO.UI.Tactical.ShipBuild;
 using JALNERO.UI.Tactical.ShipList;
@@ -101,6 +102,8 @@ namespace Player
             ui.shipUiManager.shipUI_group = rect(ui.shipUiManager.gameObject, "Ships");
             ui.shipUiManager.shipUITurret_group = rect(ui.shipUiManager.gameObject, "Turrets");
             ui.shipUiManager.shipUILine_group = rect(ui.shipUiManager.gameObject, "Lines");
+            ui.shipUiManager.shipDetailedUITemplate = shipUI(ui.shipUiManager.shipUI_group);
+            ui.shipUiManager.turretDetailedUITemplate = turretUI(ui.shipUiManager.shipUITurret_group);
             ui.gameSpeedController = child(controls, "Game Speed").AddComponent<GameSpeedController>();
             ui.gameSpeedController.gameSpeedContainer = child(ui.gameSpeedController.gameObject, "Speed");
             ui.gameSpeedController.gameSpeedValue = child(ui.gameSpeedController.gameSpeedContainer, "Value").AddComponent<TextMeshProUGUI>();
@@ -111,6 +114,10 @@ namespace Player
             ui.stationBuildListManager = stationList(controls, "Station Builds", false, ui.shortcutController);
             ui.stationModuleListManager = stationList(controls, "Station Modules", true, ui.shortcutController);
             ui.shortcutController.stationModulePanelController = ui.stationModuleListManager;
+            ModulePanelController modules = child(controls, "Modules").AddComponent<ModulePanelController>();
+            modules.shortcutController = ui.shortcutController;
+            modules.abilityButtonTemplate = abilityButton(modules.gameObject);
+            ui.shortcutController.modulePanelController = modules;
             return ui;
         }
 
@@ -258,23 +265,92 @@ namespace Player
             item.locationName = child(item.gameObject, "Location").AddComponent<TextMeshProUGUI>();
             item.modulesList = modules;
             item.buildProgress = !modules;
-            item.abilitiesContainer = child(item.gameObject, "Abilities");
-            AbilityButton ability = child(item.abilitiesContainer, "Ability").AddComponent<AbilityButton>();
-            ability.configurableButton = configurableButton(ability.gameObject, "Button");
-            ability.costContainer = child(ability.gameObject, "Cost");
-            ability.costIcon = child(ability.costContainer, "Icon").AddComponent<Image>();
-            ability.costValue = child(ability.costContainer, "Value").AddComponent<TextMeshProUGUI>();
-            item.abilityButtonTemplate = ability;
-            BuildProgressUIController progress = child(item.gameObject, "Build Progress").AddComponent<BuildProgressUIController>();
-            progress.barValue = child(progress.gameObject, "Bar").AddComponent<Image>();
-            progress.itemImage = child(progress.gameObject, "Item").AddComponent<Image>();
-            progress.busyContainer = child(progress.gameObject, "Busy");
-            progress.idleContainer = child(progress.gameObject, "Idle");
-            progress.noYardContainer = child(progress.gameObject, "No Yard");
-            progress.inactiveBg = progress.gameObject.AddComponent<CanvasGroup>();
-            item.buildProgressUIController = progress;
+            item.abilityButtons = new List<AbilityButton>();
+            if (modules)
+            {
+                item.abilitiesContainer = child(item.gameObject, "Abilities");
+                item.abilityButtonTemplate = abilityButton(item.abilitiesContainer);
+            }
+            else
+            {
+                BuildProgressUIController progress = child(item.gameObject, "Build Progress").AddComponent<BuildProgressUIController>();
+                progress.barValue = child(progress.gameObject, "Bar").AddComponent<Image>();
+                progress.itemImage = child(progress.gameObject, "Item").AddComponent<Image>();
+                progress.busyContainer = child(progress.gameObject, "Busy");
+                progress.idleContainer = child(progress.gameObject, "Idle");
+                progress.noYardContainer = child(progress.gameObject, "No Yard");
+                progress.inactiveBg = progress.gameObject.AddComponent<CanvasGroup>();
+                item.buildProgressUIController = progress;
+            }
             list.stationItemTemplate = item;
             return list;
+        }
+
+        /// A module's ability button (a template, inactive): its button, the cost.
+        static AbilityButton abilityButton(GameObject parent)
+        {
+            GameObject go = child(parent, "Ability");
+            go.SetActive(false);
+            AbilityButton ability = go.AddComponent<AbilityButton>();
+            ability.configurableButton = configurableButton(go, "Button");
+            ability.costContainer = child(go, "Cost");
+            ability.costIcon = child(ability.costContainer, "Icon").AddComponent<Image>();
+            ability.costValue = child(ability.costContainer, "Value").AddComponent<TextMeshProUGUI>();
+            return ability;
+        }
+
+        /// A ship's marker over the map (the template): its name, bars and icons in the detailed,
+        /// simple and tiny forms, the mission target marks and label.
+        static GameObject shipUI(GameObject parent)
+        {
+            GameObject go = rect(parent, "Ship");
+            go.SetActive(false);
+            ShipUI ui = go.AddComponent<ShipUI>();
+            ui.detailed = rect(go, "Detailed");
+            ui.simple = rect(go, "Simple");
+            ui.tiny = rect(go, "Tiny");
+            ui.nameText = child(ui.detailed, "Name").AddComponent<TextMeshProUGUI>();
+            ui.detailedRankImage = child(ui.detailed, "Rank").AddComponent<Image>();
+            ui.detailedHealthBar = child(ui.detailed, "Health").AddComponent<Image>();
+            ui.detailedCaptureBarOuter = child(ui.detailed, "Capture").AddComponent<Image>();
+            ui.detailedCaptureBarCapturing = child(ui.detailed, "Capturing").AddComponent<Image>();
+            ui.detailedCaptureBarDefending = child(ui.detailed, "Defending").AddComponent<Image>();
+            ui.detailedCaptureNumberCapturing = child(ui.detailed, "Capturing Number").AddComponent<Text>();
+            ui.detailedCaptureNumberDefending = child(ui.detailed, "Defending Number").AddComponent<Text>();
+            ui.detailedGroupNumber = child(ui.detailed, "Group").AddComponent<Text>();
+            ui.simpleHealthBar = child(ui.simple, "Health").AddComponent<Image>();
+            ui.simpleCaptureBarOuter = child(ui.simple, "Capture").AddComponent<Image>();
+            ui.simpleCaptureBarCapturing = child(ui.simple, "Capturing").AddComponent<Image>();
+            ui.simpleCaptureBarDefending = child(ui.simple, "Defending").AddComponent<Image>();
+            ui.simpleGroupNumber = child(ui.simple, "Group").AddComponent<Text>();
+            ui.tinyHealthBar = child(ui.tiny, "Health").AddComponent<Image>();
+            ui.tinyGroupNumber = child(ui.tiny, "Group").AddComponent<Text>();
+            ui.missionTargetDestroy = child(go, "Destroy").AddComponent<Image>();
+            ui.missionTargetProtect = child(go, "Protect").AddComponent<Image>();
+            ui.missionTargetCapture = child(go, "Capture").AddComponent<Image>();
+            ui.missionTargetApproach = child(go, "Approach").AddComponent<Image>();
+            ui.missionTargetEvacDestination = child(go, "Evac").AddComponent<Image>();
+            ui.missionTargetArrow = child(go, "Arrow").AddComponent<Image>();
+            ui.itemIcon = child(go, "Icon").AddComponent<Image>();
+            ui.missionLabelContainer = child(go, "Mission Label");
+            ui.missionLabel = child(ui.missionLabelContainer, "Text").AddComponent<TextMeshProUGUI>();
+            return go;
+        }
+
+        /// A turret's marker (the template): its bars, lines and label.
+        static GameObject turretUI(GameObject parent)
+        {
+            GameObject go = rect(parent, "Turret");
+            go.SetActive(false);
+            TurretUI ui = go.AddComponent<TurretUI>();
+            ui.inner = rect(go, "Inner");
+            ui.healthBar = rect(ui.inner, "Health").AddComponent<Image>();
+            ui.healthBarOuter = rect(ui.inner, "Health Outer").AddComponent<Image>();
+            ui.angledLine = rect(ui.inner, "Angled Line").AddComponent<Image>();
+            ui.line = rect(ui.inner, "Line").AddComponent<Image>();
+            ui.label = child(ui.inner, "Label").AddComponent<TextMeshProUGUI>();
+            ui.missionTargetDestroy = child(ui.inner, "Destroy").AddComponent<Image>();
+            return go;
         }
 
         /// The victory and defeat screen: Continue returns to the campaign screen, Load opens the
