@@ -12,7 +12,7 @@ namespace UnityEngine.SceneManagement
         static int nextHandle;
         public readonly int handle = ++nextHandle;
         public string name;
-        public bool isLoaded;
+        public bool isLoaded, unloading;
     }
 
     public enum LoadSceneMode { Single, Additive }
@@ -76,7 +76,7 @@ namespace UnityEngine.SceneManagement
         public static Scene GetSceneByName(string name)
         {
             string n = ShortName(name ?? "");
-            return new Scene(scenes.FirstOrDefault(s => s != Runtime.DontDestroyScene && string.Equals(s.name, n, StringComparison.OrdinalIgnoreCase)));
+            return new Scene(scenes.FirstOrDefault(s => s != Runtime.DontDestroyScene && !s.unloading && string.Equals(s.name, n, StringComparison.OrdinalIgnoreCase)));
         }
 
         public static void LoadScene(string sceneName) { Queue(sceneName, LoadSceneMode.Single); }
@@ -132,6 +132,8 @@ namespace UnityEngine.SceneManagement
         public static AsyncOperation UnloadSceneAsync(Scene scene)
         {
             if (scene.data == null || !scenes.Contains(scene.data)) return null;
+            // a scene being unloaded is no longer found by name
+            scene.data.unloading = true;
             var op = new AsyncOperation();
             Runtime.pendingSceneOps.Add(() => { if (scenes.Contains(scene.data)) Unload(scene.data); op.Complete(); });
             return op;
