@@ -9,7 +9,6 @@ using JALNERO.Core.Starmap;
 using JALNERO.Core.Supervisor;
 using JALNERO.Core.Tactical.Ship;
 using JALNERO.Core.Tactical.TacticalAI;
-using JALNERO.Export.UnitPrefab;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.StandIn;
@@ -17,9 +16,8 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// The real-time battle layer. Prefabs are not written, so a ship is built here as its prefab
-    /// would be (an object carrying UnitPrefabInfo, whose Awake adds and inits OperationsControl)
-    /// and then set up from its stock as SpawnController.spawn does.
+    /// The real-time battle layer. A ship is its prefab's copy (its UnitPrefabInfo's Awake adds and
+    /// inits OperationsControl), set up from its stock as SpawnController.spawn does.
     public class BattleTests
     {
 
@@ -38,10 +36,7 @@ namespace Game.Tests
 
         static OperationsControl spawn(ShipStock ship)
         {
-            GameObject go = new GameObject("ship");
-            go.SetActive(false);
-            go.AddComponent<UnitPrefabInfo>().prefabName = ship.getPrefabName();
-            go.SetActive(true);
+            GameObject go = Object.Instantiate(Resources.Load(ship.getPrefabName())) as GameObject;
             OperationsControl ops = go.GetComponent<OperationsControl>();
             ship.createdGameObject = go;
             ship.ops = ops;
@@ -56,21 +51,24 @@ namespace Game.Tests
             Orders.givePositionOrders(new List<OperationsControl> { ops }, position);
         }
 
+        /// Launched with the mission info's Start Battle: every ship, turret, weapon and effect is
+        /// preloaded, the pool warmed up, then the battle scene loads.
         [Fact]
-        public void BattleFromTheStarmapSetsTheLocationAndPreloadsUpToThePoolWarmUp()
+        public void BattleFromTheMissionInfoSetsTheLocationPreloadsAndLoadsTheBattleScene()
         {
             State state = GameStart.storyCampaign();
             SupervisorService supervisor = Service<SupervisorService>.GetInstance();
-            StarSystem location = playerFleet(state).location;
+            StarSystem location = state.starMap.findByRefName("kepler-reach");
+            playerFleet(state).setLocation(location);
 
-            supervisor.setGameMode(SupervisorService.GameMode.Tactical, new TacticalPayload(location));
-            Host.RunFrames(120);
+            supervisor.events.FireCampaignModalChange(JALNERO.UI.CampaignManager.Modals.ModalManager.ModalTypes.MissionInfo, location);
+            GameStart.line("click Start Battle");
+            for (int i = 0; i < 1000 && !SceneManager.GetSceneByName("battle").isLoaded; i++) Host.RunFrame();
 
             Assert.Same(location, state.getTacticalSystem());
             Assert.False(SceneManager.GetSceneByName("manager").isLoaded);
-            Assert.Equal(SupervisorService.GameMode.Switching, supervisor.getGameMode());
-            // every ship, turret, weapon and effect asset has been tried; the pool warm-up is next
-            Assert.True(supervisor.preloadStatus.getProgress() >= 0.75f);
+            Assert.True(SceneManager.GetSceneByName("battle").isLoaded);
+            Assert.Equal(SupervisorService.GameMode.Tactical, supervisor.getGameMode());
         }
 
         [Fact]

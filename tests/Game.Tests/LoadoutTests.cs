@@ -28,10 +28,9 @@ namespace Game.Tests
         }
 
         /// The campaign screen's Design button opens the loadout editor with a row per loadout of the
-        /// unlocked hulls. Selecting the first loadout then loads its hull's ship prefab, which is not
-        /// here, so the editor goes no further (no ship view, hull list or new loadout).
+        /// unlocked hulls, and shows the first loadout's ship fitted with its turrets.
         [Fact]
-        public void TheDesignButtonOpensTheLoadoutEditorWithItsLoadouts()
+        public void TheDesignButtonOpensTheLoadoutEditorWithItsLoadoutsAndTheFirstOnesShip()
         {
             State state = GameStart.storyCampaign();
             GameStart.line("click Design");
@@ -41,6 +40,10 @@ namespace Game.Tests
             Assert.True(modals.loadoutEditorController.gameObject.activeSelf);
             Assert.Contains(modals.loadoutEditorController.loadoutListController.loadoutButtons,
                 b => b.loadoutData == state.loadoutManager.getDefaultLoadout("Prefabs/Units/Ships/Knight"));
+            ShipStock ship = modals.loadoutEditorController.getSelectedShip();
+            Assert.Equal("Prefabs/Units/Ships/Knight", ship.getPrefabName());
+            Assert.Equal(new[] { "Turrets/lightLaser", "Turrets/mediumCannon" },
+                ship.ops.GetComponentsInChildren<JALNERO.Core.Tactical.Ship.TurretController>().Select(t => t.prefabName));
         }
 
         [Fact]
