@@ -39,7 +39,8 @@ namespace Player
         }
 
         /// A ship, asteroid or wormhole from its ShipData: UnitPrefabInfo with the model (a box mesh of
-        /// the unit's radius, its renderer and its collider on the ships' layer), a target point, a
+        /// the unit's radius, its renderer and its collider on the ships' layer), the pathfinding
+        /// collider on its own layer (sized to the model when the ship is assembled), a target point, a
         /// port per slot, the dock points its abilities use, hangar points on a carrier, an Animator
         /// on a jump gate.
         static GameObject unit(string path)
@@ -55,6 +56,9 @@ namespace Player
             info.shipModel.AddComponent<MeshRenderer>().sharedMaterial = Resources.Load<Material>("Materials/" + root.name);
             info.shipModel.AddComponent<BoxCollider>().size = Vector3.one * (2 * radius / Mathf.Sqrt(3f));
             info.shipModel.layer = LayerMask.NameToLayer("Default");
+            GameObject pathfinding = child(root, "Pathfinding Collider");
+            pathfinding.layer = LayerMask.NameToLayer("PathfindingCollider");
+            info.pathfindingCollider = pathfinding.AddComponent<BoxCollider>();
             child(root, "Target Point").AddComponent<TargetPoint>();
             for (int i = 0; i < data.slots.Count; i++)
             {
