@@ -30,7 +30,7 @@ namespace Player
             Host.RegisterPrefab("Prefabs/Explosions/", art);
             Host.RegisterPrefab("Prefabs/Explosions/Fire", path => effect<HullFire>(path));
             Host.RegisterPrefab("Prefabs/Drops/salvagebox_", dropBox);
-            Host.RegisterPrefab("Skyboxes/", path => Resources.Load<Material>(path));
+            Host.RegisterPrefab("Skyboxes/", path => Resources.Load<Material>("Materials/" + lastPart(path)));
         }
 
         static string lastPart(string path)
