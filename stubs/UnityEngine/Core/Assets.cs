@@ -27,7 +27,7 @@ namespace UnityEngine
             try { built = builders[key](path); }
             catch (Exception e) { Debug.LogException(e); }
             finally { StandIn.Runtime.buildingTemplate--; }
-            templates[path] = built;
+            if (built != null) templates[path] = built;
             return built;
         }
         internal static void Reset() { builders.Clear(); templates.Clear(); }
