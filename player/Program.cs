@@ -2,7 +2,8 @@
 // loads the first scene, runs frames, and passes the lines typed on stdin to the game as keyboard
 // input: "`" (or "ctrl+`") is the console key, "click NAME" clicks the active button of that name or
 // label, "set NAME VALUE" moves the active slider, dropdown or toggle of that name, "key NAME" presses
-// that key ("esc": Escape), any other line is typed text ended with Return.
+// that key ("esc": Escape), "point NAME" puts the mouse over the unit of that name in a battle, "click"
+// and "rclick" alone click the mouse's buttons there, any other line is typed text ended with Return.
 using System;
 using System.Collections.Concurrent;
 using System.Globalization;
@@ -85,6 +86,14 @@ namespace Player
             {
                 click(line.Trim().Substring("click ".Length));
             }
+            else if (key == "click" || key == "rclick")
+            {
+                Host.PressKey(key == "click" ? KeyCode.Mouse0 : KeyCode.Mouse1);
+            }
+            else if (key.StartsWith("point "))
+            {
+                point(line.Trim().Substring("point ".Length));
+            }
             else if (key.StartsWith("key "))
             {
                 Host.PressKey(Enum.Parse<KeyCode>(line.Trim().Substring("key ".Length), true));
@@ -124,6 +133,27 @@ namespace Player
                 try { handler.OnPointerClick(new PointerEventData(EventSystem.current)); }
                 catch (Exception e) { Debug.LogException(e); }
             }
+        }
+
+        /// Puts the mouse over the first unit in play of that name (its ship's name, or its object's), where the main
+        /// camera shows it.
+        static void point(string name)
+        {
+            JALNERO.Core.Tactical.Ship.OperationsControl unit = UnityEngine.Object.FindObjectsOfType<JALNERO.Core.Tactical.Ship.OperationsControl>().FirstOrDefault(o =>
+                string.Equals(o.databaseShip?.shipData?.displayName, name, StringComparison.OrdinalIgnoreCase)
+                || string.Equals(o.name.Replace("(Clone)", ""), name, StringComparison.OrdinalIgnoreCase));
+            if (unit == null)
+            {
+                Debug.LogWarning("No unit '" + name + "' to point at");
+                return;
+            }
+            // A unit behind the camera is brought into view first, by the camera's own focus.
+            if (Camera.main.WorldToScreenPoint(unit.transform.position).z <= 0)
+            {
+                JALNERO.Service<JALNERO.Core.Tactical.TacticalSceneService>.GetInstance().getCameraPositionScript().setCameraFocus(new System.Collections.Generic.List<GameObject> { unit.gameObject });
+                Host.RunFrames(60);
+            }
+            Host.SetMousePosition(Camera.main.WorldToScreenPoint(unit.transform.position));
         }
 
         /// Sets the value of the first active slider, dropdown or toggle of that name, as dragging or
