@@ -77,6 +77,14 @@ namespace Player
             buildBattle(scene);
         }
 
+        /// The ships' outline material (a hovered or selected ship's renderers take it once): the outline shader's.
+        static Material outlineMaterial(string path)
+        {
+            Material material = new Material(Resources.Load<Material>("Materials/Blank"));
+            material.shader = Shader.Find("Shader Graphs/Outline");
+            return material;
+        }
+
         /// The battle's UI references, each with its own templates and buttons.
         static GameUIReferences gameUI(GameObject canvas)
         {

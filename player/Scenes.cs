@@ -63,6 +63,7 @@ namespace Player
             Host.RegisterScene("manager", buildManager);
             Host.RegisterScene("battle", buildBattle);
             Host.RegisterScene("battleTest2", buildPerformanceTest);
+            Host.RegisterPrefab("Materials/Outline", outlineMaterial);
             Host.RegisterScene("credits", buildCredits);
             registerPrefabs();
         }

@@ -115,8 +115,14 @@ namespace UnityEngine
 
     public class Shader : Object
     {
+        static readonly Dictionary<string, Shader> found = new Dictionary<string, Shader>();
         internal Shader() { }
-        public static Shader Find(string name) { return new Shader { name = name }; }
+        // one shader a name, as the engine's
+        public static Shader Find(string name)
+        {
+            if (!found.TryGetValue(name, out var shader)) found[name] = shader = new Shader { name = name };
+            return shader;
+        }
     }
 
     public class Material : Object
