@@ -4,7 +4,9 @@ using JALNERO.Core.DFScript;
 using JALNERO.Core.GameState;
 using JALNERO.Core.Starmap;
 using JALNERO.Core.Supervisor;
+using JALNERO.Core;
 using JALNERO.Core.Tactical;
+using JALNERO.Core.Tactical.Ship;
 using JALNERO.UI.CampaignManager;
 using JALNERO.UI.CampaignManager.Modals;
 using UnityEngine;
@@ -53,6 +55,52 @@ namespace Game.Tests
             // a contested battle is the kill-all mission, not the story mission the objective names
             Assert.False(state.campaign.isCampaignObjectiveMission(report.mission));
             Assert.Equal(ConditionCompletionState.Incomplete, state.campaign.objectives["objective-first-contact"].getConditionCompletionState());
+        }
+
+        /// The story's fleet sent to Kepler Reach and its battle started from the mission info: the
+        /// fleet, deployed, arrives through the wormhole; Escape pauses the battle and Resume goes on;
+        /// a Knight picked by the pointer is ordered onto a destroyer; both destroyers fall to the
+        /// fleet's fire, and the victory screen's Continue returns to the campaign screen with the
+        /// battle's report.
+        [Fact]
+        public void StoryBattleFromTheMissionInfoIsWonByTheFleetsFireAndContinueShowsItsReport()
+        {
+            State state = GameStart.storyCampaign();
+            StarSystem kepler = state.starMap.findByRefName("kepler-reach");
+            playerFleet(state, 5).setLocation(kepler);
+            Service<SupervisorService>.GetInstance().events.FireCampaignModalChange(ModalManager.ModalTypes.MissionInfo, kepler);
+            GameStart.line("click Start Battle", 400);
+            Assert.True(SceneManager.GetSceneByName("battle").isLoaded);
+
+            GameStart.line("click Deploy All", 600);
+            Assert.Equal(5, Object.FindObjectsOfType<OperationsControl>().Count(o => o.databaseShip.shipStock.getFaction() == state.factionStates.localPlayerFaction));
+            GameStart.line("esc");
+            Assert.True(Service<SupervisorService>.GetInstance().match.isPaused());
+            GameStart.line("click Resume");
+            Assert.False(Service<SupervisorService>.GetInstance().match.isPaused());
+
+            GameStart.line("point Knight");
+            GameStart.line("click", 3);
+            OperationsControl knight = Assert.Single(ShipSelection.selectedShipOpsPlayer);
+            Assert.Equal("Knight", knight.databaseShip.shipData.displayName);
+            GameStart.line("point D-SEC destroyer");
+            GameStart.line("rclick", 3);
+            Assert.Equal("D-SEC destroyer", knight.aiControl.getSingleTargetOps().databaseShip.shipData.displayName);
+
+            MapController map = Object.FindObjectOfType<MapController>();
+            for (int i = 0; i < 20000 && map.currentMission.missionState == ConditionCompletionState.Incomplete; i++)
+            {
+                Host.RunFrame();
+            }
+            Assert.Equal(ConditionCompletionState.Complete, map.currentMission.missionState);
+            GameStart.line("click Continue", 300);
+
+            Assert.True(SceneManager.GetSceneByName("manager").isLoaded);
+            ModalManager modals = Object.FindObjectOfType<ModalManager>();
+            Assert.Equal(ModalManager.ModalTypes.BattleReport, modals.GetCurrentModal());
+            BattleReport report = modals.battleReportController.battleReport.battleReport;
+            Assert.False(report.autoBattle);
+            Assert.Equal(2, report.lostEnemyShips.Count);
         }
 
         [Fact]
