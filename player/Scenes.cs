@@ -130,9 +130,9 @@ namespace Player
             root.SetActive(true);
         }
 
-        /// Campaign screen: the turn and autosave controllers, the manager with its starmap, tabs,
-        /// objectives, campaign messages and modals, the end-turn button, the fog camera and the
-        /// system menus (pause, save, load).
+        /// Campaign screen: the turn and autosave controllers, the manager with its starmap (and the
+        /// hub data panel its systems select into), tabs, objectives, campaign messages and modals,
+        /// the end-turn button, the fog camera and the system menus (pause, save, load).
         static void buildManager(Scene scene)
         {
             GameObject root = inactive("Manager");
@@ -153,8 +153,7 @@ namespace Player
 
             ManagerController manager = child(canvas, "Manager Controller").AddComponent<ManagerController>();
             TabGroup panels = child(canvas, "Panels").AddComponent<TabGroup>();
-            GameObject starmapTab = rect(panels.gameObject, "Starmap");
-            starmapTab.AddComponent<TabGroupTab>().tabName = "Starmap";
+            GameObject starmapTab = tab(panels, "Starmap");
             manager.starmap = starmapUI(starmapTab, audio);
             manager.mainTabController = child(canvas, "Tabs").AddComponent<TabButtonGroup>();
             manager.mainTabController.tabGroup = panels;
@@ -165,6 +164,7 @@ namespace Player
             manager.campaignMessageManager = campaignMessages(canvas);
             manager.modalManager = modals(canvas, manager.starmap, autosave, audio);
             manager.starmap.modalManager = manager.modalManager;
+            hubPanel(starmapTab, manager.starmap, manager.modalManager, audio);
             button(canvas, "End Turn", manager.turnButtonHandler);
             Button design = button(canvas, "Design", null);
             UnityEventTools.AddPersistentListener(design.onClick, design.gameObject.AddComponent<DesignButtonController>().handleClick);
@@ -196,6 +196,7 @@ namespace Player
             hub.fleetIconContainer = child(hub.gameObject, "Fleets").transform;
             hub.inaccessibleIcon = child(hub.gameObject, "Inaccessible");
             hub.lowPowerIcon = child(hub.gameObject, "Low Power");
+            hub.gameObject.AddComponent<Button>();
             starmap.selectedHubIcon = rect(starmap.starmap, "Selected Hub");
             starmap.noStarmapLoadedLabel = child(go, "No Starmap Loaded");
             starmap.fleetIconTemplate = child(go, "Fleet Icon").AddComponent<Image>();
@@ -230,12 +231,14 @@ namespace Player
             return starmap;
         }
 
-        static void tabButton(GameObject group, string tabName)
+        static TabButtonGroupButton tabButton(GameObject group, string tabName)
         {
             TabButtonGroupButton b = child(group, tabName).AddComponent<TabButtonGroupButton>();
             b.tabName = tabName;
             b.activeState = child(b.gameObject, "On");
             b.inactiveState = child(b.gameObject, "Off");
+            b.gameObject.AddComponent<Button>();
+            return b;
         }
 
         static ObjectiveDetailsUI objectiveDetails(GameObject parent)
@@ -332,21 +335,7 @@ namespace Player
             yard.itemViewController = itemView(yard.shipDataArea);
             yard.statListController = statList(yard.shipDataArea, "Stats");
             yard.backgroundInfoListController = statList(yard.shipDataArea, "Background Info");
-            GameObject info = child(yard.shipDataArea, "Ship Info");
-            yard.shipInfo = info.AddComponent<ShipInfo>();
-            yard.shipInfo.strongList = child(info, "Strong Against").AddComponent<StrongList>();
-            yard.shipInfo.strongList.template = attributeItem(yard.shipInfo.strongList.gameObject);
-            yard.shipInfo.weaponList = child(info, "Weapons").AddComponent<WeaponList>();
-            yard.shipInfo.weaponList.template = attributeItem(yard.shipInfo.weaponList.gameObject);
-            yard.shipInfo.moduleList = child(info, "Modules").AddComponent<ModuleList>();
-            yard.shipInfo.moduleList.template = attributeItem(yard.shipInfo.moduleList.gameObject);
-            yard.shipInfo.iconList = child(info, "Icons").AddComponent<IconList>();
-            yard.shipInfo.iconList.detailsRepairIcon = child(yard.shipInfo.iconList.gameObject, "Repair");
-            yard.shipInfo.iconList.detailsHangarIcon = child(yard.shipInfo.iconList.gameObject, "Hangar");
-            yard.shipInfo.iconList.detailsAntiMissileIcon = child(yard.shipInfo.iconList.gameObject, "Anti Missile");
-            yard.shipInfo.iconList.detailsAntiAirIcon = child(yard.shipInfo.iconList.gameObject, "Anti Air");
-            yard.shipInfo.iconList.detailsHarvestIcon = child(yard.shipInfo.iconList.gameObject, "Harvest");
-            yard.shipInfo.iconList.detailsCaptureIcon = child(yard.shipInfo.iconList.gameObject, "Capture");
+            yard.shipInfo = shipInfo(yard.shipDataArea);
 
             yard.buttonContainer = child(go, "Buttons");
             yard.buildButton = button(yard.buttonContainer, "Build", yard.showPurchaseConfirm);
@@ -377,6 +366,27 @@ namespace Player
             button(yard.purchaseConfirm, "Cancel", yard.hidePurchaseConfirm);
             button(go, "Close", modals.close);
             return yard;
+        }
+
+        /// A ship's strengths, weapons, modules and marks.
+        static ShipInfo shipInfo(GameObject parent)
+        {
+            GameObject go = child(parent, "Ship Info");
+            ShipInfo info = go.AddComponent<ShipInfo>();
+            info.strongList = child(go, "Strong Against").AddComponent<StrongList>();
+            info.strongList.template = attributeItem(info.strongList.gameObject);
+            info.weaponList = child(go, "Weapons").AddComponent<WeaponList>();
+            info.weaponList.template = attributeItem(info.weaponList.gameObject);
+            info.moduleList = child(go, "Modules").AddComponent<ModuleList>();
+            info.moduleList.template = attributeItem(info.moduleList.gameObject);
+            info.iconList = child(go, "Icons").AddComponent<IconList>();
+            info.iconList.detailsRepairIcon = child(info.iconList.gameObject, "Repair");
+            info.iconList.detailsHangarIcon = child(info.iconList.gameObject, "Hangar");
+            info.iconList.detailsAntiMissileIcon = child(info.iconList.gameObject, "Anti Missile");
+            info.iconList.detailsAntiAirIcon = child(info.iconList.gameObject, "Anti Air");
+            info.iconList.detailsHarvestIcon = child(info.iconList.gameObject, "Harvest");
+            info.iconList.detailsCaptureIcon = child(info.iconList.gameObject, "Capture");
+            return info;
         }
 
         /// A shipyard's build under way: its progress, turns left, low-power marks, and the
@@ -568,14 +578,13 @@ namespace Player
             b.listManager = list;
             b.equipmentAreaController = area;
             b.selectedImage = child(go, "Selected").AddComponent<Image>();
-            b.portContentsDisplay = portContents(go);
+            b.portContentsDisplay = portContents(child(go, "Contents"));
             return go;
         }
 
         /// What a port holds: name, icon, size, and the module type bars and labels.
-        static PortContentsDisplay portContents(GameObject parent)
+        static PortContentsDisplay portContents(GameObject go)
         {
-            GameObject go = child(parent, "Contents");
             PortContentsDisplay p = go.AddComponent<PortContentsDisplay>();
             p.text = child(go, "Name").AddComponent<Text>();
             p.weaponIcon = child(go, "Icon").AddComponent<Image>();
@@ -630,7 +639,7 @@ namespace Player
             info.container = child(go, "Container");
             info.nameText = printer(info.container, "Name");
             info.descriptionText = printer(info.container, "Description");
-            info.portContentsDisplay = portContents(info.container);
+            info.portContentsDisplay = portContents(child(info.container, "Contents"));
             GameObject stats = rect(info.container, "Stats");
             info.statItemTemplate = child(stats, "Stat");
             info.statListItemController = statList(stats, "Item Stats");
@@ -826,9 +835,7 @@ namespace Player
             techInfo.blueprintLabel = child(tech, "Label").AddComponent<Text>();
             info.missionRecommendationInfo.recommendedItemTemplate = tech;
 
-            info.missionSpawnInfo = child(info.missionInfoContainer, "Enemy Deploy").AddComponent<MissionSpawnInfo>();
-            info.missionSpawnInfo.shipGeneratorDescription = info.missionSpawnInfo.gameObject.AddComponent<TextMeshProUGUI>();
-            info.missionSpawnInfo.strategicStrings = new LocalizedStringTable("Strategic");
+            info.missionSpawnInfo = missionSpawnInfo(info.missionInfoContainer);
 
             info.startMissionButton = button(go, "Start Mission", info.launchMission).gameObject;
             info.startBattleButton = button(go, "Start Battle", info.launchMission).gameObject;
@@ -963,8 +970,7 @@ namespace Player
             b.buttonIconOverlay = child(b.iconContainer, "Overlay").AddComponent<Image>();
             b.shortcutContainer = child(go, "Shortcut");
             b.shortcutTextTM = child(b.shortcutContainer, "Key").AddComponent<TextMeshProUGUI>();
-            b.toolTip = child(go, "Tooltip").AddComponent<ConfigurableTooltip>();
-            b.toolTip.label = child(b.toolTip.gameObject, "Label").AddComponent<TextMeshProUGUI>();
+            b.toolTip = tooltip(go);
             b.highlight = rect(go, "Highlight").AddComponent<Image>();
             b.selectedOverlay = child(go, "Selected");
             return b;
