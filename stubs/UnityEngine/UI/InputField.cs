@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine's UnityEngine.UI.InputField (not the engine's code).
 // A field that has been activated (or selected) takes the text typed each frame (Input.inputString): characters are added, a backspace removes the last one, and Enter ends the
-// edit, which gives up the focus and raises onEndEdit with the text.
+// edit, which gives up the focus and raises onEndEdit with the text. Activating it selects its text, so the first character typed replaces it.
 using System;
 using UnityEngine.Events;
 
@@ -16,9 +16,9 @@ namespace UnityEngine.UI
         public Text textComponent { get; set; }
 
         private string current = "";
-        [NonSerialized] private bool focused;
+        [NonSerialized] private bool focused, allSelected;
 
-        public void ActivateInputField() { focused = true; }
+        public void ActivateInputField() { focused = allSelected = true; }
 
         public override void Select()
         {
@@ -45,6 +45,7 @@ namespace UnityEngine.UI
                     onEndEdit.Invoke(current);
                     return;
                 }
+                if (allSelected) { allSelected = false; text = ""; }
                 if (c == '\b') { if (current.Length > 0) text = current.Substring(0, current.Length - 1); }
                 else text = current + c;
             }
