@@ -1,8 +1,10 @@
 // The start: does the engine's part and no more. It sets the paths, registers the scene builders,
 // loads the first scene, runs frames, and passes the lines typed on stdin to the game as keyboard
 // input: "`" (or "ctrl+`") is the console key, "click NAME" clicks the active button of that name or
-// label, "set NAME VALUE" moves the active slider, dropdown or toggle of that name, "key NAME" presses
-// that key ("esc": Escape), any other line is typed text ended with Return.
+// label ("rclick NAME" right-clicks it, "shift click NAME" holds Shift; "ROW/NAME" is the one inside
+// the object named or labelled ROW), "drag NAME to NAME" drags one object onto another, "set NAME
+// VALUE" moves the active slider, dropdown or toggle of that name, "key NAME" presses that key
+// ("esc": Escape), any other line is typed text ended with Return.
 using System;
 using System.Collections.Concurrent;
 using System.Globalization;
@@ -81,9 +83,21 @@ namespace Player
             {
                 Host.PressKey(KeyCode.Escape);
             }
-            else if (key.StartsWith("click "))
+            else if (key.StartsWith("click ") || key.StartsWith("rclick "))
             {
-                click(line.Trim().Substring("click ".Length));
+                click(line.Trim().Substring(key.IndexOf(' ') + 1), key[0] == 'r' ? PointerEventData.InputButton.Right : PointerEventData.InputButton.Left);
+            }
+            else if (key.StartsWith("shift "))
+            {
+                Host.HoldKey(KeyCode.LeftShift, true);
+                Host.RunFrame();
+                type(line.Trim().Substring("shift ".Length));
+                Host.HoldKey(KeyCode.LeftShift, false);
+            }
+            else if (key.StartsWith("drag ") && key.Contains(" to "))
+            {
+                int to = key.IndexOf(" to ");
+                drag(line.Trim().Substring("drag ".Length, to - "drag ".Length), line.Trim().Substring(to + " to ".Length));
             }
             else if (key.StartsWith("key "))
             {
@@ -105,23 +119,64 @@ namespace Player
             }
         }
 
-        /// A left click on the first active button whose name or label is the given text, to each of
-        /// its object's click handlers as the event system sends it.
-        static void click(string name)
+        /// A click on the first active button whose name or label is the given text, to each of its
+        /// object's click handlers as the event system sends it.
+        static void click(string name, PointerEventData.InputButton button)
         {
-            Button button = UnityEngine.Object.FindObjectsOfType<Button>().FirstOrDefault(b =>
-                string.Equals(b.name, name, StringComparison.OrdinalIgnoreCase)
-                || string.Equals(b.gameObject.GetComponentInChildren<TextMeshProUGUI>()?.text, name, StringComparison.OrdinalIgnoreCase)
-                || string.Equals(b.gameObject.GetComponentInChildren<Text>()?.text, name, StringComparison.OrdinalIgnoreCase));
-            if (button == null)
+            GameObject target = find<Button>(name);
+            if (target == null) Debug.LogWarning("No button '" + name + "' to click");
+            else send<IPointerClickHandler>(target, h => h.OnPointerClick(new PointerEventData(EventSystem.current) { button = button }));
+        }
+
+        /// A drag of the first object onto the second: the drag begins on the first, the second takes
+        /// the drop, the drag ends (the moves between, which need a camera, are left out).
+        static void drag(string name, string onto)
+        {
+            GameObject source = find<IBeginDragHandler>(name);
+            if (source == null) { Debug.LogWarning("Nothing '" + name + "' to drag"); return; }
+            PointerEventData pointer = new PointerEventData(EventSystem.current);
+            send<IBeginDragHandler>(source, h => h.OnBeginDrag(pointer));
+            GameObject target = find<IDropHandler>(onto);
+            if (target == null) Debug.LogWarning("Nothing '" + onto + "' to drop on");
+            else send<IDropHandler>(target, h => h.OnDrop(pointer));
+            send<IEndDragHandler>(source, h => h.OnEndDrag(pointer));
+        }
+
+        /// The first active object with a T whose name (a copy's too) or label is the given text; of
+        /// "ROW/NAME", the one inside the nearest object named or labelled ROW.
+        static GameObject find<T>(string path)
+        {
+            int slash = path.LastIndexOf('/');
+            string name = path.Substring(slash + 1), row = slash < 0 ? null : path.Substring(0, slash);
+            return UnityEngine.Object.FindObjectsOfType<GameObject>()
+                .Where(g => g.GetComponent<T>() != null && named(g, name) && depth(g.transform, row) >= 0)
+                .OrderBy(g => depth(g.transform, row)).FirstOrDefault();
+        }
+
+        /// How many objects lie between the object and its nearest parent named or labelled row; -1: none.
+        static int depth(Transform t, string row)
+        {
+            if (row == null) return 0;
+            int d = 0;
+            for (t = t.parent; t != null && !named(t.gameObject, row); t = t.parent) d++;
+            return t == null ? -1 : d;
+        }
+
+        static bool named(GameObject g, string name)
+        {
+            return string.Equals(g.name.Replace("(Clone)", ""), name, StringComparison.OrdinalIgnoreCase)
+                || string.Equals(g.GetComponentInChildren<TextMeshProUGUI>()?.text, name, StringComparison.OrdinalIgnoreCase)
+                || string.Equals(g.GetComponentInChildren<Text>()?.text, name, StringComparison.OrdinalIgnoreCase);
+        }
+
+        /// Sends an event to each enabled handler on the object, as the event system does: an
+        /// exception in a handler is logged and the game goes on.
+        static void send<T>(GameObject target, Action<T> call)
+        {
+            foreach (T handler in target.GetComponents<T>())
             {
-                Debug.LogWarning("No button '" + name + "' to click");
-                return;
-            }
-            // As the event system does, an exception in a handler is logged and the game goes on.
-            foreach (IPointerClickHandler handler in button.GetComponents<IPointerClickHandler>())
-            {
-                try { handler.OnPointerClick(new PointerEventData(EventSystem.current)); }
+                if (handler is Behaviour b && !b.isActiveAndEnabled) continue;
+                try { call(handler); }
                 catch (Exception e) { Debug.LogException(e); }
             }
         }
