@@ -5,10 +5,8 @@ using JALNERO.Core.GameState.Stock;
 using JALNERO.Core.Starmap;
 using JALNERO.Core.Supervisor;
 using JALNERO.Database.Stock.Manager;
-using JALNERO.UI.CampaignManager;
 using JALNERO.UI.CampaignManager.Modals;
 using JALNERO.UI.CampaignManager.Starmap;
-using JALNERO.UI.CampaignManager.Starmap.HubData;
 using JALNERO.UI.CampaignManager.Starmap.Network;
 using UnityEngine;
 using UnityEngine.StandIn;
@@ -106,32 +104,44 @@ namespace Game.Tests
             Assert.DoesNotContain(fleet, kepler.fleets);
         }
 
+        /// The hub panel's fleets, through the player's lines: a ship dragged onto the new-fleet zone
+        /// splits off a fleet and dragged onto a fleet's row joins it; a fleet renamed in its row is
+        /// saved under its new name; two fleets ticked (Shift for the second) and sent by a right
+        /// click on a system both arrive there.
         [Fact]
-        public void TwoFleetsTickedAndSentTogetherBothArrive()
+        public void FleetsSplitMergeRenameAndTwoTickedFleetsSentTogetherBothArrive()
         {
+            GameStart.newDataFolder();
             State state = campaign();
             JALNERO.Data.Faction player = state.factionStates.localPlayerFaction;
             StarSystem sol = state.starMap.findByRefName("sol-gate");
             StarSystem kepler = state.starMap.findByRefName("kepler-reach");
-            StarFleet first = sol.fleets.First(f => f.getFaction() == player && f.canHyperspace());
-            StarFleet second = new StarFleet(sol, player);
-            second.add(first.ships.First(s => s.getGameData<JALNERO.Data.ShipData>().flightCharacteristics.movementSpeed > 0));
-            StarmapUI starmap = Object.FindObjectOfType<StarmapUI>();
-            starmap.highlightStarSystem(sol);
-            GameObject panelObject = new GameObject("Hub data");
-            panelObject.SetActive(false);
-            HubDataManager panel = panelObject.AddComponent<HubDataManager>();
-            panel.starMap = starmap;
-            panel.strategicUIAudio = panelObject.AddComponent<StrategicUIAudio>();
-            panel.selectedFleets.Add(first, null);
-            panel.selectedFleets.Add(second, null);
+            StarFleet first = sol.fleets.Single(f => f.getFaction() == player && f.getName() == "New fleet");
+            int ships = first.ships.Count;
+            GameStart.line("click Sol Gate");
+            GameStart.line("click New fleet/Rename");
+            GameStart.line("Vanguard");
+            Assert.Equal("Vanguard", first.getName());
 
-            panel.setCourseTo(kepler);
+            GameStart.line("drag Vanguard/Ship to New Fleet Zone");
+            StarFleet second = sol.fleets.Single(f => f.getFaction() == player && f.getName() == "New fleet");
+            Assert.Single(second.ships);
+            Assert.Equal(ships - 1, first.ships.Count);
+            GameStart.line("drag New fleet/Ship to Vanguard");
+            Assert.Equal(ships, first.ships.Count);
+            Assert.DoesNotContain(second, sol.fleets);
+
+            GameStart.line("drag Vanguard/Ship to New Fleet Zone");
+            second = sol.fleets.Single(f => f.getFaction() == player && f.getName() == "New fleet");
+            GameStart.line("click Vanguard/Checkbox");
+            GameStart.line("shift click New fleet/Checkbox");
+            GameStart.line("rclick Kepler Reach");
             turn();
             Host.RunFrames(300);
 
             Assert.Same(kepler, first.location);
             Assert.Same(kepler, second.location);
+            Assert.Contains("\"Vanguard\"", System.IO.File.ReadAllText(System.IO.Path.Combine(Application.persistentDataPath, "save", "autosave.save")));
         }
 
         [Fact]
