@@ -1,8 +1,8 @@
 // The start: does the engine's part and no more. It sets the paths, registers the scene builders,
 // loads the first scene, runs frames, and passes the lines typed on stdin to the game as keyboard
 // input: "`" (or "ctrl+`") is the console key, "click NAME" clicks the active button of that name or
-// label, "set NAME VALUE" moves the active slider, dropdown or toggle of that name, "key NAME" presses
-// that key ("esc": Escape), any other line is typed text ended with Return.
+// label, "set NAME VALUE" moves the active slider, dropdown, toggle or colour picker (#RRGGBB) of that
+// name, "key NAME" presses that key ("esc": Escape), any other line is typed text ended with Return.
 using System;
 using System.Collections.Concurrent;
 using System.Globalization;
@@ -15,6 +15,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.StandIn;
 using UnityEngine.UI;
+using UnityEngine.UI.Extensions.ColorPicker;
 
 namespace Player
 {
@@ -126,8 +127,8 @@ namespace Player
             }
         }
 
-        /// Sets the value of the first active slider, dropdown or toggle of that name, as dragging or
-        /// choosing it does.
+        /// Sets the value of the first active slider, dropdown or toggle of that name, or the colour
+        /// (#RRGGBB) of a colour picker, as dragging or choosing it does.
         static void set(string nameAndValue)
         {
             int split = nameAndValue.LastIndexOf(' ');
@@ -138,7 +139,9 @@ namespace Player
             if (control is Slider slider) slider.value = float.Parse(value, CultureInfo.InvariantCulture);
             else if (control is Dropdown dropdown) dropdown.value = int.Parse(value);
             else if (control is Toggle toggle) toggle.isOn = bool.Parse(value);
-            else Debug.LogWarning("No slider, dropdown or toggle '" + name + "' to set");
+            else if (UnityEngine.Object.FindObjectsOfType<ColorPickerControl>().FirstOrDefault(p => string.Equals(p.name, name, StringComparison.OrdinalIgnoreCase)) is ColorPickerControl picker
+                && ColorUtility.TryParseHtmlString(value, out Color color)) picker.CurrentColor = color;
+            else Debug.LogWarning("No slider, dropdown, toggle or colour picker '" + name + "' to set");
         }
     }
 }

@@ -97,6 +97,8 @@ namespace Player
             UnityEventTools.AddBoolPersistentListener(mods.onClick, home.gameObject.SetActive, false);
             UnityEventTools.AddBoolPersistentListener(mods.onClick, browser.SetActive, true);
             SystemMenuController menu = systemMenus(root, SystemMenuController.OperatingMode.HomeScreen, home);
+            menu.newGameScreen = home.gameObject;
+            home.customCampaignListController.systemMenuController = menu;
             button(home.gameObject, "Load", menu.goLoad);
             menu.optionsController = options(root, menu);
             title.optionsController = menu.optionsController;
@@ -1095,8 +1097,10 @@ namespace Player
             setup.playerStripeColorImage = button(go, "Stripe Color", setup.toggleStripeColorPicker).gameObject.AddComponent<Image>();
             setup.playerColorSelector = child(go, "Hull Color Picker").AddComponent<UnityEngine.UI.Extensions.ColorPicker.ColorPickerControl>();
             setup.playerColorSelector.gameObject.SetActive(false);
+            UnityEventTools.AddPersistentListener(setup.playerColorSelector.onValueChanged, setup.onHullColorChange);
             setup.playerStripeColorSelector = child(go, "Stripe Color Picker").AddComponent<UnityEngine.UI.Extensions.ColorPicker.ColorPickerControl>();
             setup.playerStripeColorSelector.gameObject.SetActive(false);
+            UnityEventTools.AddPersistentListener(setup.playerStripeColorSelector.onValueChanged, setup.onStripeColorChange);
             setup.startingResourcesValue = child(go, "Starting Resources").AddComponent<TextMeshProUGUI>();
             setup.locationResourcesValue = child(go, "Location Resources").AddComponent<TextMeshProUGUI>();
             setup.veterancyRateValue = child(go, "Veterancy Rate").AddComponent<TextMeshProUGUI>();
@@ -1170,6 +1174,7 @@ namespace Player
             GameObject boxObject = child(root, "Load Box");
             boxObject.SetActive(false);
             LoadBoxController box = boxObject.AddComponent<LoadBoxController>();
+            box.titleText = child(boxObject, "Title").AddComponent<TextMeshProUGUI>();
             box.saveNameField = child(boxObject, "Name").AddComponent<TMP_InputField>();
             box.itemTemplate = child(boxObject, "Item");
             box.itemTemplate.AddComponent<Button>();
@@ -1210,6 +1215,7 @@ namespace Player
             list.startButton = child(go, "Start").AddComponent<Button>();
             UnityEventTools.AddPersistentListener(list.startButton.onClick, list.startClicked);
             list.noCampaigns = child(go, "No Campaigns");
+            button(go, "Back", list.cancelClicked);
             list.customTab = child(go, "Custom Tab");
             return list;
         }
