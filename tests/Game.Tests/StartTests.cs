@@ -73,15 +73,19 @@ namespace Game.Tests
 
             GameStart.line("click Sector Assault");
             GameStart.line("set Difficulty 2");
+            GameStart.line("click Hull Color");
+            GameStart.line("set Hull Color Picker #FF0000");
             GameStart.line("click Launch", 180);
 
             Assert.True(SceneManager.GetSceneByName("manager").isLoaded);
             var state = Service<SupervisorService>.GetInstance().match.state;
             Assert.Equal("campaign/sectorAssault", state.campaignPackage.campaignData.campaignId);
             Assert.Equal(10000, state.gameOptions.playerStartingValue);
+            Assert.Equal(Color.red, state.factionStates.localPlayerFaction.areas);
         }
 
-        /// A custom campaign folder whose main.campaign is broken is logged and left out of the list.
+        /// The custom list's Back returns to the title's buttons. A custom campaign folder whose
+        /// main.campaign is broken is logged and left out of the list.
         [Fact]
         public void CampaignClickedInTheCustomListStartsBesideABrokenFolder()
         {
@@ -91,6 +95,10 @@ namespace Game.Tests
             File.WriteAllText(Path.Combine(broken, "main.campaign"), "{}");
             GameStart.mainMenu();
 
+            GameStart.line("click Custom");
+            GameStart.line("click Back");
+            Assert.Null(Object.FindObjectOfType<JALNERO.UI.SystemMenus.CustomCampaigns.CustomCampaignListController>());
+            Assert.NotNull(Object.FindObjectOfType<HomeScreenMenuController>());
             GameStart.line("click Custom");
             GameStart.line("click Station defence");
             GameStart.line("click Start", 180);
