@@ -62,6 +62,12 @@ namespace JALNERO.Database.Stock.Manager
 										   0 - orderCost);
 			
 			shipyard.setBuildOrder(itemToBuild.prefabName, loadout, count);
+			// With instant build (a skirmish) the ordered ships are delivered at once.
+			for (int i = 0; state.gameOptions.instantBuild && i < count; i++)
+			{
+				shipyard.completeBuildProgress();
+				shipyard.updateBuildOrder();
+			}
 			UnityEngine.Debug.Log("Firing shipyard build start");
 			Service<SupervisorService>.GetInstance().events.FireShipyardBuildStart(shipyard);
 		}
