@@ -132,10 +132,9 @@ namespace JALNERO.UI.CampaignManager.Fitting.Loadouts
                 {
                     preRenderCosts = Service<SupervisorService>.GetInstance().match.state.loadoutManager.getPresetCost(loadoutData.shipPresetData);
                 }
-                else
+                else if (shipSelectionController.getSelectedShip() != null)
                 {
-                    // This needs a selected ship. It is only reached when a ship selection
-                    // controller was passed to init.
+                    // With no ship selected yet there is no difference to show.
                     cost = Service<SupervisorService>.GetInstance().match.state.loadoutManager.getCostDifference(shipSelectionController.getSelectedShip().getShipPreset(), loadoutData);
                 }
             }
@@ -156,13 +155,13 @@ namespace JALNERO.UI.CampaignManager.Fitting.Loadouts
                 costLabel.gameObject.SetActive(false);
                 costIcon.gameObject.SetActive(false);
             }
-            // Configuration mode ignores funds; otherwise the button is only usable when
-            // canAffordLoadout allows it.
+            // Configuration mode ignores funds; otherwise the button is only usable when a ship is
+            // selected and canAffordLoadout allows it.
             if (loadoutController.inConfigurationMode)
             {
                 ourButton.interactable = true;
             }
-            else if (loadoutController.canAffordLoadout(loadoutData))
+            else if (shipSelectionController.getSelectedShip() != null && loadoutController.canAffordLoadout(loadoutData))
             {
                 ourButton.interactable = true;
             }
