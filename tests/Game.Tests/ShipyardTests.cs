@@ -107,8 +107,9 @@ namespace Game.Tests
             State state = GameStart.storyCampaign();
             ShipStock station = StoryCampaign.home(state).getStation(StoryCampaign.player(state));
             var yard = station.shipyard;
-            ShipData knight = GameDataGlobal.find<ShipData>("Prefabs/Units/Ships/Knight");
-            new Transactions(state).doShipBuild(knight, state.loadoutManager.getDefaultLoadout(knight.getPrefabName()), yard, 1, true);
+            // A cruiser: only the shipyard module builds it (the station itself builds frigates).
+            ShipData cruiser = GameDataGlobal.find<ShipData>("Prefabs/Units/Ships/bgHeavyCruiser");
+            new Transactions(state).doShipBuild(cruiser, state.loadoutManager.getDefaultLoadout(cruiser.getPrefabName()), yard, 1, true);
             foreach (ModuleStock m in yard.getShipyardModules()) m.isPowered = false;
 
             Assert.False(yard.hasEnoughPowerForBuild());
