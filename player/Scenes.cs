@@ -167,6 +167,7 @@ namespace Player
             manager.campaignMessageManager = campaignMessages(canvas);
             manager.modalManager = modals(canvas, manager.starmap, autosave, audio);
             manager.starmap.modalManager = manager.modalManager;
+            mainTabs(manager, panels, manager.modalManager, audio);
             button(canvas, "End Turn", manager.turnButtonHandler);
             Button design = button(canvas, "Design", null);
             UnityEventTools.AddPersistentListener(design.onClick, design.gameObject.AddComponent<DesignButtonController>().handleClick);
@@ -238,6 +239,7 @@ namespace Player
             b.tabName = tabName;
             b.activeState = child(b.gameObject, "On");
             b.inactiveState = child(b.gameObject, "Off");
+            b.gameObject.AddComponent<Button>();
         }
 
         static ObjectiveDetailsUI objectiveDetails(GameObject parent)
@@ -334,21 +336,7 @@ namespace Player
             yard.itemViewController = itemView(yard.shipDataArea);
             yard.statListController = statList(yard.shipDataArea, "Stats");
             yard.backgroundInfoListController = statList(yard.shipDataArea, "Background Info");
-            GameObject info = child(yard.shipDataArea, "Ship Info");
-            yard.shipInfo = info.AddComponent<ShipInfo>();
-            yard.shipInfo.strongList = child(info, "Strong Against").AddComponent<StrongList>();
-            yard.shipInfo.strongList.template = attributeItem(yard.shipInfo.strongList.gameObject);
-            yard.shipInfo.weaponList = child(info, "Weapons").AddComponent<WeaponList>();
-            yard.shipInfo.weaponList.template = attributeItem(yard.shipInfo.weaponList.gameObject);
-            yard.shipInfo.moduleList = child(info, "Modules").AddComponent<ModuleList>();
-            yard.shipInfo.moduleList.template = attributeItem(yard.shipInfo.moduleList.gameObject);
-            yard.shipInfo.iconList = child(info, "Icons").AddComponent<IconList>();
-            yard.shipInfo.iconList.detailsRepairIcon = child(yard.shipInfo.iconList.gameObject, "Repair");
-            yard.shipInfo.iconList.detailsHangarIcon = child(yard.shipInfo.iconList.gameObject, "Hangar");
-            yard.shipInfo.iconList.detailsAntiMissileIcon = child(yard.shipInfo.iconList.gameObject, "Anti Missile");
-            yard.shipInfo.iconList.detailsAntiAirIcon = child(yard.shipInfo.iconList.gameObject, "Anti Air");
-            yard.shipInfo.iconList.detailsHarvestIcon = child(yard.shipInfo.iconList.gameObject, "Harvest");
-            yard.shipInfo.iconList.detailsCaptureIcon = child(yard.shipInfo.iconList.gameObject, "Capture");
+            yard.shipInfo = shipInfo(yard.shipDataArea);
 
             yard.buttonContainer = child(go, "Buttons");
             yard.buildButton = button(yard.buttonContainer, "Build", yard.showPurchaseConfirm);
@@ -429,17 +417,8 @@ namespace Player
             editor.dirtyIcon = child(go, "Dirty");
             editor.defaultLoadoutIcon = child(go, "Default");
 
-            LoadoutListController loadouts = child(go, "Loadouts").AddComponent<LoadoutListController>();
-            loadouts.gameObject.SetActive(false);
-            loadouts.strategicStringTable = editor.strategicStringTable;
-            loadouts.listContainer = child(loadouts.gameObject, "List");
-            loadouts.unavailableNotice = child(loadouts.gameObject, "Unavailable");
-            loadouts.loadoutButtonTemplate = loadoutButton(loadouts.listContainer, loadouts);
-            Button create = button(loadouts.listContainer, "Create", loadouts.createNewBlank);
-            loadouts.createButton = create.gameObject;
-            editor.createButtonText = printer(create.gameObject, "Label");
-            editor.loadoutListController = loadouts;
-            UnityEventTools.AddBoolPersistentListener(button(go, "Loadout", null).onClick, loadouts.gameObject.SetActive, true);
+            editor.loadoutListController = loadoutList(go, editor.strategicStringTable, true);
+            editor.createButtonText = printer(editor.loadoutListController.createButton, "Label");
 
             ShipHullListController hulls = child(go, "Hull List").AddComponent<ShipHullListController>();
             hulls.gameObject.SetActive(false);
