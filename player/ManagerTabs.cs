@@ -7,7 +7,6 @@ using JALNERO.UI.CampaignManager.Fitting.Loadouts;
 using JALNERO.UI.CampaignManager.Fitting.ShipList;
 using JALNERO.UI.CampaignManager.LoadoutEditor;
 using JALNERO.UI.CampaignManager.Modals;
-using JALNERO.UI.Common;
 using JALNERO.UI.Tactical.ShipList.Ship;
 using JALNERO.UI.Widgets.Dropdown;
 using JALNERO.UI.Widgets.Tabs;
