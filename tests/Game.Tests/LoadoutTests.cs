@@ -3,6 +3,7 @@ using JALNERO.Core.GameState;
 using JALNERO.Core.GameState.Stock;
 using JALNERO.Data;
 using JALNERO.Database.Stock.Manager;
+using JALNERO.UI.CampaignManager.LoadoutEditor;
 using JALNERO.UI.CampaignManager.Modals;
 using Xunit;
 
@@ -46,19 +47,24 @@ namespace Game.Tests
                 ship.ops.GetComponentsInChildren<JALNERO.Core.Tactical.Ship.TurretController>().Select(t => t.prefabName));
         }
 
+        /// The Outfitting tab: its first ship (a Knight at the home system) and a cheaper loadout
+        /// of its hull, chosen from the loadout list; the cost difference goes to funds.
         [Fact]
         public void ApplyingACheaperLoadoutRefitsTheShipAndRefundsTheDifference()
         {
             State state = GameStart.storyCampaign();
-            ShipStock ship = StoryCampaign.home(state).getAllShips(StoryCampaign.player(state)).First(s => s.getPrefabName() == "Prefabs/Units/Ships/Knight");
-            LoadoutData loadout = createNew(state, ship);
+            LoadoutData loadout = createNew(state, StoryCampaign.home(state).getAllShips(StoryCampaign.player(state)).First(s => s.getPrefabName() == "Prefabs/Units/Ships/Knight"));
+            loadout.displayName = "Cheap";
             editAndSave(loadout, "Turrets/pointDefence", 1);
             int before = StoryCampaign.funds(state);
 
-            // The loadout selector: the cost difference goes to funds, then the ship is refitted.
-            state.factionStates.addToFunds(ship.getFaction().factionId, state.loadoutManager.getCostDifference(ship.getShipPreset(), loadout), false);
-            ship.configureFromLoadout(loadout);
+            GameStart.line("click Outfitting");
+            GameStart.line("click Ship(Clone)");
+            GameStart.line("click Loadout", 30);
+            GameStart.line("click Cheap");
+            ShipStock ship = UnityEngine.Object.FindObjectOfType<LoadoutSelectorController>().getSelectedShip();
 
+            Assert.Equal("Prefabs/Units/Ships/Knight", ship.getPrefabName());
             Assert.Equal(before + 800 - 400, StoryCampaign.funds(state));
             Assert.Equal("Turrets/pointDefence", ship.getAttachment<TurretStock>(1).getPrefabName());
             Assert.Equal("Turrets/lightLaser", ship.getAttachment<TurretStock>(0).getPrefabName());

@@ -50,6 +50,8 @@ namespace Game.Tests
             Assert.Contains(state.starMap.starSystems.SelectMany(s => s.fleets), f => f.getFaction() == state.factionStates.localPlayerFaction);
         }
 
+        /// The skirmish opens on the Shipyard tab, where a ship bought is built at once (instant
+        /// build) at the player's staging area.
         [Fact]
         public void ZoneControlSkirmishFromItsSetupScreenLoadsManager()
         {
@@ -64,6 +66,17 @@ namespace Game.Tests
             Assert.Equal(JALNERO.Core.GameType.Skirmish, state.gameOptions.gameType);
             Assert.Equal(JALNERO.Core.VictoryConditionInfo.VictoryCondition.ZoneControl, state.gameOptions.objectiveType);
             Assert.Contains(state.starMap.starSystems.SelectMany(s => s.fleets), f => f.getName() == "Relay station");
+
+            var me = state.factionStates.localPlayerFaction;
+            var staging = state.starMap.starSystems.Single(s => s.getStation(me) != null);
+            int ships = staging.getAllShips(me).Count;
+            var yard = Object.FindObjectOfType<JALNERO.UI.CampaignManager.Shipyard.ShipyardController>();
+            Assert.Equal("Shipyard", yard.transform.parent.name);
+            GameStart.line("click Build");
+            GameStart.line("click Purchase");
+            Assert.Equal("Staging area", staging.name);
+            Assert.Equal(ships + 1, staging.getAllShips(me).Count);
+            Assert.Null(staging.getStation(me).shipyard.getBuildOrder());
         }
 
         [Fact]
