@@ -3,8 +3,8 @@
 // input: "`" (or "ctrl+`") is the console key, "click NAME" clicks the active button of that name or
 // label ("rclick NAME" right-clicks it, "shift click NAME" holds Shift; "ROW/NAME" is the one inside
 // the object named or labelled ROW), "drag NAME to NAME" drags one object onto another, "set NAME
-// VALUE" moves the active slider, dropdown or toggle of that name, "key NAME" presses that key
-// ("esc": Escape), any other line is typed text ended with Return.
+// VALUE" moves the active slider, dropdown, toggle or colour picker (#RRGGBB) of that name, "key NAME"
+// presses that key ("esc": Escape), any other line is typed text ended with Return.
 using System;
 using System.Collections.Concurrent;
 using System.Globalization;
@@ -17,6 +17,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.StandIn;
 using UnityEngine.UI;
+using UnityEngine.UI.Extensions.ColorPicker;
 
 namespace Player
 {
@@ -181,8 +182,8 @@ namespace Player
             }
         }
 
-        /// Sets the value of the first active slider, dropdown or toggle of that name, as dragging or
-        /// choosing it does.
+        /// Sets the value of the first active slider, dropdown or toggle of that name, or the colour
+        /// (#RRGGBB) of a colour picker, as dragging or choosing it does.
         static void set(string nameAndValue)
         {
             int split = nameAndValue.LastIndexOf(' ');
@@ -193,7 +194,9 @@ namespace Player
             if (control is Slider slider) slider.value = float.Parse(value, CultureInfo.InvariantCulture);
             else if (control is Dropdown dropdown) dropdown.value = int.Parse(value);
             else if (control is Toggle toggle) toggle.isOn = bool.Parse(value);
-            else Debug.LogWarning("No slider, dropdown or toggle '" + name + "' to set");
+            else if (UnityEngine.Object.FindObjectsOfType<ColorPickerControl>().FirstOrDefault(p => string.Equals(p.name, name, StringComparison.OrdinalIgnoreCase)) is ColorPickerControl picker
+                && ColorUtility.TryParseHtmlString(value, out Color color)) picker.CurrentColor = color;
+            else Debug.LogWarning("No slider, dropdown, toggle or colour picker '" + name + "' to set");
         }
     }
 }

@@ -98,6 +98,8 @@ namespace Player
             UnityEventTools.AddBoolPersistentListener(mods.onClick, home.gameObject.SetActive, false);
             UnityEventTools.AddBoolPersistentListener(mods.onClick, browser.SetActive, true);
             SystemMenuController menu = systemMenus(root, SystemMenuController.OperatingMode.HomeScreen, home);
+            menu.newGameScreen = home.gameObject;
+            home.customCampaignListController.systemMenuController = menu;
             button(home.gameObject, "Load", menu.goLoad);
             menu.optionsController = options(root, menu);
             title.optionsController = menu.optionsController;
@@ -166,6 +168,7 @@ namespace Player
             manager.modalManager = modals(canvas, manager.starmap, autosave, audio);
             manager.starmap.modalManager = manager.modalManager;
             hubPanel(starmapTab, manager.starmap, manager.modalManager, audio);
+            mainTabs(manager, panels, manager.modalManager, audio);
             button(canvas, "End Turn", manager.turnButtonHandler);
             Button design = button(canvas, "Design", null);
             UnityEventTools.AddPersistentListener(design.onClick, design.gameObject.AddComponent<DesignButtonController>().handleClick);
@@ -438,17 +441,8 @@ namespace Player
             editor.dirtyIcon = child(go, "Dirty");
             editor.defaultLoadoutIcon = child(go, "Default");
 
-            LoadoutListController loadouts = child(go, "Loadouts").AddComponent<LoadoutListController>();
-            loadouts.gameObject.SetActive(false);
-            loadouts.strategicStringTable = editor.strategicStringTable;
-            loadouts.listContainer = child(loadouts.gameObject, "List");
-            loadouts.unavailableNotice = child(loadouts.gameObject, "Unavailable");
-            loadouts.loadoutButtonTemplate = loadoutButton(loadouts.listContainer, loadouts);
-            Button create = button(loadouts.listContainer, "Create", loadouts.createNewBlank);
-            loadouts.createButton = create.gameObject;
-            editor.createButtonText = printer(create.gameObject, "Label");
-            editor.loadoutListController = loadouts;
-            UnityEventTools.AddBoolPersistentListener(button(go, "Loadout", null).onClick, loadouts.gameObject.SetActive, true);
+            editor.loadoutListController = loadoutList(go, editor.strategicStringTable, true);
+            editor.createButtonText = printer(editor.loadoutListController.createButton, "Label");
 
             ShipHullListController hulls = child(go, "Hull List").AddComponent<ShipHullListController>();
             hulls.gameObject.SetActive(false);
@@ -1102,8 +1096,10 @@ namespace Player
             setup.playerStripeColorImage = button(go, "Stripe Color", setup.toggleStripeColorPicker).gameObject.AddComponent<Image>();
             setup.playerColorSelector = child(go, "Hull Color Picker").AddComponent<UnityEngine.UI.Extensions.ColorPicker.ColorPickerControl>();
             setup.playerColorSelector.gameObject.SetActive(false);
+            UnityEventTools.AddPersistentListener(setup.playerColorSelector.onValueChanged, setup.onHullColorChange);
             setup.playerStripeColorSelector = child(go, "Stripe Color Picker").AddComponent<UnityEngine.UI.Extensions.ColorPicker.ColorPickerControl>();
             setup.playerStripeColorSelector.gameObject.SetActive(false);
+            UnityEventTools.AddPersistentListener(setup.playerStripeColorSelector.onValueChanged, setup.onStripeColorChange);
             setup.startingResourcesValue = child(go, "Starting Resources").AddComponent<TextMeshProUGUI>();
             setup.locationResourcesValue = child(go, "Location Resources").AddComponent<TextMeshProUGUI>();
             setup.veterancyRateValue = child(go, "Veterancy Rate").AddComponent<TextMeshProUGUI>();
@@ -1177,6 +1173,7 @@ namespace Player
             GameObject boxObject = child(root, "Load Box");
             boxObject.SetActive(false);
             LoadBoxController box = boxObject.AddComponent<LoadBoxController>();
+            box.titleText = child(boxObject, "Title").AddComponent<TextMeshProUGUI>();
             box.saveNameField = child(boxObject, "Name").AddComponent<TMP_InputField>();
             box.itemTemplate = child(boxObject, "Item");
             box.itemTemplate.AddComponent<Button>();
@@ -1217,6 +1214,7 @@ namespace Player
             list.startButton = child(go, "Start").AddComponent<Button>();
             UnityEventTools.AddPersistentListener(list.startButton.onClick, list.startClicked);
             list.noCampaigns = child(go, "No Campaigns");
+            button(go, "Back", list.cancelClicked);
             list.customTab = child(go, "Custom Tab");
             return list;
         }

@@ -50,6 +50,8 @@ namespace Game.Tests
             Assert.Contains(state.starMap.starSystems.SelectMany(s => s.fleets), f => f.getFaction() == state.factionStates.localPlayerFaction);
         }
 
+        /// The skirmish opens on the Shipyard tab, where a ship bought is built at once (instant
+        /// build) at the player's staging area.
         [Fact]
         public void ZoneControlSkirmishFromItsSetupScreenLoadsManager()
         {
@@ -64,6 +66,17 @@ namespace Game.Tests
             Assert.Equal(JALNERO.Core.GameType.Skirmish, state.gameOptions.gameType);
             Assert.Equal(JALNERO.Core.VictoryConditionInfo.VictoryCondition.ZoneControl, state.gameOptions.objectiveType);
             Assert.Contains(state.starMap.starSystems.SelectMany(s => s.fleets), f => f.getName() == "Relay station");
+
+            var me = state.factionStates.localPlayerFaction;
+            var staging = state.starMap.starSystems.Single(s => s.getStation(me) != null);
+            int ships = staging.getAllShips(me).Count;
+            var yard = Object.FindObjectOfType<JALNERO.UI.CampaignManager.Shipyard.ShipyardController>();
+            Assert.Equal("Shipyard", yard.transform.parent.name);
+            GameStart.line("click Build");
+            GameStart.line("click Purchase");
+            Assert.Equal("Staging area", staging.name);
+            Assert.Equal(ships + 1, staging.getAllShips(me).Count);
+            Assert.Null(staging.getStation(me).shipyard.getBuildOrder());
         }
 
         [Fact]
@@ -73,15 +86,19 @@ namespace Game.Tests
 
             GameStart.line("click Sector Assault");
             GameStart.line("set Difficulty 2");
+            GameStart.line("click Hull Color");
+            GameStart.line("set Hull Color Picker #FF0000");
             GameStart.line("click Launch", 180);
 
             Assert.True(SceneManager.GetSceneByName("manager").isLoaded);
             var state = Service<SupervisorService>.GetInstance().match.state;
             Assert.Equal("campaign/sectorAssault", state.campaignPackage.campaignData.campaignId);
             Assert.Equal(10000, state.gameOptions.playerStartingValue);
+            Assert.Equal(Color.red, state.factionStates.localPlayerFaction.areas);
         }
 
-        /// A custom campaign folder whose main.campaign is broken is logged and left out of the list.
+        /// The custom list's Back returns to the title's buttons. A custom campaign folder whose
+        /// main.campaign is broken is logged and left out of the list.
         [Fact]
         public void CampaignClickedInTheCustomListStartsBesideABrokenFolder()
         {
@@ -91,6 +108,10 @@ namespace Game.Tests
             File.WriteAllText(Path.Combine(broken, "main.campaign"), "{}");
             GameStart.mainMenu();
 
+            GameStart.line("click Custom");
+            GameStart.line("click Back");
+            Assert.Null(Object.FindObjectOfType<JALNERO.UI.SystemMenus.CustomCampaigns.CustomCampaignListController>());
+            Assert.NotNull(Object.FindObjectOfType<HomeScreenMenuController>());
             GameStart.line("click Custom");
             GameStart.line("click Station defence");
             GameStart.line("click Start", 180);
