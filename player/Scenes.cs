@@ -171,6 +171,7 @@ namespace Player
 
             SystemMenuController menu = systemMenus(canvas, SystemMenuController.OperatingMode.CampaignManager, null);
             popUpButtons(manager.modalManager, menu);
+            campaignCounters(canvas, manager);
             root.SetActive(true);
         }
 

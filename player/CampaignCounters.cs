@@ -1,0 +1,138 @@
+// The campaign screen's counters (funds, research, protomatter, turn), the idle shipyard button, the
+// end-turn button's states and the notification list with its rows and their links. Nothing is drawn.
+using JALNERO.Core.Campaign;
+using JALNERO.UI;
+using JALNERO.UI.CampaignManager;
+using JALNERO.UI.CampaignManager.Notifications;
+using JALNERO.UI.CampaignManager.Notifications.Buttons;
+using JALNERO.UI.CampaignManager.Starmap.HubData;
+using TMPro;
+using UnityEditor.Events;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Player
+{
+    public static partial class Scenes
+    {
+        /// The counters, each a value and its change per turn (the research counter opens the tech
+        /// tree), the turn, the idle shipyard button, and the End Turn button's states and the
+        /// notification list it waits for.
+        static void campaignCounters(GameObject canvas, ManagerController manager)
+        {
+            ResourceCounterController funds = child(canvas, "Funds").AddComponent<ResourceCounterController>();
+            counterText(funds.gameObject, out funds.fundsValue, out funds.fundsChangeValue);
+            Button research = button(canvas, "Research", null);
+            ResearchCounterController researchCounter = research.gameObject.AddComponent<ResearchCounterController>();
+            counterText(research.gameObject, out researchCounter.fundsValue, out researchCounter.fundsChangeValue);
+            UnityEventTools.AddPersistentListener(research.onClick, researchCounter.showTechTree);
+            ProtomatterCounterController protomatter = child(canvas, "Protomatter").AddComponent<ProtomatterCounterController>();
+            counterText(protomatter.gameObject, out protomatter.fundsValue, out protomatter.fundsChangeValue);
+            GameObject turn = child(canvas, "Turn");
+            turn.AddComponent<TurnCounter>().turnCount = child(turn, "Value").AddComponent<TextMeshProUGUI>();
+
+            Button idle = button(canvas, "Idle Shipyard", null);
+            IdleShipyardButtonController idleShipyard = idle.gameObject.AddComponent<IdleShipyardButtonController>();
+            idleShipyard.hubDataManager = manager.starmap.hubDataContainer?.GetComponent<HubDataManager>();
+            UnityEventTools.AddPersistentListener(idle.onClick, idleShipyard.handleClick);
+
+            Button endTurn = canvas.transform.Find("End Turn").GetComponent<Button>();
+            TurnButtonController turnButton = endTurn.gameObject.AddComponent<TurnButtonController>();
+            turnButton.turnButton = endTurn;
+            turnButton.icon = child(endTurn.gameObject, "Icon").AddComponent<Image>();
+            turnButton.iconDisabled = child(endTurn.gameObject, "Icon Disabled").AddComponent<Image>();
+            turnButton.busySpinner = child(endTurn.gameObject, "Busy");
+            turnButton.starmapUI = manager.starmap;
+            turnButton.notificationUiManager = notifications(canvas, turnButton, manager);
+        }
+
+        static void counterText(GameObject counter, out TextMeshProUGUI value, out TextMeshProUGUI change)
+        {
+            value = child(counter, "Value").AddComponent<TextMeshProUGUI>();
+            change = child(counter, "Change").AddComponent<TextMeshProUGUI>();
+        }
+
+        /// The notification list, shown by its toggle ("Notifications"), with a row template per
+        /// kind; the links go through a tab controller whose starmap panel is the starmap tab.
+        static NotificationUIManager notifications(GameObject canvas, TurnButtonController turnButton, ManagerController manager)
+        {
+            GameObject starmapTab = manager.starmap.transform.parent.gameObject;
+            starmapTab.name = "Panel_Starmap";
+            starmapTab.AddComponent<TabPanel>();
+            TabController tabs = starmapTab.transform.parent.gameObject.AddComponent<TabController>();
+            HubDataManager hubData = manager.starmap.hubDataContainer?.GetComponent<HubDataManager>();
+
+            GameObject go = child(canvas, "Notifications");
+            NotificationUIManager n = go.AddComponent<NotificationUIManager>();
+            n.turnButtonController = turnButton;
+            n.noNotifications = child(go, "No Notifications");
+            n.notificationList = child(go, "List");
+            n.notificationList.SetActive(false);
+            n.notificationToggle = go.AddComponent<Toggle>();
+            UnityEventTools.AddPersistentListener(n.notificationToggle.onValueChanged, n.toggleList);
+
+            GameObject list = n.notificationList;
+            Notification_Arrival arrival = notificationRow<Notification_Arrival>(list, "Arrival");
+            arrival.starmapLink = link<StarmapLink>(arrival, "View System", out arrival.starmap);
+            Notification_ShipBuilt built = notificationRow<Notification_ShipBuilt>(list, "Ship Built");
+            built.starmapLink = link<StarmapLink>(built, "View System", out built.starmap);
+            Notification_StationJoin join = notificationRow<Notification_StationJoin>(list, "Station Join");
+            join.starmapLink = link<StarmapLink>(join, "View System", out join.starmap);
+            Notification_LowPower lowPower = notificationRow<Notification_LowPower>(list, "Low Power");
+            lowPower.starmapLink = link<StarmapLink>(lowPower, "View System", out lowPower.starmap);
+            Notification_MissionArrival mission = notificationRow<Notification_MissionArrival>(list, "Mission Arrival");
+            mission.starmapLink = link<StarmapLink>(mission, "View System", out _);
+            mission.battleLink = link<BattleLink>(mission, "View Mission", out _);
+            mission.missionTeaser = child(mission.gameObject, "Teaser").AddComponent<TextMeshProUGUI>();
+            // A defence blocks the turn while the system is contested; an attack (a row with no timer,
+            // which the contested row's code would read) only links to the battle.
+            Notification_Defend defend = notificationRow<Notification_Defend>(list, "Defend");
+            defend.battleLink = link<BattleLink>(defend, "View Battle", out defend.command);
+            Notification_Defend attack = notificationRow<Notification_Defend>(list, "Attack");
+            attack.battleLink = link<BattleLink>(attack, "View Battle", out attack.command);
+            defend.canBlockTurn = true;
+            Notification_BattleReport report = notificationRow<Notification_BattleReport>(list, "Battle Report");
+            report.starmapLink = link<StarmapLink>(report, "View System", out report.starmap);
+            report.battleReportLink = link<BattleReportLink>(report, "View Report", out report.viewReport);
+
+            n.arrival_template = arrival;
+            n.shipBuilt_template = built;
+            n.stationJoin_template = join;
+            n.lowPower_template = lowPower;
+            n.missionArrival_template = mission;
+            n.defend_template = defend;
+            n.attack_template = attack;
+            n.battleReport_template = report;
+            n.timedEvent_template = notificationRow<NotificationUIItem>(list, "Timed Event");
+            foreach (NotificationAction action in list.GetComponentsInChildren<NotificationAction>(true))
+            {
+                action.clearsNotification = true;
+                if (action is StarmapLink s) { s.tabController = tabs; s.hubDataManager = hubData; }
+                if (action is BattleLink b) b.hubDataManager = hubData;
+                if (action is BattleReportLink r) { r.tabController = tabs; r.hubDataManager = hubData; }
+            }
+            return n;
+        }
+
+        /// A row: its title and details, faded through its canvas group when old.
+        static T notificationRow<T>(GameObject list, string name) where T : NotificationUIItem
+        {
+            GameObject go = child(list, name);
+            T row = go.AddComponent<T>();
+            row.title = child(go, "Title").AddComponent<TextMeshProUGUI>();
+            row.details = child(go, "Details").AddComponent<TextMeshProUGUI>();
+            row.canvasGroup = go.AddComponent<CanvasGroup>();
+            row.animator = go.AddComponent<Animator>();
+            return row;
+        }
+
+        /// A row's button and the link on it that the click reaches.
+        static T link<T>(NotificationUIItem row, string name, out Button b) where T : NotificationAction
+        {
+            b = button(row.gameObject, name, null);
+            T action = b.gameObject.AddComponent<T>();
+            action.notification = row;
+            return action;
+        }
+    }
+}
