@@ -1,25 +1,20 @@
 using System.Linq;
-using JALNERO;
 using JALNERO.Core.GameState;
 using JALNERO.Core.GameState.Stock;
-using JALNERO.Core.Supervisor;
 using JALNERO.Data;
-using JALNERO.UI.CampaignManager.Modals;
 using JALNERO.UI.CampaignManager.TechTree;
 using UnityEngine;
-using UnityEngine.StandIn;
 using Xunit;
 
 namespace Game.Tests
 {
     public class ResearchTests
     {
-        /// The tech tree opened as the research counter opens it, and the item labelled with the
-        /// tech clicked; unreachable marks it as the tree marks an item whose parents are unresearched.
+        /// The tech tree opened by the research counter, and the item labelled with the tech
+        /// clicked; unreachable marks it as the tree marks an item whose parents are unresearched.
         static bool research(State state, string label, bool unreachable = false)
         {
-            Service<SupervisorService>.GetInstance().events.FireCampaignModalChange(ModalManager.ModalTypes.TechTree, state);
-            Host.RunFrames(2);
+            GameStart.line("click Research");
             TechTreeUIItem item = Object.FindObjectsOfType<TechTreeUIItem>().Single(i => i.configurableButton.text.textComponentTM.text == label);
             if (unreachable) item.setResearchableState(false);
             GameStart.line("click " + label);
