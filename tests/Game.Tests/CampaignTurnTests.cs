@@ -25,8 +25,9 @@ namespace Game.Tests
             Assert.True(GameStart.turn(), "turn processing did not complete");
         }
 
-        /// The End Turn button: the turn counter moves on, the player is paid income less upkeep,
-        /// the strategic AI takes its turn and spends, and the turn ends with an autosave.
+        /// The End Turn button: the turn counter moves on, the player is paid income less upkeep (the
+        /// funds counter shows it), the strategic AI takes its turn and spends, and the turn ends with
+        /// an autosave.
         [Fact]
         public void EndTurnButtonPaysIncomeRunsTheAIsTurnAndAutosaves()
         {
@@ -46,10 +47,12 @@ namespace Game.Tests
             Assert.False(System.IO.File.Exists(autosave));
 
             turn();
-            Host.RunFrames(10);
+            Host.RunFrames(60);
 
             Assert.Equal(turnBefore + 1, state.turn);
+            Assert.Equal((turnBefore + 1).ToString(), Object.FindObjectOfType<TurnCounter>().turnCount.text);
             Assert.Equal(expected, fs.getFunds(player.factionId));
+            Assert.Equal(expected.ToString(), Object.FindObjectOfType<ResourceCounterController>().fundsValue.text);
             var built = station.getAllAttached<ModuleStock>().Values.Except(modulesBefore).ToList();
             Assert.NotEmpty(built);
             // Enemy shipyards pay 200 a turn, the AI pays no upkeep, and it is charged what it built at its cost multiplier.
