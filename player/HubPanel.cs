@@ -1,5 +1,6 @@
 // The starmap's hub data panel: what a click on a system shows (its name, income, resources, location
 // effects, mission, and the Fleets and Station tabs), with the rows its fleets are listed in.
+using System.Collections.Generic;
 using JALNERO.Core.Common.UI;
 using JALNERO.UI.Buttons;
 using JALNERO.UI.CampaignManager;
@@ -153,8 +154,8 @@ namespace Player
         {
             GameObject go = child(parent, "Mission Summary");
             MissionMiniInfoController mini = go.AddComponent<MissionMiniInfoController>();
-            mini.missionButton = button(go, "Mission", null).gameObject;
-            mini.battleButton = button(go, "Battle", null).gameObject;
+            mini.missionButton = button(go, "Mission", mini.viewDetails).gameObject;
+            mini.battleButton = button(go, "Battle", mini.viewDetails).gameObject;
             mini.missionSpawnInfo = missionSpawnInfo(go);
             mini.missionInfoMessage = child(go, "Message").AddComponent<TextMeshProUGUI>();
             return mini;
@@ -170,25 +171,21 @@ namespace Player
             GameObject s = station.stationContainer;
             station.stationImage = child(s, "Image").AddComponent<Image>();
             station.stationName = child(s, "Name").AddComponent<TextMeshProUGUI>();
-            station.stationFittingLink = button(s, "Fitting", null);
-            station.constructionLink = button(s, "Construction", null);
+            station.stationFittingLink = button(s, "Fitting", station.outfittingButtonPressed);
+            station.constructionLink = button(s, "Construction", station.constructionButtonPressed);
             station.underConstructionController = underConstruction(s, null);
             station.underConstructionController.amInShipyardScreen = false;
             station.yesConstruction = child(s, "Building");
             station.noConstruction = child(s, "Not Building");
             station.notAuthedConstruction = child(s, "Not Authorised");
-            station.changeStationButton = child(s, "Change Station");
+            station.changeStationButton = button(s, "Change Station", station.stationConstructionButtonPressed).gameObject;
             station.changeStationButtonUnavailable = child(s, "Change Station Unavailable");
             station.changeStationButtonNotAuthed = child(s, "Change Station Not Authorised");
-            station.moduleList = child(s, "Modules").AddComponent<ModuleList>();
-            station.moduleList.moduleTemplate = configurableButton(station.moduleList.gameObject, "Module").gameObject;
-            portContents(station.moduleList.moduleTemplate);
-            station.moduleList.availableModuleList = child(s, "Available Modules").AddComponent<AvailableModuleList>();
-            station.moduleList.statListContainer = child(s, "Module Stats");
+            station.moduleList = moduleEditor(s);
 
             station.noStationContainer = child(go, "No Station");
             GameObject none = station.noStationContainer;
-            station.stationPurchaseLink = button(none, "Purchase Station", null);
+            station.stationPurchaseLink = button(none, "Purchase Station", station.stationConstructionButtonPressed);
             station.completeMissionText = child(none, "Complete Mission").AddComponent<TextMeshProUGUI>();
             station.cannotBuildHereText = child(none, "Cannot Build Here").AddComponent<TextMeshProUGUI>();
             station.notAuthorisedToBuildText = child(none, "Not Authorised").AddComponent<TextMeshProUGUI>();
@@ -198,6 +195,35 @@ namespace Player
             station.stationUnderConstructionController = underConstruction(station.buildingStationContainer, null);
             station.stationUnderConstructionController.amInShipyardScreen = false;
             return station;
+        }
+
+        /// The station's module editor: a slot per module port (labelled, as its tooltip, with the
+        /// module fitted or the types the port takes), the stats of the one under the pointer, and
+        /// the modules a clicked slot can take (labelled with their names), one of which is fitted
+        /// and paid for when clicked.
+        static ModuleList moduleEditor(GameObject parent)
+        {
+            ModuleList list = child(parent, "Modules").AddComponent<ModuleList>();
+            list.moduleTemplate = moduleButton(list.gameObject);
+            list.statListContainer = child(parent, "Module Stats");
+            list.statListController = statList(list.statListContainer, "Stats");
+            AvailableModuleList available = child(parent, "Available Modules").AddComponent<AvailableModuleList>();
+            available.buttons = new List<ConfigurableButton>();
+            available.colorSettableItems = new Image[0];
+            available.availableModuleListContainer = child(available.gameObject, "List");
+            available.moduleTemplate = moduleButton(available.availableModuleListContainer);
+            available.statListController = statList(available.gameObject, "Stats");
+            available.noModulesAvailableMessage = child(available.gameObject, "No Modules Available");
+            available.audioSource = available.gameObject.AddComponent<AudioSource>();
+            list.availableModuleList = available;
+            return list;
+        }
+
+        static GameObject moduleButton(GameObject parent)
+        {
+            GameObject go = configurableButton(parent, "Module").gameObject;
+            portContents(go);
+            return go;
         }
 
         /// The enemy deploy warning of a system's mission.

@@ -105,14 +105,15 @@ namespace Player
             }
         }
 
-        /// A left click on the first active button whose name or label is the given text, to each of
-        /// its object's click handlers as the event system sends it.
+        /// A left click on the first active button whose name or label (or, for an icon button, its
+        /// tooltip) is the given text, to each of its object's click handlers as the event system sends it.
         static void click(string name)
         {
             Button button = UnityEngine.Object.FindObjectsOfType<Button>().FirstOrDefault(b =>
                 string.Equals(b.name, name, StringComparison.OrdinalIgnoreCase)
                 || string.Equals(b.gameObject.GetComponentInChildren<TextMeshProUGUI>()?.text, name, StringComparison.OrdinalIgnoreCase)
-                || string.Equals(b.gameObject.GetComponentInChildren<Text>()?.text, name, StringComparison.OrdinalIgnoreCase));
+                || string.Equals(b.gameObject.GetComponentInChildren<Text>()?.text, name, StringComparison.OrdinalIgnoreCase)
+                || string.Equals(b.GetComponent<JALNERO.UI.Buttons.ConfigurableButton>()?.toolTip.label.text, name, StringComparison.OrdinalIgnoreCase));
             if (button == null)
             {
                 Debug.LogWarning("No button '" + name + "' to click");
