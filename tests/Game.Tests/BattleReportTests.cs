@@ -18,20 +18,26 @@ namespace Game.Tests
     public class BattleReportTests
     {
 
-        /// The system's mission info opened as the starmap's mission panel opens it, and its Auto
-        /// Resolve button clicked; the report is shown.
+        /// The system selected on the starmap, its battle's details opened from the hub panel's
+        /// mission summary, and their Auto Resolve button clicked; the report is shown.
         static BattleReport autoResolve(StarSystem location)
         {
-            Service<SupervisorService>.GetInstance().events.FireCampaignModalChange(ModalManager.ModalTypes.MissionInfo, location);
+            GameStart.line("click " + location.name);
+            GameStart.line("click Battle");
             GameStart.line("click Auto Resolve");
             ModalManager modals = Object.FindObjectOfType<ModalManager>();
             Assert.Equal(ModalManager.ModalTypes.BattleReport, modals.GetCurrentModal());
             return modals.battleReportController.battleReport.battleReport;
         }
 
-        static StarFleet playerFleet(State state, int ships)
+        /// The player's five-ship fleet moved to the location, its arrival handled as the starmap
+        /// handles one (the system is explored, so it can be selected).
+        static void arrive(State state, StarSystem location)
         {
-            return state.starMap.starSystems.SelectMany(s => s.fleets).First(f => f.getFaction() == state.factionStates.localPlayerFaction && f.shipCount() == ships);
+            StarFleet fleet = state.starMap.starSystems.SelectMany(s => s.fleets).First(f => f.getFaction() == state.factionStates.localPlayerFaction && f.shipCount() == 5);
+            StarSystem from = fleet.location;
+            fleet.setLocation(location);
+            Service<SupervisorService>.GetInstance().events.FireStarmapArrive(fleet, from, location);
         }
 
         [Fact]
@@ -39,7 +45,7 @@ namespace Game.Tests
         {
             State state = GameStart.storyCampaign();
             StarSystem kepler = state.starMap.findByRefName("kepler-reach");
-            playerFleet(state, 5).setLocation(kepler);
+            arrive(state, kepler);
             Assert.True(kepler.isContested());
 
             BattleReport report = autoResolve(kepler);
@@ -60,7 +66,7 @@ namespace Game.Tests
         {
             State state = GameStart.storyCampaign();
             StarSystem bastion = state.starMap.findByRefName("dsec-bastion");
-            playerFleet(state, 5).setLocation(bastion);
+            arrive(state, bastion);
 
             BattleReport report = autoResolve(bastion);
 

@@ -64,6 +64,22 @@ namespace Game.Tests
             Assert.Equal(ModalManager.ModalTypes.None, Object.FindObjectOfType<ModalManager>().GetCurrentModal());
         }
 
+        /// The notification list opened by its toggle, and the fleet's arrival row's link clicked:
+        /// the system is selected in the hub panel and the row is cleared.
+        [Fact]
+        public void ArrivalNotificationsLinkSelectsItsSystem()
+        {
+            State state = campaign();
+            HubDataManager panel = Object.FindObjectOfType<HubDataManager>();
+            Assert.Null(panel.getSelectedStarSystem());
+
+            GameStart.line("set Notifications true");
+            GameStart.line("click View System");
+
+            Assert.Same(state.starMap.findByRefName("sol-gate"), panel.getSelectedStarSystem());
+            Assert.Empty(state.activeNotifications);
+        }
+
         [Fact]
         public void ContestedSystemCanBeEnteredButNotPassedThrough()
         {

@@ -21,24 +21,23 @@ namespace Game.Tests
             return item.getResearchedState();
         }
 
-        /// The module editor's insert: the slot is cleared, a new module fitted and its cost paid.
-        static void fitModule(State state, ShipStock station, int slot, string prefabName)
-        {
-            ModuleData module = GameDataGlobal.find<ModuleData>(prefabName);
-            station.clearPort(slot);
-            station.attachItem(new ModuleStock(module.getPrefabName(), station.getFaction(), state), slot);
-            state.factionStates.addToFunds(station.getFaction().factionId, -module.tradeCost, false);
-        }
-
         [Fact]
-        public void ResearchLabFittedToTheStationEarnsResearchEachTurn()
+        public void ResearchLabFittedInTheModuleEditorIsPaidAndEarnsResearchEachTurn()
         {
             State state = GameStart.storyCampaign();
             Faction me = StoryCampaign.player(state);
             ShipStock station = StoryCampaign.home(state).getStation(me);
             Assert.Contains(state.tech.getAllUnlockedModules(me), m => m.prefabName == "Modules/researchLab");
 
-            fitModule(state, station, 9, "Modules/researchLab");
+            int funds = StoryCampaign.funds(state);
+
+            // The station's module editor: the refinery's slot, then the lab among the modules it takes.
+            GameStart.line("click Sol Gate");
+            GameStart.line("click Station");
+            GameStart.line("click Ore refinery");
+            GameStart.line("click Research lab");
+            Assert.Equal("Modules/researchLab", station.getAttachment<ModuleStock>(9).getPrefabName());
+            Assert.Equal(funds - GameDataGlobal.find<ModuleData>("Modules/researchLab").tradeCost, StoryCampaign.funds(state));
 
             Assert.Equal(0, state.factionStates.getResearch(me.factionId));
             StoryCampaign.turn();

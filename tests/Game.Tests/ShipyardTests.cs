@@ -38,9 +38,12 @@ namespace Game.Tests
             int shipsBefore = yard.getLocation().getAllShips(StoryCampaign.player(state)).Count;
             var modals = Object.FindObjectOfType<ModalManager>();
 
-            // Opened as the station's construction button opens it. Showing the chosen design (on
+            // Opened by the station panel's construction button. Showing the chosen design (on
             // opening, and again after the purchase) stops at its 3D preview, whose prefab is not here.
-            Assert.Throws<System.ArgumentException>(() => modals.activateModal(ModalManager.ModalTypes.Shipyard, yard));
+            GameStart.line("click Sol Gate");
+            GameStart.line("click Station");
+            GameStart.line("click Construction");
+            Assert.Equal(ModalManager.ModalTypes.Shipyard, modals.GetCurrentModal());
             Assert.Equal(loadout, Assert.Single(modals.shipyardController.shipyardShipList.listedShips.Keys));
             GameStart.line("click Build");
             GameStart.line("click +");
