@@ -38,8 +38,7 @@ namespace Game.Tests
             int shipsBefore = yard.getLocation().getAllShips(StoryCampaign.player(state)).Count;
             var modals = Object.FindObjectOfType<ModalManager>();
 
-            // Opened by the station panel's construction button. Showing the chosen design (on
-            // opening, and again after the purchase) stops at its 3D preview, whose prefab is not here.
+            // Opened by the station panel's construction button.
             GameStart.line("click Sol Gate");
             GameStart.line("click Station");
             GameStart.line("click Construction");
@@ -49,6 +48,7 @@ namespace Game.Tests
             GameStart.line("click +");
             GameStart.line("click Purchase");
 
+            Assert.False(modals.shipyardController.gameObject.activeInHierarchy);
             Assert.Equal(before - 2 * state.loadoutManager.getPresetCost(loadout.shipPresetData), StoryCampaign.funds(state));
             Assert.Equal(knight.prefabName, yard.getBuildOrder().buildItemPrefabName);
             StoryCampaign.turn();
