@@ -20,15 +20,16 @@ namespace Player
         /// notification list it waits for.
         static void campaignCounters(GameObject canvas, ManagerController manager)
         {
-            ResourceCounterController funds = child(canvas, "Funds").AddComponent<ResourceCounterController>();
+            GameObject counters = child(canvas, "Counters");
+            ResourceCounterController funds = child(counters, "Funds").AddComponent<ResourceCounterController>();
             counterText(funds.gameObject, out funds.fundsValue, out funds.fundsChangeValue);
-            Button research = button(canvas, "Research", null);
+            Button research = button(counters, "Research", null);
             ResearchCounterController researchCounter = research.gameObject.AddComponent<ResearchCounterController>();
             counterText(research.gameObject, out researchCounter.fundsValue, out researchCounter.fundsChangeValue);
             UnityEventTools.AddPersistentListener(research.onClick, researchCounter.showTechTree);
-            ProtomatterCounterController protomatter = child(canvas, "Protomatter").AddComponent<ProtomatterCounterController>();
+            ProtomatterCounterController protomatter = child(counters, "Protomatter").AddComponent<ProtomatterCounterController>();
             counterText(protomatter.gameObject, out protomatter.fundsValue, out protomatter.fundsChangeValue);
-            GameObject turn = child(canvas, "Turn");
+            GameObject turn = child(counters, "Turn");
             turn.AddComponent<TurnCounter>().turnCount = child(turn, "Value").AddComponent<TextMeshProUGUI>();
 
             Button idle = button(canvas, "Idle Shipyard", null);

@@ -4,7 +4,8 @@
 // label ("rclick NAME" right-clicks it, "shift click NAME" holds Shift; "ROW/NAME" is the one inside
 // the object named or labelled ROW), "drag NAME to NAME" drags one object onto another, "set NAME
 // VALUE" moves the active slider, dropdown or toggle of that name, "key NAME" presses that key
-// ("esc": Escape), any other line is typed text ended with Return.
+// ("esc": Escape), "show NAME" prints the texts the object of that name shows, any other line is
+// typed text ended with Return.
 using System;
 using System.Collections.Concurrent;
 using System.Globalization;
@@ -107,6 +108,10 @@ namespace Player
             {
                 set(line.Trim().Substring("set ".Length));
             }
+            else if (key.StartsWith("show "))
+            {
+                show(line.Trim().Substring("show ".Length));
+            }
             else
             {
                 // With the console closed, a player clicks into the field on show before typing.
@@ -126,6 +131,16 @@ namespace Player
             GameObject target = find<Button>(name);
             if (target == null) Debug.LogWarning("No button '" + name + "' to click");
             else send<IPointerClickHandler>(target, h => h.OnPointerClick(new PointerEventData(EventSystem.current) { button = button }));
+        }
+
+        /// Prints the texts the first active object of that name (or label) and its children show, as
+        /// a player reads them off the screen.
+        static void show(string name)
+        {
+            GameObject target = find<Transform>(name);
+            if (target == null) Debug.LogWarning("Nothing '" + name + "' to show");
+            else Debug.Log(name + ": " + string.Join(" ", target.GetComponentsInChildren<TextMeshProUGUI>().Select(t => t.text)
+                .Concat(target.GetComponentsInChildren<Text>().Select(t => t.text)).Where(t => t != "")));
         }
 
         /// A drag of the first object onto the second: the drag begins on the first, the second takes
