@@ -34,7 +34,7 @@ namespace Player
 
             Button idle = button(canvas, "Idle Shipyard", null);
             IdleShipyardButtonController idleShipyard = idle.gameObject.AddComponent<IdleShipyardButtonController>();
-            idleShipyard.hubDataManager = manager.starmap.hubDataContainer?.GetComponent<HubDataManager>();
+            idleShipyard.hubDataManager = manager.starmap.hubDataContainer.GetComponent<HubDataManager>();
             UnityEventTools.AddPersistentListener(idle.onClick, idleShipyard.handleClick);
 
             Button endTurn = canvas.transform.Find("End Turn").GetComponent<Button>();
@@ -61,7 +61,7 @@ namespace Player
             starmapTab.name = "Panel_Starmap";
             starmapTab.AddComponent<TabPanel>();
             TabController tabs = starmapTab.transform.parent.gameObject.AddComponent<TabController>();
-            HubDataManager hubData = manager.starmap.hubDataContainer?.GetComponent<HubDataManager>();
+            HubDataManager hubData = manager.starmap.hubDataContainer.GetComponent<HubDataManager>();
 
             GameObject go = child(canvas, "Notifications");
             NotificationUIManager n = go.AddComponent<NotificationUIManager>();
