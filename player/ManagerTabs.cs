@@ -31,9 +31,10 @@ namespace Player
         /// A main tab's panel (inactive until chosen) and its button.
         static GameObject mainTab(ManagerController manager, TabGroup panels, string name)
         {
-            GameObject panel = rect(panels.gameObject, name);
+            GameObject panel = tab(panels, name);
             panel.SetActive(false);
-            panel.AddComponent<TabGroupTab>().tabName = name;
+            // a notification's link shows the starmap panel through the tab controller, which hides the others
+            panel.AddComponent<JALNERO.UI.TabPanel>();
             tabButton(manager.mainTabController.gameObject, name);
             return panel;
         }

@@ -4,7 +4,8 @@
 // label ("rclick NAME" right-clicks it, "shift click NAME" holds Shift; "ROW/NAME" is the one inside
 // the object named or labelled ROW), "drag NAME to NAME" drags one object onto another, "set NAME
 // VALUE" moves the active slider, dropdown, toggle or colour picker (#RRGGBB) of that name, "key NAME"
-// presses that key ("esc": Escape), any other line is typed text ended with Return.
+// presses that key ("esc": Escape), "show NAME" prints the texts the object of that name shows, any
+// other line is typed text ended with Return.
 using System;
 using System.Collections.Concurrent;
 using System.Globalization;
@@ -108,6 +109,10 @@ namespace Player
             {
                 set(line.Trim().Substring("set ".Length));
             }
+            else if (key.StartsWith("show "))
+            {
+                show(line.Trim().Substring("show ".Length));
+            }
             else
             {
                 // With the console closed, a player clicks into the field on show before typing.
@@ -129,6 +134,16 @@ namespace Player
             else send<IPointerClickHandler>(target, h => h.OnPointerClick(new PointerEventData(EventSystem.current) { button = button }));
         }
 
+        /// Prints the texts the first active object of that name (or label) and its children show, as
+        /// a player reads them off the screen.
+        static void show(string name)
+        {
+            GameObject target = find<Transform>(name);
+            if (target == null) Debug.LogWarning("Nothing '" + name + "' to show");
+            else Debug.Log(name + ": " + string.Join(" ", target.GetComponentsInChildren<TextMeshProUGUI>().Select(t => t.text)
+                .Concat(target.GetComponentsInChildren<Text>().Select(t => t.text)).Where(t => t != "")));
+        }
+
         /// A drag of the first object onto the second: the drag begins on the first, the second takes
         /// the drop, the drag ends (the moves between, which need a camera, are left out).
         static void drag(string name, string onto)
@@ -143,8 +158,9 @@ namespace Player
             send<IEndDragHandler>(source, h => h.OnEndDrag(pointer));
         }
 
-        /// The first active object with a T whose name (a copy's too) or label is the given text; of
-        /// "ROW/NAME", the one inside the nearest object named or labelled ROW.
+        /// The first active object with a T whose name (a copy's too) or label (an icon button's: its
+        /// tooltip) is the given text; of "ROW/NAME", the one inside the nearest object named or
+        /// labelled ROW.
         static GameObject find<T>(string path)
         {
             int slash = path.LastIndexOf('/');
@@ -167,7 +183,8 @@ namespace Player
         {
             return string.Equals(g.name.Replace("(Clone)", ""), name, StringComparison.OrdinalIgnoreCase)
                 || string.Equals(g.GetComponentInChildren<TextMeshProUGUI>()?.text, name, StringComparison.OrdinalIgnoreCase)
-                || string.Equals(g.GetComponentInChildren<Text>()?.text, name, StringComparison.OrdinalIgnoreCase);
+                || string.Equals(g.GetComponentInChildren<Text>()?.text, name, StringComparison.OrdinalIgnoreCase)
+                || string.Equals(g.GetComponent<JALNERO.UI.Buttons.ConfigurableButton>()?.toolTip.label.text, name, StringComparison.OrdinalIgnoreCase);
         }
 
         /// Sends an event to each enabled handler on the object, as the event system does: an

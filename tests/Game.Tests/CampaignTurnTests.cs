@@ -5,8 +5,10 @@ using JALNERO.Core.GameState.Stock;
 using JALNERO.Core.Starmap;
 using JALNERO.Core.Supervisor;
 using JALNERO.Database.Stock.Manager;
+using JALNERO.UI.CampaignManager;
 using JALNERO.UI.CampaignManager.Modals;
 using JALNERO.UI.CampaignManager.Starmap;
+using JALNERO.UI.CampaignManager.Starmap.HubData;
 using JALNERO.UI.CampaignManager.Starmap.Network;
 using UnityEngine;
 using UnityEngine.StandIn;
@@ -23,8 +25,9 @@ namespace Game.Tests
             Assert.True(GameStart.turn(), "turn processing did not complete");
         }
 
-        /// The End Turn button: the turn counter moves on, the player is paid income less upkeep,
-        /// the strategic AI takes its turn and spends, and the turn ends with an autosave.
+        /// The End Turn button: the turn counter moves on, the player is paid income less upkeep (the
+        /// funds counter shows it), the strategic AI takes its turn and spends, and the turn ends with
+        /// an autosave.
         [Fact]
         public void EndTurnButtonPaysIncomeRunsTheAIsTurnAndAutosaves()
         {
@@ -44,10 +47,12 @@ namespace Game.Tests
             Assert.False(System.IO.File.Exists(autosave));
 
             turn();
-            Host.RunFrames(10);
+            Host.RunFrames(60);
 
             Assert.Equal(turnBefore + 1, state.turn);
+            Assert.Equal((turnBefore + 1).ToString(), Object.FindObjectOfType<TurnCounter>().turnCount.text);
             Assert.Equal(expected, fs.getFunds(player.factionId));
+            Assert.Equal(expected.ToString(), Object.FindObjectOfType<ResourceCounterController>().fundsValue.text);
             var built = station.getAllAttached<ModuleStock>().Values.Except(modulesBefore).ToList();
             Assert.NotEmpty(built);
             // Enemy shipyards pay 200 a turn, the AI pays no upkeep, and it is charged what it built at its cost multiplier.
@@ -57,6 +62,22 @@ namespace Game.Tests
             Assert.Equal(unspent - spent, fs.getFunds(ai.factionId));
             Assert.True(System.IO.File.Exists(autosave));
             Assert.Equal(ModalManager.ModalTypes.None, Object.FindObjectOfType<ModalManager>().GetCurrentModal());
+        }
+
+        /// The notification list opened by its toggle, and the fleet's arrival row's link clicked:
+        /// the system is selected in the hub panel and the row is cleared.
+        [Fact]
+        public void ArrivalNotificationsLinkSelectsItsSystem()
+        {
+            State state = campaign();
+            HubDataManager panel = Object.FindObjectOfType<HubDataManager>();
+            Assert.Null(panel.getSelectedStarSystem());
+
+            GameStart.line("set Notifications true");
+            GameStart.line("click View System");
+
+            Assert.Same(state.starMap.findByRefName("sol-gate"), panel.getSelectedStarSystem());
+            Assert.Empty(state.activeNotifications);
         }
 
         [Fact]

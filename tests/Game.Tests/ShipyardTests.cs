@@ -38,8 +38,11 @@ namespace Game.Tests
             int shipsBefore = yard.getLocation().getAllShips(StoryCampaign.player(state)).Count;
             var modals = Object.FindObjectOfType<ModalManager>();
 
-            // Opened as the station's construction button opens it.
-            modals.activateModal(ModalManager.ModalTypes.Shipyard, yard);
+            // Opened by the station panel's construction button.
+            GameStart.line("click Sol Gate");
+            GameStart.line("click Station");
+            GameStart.line("click Construction");
+            Assert.Equal(ModalManager.ModalTypes.Shipyard, modals.GetCurrentModal());
             Assert.Equal(loadout, Assert.Single(modals.shipyardController.shipyardShipList.listedShips.Keys));
             GameStart.line("click Build");
             GameStart.line("click +");
