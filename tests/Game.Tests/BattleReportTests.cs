@@ -20,20 +20,26 @@ namespace Game.Tests
     public class BattleReportTests
     {
 
-        /// The system's mission info opened as the starmap's mission panel opens it, and its Auto
-        /// Resolve button clicked; the report is shown.
+        /// The system selected on the starmap, its battle's details opened from the hub panel's
+        /// mission summary, and their Auto Resolve button clicked; the report is shown.
         static BattleReport autoResolve(StarSystem location)
         {
-            Service<SupervisorService>.GetInstance().events.FireCampaignModalChange(ModalManager.ModalTypes.MissionInfo, location);
+            GameStart.line("click " + location.name);
+            GameStart.line("click Battle");
             GameStart.line("click Auto Resolve");
             ModalManager modals = Object.FindObjectOfType<ModalManager>();
             Assert.Equal(ModalManager.ModalTypes.BattleReport, modals.GetCurrentModal());
             return modals.battleReportController.battleReport.battleReport;
         }
 
-        static StarFleet playerFleet(State state, int ships)
+        /// The player's five-ship fleet moved to the location, its arrival handled as the starmap
+        /// handles one (the system is explored, so it can be selected).
+        static void arrive(State state, StarSystem location)
         {
-            return state.starMap.starSystems.SelectMany(s => s.fleets).First(f => f.getFaction() == state.factionStates.localPlayerFaction && f.shipCount() == ships);
+            StarFleet fleet = state.starMap.starSystems.SelectMany(s => s.fleets).First(f => f.getFaction() == state.factionStates.localPlayerFaction && f.shipCount() == 5);
+            StarSystem from = fleet.location;
+            fleet.setLocation(location);
+            Service<SupervisorService>.GetInstance().events.FireStarmapArrive(fleet, from, location);
         }
 
         [Fact]
@@ -41,7 +47,7 @@ namespace Game.Tests
         {
             State state = GameStart.storyCampaign();
             StarSystem kepler = state.starMap.findByRefName("kepler-reach");
-            playerFleet(state, 5).setLocation(kepler);
+            arrive(state, kepler);
             Assert.True(kepler.isContested());
 
             BattleReport report = autoResolve(kepler);
@@ -57,7 +63,7 @@ namespace Game.Tests
             Assert.Equal(ConditionCompletionState.Incomplete, state.campaign.objectives["objective-first-contact"].getConditionCompletionState());
         }
 
-        /// The story's fleet sent to Kepler Reach and its battle started from the mission info: the
+        /// The story's fleet arrived at Kepler Reach and its battle started from the mission info: the
         /// fleet, deployed, arrives through the wormhole; Escape pauses the battle and Resume goes on;
         /// a Knight picked by the pointer is ordered onto a destroyer; the destroyers fall to the
         /// fleet's fire, and the victory screen's Continue returns to the campaign screen with the
@@ -67,8 +73,9 @@ namespace Game.Tests
         {
             State state = GameStart.storyCampaign();
             StarSystem kepler = state.starMap.findByRefName("kepler-reach");
-            playerFleet(state, 5).setLocation(kepler);
-            Service<SupervisorService>.GetInstance().events.FireCampaignModalChange(ModalManager.ModalTypes.MissionInfo, kepler);
+            arrive(state, kepler);
+            GameStart.line("click " + kepler.name);
+            GameStart.line("click Battle");
             GameStart.line("click Start Battle", 400);
             Assert.True(SceneManager.GetSceneByName("battle").isLoaded);
 
@@ -111,7 +118,7 @@ namespace Game.Tests
         {
             State state = GameStart.storyCampaign();
             StarSystem bastion = state.starMap.findByRefName("dsec-bastion");
-            playerFleet(state, 5).setLocation(bastion);
+            arrive(state, bastion);
 
             BattleReport report = autoResolve(bastion);
 

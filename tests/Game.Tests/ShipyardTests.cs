@@ -38,8 +38,11 @@ namespace Game.Tests
             int shipsBefore = yard.getLocation().getAllShips(StoryCampaign.player(state)).Count;
             var modals = Object.FindObjectOfType<ModalManager>();
 
-            // Opened as the station's construction button opens it.
-            modals.activateModal(ModalManager.ModalTypes.Shipyard, yard);
+            // Opened by the station panel's construction button.
+            GameStart.line("click Sol Gate");
+            GameStart.line("click Station");
+            GameStart.line("click Construction");
+            Assert.Equal(ModalManager.ModalTypes.Shipyard, modals.GetCurrentModal());
             Assert.Equal(loadout, Assert.Single(modals.shipyardController.shipyardShipList.listedShips.Keys));
             GameStart.line("click Build");
             GameStart.line("click +");
@@ -107,8 +110,9 @@ namespace Game.Tests
             State state = GameStart.storyCampaign();
             ShipStock station = StoryCampaign.home(state).getStation(StoryCampaign.player(state));
             var yard = station.shipyard;
-            ShipData knight = GameDataGlobal.find<ShipData>("Prefabs/Units/Ships/Knight");
-            new Transactions(state).doShipBuild(knight, state.loadoutManager.getDefaultLoadout(knight.getPrefabName()), yard, 1, true);
+            // A cruiser: only the shipyard module builds it (the station itself builds frigates).
+            ShipData cruiser = GameDataGlobal.find<ShipData>("Prefabs/Units/Ships/bgHeavyCruiser");
+            new Transactions(state).doShipBuild(cruiser, state.loadoutManager.getDefaultLoadout(cruiser.getPrefabName()), yard, 1, true);
             foreach (ModuleStock m in yard.getShipyardModules()) m.isPowered = false;
 
             Assert.False(yard.hasEnoughPowerForBuild());
