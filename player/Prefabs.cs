@@ -31,6 +31,7 @@ namespace Player
             Host.RegisterPrefab("Prefabs/Explosions/Fire", path => effect<HullFire>(path));
             Host.RegisterPrefab("Prefabs/Drops/salvagebox_", dropBox);
             Host.RegisterPrefab("Skyboxes/", path => Resources.Load<Material>("Materials/" + lastPart(path)));
+            Host.RegisterPrefab("Materials/Outline", outlineMaterial);
         }
 
         static string lastPart(string path)

@@ -213,8 +213,7 @@ namespace Player
         static void point(string name)
         {
             JALNERO.Core.Tactical.Ship.OperationsControl unit = UnityEngine.Object.FindObjectsOfType<JALNERO.Core.Tactical.Ship.OperationsControl>().FirstOrDefault(o =>
-                string.Equals(o.databaseShip?.shipData?.displayName, name, StringComparison.OrdinalIgnoreCase)
-                || string.Equals(o.name.Replace("(Clone)", ""), name, StringComparison.OrdinalIgnoreCase));
+                string.Equals(o.databaseShip?.shipData?.displayName, name, StringComparison.OrdinalIgnoreCase) || named(o.gameObject, name));
             if (unit == null)
             {
                 Debug.LogWarning("No unit '" + name + "' to point at");

@@ -63,7 +63,6 @@ namespace Player
             Host.RegisterScene("manager", buildManager);
             Host.RegisterScene("battle", buildBattle);
             Host.RegisterScene("battleTest2", buildPerformanceTest);
-            Host.RegisterPrefab("Materials/Outline", outlineMaterial);
             Host.RegisterScene("credits", buildCredits);
             registerPrefabs();
         }
