@@ -71,15 +71,8 @@ namespace Game.Tests
         [Fact]
         public void StoryBattleFromTheMissionInfoIsWonByTheFleetsFireAndContinueShowsItsReport()
         {
-            State state = GameStart.storyCampaign();
-            StarSystem kepler = state.starMap.findByRefName("kepler-reach");
-            arrive(state, kepler);
-            GameStart.line("click " + kepler.name);
-            GameStart.line("click Battle");
-            GameStart.line("click Start Battle", 400);
+            State state = GameStart.storyBattle();
             Assert.True(SceneManager.GetSceneByName("battle").isLoaded);
-
-            GameStart.line("click Deploy All", 600);
             Assert.Equal(5, Object.FindObjectsOfType<OperationsControl>().Count(o => o.databaseShip.shipStock.getFaction() == state.factionStates.localPlayerFaction));
             GameStart.line("esc");
             Assert.True(Service<SupervisorService>.GetInstance().match.isPaused());

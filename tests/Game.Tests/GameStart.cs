@@ -43,6 +43,24 @@ namespace Game.Tests
             return Service<SupervisorService>.GetInstance().match.state;
         }
 
+        /// The story's battle at Kepler Reach by the player's lines: the fleet sent there and its turn
+        /// ended, the battle started from the system's details and the fleet deployed through the wormhole.
+        public static State storyBattle()
+        {
+            State state = storyCampaign();
+            line("click Sol Gate");
+            line("click Fleets");
+            line("click New fleet/Checkbox");
+            line("rclick Kepler Reach");
+            turn();
+            Host.RunFrames(300);
+            line("click Kepler Reach");
+            line("click Battle");
+            line("click Start Battle", 400);
+            line("click Deploy All", 600);
+            return state;
+        }
+
         /// Clicks the campaign screen's End Turn button and runs frames until the turn's processing
         /// reports complete, at most maxFrames; answers whether it completed.
         public static bool turn(int maxFrames = 600)
