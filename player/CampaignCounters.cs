@@ -1,5 +1,6 @@
 // The campaign screen's counters (funds, research, protomatter, turn), the idle shipyard button, the
 // end-turn button's states and the notification list with its rows and their links. Nothing is drawn.
+using System.Collections.Generic;
 using JALNERO.Core.Campaign;
 using JALNERO.UI;
 using JALNERO.UI.CampaignManager;
@@ -23,6 +24,7 @@ namespace Player
             GameObject counters = child(canvas, "Counters");
             ResourceCounterController funds = child(counters, "Funds").AddComponent<ResourceCounterController>();
             counterText(funds.gameObject, out funds.fundsValue, out funds.fundsChangeValue);
+            resourceBreakdown(funds.gameObject);
             Button research = button(counters, "Research", null);
             ResearchCounterController researchCounter = research.gameObject.AddComponent<ResearchCounterController>();
             counterText(research.gameObject, out researchCounter.fundsValue, out researchCounter.fundsChangeValue);
@@ -31,6 +33,7 @@ namespace Player
             counterText(protomatter.gameObject, out protomatter.fundsValue, out protomatter.fundsChangeValue);
             GameObject turn = child(counters, "Turn");
             turn.AddComponent<TurnCounter>().turnCount = child(turn, "Value").AddComponent<TextMeshProUGUI>();
+            threatMeter(canvas);
 
             Button idle = button(canvas, "Idle Shipyard", null);
             IdleShipyardButtonController idleShipyard = idle.gameObject.AddComponent<IdleShipyardButtonController>();
@@ -53,6 +56,34 @@ namespace Player
             change = child(counter, "Change").AddComponent<TextMeshProUGUI>();
         }
 
+        /// The production (stations, ships, locations) and upkeep (stations, ships) beside the funds.
+        static void resourceBreakdown(GameObject funds)
+        {
+            GameObject go = child(funds, "Breakdown");
+            ResourceBreakdownController breakdown = go.AddComponent<ResourceBreakdownController>();
+            GameObject production = child(go, "Production"), upkeep = child(go, "Upkeep");
+            breakdown.stationProduction = child(production, "Stations").AddComponent<TextMeshProUGUI>();
+            breakdown.shipProduction = child(production, "Ships").AddComponent<TextMeshProUGUI>();
+            breakdown.locationProduction = child(production, "Locations").AddComponent<TextMeshProUGUI>();
+            breakdown.stationCost = child(upkeep, "Stations").AddComponent<TextMeshProUGUI>();
+            breakdown.shipCost = child(upkeep, "Ships").AddComponent<TextMeshProUGUI>();
+        }
+
+        /// The threat meter: a dit per threat level in a row whose width follows the most dits; a
+        /// dit's placeholder art is a text ("■") so that the player reads the level off it.
+        static void threatMeter(GameObject canvas)
+        {
+            GameObject go = rect(canvas, "Threat");
+            ThreatController threat = go.AddComponent<ThreatController>();
+            threat.threatContainer = rect(go, "Dits").GetComponent<RectTransform>();
+            threat.threatGraphHorizontalLayout = threat.threatContainer.gameObject.AddComponent<HorizontalLayoutGroup>();
+            threat.threatGraphLayoutElement = threat.threatContainer.gameObject.AddComponent<LayoutElement>();
+            threat.threatDit = rect(threat.threatContainer.gameObject, "Dit").GetComponent<RectTransform>();
+            threat.threatDit.gameObject.AddComponent<Image>();
+            threat.threatDit.gameObject.AddComponent<TextMeshProUGUI>().text = "\u25A0";
+            threat.threatDits = new List<GameObject>();
+        }
+
         /// The notification list, shown by its toggle ("Notifications"), with a row template per
         /// kind; the links go through a tab controller whose starmap panel is the starmap tab.
         static NotificationUIManager notifications(GameObject canvas, TurnButtonController turnButton, ManagerController manager)
@@ -71,6 +102,9 @@ namespace Player
             n.notificationList.SetActive(false);
             n.notificationToggle = go.AddComponent<Toggle>();
             UnityEventTools.AddPersistentListener(n.notificationToggle.onValueChanged, n.toggleList);
+            // the unread light on the toggle, put out by the list's read marker once the list is open
+            go.AddComponent<NotificationUILight>().unreadImage = child(go, "Unread");
+            n.notificationList.AddComponent<NotificationUIRead>();
 
             GameObject list = n.notificationList;
             Notification_Arrival arrival = notificationRow<Notification_Arrival>(list, "Arrival");
