@@ -5,6 +5,7 @@ using JALNERO.UI.CampaignManager;
 using JALNERO.UI.CampaignManager.Fitting;
 using JALNERO.UI.CampaignManager.Fitting.Loadouts;
 using JALNERO.UI.CampaignManager.Fitting.ShipList;
+using JALNERO.UI.CampaignManager.Fitting.TechUnlocks;
 using JALNERO.UI.CampaignManager.LoadoutEditor;
 using JALNERO.UI.CampaignManager.Modals;
 using JALNERO.UI.Tactical.ShipList.Ship;
@@ -67,7 +68,34 @@ namespace Player
             selector.hangarItemListController = child(selector.hangarEditor, "Hangar Fitting").AddComponent<HangarFittingListController>();
             selector.hangarItemListController.hangarItemTemplate = hangarItem(selector.hangarItemListController.gameObject);
             selector.hangarItemListController.noItemsLabel = child(selector.hangarItemListController.gameObject, "No Items");
+            techUnlocks(go);
             return selector;
+        }
+
+        /// The tech unlocks (nothing in the code opens them; their namespace puts them in outfitting):
+        /// each ship, turret and module of the match in its list, rebuilt each time the selector shows,
+        /// with its mark or a lock, and the details (name, stats) of the one under the pointer. The
+        /// mark's and the lock's placeholder art are texts ("Mark", "Locked") the player reads.
+        static void techUnlocks(GameObject parent)
+        {
+            GameObject go = child(parent, "Tech Unlocks");
+            TechUnlockController unlocks = go.AddComponent<TechUnlockController>();
+            unlocks.shipList = child(go, "Ships");
+            unlocks.turretList = child(go, "Turrets");
+            unlocks.moduleList = child(go, "Modules");
+            GameObject tech = child(go, "Tech");
+            unlocks.templateItem = tech.AddComponent<TechUnlockItem>();
+            unlocks.templateItem.techUnlockController = unlocks;
+            unlocks.templateItem.icon = child(tech, "Icon").AddComponent<Image>();
+            unlocks.templateItem.nameLabel = child(tech, "Name").AddComponent<Text>();
+            unlocks.templateItem.markContainer = child(tech, "Mark");
+            unlocks.templateItem.markContainer.AddComponent<Text>().text = "Mark";
+            unlocks.templateItem.markLevel = child(unlocks.templateItem.markContainer, "Level").AddComponent<Text>();
+            unlocks.templateItem.lockedIcon = child(tech, "Locked");
+            unlocks.templateItem.lockedIcon.AddComponent<Text>().text = "Locked";
+            unlocks.techUnlockData = child(go, "Details").AddComponent<TechUnlockData>();
+            unlocks.techUnlockData.itemName = printer(unlocks.techUnlockData.gameObject, "Name");
+            unlocks.techUnlockData.statListController = statList(unlocks.techUnlockData.gameObject, "Stats");
         }
 
         /// The choice of the system whose ships are outfitted: a row per system with the player's
