@@ -30,8 +30,7 @@ namespace JALNERO.UI.Tactical.CarrierManager
         public Button buildButton;
         public FighterBuildListController fighterBuildListController;
         /// <summary>
-        /// Public and never set by this class. Slot reads and writes use this value, not
-        /// hangarItem.getSlotId().
+        /// The row's slot, handed on by init. Slot reads and writes use this value.
         /// </summary>
         public int slotId;
 
@@ -96,6 +95,7 @@ namespace JALNERO.UI.Tactical.CarrierManager
             }
             this.fighterBuildListController.gameObject.SetActive(false);
             this.hangarItem = hangarItem;
+            this.slotId = hangarItem.getSlotId();
             this.setUpBuildButton();
         }
 
