@@ -95,6 +95,8 @@ namespace Player
                 Host.HoldKey(KeyCode.LeftShift, true);
                 Host.RunFrame();
                 type(line.Trim().Substring("shift ".Length));
+                // A key is read on its release, the frame after its press: Shift is still held then.
+                Host.RunFrames(2);
                 Host.HoldKey(KeyCode.LeftShift, false);
             }
             else if (key.StartsWith("drag ") && key.Contains(" to "))
