@@ -120,12 +120,14 @@ namespace Player
             button(ui.gameSpeedController.gameObject, "Game Speed", ui.gameSpeedController.handleButtonPress);
             ui.shortcutController = child(controls, "Shortcuts").AddComponent<ShortcutController>();
             ui.stationBuildListManager = stationList(controls, "Station Builds", false, ui.shortcutController);
+            ui.stationBuildListManager.buildQueuesUi = buildQueues(go, ui.stationBuildListManager.gameObject);
             ui.stationModuleListManager = stationList(controls, "Station Modules", true, ui.shortcutController);
             ui.shortcutController.stationModulePanelController = ui.stationModuleListManager;
             ModulePanelController modules = child(controls, "Modules").AddComponent<ModulePanelController>();
             modules.shortcutController = ui.shortcutController;
             modules.abilityButtonTemplate = abilityButton(modules.gameObject);
             ui.shortcutController.modulePanelController = modules;
+            carrierPanel(controls);
             return ui;
         }
 

@@ -43,7 +43,7 @@ namespace Player
         /// the unit's radius, its renderer and its collider on the ships' layer), the pathfinding
         /// collider on its own layer (sized to the model when the ship is assembled), a target point, a
         /// port per slot, the dock points its abilities use, hangar points on a carrier, an Animator
-        /// on a jump gate.
+        /// on a jump gate, a fighter's fixed weapon.
         static GameObject unit(string path)
         {
             ShipData data;
@@ -88,7 +88,19 @@ namespace Player
                 dock.hangarId = 1;
             }
             if (data.isJumpGate) root.AddComponent<Animator>();
+            if (data.hasFixedWeapon) fixedWeapon(root, "Turrets/" + root.name);
             return root;
+        }
+
+        /// A fighter's fixed weapon (its TurretData is named after the unit): FixedWeaponController
+        /// with its Gunner child and a fire point.
+        static void fixedWeapon(GameObject unit, string path)
+        {
+            GameObject go = child(unit, "Fixed Weapon");
+            go.AddComponent<FixedWeaponController>().prefabName = path;
+            GameObject gunner = child(go, "Gunner");
+            gunner.AddComponent<Gunner>();
+            child(gunner, "barrel-firepoint").transform.localPosition = new Vector3(0, 0, 2);
         }
 
         static void dockPoint(GameObject unit, SurfaceDockPoint.PointType type, float radius)
