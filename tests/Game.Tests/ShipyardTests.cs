@@ -43,7 +43,8 @@ namespace Game.Tests
             GameStart.line("click Station");
             GameStart.line("click Construction");
             Assert.Equal(ModalManager.ModalTypes.Shipyard, modals.GetCurrentModal());
-            Assert.Equal(loadout, Assert.Single(modals.shipyardController.shipyardShipList.listedShips.Keys));
+            Assert.Contains(loadout, modals.shipyardController.shipyardShipList.listedShips.Keys);
+            GameStart.line("click Knight");
             GameStart.line("click Build");
             GameStart.line("click +");
             GameStart.line("click Purchase");

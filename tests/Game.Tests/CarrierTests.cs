@@ -1,0 +1,109 @@
+using System.Linq;
+using JALNERO.Core.GameState;
+using JALNERO.Core.Tactical.Ship;
+using JALNERO.UI.Tactical.ShipList;
+using JALNERO.UI.Tactical.ShipList.Ship;
+using JALNERO.UI.Tactical.StationManager;
+using UnityEngine;
+using UnityEngine.StandIn;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// The battle's build queues, carriers and ship list, by the player's lines in the story's battle
+    /// at Kepler Reach.
+    public class CarrierTests
+    {
+        static int funds(State state)
+        {
+            return state.factionStates.getFunds(state.factionStates.localPlayerFaction.factionId);
+        }
+
+        static OperationsControl[] ships(State state, string name)
+        {
+            return Object.FindObjectsOfType<OperationsControl>().Where(o => o.databaseShip.shipData.displayName == name
+                && o.databaseShip.shipStock.getFaction() == state.factionStates.localPlayerFaction).ToArray();
+        }
+
+        /// The story's battle at Kepler Reach started with the fleet left in hyperspace (the D-SEC
+        /// destroyer stays whole), an Odyssey carrier queued at Sol Gate's yard with B: it comes
+        /// through the wormhole; answers it.
+        static OperationsControl carrierInBattle(State state)
+        {
+            GameStart.line("click Sol Gate");
+            GameStart.line("click Fleets");
+            GameStart.line("click New fleet/Checkbox");
+            GameStart.line("rclick Kepler Reach");
+            GameStart.turn();
+            Host.RunFrames(300);
+            GameStart.line("click Kepler Reach");
+            GameStart.line("click Battle");
+            GameStart.line("click Start Battle", 400);
+            GameStart.line("key B");
+            GameStart.line("click Sol Gate/Odyssey carrier", 600);
+            return ships(state, "Odyssey carrier").Single();
+        }
+
+        [Fact]
+        public void KeyBOpensTheBuildQueuesAndAKnightQueuedAtSolGateIsPaidAndJoinsTheBattle()
+        {
+            State state = GameStart.storyBattle();
+            Assert.Equal(2, ships(state, "Knight").Length);
+
+            GameStart.line("key B");
+            Assert.True(Object.FindObjectOfType<BuildQueuesUI>() != null);
+            int before = funds(state);
+            GameStart.line("click Sol Gate/Knight", 300);
+
+            Assert.True(funds(state) < before);
+            Assert.Equal(3, ships(state, "Knight").Count(k => k.databaseShip.shipStock.getStatus() == JALNERO.Core.GameState.Stock.StockItemStatus.Active));
+        }
+
+        [Fact]
+        public void ShipListNamesTheFleetsShips()
+        {
+            GameStart.storyBattle();
+
+            string[] names = Object.FindObjectOfType<ShipList>().GetComponentsInChildren<ShipButton>().Select(b => b.designName.text).OrderBy(n => n).ToArray();
+
+            Assert.Equal(new[] { "Assault carrier APC", "Knight", "Knight", "Recon frigate", "Utility ship" }, names);
+        }
+
+        [Fact]
+        public void CarrierLaunchesItsFightersWithShiftTTheyFireAndShiftRDocksThem()
+        {
+            State state = GameStart.storyCampaign();
+            OperationsControl carrier = carrierInBattle(state);
+            Assert.Equal(6, carrier.hangar.hangarGroupDocked.Count);
+            OperationsControl[] enemies = Object.FindObjectsOfType<OperationsControl>().Where(o => o.databaseShip.shipData.displayName.StartsWith("D-SEC")).ToArray();
+            System.Func<float> hull = () => enemies.Sum(o => o.databaseShip.shipStock.getHull());
+            float before = hull();
+
+            GameStart.line("shift key T");
+            for (int i = 0; i < 3000 && hull() == before; i++) Host.RunFrame();
+            Assert.NotEmpty(carrier.hangar.hangarGroupLaunched);
+            Assert.Contains(carrier.hangar.hangarGroupLaunched, f => f.gameObject.GetComponentInChildren<Gunner>().lastFire > 0);
+            Assert.True(hull() < before);
+
+            GameStart.line("shift key R");
+            for (int i = 0; i < 3000 && carrier.hangar.hangarGroupLaunched.Count > 0; i++) Host.RunFrame();
+            Assert.Empty(carrier.hangar.hangarGroupLaunched);
+            Assert.NotEmpty(carrier.hangar.hangarGroupDocked);
+        }
+
+        [Fact]
+        public void AnEmptyHangarSlotBuildsAFighterIntoThatSlot()
+        {
+            State state = GameStart.storyCampaign();
+            OperationsControl carrier = carrierInBattle(state);
+            int before = funds(state);
+
+            GameStart.line("click Change");
+            GameStart.line("click Bomber/Build", 60);
+
+            Assert.Equal("Bomber", carrier.databaseShip.shipStock.hangarAssignment.getSlot(2)?.displayName);
+            Assert.Equal(9, carrier.hangar.hangarGroupAll.Count);
+            Assert.True(funds(state) < before);
+        }
+    }
+}
