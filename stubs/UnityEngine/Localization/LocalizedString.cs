@@ -1,6 +1,6 @@
 // Stand-in for the Unity Localization package's LocalizedString, LocalizedStringTable and TableReference (not the package's code).
 // A string table is read from StreamingAssets/Locale/<table name>.json, a JSON object of key -> string; a table with no
-// file holds no entry. A LocalizedString answers as the package does for a missing entry.
+// file holds no entry. A LocalizedString answers its table's entry, or, where the entry is missing, as the package does.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -68,6 +68,8 @@ namespace UnityEngine.Localization
 
         public string GetLocalizedString()
         {
+            Tables.StringTableEntry found = entry == null ? null : new LocalizedStringTable(table).GetTable().GetEntry(entry);
+            if (found != null) return found.LocalizedValue;
             return "No translation found for '" + entry + "' in " + table;
         }
     }
