@@ -40,7 +40,7 @@ namespace Player
         }
 
         /// A ship, asteroid or wormhole from its ShipData: UnitPrefabInfo with the model (a box mesh of
-        /// the unit's radius, its renderer and its collider on the ships' layer), the pathfinding
+        /// the unit's radius, its renderer and its collider on the ships' layer, flat on a wormhole), the pathfinding
         /// collider on its own layer (sized to the model when the ship is assembled), a target point, a
         /// port per slot, the dock points its abilities use, hangar points on a carrier, an Animator
         /// on a jump gate.
@@ -55,7 +55,10 @@ namespace Player
             info.shipModel = child(root, "Model");
             info.shipModel.AddComponent<MeshFilter>().sharedMesh = box(radius / Mathf.Sqrt(3f));
             info.shipModel.AddComponent<MeshRenderer>().sharedMaterial = Resources.Load<Material>("Materials/" + root.name);
-            info.shipModel.AddComponent<BoxCollider>().size = Vector3.one * (2 * radius / Mathf.Sqrt(3f));
+            // A jump gate's collider is flat, as its ring is, across the way ships come through it, so the
+            // ships it lets through stay outside it.
+            float side = 2 * radius / Mathf.Sqrt(3f);
+            info.shipModel.AddComponent<BoxCollider>().size = data.isJumpGate ? new Vector3(side, side, 1f) : Vector3.one * side;
             info.shipModel.layer = LayerMask.NameToLayer("Default");
             GameObject pathfinding = child(root, "Pathfinding Collider");
             pathfinding.layer = LayerMask.NameToLayer("PathfindingCollider");
