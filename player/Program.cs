@@ -4,8 +4,8 @@
 // label ("rclick NAME" right-clicks it, "shift click NAME" holds Shift; "ROW/NAME" is the one inside
 // the object named or labelled ROW), "drag NAME to NAME" drags one object onto another, "set NAME
 // VALUE" moves the active slider, dropdown, toggle or colour picker (#RRGGBB) of that name, "key NAME"
-// presses that key ("esc": Escape), "show NAME" prints the texts the object of that name shows, "point
-// NAME" puts the mouse over the unit of that name in a battle ("click" and "rclick" alone click there),
+// presses that key ("esc": Escape; "shift key NAME", "shift click" with Shift held), "show NAME" prints the texts the object of that name shows, "point
+// NAME" puts the mouse over the unit of that name in a battle ("point X Y" at that screen point; "click" and "rclick" alone click there),
 // any other line is typed text ended with Return.
 using System;
 using System.Collections.Concurrent;
@@ -95,6 +95,8 @@ namespace Player
                 Host.HoldKey(KeyCode.LeftShift, true);
                 Host.RunFrame();
                 type(line.Trim().Substring("shift ".Length));
+                // A key or mouse button is released the frame after it is pressed; Shift is held until then.
+                Host.RunFrames(2);
                 Host.HoldKey(KeyCode.LeftShift, false);
             }
             else if (key.StartsWith("drag ") && key.Contains(" to "))
@@ -212,6 +214,14 @@ namespace Player
         /// camera shows it.
         static void point(string name)
         {
+            // "point X Y": the mouse at that screen point (pixels from the bottom left), e.g. on empty space.
+            string[] xy = name.Split(' ');
+            if (xy.Length == 2 && float.TryParse(xy[0], NumberStyles.Float, CultureInfo.InvariantCulture, out float x)
+                && float.TryParse(xy[1], NumberStyles.Float, CultureInfo.InvariantCulture, out float y))
+            {
+                Host.SetMousePosition(new Vector3(x, y, 0));
+                return;
+            }
             JALNERO.Core.Tactical.Ship.OperationsControl unit = UnityEngine.Object.FindObjectsOfType<JALNERO.Core.Tactical.Ship.OperationsControl>().FirstOrDefault(o =>
                 string.Equals(o.databaseShip?.shipData?.displayName, name, StringComparison.OrdinalIgnoreCase) || named(o.gameObject, name));
             if (unit == null)
