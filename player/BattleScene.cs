@@ -2,6 +2,7 @@
 // own match): the main camera, the map controller with the battle's UI, the victory screen
 // and the system menus in the Tactical mode.
 using System.Collections.Generic;
+using Assets.Script.Fleet.Game.Tactical;
 using Assets.Script.Fleet.UI.Tactical;
 using Assets.Scripts.DF.Core.Tactical;
 using JALNERO.Core.Tactical;
@@ -10,9 +11,11 @@ using JALNERO.Core.Tactical.PhotoMode;
 using JALNERO.Core.Tactical.UI;
 using JALNERO.Core.Tactical.UI.ShipList;
 using JALNERO.UI;
+using JALNERO.UI.Animation;
 using JALNERO.UI.Buttons;
 using JALNERO.UI.SystemMenus;
 using JALNERO.UI.Tactical;
+using JALNERO.UI.Tactical.CommandPalette;
 using JALNERO.UI.Tactical.MissionMessages;
 using JALNERO.UI.Tactical.Modules;
 using JALNERO.UI.Tactical.Notifications;
@@ -21,9 +24,12 @@ using JALNERO.UI.Tactical.ShipList;
 using JALNERO.UI.Tactical.ShipList.Ship;
 using JALNERO.UI.Tactical.ShipUI;
 using JALNERO.UI.Tactical.StationManager;
+using JALNERO.UI.Tactical.TacticalNotifications;
 using TMPro;
 using UnityEditor.Events;
 using UnityEngine;
+using UnityEngine.Audio;
+using UnityEngine.Events;
 using UnityEngine.EventSystems;
 using UnityEngine.Localization;
 using UnityEngine.SceneManagement;
@@ -55,6 +61,7 @@ namespace Player
             map.cameraScript = cameraObject.AddComponent<CameraPosition>();
             map.tacticalStringTable = new LocalizedStringTable("Tactical");
             map.gameplayUiReferences = gameUI(canvas);
+            overview(root, map.gameplayUiReferences.activeGameControls);
             MousePointer pointer = child(canvas, "Mouse Pointer").AddComponent<MousePointer>();
             pointer.boxImage = rect(pointer.gameObject, "Box").AddComponent<Image>();
 
@@ -117,7 +124,7 @@ namespace Player
             ui.gameSpeedController.gameSpeedValue = child(ui.gameSpeedController.gameSpeedContainer, "Value").AddComponent<TextMeshProUGUI>();
             ui.gameSpeedController.gameSpeedEditorContainer = child(ui.gameSpeedController.gameObject, "Editor Speed");
             ui.gameSpeedController.gameSpeedEditorValue = child(ui.gameSpeedController.gameSpeedEditorContainer, "Value").AddComponent<TextMeshProUGUI>();
-            button(ui.gameSpeedController.gameObject, "Game Speed", ui.gameSpeedController.handleButtonPress);
+            keyedButton(ui.gameSpeedController.gameObject, "Game Speed", "ToggleSpeed", ui.gameSpeedController.handleButtonPress);
             ui.shortcutController = child(controls, "Shortcuts").AddComponent<ShortcutController>();
             ui.stationBuildListManager = stationList(controls, "Station Builds", false, ui.shortcutController);
             ui.stationModuleListManager = stationList(controls, "Station Modules", true, ui.shortcutController);
@@ -126,7 +133,185 @@ namespace Player
             modules.shortcutController = ui.shortcutController;
             modules.abilityButtonTemplate = abilityButton(modules.gameObject);
             ui.shortcutController.modulePanelController = modules;
+            keyedButton(controls, "Ship Module Shortcuts", "ShipModuleShortcuts", ui.shortcutController.toggleModuleShortcutsMode);
+            keyedButton(controls, "Station Module Shortcuts", "StationModuleShortcuts", ui.shortcutController.toggleStationModuleShortcutsMode);
+            commandUI(canvas);
+            commandPalette(controls, modules);
+            withdraw(controls);
+            commandPoints(controls);
+            tacticalNotifications(go);
             return ui;
+        }
+
+        /// A button with a key: a ConfigurableButton whose shortcut is the input of that name (as
+        /// InputInit binds it), its click wired to the handler.
+        static ConfigurableButton keyedButton(GameObject parent, string name, string input, UnityAction onClick)
+        {
+            ConfigurableButton b = configurableButton(parent, name);
+            b.shortcut = input;
+            UnityEventTools.AddPersistentListener(b.button.onClick, onClick);
+            return b;
+        }
+
+        /// The move order's plate and guide lines (and the point in space a move order goes to).
+        static void commandUI(GameObject canvas)
+        {
+            CommandUI command = rect(canvas, "Command UI").AddComponent<CommandUI>();
+            command.plate = child(command.gameObject, "Plate");
+            command.plate.SetActive(false);
+            command.sphere = child(command.gameObject, "Sphere");
+            command.sphere.SetActive(false);
+        }
+
+        /// The command palette, shown while one of the player's ships is selected: the orders (a
+        /// button each, under the name the orders page looks it up by, with its order's input), the
+        /// tactics, weapons and hangars pages, and the modules panel with the ships' ability buttons.
+        static void commandPalette(GameObject parent, ModulePanelController modules)
+        {
+            GameObject go = child(parent, "Command Palette");
+            CommandPalette palette = go.AddComponent<CommandPalette>();
+            palette.moduleContainer = modules;
+            Orders orders = child(go, "Orders").AddComponent<Orders>();
+            orders.attackOrderLabel = new LocalizedString("Tactical", "attackOrderLabel");
+            orders.attackTurretsOrderLabel = new LocalizedString("Tactical", "attackTurretsOrderLabel");
+            orders.moveOrderLabel = new LocalizedString("Tactical", "moveOrderLabel");
+            orders.retreatOrderLabel = new LocalizedString("Tactical", "retreatOrderLabel");
+            orders.guardOrderLabel = new LocalizedString("Tactical", "guardOrderLabel");
+            orders.captureOrderLabel = new LocalizedString("Tactical", "captureOrderLabel");
+            orders.repairOrderLabel = new LocalizedString("Tactical", "repairOrderLabel");
+            orders.stopOrderLabel = new LocalizedString("Tactical", "stopOrderLabel");
+            orders.holdFireOrderLabel = new LocalizedString("Tactical", "holdFireOrderLabel");
+            orders.mineNearestAsteroidOrderLabel = new LocalizedString("Tactical", "mineNearestAsteroidOrderLabel");
+            orders.detonateOrderLabel = new LocalizedString("Tactical", "detonateOrderLabel");
+            string[,] buttons = {
+                { "Stop", "OrderStop" }, { "Move", "OrderMove" }, { "Attack", "OrderAttack" },
+                { "AttackTurrets", "OrderAttackTurrets" }, { "Guard", "OrderGuard" }, { "Capture", "OrderCapture" },
+                { "Repair", "OrderRepair" }, { "HoldFireToggle", "OrderHoldFire" }, { "MineNearest", "OrderMineNearest" },
+                { "Detonate", "OrderDetonate" }, { "Evacuate", "OrderRetreat" } };
+            for (int i = 0; i < buttons.GetLength(0); i++)
+            {
+                CommandPaletteButton b = configurableButton(orders.gameObject, buttons[i, 0]).gameObject.AddComponent<CommandPaletteButton>();
+                b.inputType = buttons[i, 1];
+                b.orders = orders;
+            }
+            palette.commandContainer = orders;
+
+            Tactics tactics = child(go, "Tactics").AddComponent<Tactics>();
+            tactics.subsystemTargetList = dropDown(tactics.gameObject, "Subsystem Target", System.Enum.GetNames(typeof(JALNERO.Core.Tactical.Ship.AI.AIControl.SubsystemPriorities)));
+            tactics.enemyTargetList = dropDown(tactics.gameObject, "Enemy Target", System.Enum.GetNames(typeof(JALNERO.Core.Tactical.Ship.AI.AIControl.EnemyPriorities)));
+            tactics.check = Resources.Load<Sprite>("UI/Check");
+            tactics.halfCheck = Resources.Load<Sprite>("UI/Half Check");
+            tactics.weaponStatus = checkToggle(tactics.gameObject, "Weapons Free", tactics.weaponsFree);
+            tactics.maneuverStatus = checkToggle(tactics.gameObject, "Maneuver", tactics.maneuver);
+            UnityAction[] formations = { tactics.formationLineButton, tactics.formationWallButton, tactics.formationCrossButton, tactics.formationClawButton, tactics.formationDeltaButton };
+            string[] names = { "Line", "Wall", "Cross", "Claw", "Delta" };
+            for (int i = 0; i < names.Length; i++)
+            {
+                ConfigurableButton b = configurableButton(tactics.gameObject, names[i]);
+                b.gameObject.AddComponent<CommandPaletteButton>();
+                UnityEventTools.AddPersistentListener(b.button.onClick, formations[i]);
+            }
+
+            Weapons weapons = child(go, "Weapons").AddComponent<Weapons>();
+            button(weapons.gameObject, "Enable All", weapons.enableAllButton);
+            button(weapons.gameObject, "Disable All", weapons.disableAllButton);
+            GameObject row = child(weapons.gameObject, "Weapon");
+            row.SetActive(false);
+            row.AddComponent<Button>();
+            WeaponButton weapon = row.AddComponent<WeaponButton>();
+            weapon.nameText = child(row, "Name").AddComponent<Text>();
+            weapon.check = tactics.check;
+            weapon.halfCheck = tactics.halfCheck;
+            weapon.toggle = checkToggle(row, "Toggle", null);
+            weapons.weaponButtonTemplate = row;
+
+            Hangars hangars = child(go, "Hangars").AddComponent<Hangars>();
+            button(hangars.gameObject, "Launch", hangars.launchButton);
+        }
+
+        /// A dropdown's list: a row (MenuItem) per value, labelled with it; the first row's caption.
+        static GameObject dropDown(GameObject parent, string name, string[] values)
+        {
+            GameObject go = child(parent, name);
+            Text caption = child(go, "Caption").AddComponent<Text>();
+            GameObject list = child(go, "List");
+            foreach (string value in values)
+            {
+                JALNERO.UI.Widgets.Dropdown.MenuItem item = child(list, value).AddComponent<JALNERO.UI.Widgets.Dropdown.MenuItem>();
+                item.label = child(item.gameObject, "Label").AddComponent<Text>();
+                item.label.text = value;
+                item.button = item.gameObject.AddComponent<Button>();
+                item.dropDownLabel = caption;
+                item.dropDownList = list;
+            }
+            return list;
+        }
+
+        /// A toggle with its check mark (the graphic the page sets to the check or half-check sprite).
+        static Toggle checkToggle(GameObject parent, string name, UnityAction onChange)
+        {
+            Toggle toggle = child(parent, name).AddComponent<Toggle>();
+            toggle.graphic = child(toggle.gameObject, "Check").AddComponent<Image>();
+            if (onChange != null) UnityEventTools.AddVoidPersistentListener(toggle.onValueChanged, onChange);
+            return toggle;
+        }
+
+        /// Withdraw, offered once the player's ships are all gone, and its countdown with Cancel Withdraw.
+        static void withdraw(GameObject parent)
+        {
+            GameObject go = child(parent, "Withdraw");
+            WithdrawController withdraw = go.AddComponent<WithdrawController>();
+            withdraw.withdrawContainer = child(go, "Offer");
+            button(withdraw.withdrawContainer, "Withdraw", withdraw.withdrawButtonHandler);
+            withdraw.withdrawCancelContainer = child(go, "Countdown");
+            withdraw.withdrawCancelContainer.SetActive(false);
+            withdraw.withdrawCancelCounter = child(withdraw.withdrawCancelContainer, "Counter").AddComponent<TextMeshProUGUI>();
+            button(withdraw.withdrawCancelContainer, "Cancel Withdraw", withdraw.withdrawCancelHandler);
+        }
+
+        /// The player's command points: the bar, its highlight and the value.
+        static void commandPoints(GameObject parent)
+        {
+            CommandPointsUIController points = child(parent, "Command Points").AddComponent<CommandPointsUIController>();
+            points.commandPointBar = child(points.gameObject, "Bar").AddComponent<Image>();
+            points.commandPointBarHighlight = child(points.gameObject, "Highlight").AddComponent<Image>();
+            points.commandPointValue = child(points.gameObject, "Value").AddComponent<Text>();
+        }
+
+        /// The feed of battle notifications (arrivals, ships under fire, abilities): a row each (the
+        /// template), which closes itself when it expires.
+        static void tacticalNotifications(GameObject parent)
+        {
+            GameObject go = rect(parent, "Tactical Notifications");
+            TacticalNotificationManager feed = go.AddComponent<TacticalNotificationManager>();
+            GameObject row = rect(go, "Notification");
+            TacticalNotificationItem item = row.AddComponent<TacticalNotificationItem>();
+            item.text = child(row, "Text").AddComponent<TextMeshProUGUI>();
+            item.cameraView = child(row, "Camera View").AddComponent<RawImage>();
+            row.AddComponent<AnimatableUIElement>();
+            feed.itemTemplate = item;
+            feed.yourShipsExitingHyperspaceNotification = new LocalizedString("Tactical", "yourShipsExitingHyperspaceNotification");
+            feed.alliedShipsExitingHyperspaceNotification = new LocalizedString("Tactical", "alliedShipsExitingHyperspaceNotification");
+            feed.enemyShipsExitingHyperspaceNotification = new LocalizedString("Tactical", "enemyShipsExitingHyperspaceNotification");
+            feed.shipsExitingHyperspaceNotification = new LocalizedString("Tactical", "shipsExitingHyperspaceNotification");
+            feed.yourShipsTakingFireNotification = new LocalizedString("Tactical", "yourShipsTakingFireNotification");
+            feed.alliedShipsTakingFireNotification = new LocalizedString("Tactical", "alliedShipsTakingFireNotification");
+            feed.alliedAbilityArrivedNotification = new LocalizedString("Tactical", "alliedAbilityArrivedNotification");
+        }
+
+        /// The zoomed-out overview (the plane under the map, the vignette, the ambience) and its
+        /// button, Overview (Space).
+        static void overview(GameObject root, GameObject controls)
+        {
+            GameObject go = child(root, "Overview");
+            OverviewManager overview = go.AddComponent<OverviewManager>();
+            overview.pancake = child(go, "Pancake");
+            overview.pancake.AddComponent<MeshRenderer>().sharedMaterial = Resources.Load<Material>("Materials/Blank");
+            overview.pancakeOnCol = new Color(0.2f, 0.4f, 0.6f, 0.3f);
+            overview.vignette = rect(controls, "Vignette").AddComponent<Image>();
+            overview.audioMixer = Resources.Load<AudioMixer>("Audio/Mixer");
+            overview.audioSource = go.AddComponent<AudioSource>();
+            keyedButton(controls, "Overview", "TacticalOverview", overview.toggle);
         }
 
         static PhotoModeController photoMode(GameObject parent)
@@ -375,7 +560,9 @@ namespace Player
             victory.continueButton = button(victory.buttonsContainer, "Continue", victory.returnToManager).gameObject;
             victory.loadButton = button(victory.buttonsContainer, "Load", menu.goLoad).gameObject;
             victory.restartButton = button(victory.buttonsContainer, "Restart", victory.restartMission).gameObject;
-            button(victory.buttonsContainer, "Quit", menu.pauseMenuController.handleQuitToMenuButton);
+            // Quit opens the system menu on its quit-to-title confirm.
+            Button quit = button(victory.buttonsContainer, "Quit", menu.goTop);
+            UnityEventTools.AddPersistentListener(quit.onClick, menu.pauseMenuController.handleQuitToMenuButton);
             foreach (GameObject hidden in new[] { victory.background, victory.victoryText, victory.defeatText, victory.buttonsContainer })
             {
                 hidden.SetActive(false);
