@@ -5,7 +5,7 @@
 // the object named or labelled ROW), "drag NAME to NAME" drags one object onto another, "set NAME
 // VALUE" moves the active slider, dropdown, toggle or colour picker (#RRGGBB) of that name, "key NAME"
 // presses that key ("esc": Escape; "shift key NAME", "shift click" with Shift held), "show NAME" prints the texts the object of that name shows, "point
-// NAME" puts the mouse over the unit of that name in a battle ("point X Y" at that screen point; "click" and "rclick" alone click there),
+// NAME" puts the mouse over the unit of that name in a battle ("point NAME N" the Nth, "point X Y" at that screen point; "click" and "rclick" alone click there),
 // any other line is typed text ended with Return.
 using System;
 using System.Collections.Concurrent;
@@ -222,8 +222,13 @@ namespace Player
                 Host.SetMousePosition(new Vector3(x, y, 0));
                 return;
             }
-            JALNERO.Core.Tactical.Ship.OperationsControl unit = UnityEngine.Object.FindObjectsOfType<JALNERO.Core.Tactical.Ship.OperationsControl>().FirstOrDefault(o =>
-                string.Equals(o.databaseShip?.shipData?.displayName, name, StringComparison.OrdinalIgnoreCase) || named(o.gameObject, name));
+            // "point NAME N": the Nth unit of that name (of two Knights, "point Knight 2" the second).
+            int nth = 1;
+            int space = name.LastIndexOf(' ');
+            if (space > 0 && int.TryParse(name.Substring(space + 1), out nth)) name = name.Substring(0, space);
+            else nth = 1;
+            JALNERO.Core.Tactical.Ship.OperationsControl unit = UnityEngine.Object.FindObjectsOfType<JALNERO.Core.Tactical.Ship.OperationsControl>().Where(o =>
+                string.Equals(o.databaseShip?.shipData?.displayName, name, StringComparison.OrdinalIgnoreCase) || named(o.gameObject, name)).Skip(nth - 1).FirstOrDefault();
             if (unit == null)
             {
                 Debug.LogWarning("No unit '" + name + "' to point at");
