@@ -23,6 +23,11 @@ namespace Game.Tests
         public static void mainMenu()
         {
             Host.Reset();
+            // The input manager keeps each input's press history (double clicks) for the process's life;
+            // a new run's clock starts again at 0, so the history goes with the old clock.
+            var presses = (System.Collections.IDictionary)typeof(JALNERO.Core.GBInput.GBInputManager)
+                .GetField("pressTimes", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
+            foreach (JALNERO.Core.GBInput.PressTime press in presses.Values) press.lastPressTimes = new float[3];
             Service<SupervisorService>.Init();
             Service<ConsoleController>.GetInstance().amVisible = false;
             Player.Scenes.register();
@@ -44,10 +49,12 @@ namespace Game.Tests
         }
 
         /// The story's battle at Kepler Reach by the player's lines: the fleet sent there and its turn
-        /// ended, the battle started from the system's details and the fleet deployed through the wormhole.
-        public static State storyBattle()
+        /// ended, the battle started from the system's details and the fleet deployed through the wormhole;
+        /// beforeSending, if given, runs first on the campaign screen (e.g. a refit).
+        public static State storyBattle(System.Action<State> beforeSending = null)
         {
             State state = storyCampaign();
+            beforeSending?.Invoke(state);
             line("click Sol Gate");
             line("click Fleets");
             line("click New fleet/Checkbox");
