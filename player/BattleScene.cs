@@ -229,12 +229,15 @@ namespace Player
             button(hangars.gameObject, "Launch", hangars.launchButton);
         }
 
-        /// A dropdown's list: a row (MenuItem) per value, labelled with it; the first row's caption.
+        /// A dropdown: clicking it opens its list, a row (MenuItem) per value, labelled with it, which
+        /// sets the caption.
         static GameObject dropDown(GameObject parent, string name, string[] values)
         {
             GameObject go = child(parent, name);
+            go.AddComponent<Button>();
             Text caption = child(go, "Caption").AddComponent<Text>();
             GameObject list = child(go, "List");
+            go.AddComponent<JALNERO.UI.Widgets.Dropdown.Button>().dropDownList = list;
             foreach (string value in values)
             {
                 JALNERO.UI.Widgets.Dropdown.MenuItem item = child(list, value).AddComponent<JALNERO.UI.Widgets.Dropdown.MenuItem>();
