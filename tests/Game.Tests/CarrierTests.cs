@@ -30,15 +30,6 @@ namespace Game.Tests
         /// through the wormhole; answers it.
         static OperationsControl carrierInBattle(State state)
         {
-            GameStart.line("click Sol Gate");
-            GameStart.line("click Fleets");
-            GameStart.line("click New fleet/Checkbox");
-            GameStart.line("rclick Kepler Reach");
-            GameStart.turn();
-            Host.RunFrames(300);
-            GameStart.line("click Kepler Reach");
-            GameStart.line("click Battle");
-            GameStart.line("click Start Battle", 400);
             GameStart.line("key B");
             GameStart.line("click Sol Gate/Odyssey carrier", 600);
             return ships(state, "Odyssey carrier").Single();
@@ -72,7 +63,7 @@ namespace Game.Tests
         [Fact]
         public void CarrierLaunchesItsFightersWithShiftTTheyFireAndShiftRDocksThem()
         {
-            State state = GameStart.storyCampaign();
+            State state = GameStart.storyBattle(deploy: false);
             OperationsControl carrier = carrierInBattle(state);
             Assert.Equal(6, carrier.hangar.hangarGroupDocked.Count);
             OperationsControl[] enemies = Object.FindObjectsOfType<OperationsControl>().Where(o => o.databaseShip.shipData.displayName.StartsWith("D-SEC")).ToArray();
@@ -94,7 +85,7 @@ namespace Game.Tests
         [Fact]
         public void AnEmptyHangarSlotBuildsAFighterIntoThatSlot()
         {
-            State state = GameStart.storyCampaign();
+            State state = GameStart.storyBattle(deploy: false);
             OperationsControl carrier = carrierInBattle(state);
             int before = funds(state);
 
