@@ -62,11 +62,20 @@ namespace JALNERO.Database.Stock.Manager
 										   0 - orderCost);
 			
 			shipyard.setBuildOrder(itemToBuild.prefabName, loadout, count);
-			// With instant build (a skirmish) the ordered ships are delivered at once.
-			for (int i = 0; state.gameOptions.instantBuild && i < count; i++)
+			// With instant build (a skirmish) the ordered ships are delivered at once, the local
+			// player's raising what a delivery raises.
+			if (state.gameOptions.instantBuild)
 			{
-				shipyard.completeBuildProgress();
-				shipyard.updateBuildOrder();
+				for (int i = 0; i < count; i++)
+				{
+					shipyard.completeBuildProgress();
+					ShipStock builtShip = shipyard.updateBuildOrder();
+					if (builtShip != null && builtShip.getFaction() == state.factionStates.localPlayerFaction)
+					{
+						new JALNERO.Core.Campaign.Notifications.Notification(builtShip.getFaction(), builtShip.getLocation(), JALNERO.Core.Campaign.Notifications.NotificationController.NotificationType.ShipBuilt, state, null, builtShip);
+						Service<SupervisorService>.GetInstance().events.FireStarmapNewShip(builtShip);
+					}
+				}
 			}
 			UnityEngine.Debug.Log("Firing shipyard build start");
 			Service<SupervisorService>.GetInstance().events.FireShipyardBuildStart(shipyard);
