@@ -173,9 +173,9 @@ namespace Player
             station.stationName = child(s, "Name").AddComponent<TextMeshProUGUI>();
             station.stationFittingLink = button(s, "Fitting", station.outfittingButtonPressed);
             station.constructionLink = button(s, "Construction", station.constructionButtonPressed);
-            station.underConstructionController = underConstruction(s, null);
-            station.underConstructionController.amInShipyardScreen = false;
             station.yesConstruction = child(s, "Building");
+            station.underConstructionController = underConstruction(station.yesConstruction, null);
+            station.underConstructionController.amInShipyardScreen = false;
             station.noConstruction = child(s, "Not Building");
             station.notAuthedConstruction = child(s, "Not Authorised");
             station.changeStationButton = button(s, "Change Station", station.stationConstructionButtonPressed).gameObject;
