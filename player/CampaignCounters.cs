@@ -18,7 +18,7 @@ namespace Player
         /// The counters, each a value and its change per turn (the research counter opens the tech
         /// tree), the turn, the idle shipyard button, and the End Turn button's states and the
         /// notification list it waits for.
-        static void campaignCounters(GameObject canvas, ManagerController manager)
+        static void campaignCounters(GameObject canvas, ManagerController manager, TurnButtonController turnButton)
         {
             GameObject counters = child(canvas, "Counters");
             ResourceCounterController funds = child(counters, "Funds").AddComponent<ResourceCounterController>();
@@ -37,13 +37,6 @@ namespace Player
             idleShipyard.hubDataManager = manager.starmap.hubDataContainer.GetComponent<HubDataManager>();
             UnityEventTools.AddPersistentListener(idle.onClick, idleShipyard.handleClick);
 
-            Button endTurn = canvas.transform.Find("End Turn").GetComponent<Button>();
-            TurnButtonController turnButton = endTurn.gameObject.AddComponent<TurnButtonController>();
-            turnButton.turnButton = endTurn;
-            turnButton.icon = child(endTurn.gameObject, "Icon").AddComponent<Image>();
-            turnButton.iconDisabled = child(endTurn.gameObject, "Icon Disabled").AddComponent<Image>();
-            turnButton.busySpinner = child(endTurn.gameObject, "Busy");
-            turnButton.starmapUI = manager.starmap;
             turnButton.notificationUiManager = notifications(canvas, turnButton, manager);
         }
 
@@ -58,8 +51,6 @@ namespace Player
         static NotificationUIManager notifications(GameObject canvas, TurnButtonController turnButton, ManagerController manager)
         {
             GameObject starmapTab = manager.starmap.transform.parent.gameObject;
-            starmapTab.name = "Panel_Starmap";
-            starmapTab.AddComponent<TabPanel>();
             TabController tabs = starmapTab.transform.parent.gameObject.AddComponent<TabController>();
             HubDataManager hubData = manager.starmap.hubDataContainer.GetComponent<HubDataManager>();
 

@@ -46,6 +46,7 @@ namespace Player
             reader.IsBackground = true;
             reader.Start();
 
+            System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
             int framesSinceLine = framesPerLine - framesBeforeInput;
             int framesLeft = -1;
             while (!Host.QuitRequested && framesLeft != 0)
@@ -60,11 +61,10 @@ namespace Player
                 {
                     framesLeft = framesAfterInput;
                 }
-                else if (!Console.IsInputRedirected)
-                {
-                    Thread.Sleep(15);
-                }
                 Host.RunFrame();
+                // Frames keep the game's own time, typed or piped: a frame's step is waited out.
+                int ahead = (int)(Time.unscaledTime * 1000 - clock.ElapsedMilliseconds);
+                if (ahead > 0) Thread.Sleep(ahead);
                 framesSinceLine++;
                 if (framesLeft > 0) framesLeft--;
             }
@@ -134,11 +134,12 @@ namespace Player
             }
         }
 
-        /// A click on the first active button whose name or label is the given text, to each of its
-        /// object's click handlers as the event system sends it.
+        /// A click on the first active object with a click handler (a button, a hub, a tab, ...) whose
+        /// name or label is the given text (the innermost, where one holds another), to each of its
+        /// click handlers as the event system sends it.
         static void click(string name, PointerEventData.InputButton button)
         {
-            GameObject target = find<Button>(name);
+            GameObject target = find<IPointerClickHandler>(name, true);
             if (target == null) Debug.LogWarning("No button '" + name + "' to click");
             else send<IPointerClickHandler>(target, h => h.OnPointerClick(new PointerEventData(EventSystem.current) { button = button }));
         }
@@ -169,14 +170,15 @@ namespace Player
 
         /// The first active object with a T whose name (a copy's too) or label (an icon button's: its
         /// tooltip) is the given text; of "ROW/NAME", the one inside the nearest object named or
-        /// labelled ROW.
-        static GameObject find<T>(string path)
+        /// labelled ROW; innermost: not one that holds another such object.
+        static GameObject find<T>(string path, bool innermost = false)
         {
             int slash = path.LastIndexOf('/');
             string name = path.Substring(slash + 1), row = slash < 0 ? null : path.Substring(0, slash);
-            return UnityEngine.Object.FindObjectsOfType<GameObject>()
+            GameObject[] found = UnityEngine.Object.FindObjectsOfType<GameObject>()
                 .Where(g => g.GetComponent<T>() != null && named(g, name) && depth(g.transform, row) >= 0)
-                .OrderBy(g => depth(g.transform, row)).FirstOrDefault();
+                .OrderBy(g => depth(g.transform, row)).ToArray();
+            return found.FirstOrDefault(g => !innermost || !found.Any(f => f != g && f.GetComponentsInParent<Transform>().Contains(g.transform)));
         }
 
         /// How many objects lie between the object and its nearest parent named or labelled row; -1: none.

@@ -158,6 +158,8 @@ namespace Player
             ManagerController manager = child(canvas, "Manager Controller").AddComponent<ManagerController>();
             TabGroup panels = child(canvas, "Panels").AddComponent<TabGroup>();
             GameObject starmapTab = tab(panels, "Starmap");
+            starmapTab.name = "Panel_Starmap";
+            starmapTab.AddComponent<JALNERO.UI.TabPanel>();
             manager.starmap = starmapUI(starmapTab, audio);
             manager.mainTabController = child(canvas, "Tabs").AddComponent<TabButtonGroup>();
             manager.mainTabController.tabGroup = panels;
@@ -170,13 +172,19 @@ namespace Player
             manager.starmap.modalManager = manager.modalManager;
             hubPanel(starmapTab, manager.starmap, manager.modalManager, audio);
             mainTabs(manager, panels, manager.modalManager, audio);
-            button(canvas, "End Turn", manager.turnButtonHandler);
+            Button endTurn = button(canvas, "End Turn", manager.turnButtonHandler);
+            TurnButtonController turnButton = endTurn.gameObject.AddComponent<TurnButtonController>();
+            turnButton.turnButton = endTurn;
+            turnButton.icon = child(endTurn.gameObject, "Icon").AddComponent<Image>();
+            turnButton.iconDisabled = child(endTurn.gameObject, "Icon Disabled").AddComponent<Image>();
+            turnButton.busySpinner = child(endTurn.gameObject, "Busy");
+            turnButton.starmapUI = manager.starmap;
             Button design = button(canvas, "Design", null);
             UnityEventTools.AddPersistentListener(design.onClick, design.gameObject.AddComponent<DesignButtonController>().handleClick);
 
             SystemMenuController menu = systemMenus(canvas, SystemMenuController.OperatingMode.CampaignManager, null);
             popUpButtons(manager.modalManager, menu);
-            campaignCounters(canvas, manager);
+            campaignCounters(canvas, manager, turnButton);
             root.SetActive(true);
         }
 
@@ -202,7 +210,6 @@ namespace Player
             hub.fleetIconContainer = child(hub.gameObject, "Fleets").transform;
             hub.inaccessibleIcon = child(hub.gameObject, "Inaccessible");
             hub.lowPowerIcon = child(hub.gameObject, "Low Power");
-            hub.gameObject.AddComponent<Button>();
             starmap.selectedHubIcon = rect(starmap.starmap, "Selected Hub");
             starmap.noStarmapLoadedLabel = child(go, "No Starmap Loaded");
             starmap.fleetIconTemplate = child(go, "Fleet Icon").AddComponent<Image>();
@@ -243,7 +250,6 @@ namespace Player
             b.tabName = tabName;
             b.activeState = child(b.gameObject, "On");
             b.inactiveState = child(b.gameObject, "Off");
-            b.gameObject.AddComponent<Button>();
             return b;
         }
 
