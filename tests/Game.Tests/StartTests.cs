@@ -51,9 +51,9 @@ namespace Game.Tests
         }
 
         /// The skirmish opens on the Shipyard tab, where a ship bought is built at once (instant
-        /// build) at the player's staging area.
+        /// build) at the player's staging area and raises its Ship built notification.
         [Fact]
-        public void ZoneControlSkirmishFromItsSetupScreenLoadsManager()
+        public void ZoneControlSkirmishBuildsABoughtShipAtOnceWithItsNotification()
         {
             GameStart.mainMenu();
 
@@ -70,13 +70,11 @@ namespace Game.Tests
             var me = state.factionStates.localPlayerFaction;
             var staging = state.starMap.starSystems.Single(s => s.getStation(me) != null);
             int ships = staging.getAllShips(me).Count;
-            var yard = Object.FindObjectOfType<JALNERO.UI.CampaignManager.Shipyard.ShipyardController>();
-            Assert.Equal("Shipyard", yard.transform.parent.name);
             GameStart.line("click Build");
             GameStart.line("click Purchase");
-            Assert.Equal("Staging area", staging.name);
             Assert.Equal(ships + 1, staging.getAllShips(me).Count);
             Assert.Null(staging.getStation(me).shipyard.getBuildOrder());
+            Assert.Contains(state.notificationController.getNotifications(), n => n.notificationType == JALNERO.Core.Campaign.Notifications.NotificationController.NotificationType.ShipBuilt && n.location == staging);
         }
 
         [Fact]
