@@ -577,7 +577,6 @@ namespace Player
         {
             GameObject go = child(parent, name);
             PortButton b = go.AddComponent<PortButton>();
-            go.AddComponent<Button>();
             b.listManager = list;
             b.equipmentAreaController = area;
             b.selectedImage = child(go, "Selected").AddComponent<Image>();
@@ -859,7 +858,6 @@ namespace Player
             controller.button.tabText = child(tab, "Label").AddComponent<TextMeshProUGUI>();
             controller.button.activeGO = child(tab, "On");
             controller.button.inActiveGO = child(tab, "Off");
-            tab.AddComponent<Button>();
 
             GameObject tree = rect(go, "Tree");
             TechTreeUI ui = tree.AddComponent<TechTreeUI>();
