@@ -5,27 +5,41 @@ using JALNERO.Data;
 using JALNERO.Database.Stock.Manager;
 using JALNERO.UI.CampaignManager.LoadoutEditor;
 using JALNERO.UI.CampaignManager.Modals;
+using JALNERO.UI.CampaignManager.Fitting;
+using JALNERO.UI.CampaignManager.Fitting.PortList;
+using UnityEngine.EventSystems;
 using Xunit;
 
 namespace Game.Tests
 {
     public class LoadoutTests
     {
-        /// The loadout list's "new" button: a deleteable loadout copying the ship's fitting.
-        static LoadoutData createNew(State state, ShipStock ship)
+        /// On the Outfitting tab, the first ship's loadout list's Create: a new loadout copying its
+        /// fitting, "<New loadout>".
+        static void createNew()
         {
-            LoadoutData loadout = state.loadoutManager.addLoadout(ship.getGameData<ShipData>());
-            loadout.shipPresetData = ship.getShipPreset();
-            loadout.deleteable = true;
-            return loadout;
+            GameStart.line("click Outfitting");
+            GameStart.line("click Ship");
+            GameStart.line("click Loadout", 30);
+            GameStart.line("click Create");
         }
 
-        /// The loadout editor: edits go to a copy, saving clones the copy's preset into the loadout.
-        static void editAndSave(LoadoutData loadout, string turret, int port)
+        /// In the Design button's loadout editor, the new loadout chosen, its port's row clicked, Change,
+        /// the turret chosen as its entry in the equipment list does (the story's tech tree lists no
+        /// turrets), Equip, Save and Close; answers the loadout.
+        static LoadoutData editAndSave(string turret, int port)
         {
-            LoadoutData copy = loadout.Clone();
-            copy.shipPresetData.setEquipmentById(GameDataGlobal.find<TurretData>(turret), port);
-            loadout.shipPresetData = copy.shipPresetData.Clone();
+            GameStart.line("click Design");
+            GameStart.line("click Loadout");
+            GameStart.line("click <New loadout>", 30);
+            UnityEngine.Object.FindObjectsOfType<PortButton>().First(b => b.fittingPort.portNumber == port).OnPointerClick(new PointerEventData(EventSystem.current));
+            GameStart.line("click Change");
+            FittingUIService.selectTurret(GameDataGlobal.find<TurretData>(turret));
+            GameStart.line("click Equip");
+            GameStart.line("click Save");
+            LoadoutData loadout = UnityEngine.Object.FindObjectOfType<LoadoutEditorController>().getSelectedLoadout();
+            GameStart.line("click Loadout Editor/Close");
+            return loadout;
         }
 
         /// The campaign screen's Design button opens the loadout editor with a row per loadout of the
@@ -53,15 +67,15 @@ namespace Game.Tests
         public void ApplyingACheaperLoadoutRefitsTheShipAndRefundsTheDifference()
         {
             State state = GameStart.storyCampaign();
-            LoadoutData loadout = createNew(state, StoryCampaign.home(state).getAllShips(StoryCampaign.player(state)).First(s => s.getPrefabName() == "Prefabs/Units/Ships/Knight"));
-            loadout.displayName = "Cheap";
-            editAndSave(loadout, "Turrets/pointDefence", 1);
-            int before = StoryCampaign.funds(state);
-
+            createNew();
+            LoadoutData loadout = editAndSave("Turrets/pointDefence", 1);
+            // the new loadout is still the ship's chosen one: the hull's standard (labelled Knight) first, then it
             GameStart.line("click Outfitting");
-            GameStart.line("click Ship");
             GameStart.line("click Loadout", 30);
-            GameStart.line("click Cheap");
+            GameStart.line("click Loadouts/Knight");
+            int before = StoryCampaign.funds(state);
+            GameStart.line("click Loadout", 30);
+            GameStart.line("click <New loadout>");
             ShipStock ship = UnityEngine.Object.FindObjectOfType<LoadoutSelectorController>().getSelectedShip();
 
             Assert.Equal("Prefabs/Units/Ships/Knight", ship.getPrefabName());
@@ -77,11 +91,11 @@ namespace Game.Tests
             State state = GameStart.storyCampaign();
             ShipStock station = StoryCampaign.home(state).getStation(StoryCampaign.player(state));
             ShipStock knight = StoryCampaign.home(state).getAllShips(StoryCampaign.player(state)).First(s => s.getPrefabName() == "Prefabs/Units/Ships/Knight");
-            LoadoutData loadout = createNew(state, knight);
-            editAndSave(loadout, "Turrets/missileLauncher", 1);
+            createNew();
+            LoadoutData loadout = editAndSave("Turrets/missileLauncher", 1);
             new Transactions(state).doShipBuild(knight.getGameData<ShipData>(), loadout, station.shipyard, 1, true);
 
-            editAndSave(loadout, "Turrets/pointDefence", 1);
+            editAndSave("Turrets/pointDefence", 1);
             StoryCampaign.turn();
 
             ShipStock built = StoryCampaign.home(state).getAllShips(StoryCampaign.player(state)).Last(s => s.getPrefabName() == "Prefabs/Units/Ships/Knight");
