@@ -1,12 +1,13 @@
 // The start: does the engine's part and no more. It sets the paths, registers the scene builders,
-// loads the first scene, runs frames, and passes the lines typed on stdin to the game as keyboard
-// input: "`" (or "ctrl+`") is the console key, "click NAME" clicks the active button of that name or
-// label ("rclick NAME" right-clicks it, "shift click NAME" holds Shift; "ROW/NAME" is the one inside
-// the object named or labelled ROW), "drag NAME to NAME" drags one object onto another, "set NAME
-// VALUE" moves the active slider, dropdown, toggle or colour picker (#RRGGBB) of that name, "key NAME"
-// presses that key ("esc": Escape), "show NAME" prints the texts the object of that name shows, "point
-// NAME" puts the mouse over the unit of that name in a battle ("click" and "rclick" alone click there),
-// any other line is typed text ended with Return.
+// loads the first scene, runs frames at the game's rate, and passes the lines typed or piped on stdin
+// to the game as keyboard input: "`" (or "ctrl+`") is the console key, "click NAME" clicks the active
+// button (or other object with a click handler) of that name or label ("rclick NAME" right-clicks it,
+// "shift click NAME" holds Shift; "ROW/NAME" is the one inside the object named or labelled ROW),
+// "drag NAME to NAME" drags one object onto another, "set NAME VALUE" moves the active slider,
+// dropdown, toggle or colour picker (#RRGGBB) of that name, "key NAME" presses that key ("esc":
+// Escape), "show NAME" prints the texts the object of that name shows, "point NAME" puts the mouse
+// over the unit of that name in a battle ("click" and "rclick" alone click there), any other line is
+// typed text ended with Return.
 using System;
 using System.Collections.Concurrent;
 using System.Globalization;
