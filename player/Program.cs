@@ -1,12 +1,14 @@
 // The start: does the engine's part and no more. It sets the paths, registers the scene builders,
-// loads the first scene, runs frames, and passes the lines typed on stdin to the game as keyboard
-// input: "`" (or "ctrl+`") is the console key, "click NAME" clicks the active button of that name or
-// label ("rclick NAME" right-clicks it, "shift click NAME" holds Shift; "ROW/NAME" is the one inside
-// the object named or labelled ROW), "drag NAME to NAME" drags one object onto another, "set NAME
-// VALUE" moves the active slider, dropdown, toggle or colour picker (#RRGGBB) of that name, "key NAME"
-// presses that key ("esc": Escape; "shift key NAME", "shift click" with Shift held), "show NAME" prints the texts the object of that name shows, "point
-// NAME" puts the mouse over the unit of that name in a battle ("point NAME N" the Nth, "point X Y" at that screen point; "click" and "rclick" alone click there),
-// any other line is typed text ended with Return.
+// loads the first scene, runs frames at the game's rate, and passes the lines typed or piped on stdin
+// to the game as keyboard input: "`" (or "ctrl+`") is the console key, "click NAME" clicks the active
+// button (or other object with a click handler) of that name or label ("rclick NAME" right-clicks it,
+// "shift click NAME" holds Shift; "ROW/NAME" is the one inside the object named or labelled ROW),
+// "drag NAME to NAME" drags one object onto another, "set NAME VALUE" moves the active slider,
+// dropdown, toggle or colour picker (#RRGGBB) of that name, "key NAME" presses that key ("esc":
+// Escape; "shift key NAME", "shift click" with Shift held), "show NAME" prints the texts the object
+// of that name shows, "point NAME" puts the mouse over the unit of that name in a battle ("point NAME
+// N" the Nth, "point X Y" at that screen point; "click" and "rclick" alone click there), any other
+// line is typed text ended with Return.
 using System;
 using System.Collections.Concurrent;
 using System.Globalization;
@@ -46,6 +48,7 @@ namespace Player
             reader.IsBackground = true;
             reader.Start();
 
+            System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
             int framesSinceLine = framesPerLine - framesBeforeInput;
             int framesLeft = -1;
             while (!Host.QuitRequested && framesLeft != 0)
@@ -60,11 +63,10 @@ namespace Player
                 {
                     framesLeft = framesAfterInput;
                 }
-                else if (!Console.IsInputRedirected)
-                {
-                    Thread.Sleep(15);
-                }
                 Host.RunFrame();
+                // Frames keep the game's own time, typed or piped: a frame's step is waited out.
+                int ahead = (int)(Time.unscaledTime * 1000 - clock.ElapsedMilliseconds);
+                if (ahead > 0) Thread.Sleep(ahead);
                 framesSinceLine++;
                 if (framesLeft > 0) framesLeft--;
             }
@@ -136,11 +138,12 @@ namespace Player
             }
         }
 
-        /// A click on the first active button whose name or label is the given text, to each of its
-        /// object's click handlers as the event system sends it.
+        /// A click on the first active object with a click handler (a button, a hub, a tab, ...) whose
+        /// name or label is the given text (the innermost, where one holds another), to each of its
+        /// click handlers as the event system sends it.
         static void click(string name, PointerEventData.InputButton button)
         {
-            GameObject target = find<Button>(name);
+            GameObject target = find<IPointerClickHandler>(name, true);
             if (target == null) Debug.LogWarning("No button '" + name + "' to click");
             else send<IPointerClickHandler>(target, h => h.OnPointerClick(new PointerEventData(EventSystem.current) { button = button }));
         }
@@ -171,14 +174,15 @@ namespace Player
 
         /// The first active object with a T whose name (a copy's too) or label (an icon button's: its
         /// tooltip) is the given text; of "ROW/NAME", the one inside the nearest object named or
-        /// labelled ROW.
-        static GameObject find<T>(string path)
+        /// labelled ROW; innermost: not one that holds another such object.
+        static GameObject find<T>(string path, bool innermost = false)
         {
             int slash = path.LastIndexOf('/');
             string name = path.Substring(slash + 1), row = slash < 0 ? null : path.Substring(0, slash);
-            return UnityEngine.Object.FindObjectsOfType<GameObject>()
+            GameObject[] found = UnityEngine.Object.FindObjectsOfType<GameObject>()
                 .Where(g => g.GetComponent<T>() != null && named(g, name) && depth(g.transform, row) >= 0)
-                .OrderBy(g => depth(g.transform, row)).FirstOrDefault();
+                .OrderBy(g => depth(g.transform, row)).ToArray();
+            return found.FirstOrDefault(g => !innermost || !found.Any(f => f != g && f.GetComponentsInParent<Transform>().Contains(g.transform)));
         }
 
         /// How many objects lie between the object and its nearest parent named or labelled row; -1: none.
