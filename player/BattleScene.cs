@@ -65,13 +65,14 @@ namespace Player
             root.SetActive(true);
         }
 
-        /// The performance test: the battle with the story's first mission at Kepler Reach, which
-        /// the map controller starts when the scene is loaded with no match.
+        /// The performance test: the battle with the story's first mission at Sol Gate, where the
+        /// story's fleet and station wait and the mission brings the D-SEC patrol in; the map
+        /// controller starts it when the scene is loaded with no match.
         static void buildPerformanceTest(Scene scene)
         {
             MissionDataHolder mission = new GameObject("Mission").AddComponent<MissionDataHolder>();
             mission.campaignData = "campaign/story";
-            mission.starSystemData = "kepler-reach";
+            mission.starSystemData = "sol-gate";
             mission.missionData = "story-first-contact";
             mission.runMission = true;
             buildBattle(scene);
