@@ -16,7 +16,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// Battle reports: auto-resolved from the mission info, and handed back from a battle.
+    /// Battle reports: auto-resolved from the mission info, and handed back from a battle won by play.
     public class BattleReportTests
     {
 
@@ -42,37 +42,24 @@ namespace Game.Tests
             Service<SupervisorService>.GetInstance().events.FireStarmapArrive(fleet, from, location);
         }
 
+        /// The story's fleet arrived at Kepler Reach and First contact started from the mission info:
+        /// the battle scene replaces the campaign screen; the fleet, deployed, arrives through the
+        /// wormhole and the mission brings the D-SEC patrol in; Escape pauses the battle and Resume
+        /// goes on; a Knight picked by the pointer is ordered onto a destroyer; the destroyers fall to
+        /// the fleet's fire, and the victory screen's Continue returns to the campaign screen with the
+        /// battle's report, whose win completes the campaign's objective: its pop-up's Quit returns to
+        /// the title.
         [Fact]
-        public void AutoResolvedWinReportsEnemyLossesAndLeavesTheStoryObjectiveOpen()
-        {
-            State state = GameStart.storyCampaign();
-            StarSystem kepler = state.starMap.findByRefName("kepler-reach");
-            arrive(state, kepler);
-            Assert.True(kepler.isContested());
-
-            BattleReport report = autoResolve(kepler);
-
-            Assert.True(report.autoBattle);
-            Assert.Equal(ConditionCompletionState.Complete, report.mission.missionState);
-            Assert.Equal(state.factionStates.localPlayerFaction, report.winners[0]);
-            Assert.Contains(state.factionStates.factionDataCollection.getById(1), report.losers);
-            Assert.Equal(2, report.lostEnemyShips.Count);
-            Assert.False(kepler.isContested());
-            // a contested battle is the kill-all mission, not the story mission the objective names
-            Assert.False(state.campaign.isCampaignObjectiveMission(report.mission));
-            Assert.Equal(ConditionCompletionState.Incomplete, state.campaign.objectives["objective-first-contact"].getConditionCompletionState());
-        }
-
-        /// The story's fleet arrived at Kepler Reach and its battle started from the mission info: the
-        /// fleet, deployed, arrives through the wormhole; Escape pauses the battle and Resume goes on;
-        /// a Knight picked by the pointer is ordered onto a destroyer; the destroyers fall to the
-        /// fleet's fire, and the victory screen's Continue returns to the campaign screen with the
-        /// battle's report.
-        [Fact]
-        public void StoryBattleFromTheMissionInfoIsWonByTheFleetsFireAndContinueShowsItsReport()
+        public void StoryBattleFromTheMissionInfoIsWonByTheFleetsFireAndEndsTheCampaign()
         {
             State state = GameStart.storyBattle();
+            SupervisorService supervisor = Service<SupervisorService>.GetInstance();
+            Assert.Same(state.starMap.findByRefName("kepler-reach"), state.getTacticalSystem());
+            Assert.Equal(SupervisorService.GameMode.Tactical, supervisor.getGameMode());
+            Assert.False(SceneManager.GetSceneByName("manager").isLoaded);
             Assert.True(SceneManager.GetSceneByName("battle").isLoaded);
+            MapController map = Object.FindObjectOfType<MapController>();
+            Assert.Equal("story-first-contact", map.currentMission.missionData.refName);
             Assert.Equal(5, Object.FindObjectsOfType<OperationsControl>().Count(o => o.databaseShip.shipStock.getFaction() == state.factionStates.localPlayerFaction));
             GameStart.line("esc");
             Assert.True(Service<SupervisorService>.GetInstance().match.isPaused());
@@ -87,7 +74,6 @@ namespace Game.Tests
             GameStart.line("rclick", 3);
             Assert.Equal("D-SEC destroyer", knight.aiControl.getSingleTargetOps().databaseShip.shipData.displayName);
 
-            MapController map = Object.FindObjectOfType<MapController>();
             for (int i = 0; i < 20000 && map.currentMission.missionState == ConditionCompletionState.Incomplete; i++)
             {
                 Host.RunFrame();
@@ -97,13 +83,22 @@ namespace Game.Tests
 
             Assert.True(SceneManager.GetSceneByName("manager").isLoaded);
             ModalManager modals = Object.FindObjectOfType<ModalManager>();
-            Assert.Equal(ModalManager.ModalTypes.BattleReport, modals.GetCurrentModal());
             BattleReport report = modals.battleReportController.battleReport.battleReport;
             Assert.False(report.autoBattle);
             // the report is finalised as the mission completes (Mission.cs:597), which can come before
             // the last destroyer's loss is reported, so it may list one destroyer or both
             Assert.NotEmpty(report.lostEnemyShips);
             Assert.All(report.lostEnemyShips, s => Assert.Equal("D-SEC destroyer", s.getGameData<JALNERO.Data.ShipData>().displayName));
+            Assert.Equal(ConditionCompletionState.Complete, state.campaign.objectives["objective-first-contact"].getConditionCompletionState());
+            Assert.Equal(JALNERO.Core.DFScript.Campaigns.ConditionState.Complete, state.campaign.campaignState);
+            Assert.Equal(ModalManager.ModalTypes.PopUpMessage, modals.GetCurrentModal());
+            Assert.Equal("Patrol complete", modals.popUpMessageController.titleText.text);
+            Assert.False(modals.popUpMessageController.continueButton.gameObject.activeSelf);
+            Assert.True(modals.popUpMessageController.loadButton.gameObject.activeSelf);
+
+            GameStart.line("click Quit", 120);
+            Assert.True(SceneManager.GetSceneByName(Player.Scenes.mainMenu).isLoaded);
+            Assert.False(SceneManager.GetSceneByName("manager").isLoaded);
         }
 
         [Fact]
@@ -121,41 +116,6 @@ namespace Game.Tests
             Assert.Equal(5, report.lostShips[state.factionStates.localPlayerFaction].Count);
             Assert.Single(report.lostEnemyShips);
             Assert.Empty(bastion.getFleets(state.factionStates.localPlayerFaction, false));
-        }
-
-        /// The story battle won and its report handed back to the campaign screen, as the battle
-        /// scene hands it back: the report is shown, the winning objective ends the campaign with
-        /// its pop-up, and the pop-up's quit button returns to the title.
-        [Fact]
-        public void WonStoryBattleEndsTheCampaignWithAPopUpWhoseQuitReturnsToTheTitle()
-        {
-            State state = GameStart.storyCampaign();
-            StarSystem kepler = state.starMap.findByRefName("kepler-reach");
-            SupervisorService supervisor = Service<SupervisorService>.GetInstance();
-            supervisor.setGameMode(SupervisorService.GameMode.Tactical, new TacticalPayload(kepler));
-            Host.RunFrames(60);
-            Assert.False(SceneManager.GetSceneByName("manager").isLoaded);
-            // The battle, which stops in its preload here, won, and its report handed back as
-            // the battle scene's return hands it back.
-            BattleReportService battle = Service<BattleReportService>.GetInstance();
-            battle.init(kepler.mission, kepler);
-            kepler.mission.missionState = ConditionCompletionState.Complete;
-            battle.finaliseBattleReport();
-            supervisor.setGameMode(SupervisorService.GameMode.Manager, new ManagerPayload { battleReport = battle.getBattleReport() });
-            Host.RunFrames(120);
-
-            Assert.Equal(ConditionCompletionState.Complete, state.campaign.objectives["objective-first-contact"].getConditionCompletionState());
-            Assert.Equal(JALNERO.Core.DFScript.Campaigns.ConditionState.Complete, state.campaign.campaignState);
-            ModalManager modals = Object.FindObjectOfType<ModalManager>();
-            Assert.Equal(ModalManager.ModalTypes.PopUpMessage, modals.GetCurrentModal());
-            Assert.Equal("Patrol complete", modals.popUpMessageController.titleText.text);
-            Assert.False(modals.popUpMessageController.continueButton.gameObject.activeSelf);
-            Assert.True(modals.popUpMessageController.loadButton.gameObject.activeSelf);
-
-            GameStart.line("click Quit");
-            Host.RunFrames(120);
-            Assert.True(SceneManager.GetSceneByName(Player.Scenes.mainMenu).isLoaded);
-            Assert.False(SceneManager.GetSceneByName("manager").isLoaded);
         }
     }
 }

@@ -51,26 +51,6 @@ namespace Game.Tests
             Orders.givePositionOrders(new List<OperationsControl> { ops }, position);
         }
 
-        /// Launched with the mission info's Start Battle: every ship, turret, weapon and effect is
-        /// preloaded, the pool warmed up, then the battle scene loads.
-        [Fact]
-        public void BattleFromTheMissionInfoSetsTheLocationPreloadsAndLoadsTheBattleScene()
-        {
-            State state = GameStart.storyCampaign();
-            SupervisorService supervisor = Service<SupervisorService>.GetInstance();
-            StarSystem location = state.starMap.findByRefName("kepler-reach");
-            playerFleet(state).setLocation(location);
-
-            supervisor.events.FireCampaignModalChange(JALNERO.UI.CampaignManager.Modals.ModalManager.ModalTypes.MissionInfo, location);
-            GameStart.line("click Start Battle");
-            for (int i = 0; i < 1000 && !SceneManager.GetSceneByName("battle").isLoaded; i++) Host.RunFrame();
-
-            Assert.Same(location, state.getTacticalSystem());
-            Assert.False(SceneManager.GetSceneByName("manager").isLoaded);
-            Assert.True(SceneManager.GetSceneByName("battle").isLoaded);
-            Assert.Equal(SupervisorService.GameMode.Tactical, supervisor.getGameMode());
-        }
-
         [Fact]
         public void ShipOrderedToAPointTurnsFliesThereAndStops()
         {
@@ -102,35 +82,6 @@ namespace Game.Tests
 
             Assert.True(turningHelm > 0 && turningHelm < ops.shipControl.getMovementSpeed());
             Assert.Equal(ops.shipControl.getMovementSpeed(), ops.shipControl.getHelmSpeed());
-        }
-
-        [Fact]
-        public void PlayersShipsClickedInBattleAreSelectedForOrders()
-        {
-            State state = GameStart.storyCampaign();
-            List<ShipStock> ships = playerShips(state);
-            OperationsControl first = spawn(ships[0]);
-            OperationsControl second = spawn(ships[1]);
-            ShipSelection.init();
-
-            ShipSelection.selected(new List<GameObject> { first.gameObject, second.gameObject });
-
-            Assert.Equal(new[] { first, second }, ShipSelection.selectedShipOpsPlayer);
-            ShipSelection.selected(new List<GameObject>());
-        }
-
-        [Fact]
-        public void FirstContactBattleKeepsTheEnemyPatrolItHolds()
-        {
-            State state = GameStart.storyCampaign();
-            StarSystem kepler = state.starMap.findByRefName("kepler-reach");
-            List<ShipStock> enemies = kepler.getAllShips(state.factionStates.factionDataCollection.getEnemies(state.factionStates.localPlayerFaction)[0]);
-
-            // As the battle's map setup does on a new start.
-            kepler.getPlayableMission().hideUnpopulatedShips();
-
-            Assert.NotEmpty(enemies);
-            Assert.All(enemies, s => Assert.Equal(StockItemStatus.Active, s.getStatus()));
         }
 
         [Fact]

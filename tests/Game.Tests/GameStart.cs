@@ -44,7 +44,8 @@ namespace Game.Tests
         }
 
         /// The story's battle at Kepler Reach by the player's lines: the fleet sent there and its turn
-        /// ended, the battle started from the system's details and the fleet deployed through the wormhole.
+        /// ended, the system's mission (First contact) started from its details and the fleet deployed
+        /// through the wormhole.
         public static State storyBattle()
         {
             State state = storyCampaign();
@@ -55,8 +56,8 @@ namespace Game.Tests
             turn();
             Host.RunFrames(300);
             line("click Kepler Reach");
-            line("click Battle");
-            line("click Start Battle", 400);
+            line("click Mission");
+            line("click Start Mission", 400);
             line("click Deploy All", 600);
             return state;
         }
