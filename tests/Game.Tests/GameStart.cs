@@ -49,8 +49,9 @@ namespace Game.Tests
         }
 
         /// The story's battle at Kepler Reach by the player's lines: the fleet sent there and its turn
-        /// ended, the battle started from the system's details and, unless told not to, the fleet deployed
-        /// through the wormhole; beforeSending, if given, runs first on the campaign screen (e.g. a refit).
+        /// ended, the system's mission (First contact) started from its details and, unless told not to,
+        /// the fleet deployed through the wormhole; beforeSending, if given, runs first on the campaign
+        /// screen (e.g. a refit).
         public static State storyBattle(System.Action<State> beforeSending = null, bool deploy = true)
         {
             State state = storyCampaign();
@@ -62,8 +63,8 @@ namespace Game.Tests
             turn();
             Host.RunFrames(300);
             line("click Kepler Reach");
-            line("click Battle");
-            line("click Start Battle", 400);
+            line("click Mission");
+            line("click Start Mission", 400);
             if (deploy) line("click Deploy All", 600);
             return state;
         }
