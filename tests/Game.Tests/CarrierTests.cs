@@ -70,8 +70,14 @@ namespace Game.Tests
             System.Func<float> hull = () => enemies.Sum(o => o.databaseShip.shipStock.getHull());
             float before = hull();
 
+            // the patrol holds the system's centre, far from the wormhole: the carrier, selected, is
+            // ordered onto a destroyer, and sends its squadrons at it
+            GameStart.line("point Odyssey carrier");
+            GameStart.line("click", 3);
             GameStart.line("shift key T");
-            for (int i = 0; i < 3000 && hull() == before; i++) Host.RunFrame();
+            GameStart.line("point D-SEC destroyer");
+            GameStart.line("rclick", 3);
+            for (int i = 0; i < 4000 && hull() == before; i++) Host.RunFrame();
             Assert.NotEmpty(carrier.hangar.hangarGroupLaunched);
             Assert.Contains(carrier.hangar.hangarGroupLaunched, f => f.gameObject.GetComponentInChildren<Gunner>().lastFire > 0);
             Assert.True(hull() < before);
