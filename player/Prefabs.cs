@@ -59,6 +59,8 @@ namespace Player
             // ships it lets through stay outside it.
             float side = 2 * radius / Mathf.Sqrt(3f);
             info.shipModel.AddComponent<BoxCollider>().size = data.isJumpGate ? new Vector3(side, side, 1f) : Vector3.one * side;
+            // Its model's bounds too, as the pathfinding collider is sized to them: ships leaving the gate start outside it.
+            if (data.isJumpGate) info.shipModel.GetComponent<MeshFilter>().sharedMesh.bounds = new Bounds(Vector3.zero, new Vector3(side, side, 1f));
             info.shipModel.layer = LayerMask.NameToLayer("Default");
             GameObject pathfinding = child(root, "Pathfinding Collider");
             pathfinding.layer = LayerMask.NameToLayer("PathfindingCollider");

@@ -110,7 +110,7 @@ namespace JALNERO.Core.Tactical.Ship.AI.Pathing
                                 }
                                 else
                                 {
-                                    if (otherOps.databaseShip.shipData.flightMode == FlightModes.Fighter)
+                                    if (otherOps.databaseShip.shipData.flightMode != FlightModes.Missile)
                                     {
                                         // A faster turning ship that is already moving is left to
                                         // steer clear on its own.
