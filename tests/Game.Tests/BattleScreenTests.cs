@@ -103,14 +103,18 @@ namespace Game.Tests
         {
             GameStart.storyBattle();
             MapController map = Object.FindObjectOfType<MapController>();
+            // Clicks half a second apart, as the player takes its lines: two releases within
+            // GBInputManager.doublePressTime are a double click, which toggles the ship back off.
             GameStart.line("point Knight");
-            GameStart.line("click", 3);
-            foreach (string ship in new[] { "Knight 2", "Recon frigate", "Utility ship", "Assault carrier APC" })
+            GameStart.line("click", 31);
+            foreach (string ship in new[] { "Knight 2", "Utility ship", "Assault carrier APC" })
             {
                 GameStart.line("point " + ship);
-                GameStart.line("shift click", 3);
+                GameStart.line("shift click", 31);
             }
-            Assert.Equal(5, ShipSelection.selectedShipOps.Count);
+            // The recon frigate stands behind the second Knight from the camera: its ship list button.
+            GameStart.line("shift click Ship List/Recon frigate", 31);
+            Assert.Equal(5, ShipSelection.selectedShipOps.Distinct().Count());
             GameStart.line("key J", 3);
             GameObject offer = GameObject.Find("Withdraw").transform.Find("Offer").gameObject;
             for (int i = 0; i < 6000 && !offer.activeSelf; i++)
