@@ -85,6 +85,7 @@ namespace Game.Tests
             ModalManager modals = Object.FindObjectOfType<ModalManager>();
             BattleReport report = modals.battleReportController.battleReport.battleReport;
             Assert.False(report.autoBattle);
+            Assert.Equal(state.factionStates.localPlayerFaction, report.winners[0]);
             // the report is finalised as the mission completes (Mission.cs:597), which can come before
             // the last destroyer's loss is reported, so it may list one destroyer or both
             Assert.NotEmpty(report.lostEnemyShips);

@@ -1,19 +1,11 @@
 using System.Linq;
 using JALNERO;
-using JALNERO.Core.Campaign;
 using JALNERO.Core.DFScript;
 using JALNERO.Core.DFScript.Missions;
 using JALNERO.Core.GameState;
-using JALNERO.Core.GameState.Stock;
-using JALNERO.Core.Starmap;
 using JALNERO.Core.Supervisor;
 using JALNERO.Core.Tactical;
-using JALNERO.Core.Tactical.Ship;
 using JALNERO.Data;
-using JALNERO.Database;
-using JALNERO.UI.CampaignManager;
-using JALNERO.UI.SystemMenus;
-using JALNERO.UI.Tactical.MissionMessages;
 using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
@@ -26,40 +18,62 @@ namespace Game.Tests
     /// Campaign scripts (turn-based) and mission scripts (mission clock) as a new game runs them.
     public class ScriptTests
     {
-        /// Starts the system's mission as the tactical map does: clock, battle report, mission.
-        static Mission startMission(State state, StarSystem system)
+        /// The Prelude's training range by the player's lines: a fleet sent from the dock, the turn
+        /// ended and the range's mission started from its details; answers the battle scene's map
+        /// controller once it runs the mission.
+        static MapController preludeBattle()
         {
-            Mission mission = system.getPlayableMission();
-            Service<MapClockService>.GetInstance().startFromClockTime(0);
-            Service<BattleReportService>.GetInstance().init(mission, system);
-            mission.startMission();
-            return mission;
+            GameStart.storyCampaign(prelude: true);
+            GameStart.line("click Fleet Dock");
+            GameStart.line("click Fleets");
+            GameStart.line("click New fleet/Checkbox");
+            GameStart.line("rclick Training Range");
+            Assert.True(GameStart.turn());
+            Host.RunFrames(300);
+            GameStart.line("click Training Range");
+            GameStart.line("click Mission");
+            GameStart.line("click Start Mission");
+            return battleMap();
         }
 
-        /// Runs the mission clock on by whole seconds, updating the mission once a second.
-        static void runSeconds(Mission mission, int seconds)
+        /// The battle scene's map controller, once it runs a mission (after a start or a load).
+        static MapController battleMap()
         {
-            for (int i = 0; i < seconds; i++)
+            MapController map = null;
+            for (int i = 0; i < 600 && map?.currentMission == null; i++)
             {
-                Host.RunFrames(60);
-                mission.update();
+                Host.RunFrame();
+                map = Object.FindObjectOfType<MapController>();
+            }
+            return map;
+        }
+
+        /// Runs frames until the battle's mission clock reaches the given second.
+        static void runTo(MapController map, float seconds)
+        {
+            for (int i = 0; i < 9000 && map.currentMission.missionTime < seconds; i++)
+            {
+                Host.RunFrame();
             }
         }
 
-        /// After a battle the manager cleans up and announces the report.
-        static void reportBack(BattleReport report)
+        /// Saves the battle from its pause menu under the name; the battle goes on.
+        static void save(string name)
         {
-            new PostBattleController().cleanUp(report);
-            Service<SupervisorService>.GetInstance().events.FirePostMissionReportAvailable(report);
+            GameStart.line("esc");
+            GameStart.line("click Save");
+            GameStart.line(name);
+            GameStart.line("click Confirm");
         }
 
-        static MissionMessageManager missionMessages(Mission mission)
+        /// Loads the named save from the battle's pause menu; answers the map controller of the
+        /// battle scene it loads.
+        static MapController load(string name)
         {
-            var manager = new GameObject("Mission messages").AddComponent<MissionMessageManager>();
-            manager.messageBox = new GameObject("Message box");
-            manager.tutorialMessageBox = new GameObject("Tutorial box");
-            manager.init(mission);
-            return manager;
+            GameStart.line("esc");
+            GameStart.line("click Load");
+            GameStart.line("click " + name, 240);
+            return battleMap();
         }
 
         [Fact]
@@ -74,94 +88,60 @@ namespace Game.Tests
             Assert.Equal(CampaignConditionState.Incomplete, campaign.campaignState);
         }
 
-        [Fact]
-        public void WinningTheStoryMissionCompletesItsObjectiveAndTheCampaign()
-        {
-            State state = GameStart.storyCampaign();
-            StarSystem kepler = state.starMap.starSystems.First(s => s.refName == "kepler-reach");
-            Mission mission = startMission(state, kepler);
-            Assert.Equal("story-first-contact", mission.missionData.refName);
-            Assert.True(state.campaign.isCampaignObjectiveMission(mission));
-            Assert.Contains("objective-destroy-dsec", mission.mustCompleteObjectives.Keys);
-
-            foreach (ShipStock enemy in ShipStock.getStock(kepler.activeEnemyShips).ToList())
-            {
-                enemy.destroy();
-                var wreck = new GameObject("Wreck").AddComponent<OperationsControl>();
-                wreck.databaseShip = new DatabaseShip(enemy);
-                Service<SupervisorService>.GetInstance().events.FireShipDestroyed(wreck);
-            }
-            Assert.Equal(ConditionCompletionState.Complete, mission.missionState);
-
-            BattleReport report = Service<BattleReportService>.GetInstance().getBattleReport();
-            Assert.Equal(state.factionStates.localPlayerFaction, report.winners[0]);
-            Assert.Equal(2, report.lostEnemyShips.Count);
-            reportBack(report);
-
-            Assert.Equal(ConditionCompletionState.Complete, state.campaign.objectives["objective-first-contact"].getConditionCompletionState());
-            Assert.Equal(CampaignConditionState.Complete, state.campaign.campaignState);
-        }
-
+        /// The drill clock starts 5 s into the training range, by the mission's delayed command;
+        /// saved from the pause menu while it runs and loaded, it runs out at 120 s and fails the
+        /// mission, and the defeat screen offers no Continue: the Prelude is lost.
         [Fact]
         public void DrillClockStartsAfterItsDelayAndFailsTheMissionAndThePrelude()
         {
-            State state = GameStart.storyCampaign(prelude: true);
-            StarSystem range = state.starMap.starSystems.First(s => s.refName == "prelude-range");
-            Mission mission = startMission(state, range);
-            MissionTimer clock = mission.missionTimers["timer-drill"];
+            GameStart.newDataFolder();
+            MapController map = preludeBattle();
+            MissionTimer clock = map.currentMission.missionTimers["timer-drill"];
 
-            runSeconds(mission, 4);
+            runTo(map, 4);
             Assert.False(clock.active);
-            Assert.Single(mission.commandScheduler.scheduledItems);
-            runSeconds(mission, 2);
+            Assert.Single(map.currentMission.commandScheduler.scheduledItems);
+            runTo(map, 6);
             Assert.True(clock.active);
-            Assert.Empty(mission.commandScheduler.scheduledItems);
+            Assert.Empty(map.currentMission.commandScheduler.scheduledItems);
 
-            runSeconds(mission, 118);
+            save("running");
+            map = load("running");
+            Mission mission = map.currentMission;
+            clock = mission.missionTimers["timer-drill"];
+            Assert.True(clock.active);
+            runTo(map, 124);
             Assert.Equal(ConditionCompletionState.Incomplete, mission.missionState);
-            runSeconds(mission, 2);
+            runTo(map, 126);
             Assert.True(clock.finished);
             Assert.Equal(ConditionCompletionState.Failed, mission.objectives["objective-destroy-dsec"].getConditionCompletionState());
             Assert.Equal(ConditionCompletionState.Failed, mission.missionState);
 
-            reportBack(Service<BattleReportService>.GetInstance().getBattleReport());
-            Assert.Equal(ConditionCompletionState.Failed, state.campaign.objectives["objective-training"].getConditionCompletionState());
-            Assert.Equal(CampaignConditionState.Failed, state.campaign.campaignState);
+            Transform buttons = GameObject.Find("Victory Screen").transform.Find("Buttons");
+            Assert.True(buttons.gameObject.activeSelf);
+            Assert.False(buttons.Find("Continue").gameObject.activeSelf);
+            Assert.True(buttons.Find("Restart").gameObject.activeSelf);
         }
 
+        /// Saved from the pause menu 3 s in, before the drill clock's delayed command, and loaded:
+        /// the command waits again for 5 s of mission time, then starts the clock.
         [Fact]
         public void MissionSavedBeforeItsDelayedCommandResumesTheDrillClockAfterLoading()
         {
-            State state = GameStart.storyCampaign(prelude: true);
-            StarSystem range = state.starMap.starSystems.First(s => s.refName == "prelude-range");
-            Mission mission = startMission(state, range);
-            missionMessages(mission);
-            runSeconds(mission, 3);
+            GameStart.newDataFolder();
+            MapController map = preludeBattle();
+            runTo(map, 3);
+            save("drill");
 
-            var saved = mission.exportStateData();
-            mission.endMission();
-            var loaded = new Mission(mission.missionData, range, state);
-            loaded.importStateData(saved);
-            loaded.startMission(true);
-            Service<BattleReportService>.GetInstance().init(loaded, range);
-            Service<MapClockService>.GetInstance().startFromClockTime(saved.missionTime);
-
-            Assert.Contains("objective-destroy-dsec", loaded.mustCompleteObjectives.Keys);
-            Assert.True(loaded.triggers["trigger-mission-start"].isActive());
-            Assert.Equal(5f, loaded.commandScheduler.scheduledItems.Single().startTime, 3);
-            runSeconds(loaded, 3);
-            Assert.True(loaded.missionTimers["timer-drill"].active);
-
-            // saved again while the clock runs, then loaded: the finish still fails the mission
-            var running = loaded.exportStateData();
-            loaded.endMission();
-            var reloaded = new Mission(mission.missionData, range, state);
-            reloaded.importStateData(running);
-            reloaded.startMission(true);
-            Service<BattleReportService>.GetInstance().init(reloaded, range);
-            Service<MapClockService>.GetInstance().startFromClockTime(running.missionTime);
-            runSeconds(reloaded, 120);
-            Assert.Equal(ConditionCompletionState.Failed, reloaded.missionState);
+            MapController loaded = load("drill");
+            Assert.NotSame(map, loaded);
+            Mission mission = loaded.currentMission;
+            Assert.Contains("objective-destroy-dsec", mission.mustCompleteObjectives.Keys);
+            Assert.True(mission.triggers["trigger-mission-start"].isActive());
+            Assert.False(mission.missionTimers["timer-drill"].active);
+            Assert.Equal(5f, mission.commandScheduler.scheduledItems.Single().startTime, 3);
+            runTo(loaded, 6);
+            Assert.True(mission.missionTimers["timer-drill"].active);
         }
 
         [Fact]
@@ -225,16 +205,17 @@ namespace Game.Tests
             return data;
         }
 
+        /// A cutscene ended by a skip (the camera's event) brings the mission's scheduled commands
+        /// forward by the time it had left: the drill clock starts at once.
         [Fact]
         public void SkippedCutsceneBringsScheduledMissionCommandsForward()
         {
-            State state = GameStart.storyCampaign(prelude: true);
-            Mission mission = startMission(state, state.starMap.starSystems.First(s => s.refName == "prelude-range"));
+            MapController map = preludeBattle();
 
-            mission.cutsceneEnded(new JALNERO.Core.Events.Args.CutsceneArgs { skipTime = true, secondsRemaining = 4.5f });
-            runSeconds(mission, 1);
+            Service<SupervisorService>.GetInstance().events.FireCutsceneEnded(4.5, true);
+            runTo(map, 1);
 
-            Assert.True(mission.missionTimers["timer-drill"].active);
+            Assert.True(map.currentMission.missionTimers["timer-drill"].active);
         }
     }
 }
