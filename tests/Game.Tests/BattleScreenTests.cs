@@ -21,8 +21,8 @@ namespace Game.Tests
         }
 
         /// The utility ship, pointed at beside the wormhole and selected, is ordered into empty space
-        /// (Move, its key M, then a right click there), then to mine the nearest asteroid (H); Y
-        /// doubles the game speed meanwhile.
+        /// (Move, its key M, then a right click there), then, the patrol destroyed by the fleet, to mine
+        /// the nearest asteroid (H); Y doubles the game speed meanwhile.
         [Fact]
         public void TheUtilityShipMovesIntoEmptySpaceByItsKeyAndMinesByMineNearest()
         {
@@ -45,6 +45,13 @@ namespace Game.Tests
             GameStart.line("key Y", 3);
             Assert.Contains("2x", text("Game Speed"));
             Assert.Equal("Mine Nearest", Object.FindObjectsOfType<JALNERO.UI.Buttons.ConfigurableButton>().Single(b => b.name == "MineNearest").toolTip.label.text);
+            // the asteroids lie beyond the patrol at the centre, so the utility ship, sent at once, can
+            // meet the destroyers on its way and be shot down: it mines once the fleet has won
+            MapController map = Object.FindObjectOfType<MapController>();
+            for (int i = 0; i < 20000 && map.currentMission.missionState == ConditionCompletionState.Incomplete; i++)
+            {
+                Host.RunFrame();
+            }
             GameStart.line("key H", 3);
             for (int i = 0; i < 12000 && utility.databaseShip.shipStock.getOre() == 0; i++)
             {
