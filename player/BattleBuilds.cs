@@ -194,23 +194,5 @@ namespace Player
             row.hangarItemBuildController = build;
             return row;
         }
-
-        /// The fighters a slot can build: a row each (the template) with its Build button.
-        static FighterBuildListController fighterList(GameObject parent)
-        {
-            FighterBuildListController builds = child(parent, "Fighters").AddComponent<FighterBuildListController>();
-            builds.noFighters = child(builds.gameObject, "No Fighters");
-            GameObject fighter = child(builds.gameObject, "Fighter");
-            FighterBuildListItem f = fighter.AddComponent<FighterBuildListItem>();
-            f.shipName = child(fighter, "Name").AddComponent<TextMeshProUGUI>();
-            f.shipImage = child(fighter, "Image").AddComponent<Image>();
-            f.shipDescription = child(fighter, "Description").AddComponent<TextMeshProUGUI>();
-            f.shipCost = child(fighter, "Cost").AddComponent<TextMeshProUGUI>();
-            f.shipOldCostContainer = child(fighter, "Old Cost");
-            f.shipOldCost = f.shipOldCostContainer.AddComponent<TextMeshProUGUI>();
-            f.buildButton = button(fighter, "Build", f.itemClickHandler);
-            builds.fighterBuildListItemTemplate = f;
-            return builds;
-        }
     }
 }

@@ -710,20 +710,26 @@ namespace Player
             item.fighterNameUnassigned = child(go, "Unassigned Name").AddComponent<TextMeshProUGUI>();
             item.fighterImageUnassigned = child(go, "Unassigned Image").AddComponent<Image>();
             button(go, "Change", item.changeButtonHandler);
-            FighterBuildListController builds = child(go, "Fighters").AddComponent<FighterBuildListController>();
+            item.fighterBuildListController = fighterList(go);
+            return item;
+        }
+
+        /// The fighters a slot can build: a row each (the template) with its Build button.
+        static FighterBuildListController fighterList(GameObject parent)
+        {
+            FighterBuildListController builds = child(parent, "Fighters").AddComponent<FighterBuildListController>();
             builds.noFighters = child(builds.gameObject, "No Fighters");
             GameObject fighter = child(builds.gameObject, "Fighter");
             FighterBuildListItem f = fighter.AddComponent<FighterBuildListItem>();
-            f.shipImage = child(fighter, "Image").AddComponent<Image>();
             f.shipName = child(fighter, "Name").AddComponent<TextMeshProUGUI>();
+            f.shipImage = child(fighter, "Image").AddComponent<Image>();
             f.shipDescription = child(fighter, "Description").AddComponent<TextMeshProUGUI>();
             f.shipCost = child(fighter, "Cost").AddComponent<TextMeshProUGUI>();
             f.shipOldCostContainer = child(fighter, "Old Cost");
             f.shipOldCost = f.shipOldCostContainer.AddComponent<TextMeshProUGUI>();
             f.buildButton = button(fighter, "Build", f.itemClickHandler);
             builds.fighterBuildListItemTemplate = f;
-            item.fighterBuildListController = builds;
-            return item;
+            return builds;
         }
 
         static T modal<T>(GameObject parent, string name) where T : Component
