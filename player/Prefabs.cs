@@ -41,7 +41,7 @@ namespace Player
 
         /// A ship, asteroid or wormhole from its ShipData: UnitPrefabInfo with the model (a box mesh of
         /// the unit's radius, its renderer and its collider on the ships' layer, flat on a wormhole), the pathfinding
-        /// collider on its own layer (sized to the model when the ship is assembled), a target point, a
+        /// collider on its own layer (sized to the model when the ship is assembled; none on a wormhole), a target point, a
         /// port per slot, the dock points its abilities use, hangar points on a carrier, an Animator
         /// on a jump gate, a fighter's fixed weapon.
         static GameObject unit(string path)
@@ -59,12 +59,14 @@ namespace Player
             // ships it lets through stay outside it.
             float side = 2 * radius / Mathf.Sqrt(3f);
             info.shipModel.AddComponent<BoxCollider>().size = data.isJumpGate ? new Vector3(side, side, 1f) : Vector3.one * side;
-            // Its model's bounds too, as the pathfinding collider is sized to them: ships leaving the gate start outside it.
-            if (data.isJumpGate) info.shipModel.GetComponent<MeshFilter>().sharedMesh.bounds = new Bounds(Vector3.zero, new Vector3(side, side, 1f));
             info.shipModel.layer = LayerMask.NameToLayer("Default");
-            GameObject pathfinding = child(root, "Pathfinding Collider");
-            pathfinding.layer = LayerMask.NameToLayer("PathfindingCollider");
-            info.pathfindingCollider = pathfinding.AddComponent<BoxCollider>();
+            // A jump gate is flown into, not round: it has no pathfinding collider.
+            if (!data.isJumpGate)
+            {
+                GameObject pathfinding = child(root, "Pathfinding Collider");
+                pathfinding.layer = LayerMask.NameToLayer("PathfindingCollider");
+                info.pathfindingCollider = pathfinding.AddComponent<BoxCollider>();
+            }
             child(root, "Target Point").AddComponent<TargetPoint>();
             for (int i = 0; i < data.slots.Count; i++)
             {

@@ -124,7 +124,7 @@ namespace Game.Tests
             Assert.Equal(5, ShipSelection.selectedShipOps.Distinct().Count());
             GameStart.line("key J", 3);
             GameObject offer = GameObject.Find("Withdraw").transform.Find("Offer").gameObject;
-            for (int i = 0; i < 12000 && !offer.activeSelf; i++)
+            for (int i = 0; i < 6000 && !offer.activeSelf; i++)
             {
                 Host.RunFrame();
             }
