@@ -2,7 +2,8 @@
 // loads the first scene, runs frames at the game's rate, and passes the lines typed or piped on stdin
 // to the game as keyboard input: "`" (or "ctrl+`") is the console key, "click NAME" clicks the active
 // button (or other object with a click handler) of that name or label ("rclick NAME" right-clicks it,
-// "shift click NAME" holds Shift; "ROW/NAME" is the one inside the object named or labelled ROW),
+// "shift click NAME" holds Shift; "ROW/NAME" is the one inside the object named or labelled ROW;
+// "NAME N" the Nth of NAME), "hover NAME" moves the pointer onto it (pointer exit, then enter),
 // "drag NAME to NAME" drags one object onto another, "set NAME VALUE" moves the active slider,
 // dropdown, toggle or colour picker (#RRGGBB) of that name, "key NAME" presses that key ("esc":
 // Escape; "shift key NAME", "shift click" with Shift held), "show NAME" prints the texts the object
@@ -110,6 +111,10 @@ namespace Player
             {
                 Host.PressKey(key == "click" ? KeyCode.Mouse0 : KeyCode.Mouse1);
             }
+            else if (key.StartsWith("hover "))
+            {
+                hover(line.Trim().Substring("hover ".Length));
+            }
             else if (key.StartsWith("point "))
             {
                 point(line.Trim().Substring("point ".Length));
@@ -148,6 +153,25 @@ namespace Player
             else send<IPointerClickHandler>(target, h => h.OnPointerClick(new PointerEventData(EventSystem.current) { button = button }));
         }
 
+        static GameObject hovered;
+
+        /// The pointer moved onto the first active object of that name with a pointer enter handler
+        /// (the innermost): as the event system sends them, the object it was over and its parents
+        /// get pointer exit, then that one and its parents pointer enter, but for the parents the
+        /// two share.
+        static void hover(string name)
+        {
+            GameObject target = find<IPointerEnterHandler>(name, true);
+            if (target == null) { Debug.LogWarning("Nothing '" + name + "' to hover"); return; }
+            Transform[] left = hovered == null ? new Transform[0] : hovered.GetComponentsInParent<Transform>();
+            Transform[] entered = target.GetComponentsInParent<Transform>();
+            // The pointer has left each object that gets its exit, children and all.
+            PointerEventData pointer = new PointerEventData(EventSystem.current) { fullyExited = true };
+            foreach (Transform t in left.Except(entered)) send<IPointerExitHandler>(t.gameObject, h => h.OnPointerExit(pointer));
+            hovered = target;
+            foreach (Transform t in entered.Except(left)) send<IPointerEnterHandler>(t.gameObject, h => h.OnPointerEnter(pointer));
+        }
+
         /// Prints the texts the first active object of that name (or label) and its children show, as
         /// a player reads them off the screen.
         static void show(string name)
@@ -174,15 +198,20 @@ namespace Player
 
         /// The first active object with a T whose name (a copy's too) or label (an icon button's: its
         /// tooltip) is the given text; of "ROW/NAME", the one inside the nearest object named or
-        /// labelled ROW; innermost: not one that holds another such object.
+        /// labelled ROW; innermost: not one that holds another such object. Of "NAME N", where
+        /// nothing bears the whole text, the Nth of NAME (of three "Staging area"s, "Staging area 3").
         static GameObject find<T>(string path, bool innermost = false)
         {
             int slash = path.LastIndexOf('/');
             string name = path.Substring(slash + 1), row = slash < 0 ? null : path.Substring(0, slash);
-            GameObject[] found = UnityEngine.Object.FindObjectsOfType<GameObject>()
-                .Where(g => g.GetComponent<T>() != null && named(g, name) && depth(g.transform, row) >= 0)
+            Func<string, GameObject[]> all = n => UnityEngine.Object.FindObjectsOfType<GameObject>()
+                .Where(g => g.GetComponent<T>() != null && named(g, n) && depth(g.transform, row) >= 0)
                 .OrderBy(g => depth(g.transform, row)).ToArray();
-            return found.FirstOrDefault(g => !innermost || !found.Any(f => f != g && f.GetComponentsInParent<Transform>().Contains(g.transform)));
+            GameObject[] found = all(name);
+            int space = name.LastIndexOf(' '), nth = 1;
+            if (found.Length == 0 && space > 0 && int.TryParse(name.Substring(space + 1), out nth)) found = all(name.Substring(0, space));
+            else nth = 1;
+            return found.Where(g => !innermost || !found.Any(f => f != g && f.GetComponentsInParent<Transform>().Contains(g.transform))).Skip(nth - 1).FirstOrDefault();
         }
 
         /// How many objects lie between the object and its nearest parent named or labelled row; -1: none.

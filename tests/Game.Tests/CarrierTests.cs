@@ -1,6 +1,7 @@
 using System.Linq;
 using JALNERO.Core.GameState;
 using JALNERO.Core.Tactical.Ship;
+using JALNERO.UI.Tactical.ShipBuild;
 using JALNERO.UI.Tactical.ShipList;
 using JALNERO.UI.Tactical.ShipList.Ship;
 using JALNERO.UI.Tactical.StationManager;
@@ -48,6 +49,25 @@ namespace Game.Tests
 
             Assert.True(funds(state) < before);
             Assert.Equal(3, ships(state, "Knight").Count(k => k.databaseShip.shipStock.getStatus() == JALNERO.Core.GameState.Stock.StockItemStatus.Active));
+        }
+
+        /// Of two Knights queued at Sol Gate, the queued tile shows its Cancel only while the pointer
+        /// is over it: hovered, its Cancel takes one off, and one Knight comes.
+        [Fact]
+        public void AQueuedKnightIsCancelledFromItsHoveredTile()
+        {
+            State state = GameStart.storyBattle();
+            GameStart.line("key B");
+            GameStart.line("click Sol Gate/Knight");
+            GameStart.line("click Sol Gate/Knight");
+            BuildQueueUIItem queued = Object.FindObjectsOfType<BuildQueueUIItem>().Single(t => !t.isDisplayedItem);
+            Assert.Equal(2, queued.buildQueueItem.buildCount);
+            Assert.False(queued.cancelButton.activeSelf);
+
+            GameStart.line("hover Queued");
+            GameStart.line("click Cancel", 400);
+
+            Assert.Equal(3, ships(state, "Knight").Length);
         }
 
         [Fact]

@@ -51,9 +51,10 @@ namespace Game.Tests
         }
 
         /// The skirmish opens on the Shipyard tab, where a ship bought is built at once (instant
-        /// build) at the player's staging area and raises its Ship built notification.
+        /// build) at the player's staging area and raises its Ship built notification; the fleets
+        /// there, ticked, are sent at the D-SEC's staging area, the second of that name.
         [Fact]
-        public void ZoneControlSkirmishBuildsABoughtShipAtOnceWithItsNotification()
+        public void ZoneControlSkirmishBuildsABoughtShipAtOnceAndSendsItsFleetsAtTheSecondStagingArea()
         {
             GameStart.mainMenu();
 
@@ -75,6 +76,21 @@ namespace Game.Tests
             Assert.Equal(ships + 1, staging.getAllShips(me).Count);
             Assert.Null(staging.getStation(me).shipyard.getBuildOrder());
             Assert.Contains(state.notificationController.getNotifications(), n => n.notificationType == JALNERO.Core.Campaign.Notifications.NotificationController.NotificationType.ShipBuilt && n.location == staging);
+
+            var dsec = state.starMap.starSystems.Single(s => s.fleets.Any(f => f.isMainStationFleet() && f.getFaction().name == "D-SEC"));
+            GameStart.line("click Starmap", 10);
+            GameStart.line("click Staging area");
+            GameStart.line("click Fleets");
+            GameStart.line("click New fleet/Checkbox");
+            GameStart.line("shift click Checkbox 2");
+            GameStart.line("rclick Staging area 2");
+            Assert.True(GameStart.turn());
+            Host.RunFrames(300);
+            Assert.True(GameStart.turn());
+            Host.RunFrames(300);
+            // every ship but the station
+            Assert.Single(staging.getAllShips(me));
+            Assert.Equal(ships, dsec.getAllShips(me).Count);
         }
 
         [Fact]
