@@ -96,13 +96,7 @@ namespace Player
             info.moduleList.template = attributeItem(info.moduleList.gameObject);
             info.weaponList = child(tip, "Weapons").AddComponent<WeaponList>();
             info.weaponList.template = attributeItem(info.weaponList.gameObject);
-            info.iconList = child(tip, "Icons").AddComponent<IconList>();
-            info.iconList.detailsRepairIcon = child(info.iconList.gameObject, "Repair");
-            info.iconList.detailsHangarIcon = child(info.iconList.gameObject, "Hangar");
-            info.iconList.detailsAntiMissileIcon = child(info.iconList.gameObject, "Anti Missile");
-            info.iconList.detailsAntiAirIcon = child(info.iconList.gameObject, "Anti Air");
-            info.iconList.detailsHarvestIcon = child(info.iconList.gameObject, "Harvest");
-            info.iconList.detailsCaptureIcon = child(info.iconList.gameObject, "Capture");
+            info.iconList = iconList(tip);
             return option;
         }
 

@@ -207,11 +207,20 @@ namespace Player
             Func<string, GameObject[]> all = n => UnityEngine.Object.FindObjectsOfType<GameObject>()
                 .Where(g => g.GetComponent<T>() != null && named(g, n) && depth(g.transform, row) >= 0)
                 .OrderBy(g => depth(g.transform, row)).ToArray();
+            string stem = nth(name, out int n);
             GameObject[] found = all(name);
-            int space = name.LastIndexOf(' '), nth = 1;
-            if (found.Length == 0 && space > 0 && int.TryParse(name.Substring(space + 1), out nth)) found = all(name.Substring(0, space));
-            else nth = 1;
-            return found.Where(g => !innermost || !found.Any(f => f != g && f.GetComponentsInParent<Transform>().Contains(g.transform))).Skip(nth - 1).FirstOrDefault();
+            if (found.Length > 0) n = 1;
+            else if (stem != name) found = all(stem);
+            return found.Where(g => !innermost || !found.Any(f => f != g && f.GetComponentsInParent<Transform>().Contains(g.transform))).Skip(n - 1).FirstOrDefault();
+        }
+
+        /// Of "NAME N", NAME and N; of any other text, the text and 1.
+        static string nth(string name, out int n)
+        {
+            int space = name.LastIndexOf(' ');
+            if (space > 0 && int.TryParse(name.Substring(space + 1), out n)) return name.Substring(0, space);
+            n = 1;
+            return name;
         }
 
         /// How many objects lie between the object and its nearest parent named or labelled row; -1: none.
@@ -256,12 +265,9 @@ namespace Player
                 return;
             }
             // "point NAME N": the Nth unit of that name (of two Knights, "point Knight 2" the second).
-            int nth = 1;
-            int space = name.LastIndexOf(' ');
-            if (space > 0 && int.TryParse(name.Substring(space + 1), out nth)) name = name.Substring(0, space);
-            else nth = 1;
+            name = nth(name, out int n);
             JALNERO.Core.Tactical.Ship.OperationsControl unit = UnityEngine.Object.FindObjectsOfType<JALNERO.Core.Tactical.Ship.OperationsControl>().Where(o =>
-                string.Equals(o.databaseShip?.shipData?.displayName, name, StringComparison.OrdinalIgnoreCase) || named(o.gameObject, name)).Skip(nth - 1).FirstOrDefault();
+                string.Equals(o.databaseShip?.shipData?.displayName, name, StringComparison.OrdinalIgnoreCase) || named(o.gameObject, name)).Skip(n - 1).FirstOrDefault();
             if (unit == null)
             {
                 Debug.LogWarning("No unit '" + name + "' to point at");

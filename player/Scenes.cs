@@ -391,14 +391,21 @@ namespace Player
             info.weaponList.template = attributeItem(info.weaponList.gameObject);
             info.moduleList = child(go, "Modules").AddComponent<ModuleList>();
             info.moduleList.template = attributeItem(info.moduleList.gameObject);
-            info.iconList = child(go, "Icons").AddComponent<IconList>();
-            info.iconList.detailsRepairIcon = child(info.iconList.gameObject, "Repair");
-            info.iconList.detailsHangarIcon = child(info.iconList.gameObject, "Hangar");
-            info.iconList.detailsAntiMissileIcon = child(info.iconList.gameObject, "Anti Missile");
-            info.iconList.detailsAntiAirIcon = child(info.iconList.gameObject, "Anti Air");
-            info.iconList.detailsHarvestIcon = child(info.iconList.gameObject, "Harvest");
-            info.iconList.detailsCaptureIcon = child(info.iconList.gameObject, "Capture");
+            info.iconList = iconList(go);
             return info;
+        }
+
+        /// A ship's role icons: repair, hangar, anti-missile, anti-air, harvest, capture.
+        static IconList iconList(GameObject parent)
+        {
+            IconList icons = child(parent, "Icons").AddComponent<IconList>();
+            icons.detailsRepairIcon = child(icons.gameObject, "Repair");
+            icons.detailsHangarIcon = child(icons.gameObject, "Hangar");
+            icons.detailsAntiMissileIcon = child(icons.gameObject, "Anti Missile");
+            icons.detailsAntiAirIcon = child(icons.gameObject, "Anti Air");
+            icons.detailsHarvestIcon = child(icons.gameObject, "Harvest");
+            icons.detailsCaptureIcon = child(icons.gameObject, "Capture");
+            return icons;
         }
 
         /// A shipyard's build under way: its progress, turns left, low-power marks, and the

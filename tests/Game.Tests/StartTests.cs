@@ -87,7 +87,6 @@ namespace Game.Tests
             Assert.True(GameStart.turn());
             Host.RunFrames(300);
             Assert.True(GameStart.turn());
-            Host.RunFrames(300);
             // every ship but the station
             Assert.Single(staging.getAllShips(me));
             Assert.Equal(ships, dsec.getAllShips(me).Count);
