@@ -36,7 +36,7 @@ public class AutoDestruct : MonoBehaviour, IPoolable, IGameState<AutoDestructSta
             start = this.start,
             end = this.end,
             poolMode = this.poolMode,
-            ops = this.ops.databaseShip.shipStock.refName
+            ops = this.ops != null ? this.ops.databaseShip.shipStock.refName : null
         };
     }
 
@@ -50,7 +50,7 @@ public class AutoDestruct : MonoBehaviour, IPoolable, IGameState<AutoDestructSta
         this.start = adsd.start;
         this.end = adsd.end;
         this.poolMode = adsd.poolMode;
-        this.ops = ShipStock.findByRefName(adsd.ops).ops;
+        this.ops = string.IsNullOrEmpty(adsd.ops) ? null : ShipStock.findByRefName(adsd.ops).ops;
     }
 
     // Use this for initialization
