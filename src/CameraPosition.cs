@@ -287,9 +287,9 @@ public class CameraPosition : MonoBehaviour, IGameState<CameraStateData>
         Debug.Log(transform.rotation.eulerAngles);
         Debug.Log(cameraFocusPointRotation);
 
-        // The rotation follower is set to the camera's inverted rotation and the distance follower
-        // to 0, so gameplay smoothing starts from the camera's last pose.
-        cameraFocusRotationFollower = Quaternion.Inverse(transform.rotation);
+        // The rotation follower is set to the camera's rotation turned round to face back along the
+        // orbit, and the distance follower to 0, so gameplay smoothing starts from the camera's last pose.
+        cameraFocusRotationFollower = transform.rotation * Quaternion.Euler(0f, 180f, 0f);
         cameraFocusPointFollower = transform.position;
         cameraDistanceFollower = 0;
     }
@@ -370,10 +370,10 @@ public class CameraPosition : MonoBehaviour, IGameState<CameraStateData>
             targetsMin = Vector3.Min(targetsMin, targetObject[i].transform.position);
             targetsMax = Vector3.Max(targetsMax, targetObject[i].transform.position);
 
-            // Assumes each target has OperationsControl; the ship radius sets the floor.
+            // For targets with OperationsControl, the ship radius sets the floor.
             targetOps = targetObject[i].GetComponent<OperationsControl>();
 
-            if (lockDistanceMinRadius < targetOps.shipData.radius)
+            if (targetOps != null && lockDistanceMinRadius < targetOps.shipData.radius)
             {
                 lockDistanceMinRadius = targetOps.shipData.radius;
             }
