@@ -307,6 +307,7 @@ namespace JALNERO.Console {
         }
 
         private void hide(string[] args) {
+            amVisible = false;
             if (visibilityChanged != null) {
                 visibilityChanged(false);
             }
