@@ -969,10 +969,12 @@ namespace JALNERO.Core.Campaign.AI
                                 }
                                 else
                                 {
-                                    // The fleet is added without a duplicate check, so the same
-                                    // fleet can appear several times over several turns. Removal
-                                    // uses Remove, which takes out one copy each time.
-                                    stationBuildRequests.Add(fleets[0]);
+                                    // The fleet is added only once, so one Remove clears it when
+                                    // the order is placed.
+                                    if (!stationBuildRequests.Contains(fleets[0]))
+                                    {
+                                        stationBuildRequests.Add(fleets[0]);
+                                    }
 
                                 }
 
