@@ -132,6 +132,10 @@ namespace JALNERO.Core.CampaignManager.UI.Starmap.Exploration
 
 		void OnEnable()
 		{
+			if (fogCamera != null)
+			{
+				this.setupRenderTexture();
+			}
 		}
 
 		public void OnDisable()
