@@ -24,11 +24,11 @@ namespace JALNERO.Core.Common.DropAwards
             Tech tech = Service<SupervisorService>.GetInstance().match.state.tech;
             Faction lpf = Service<SupervisorService>.GetInstance().match.state.factionStates.localPlayerFaction;
 
-            foreach (var ship in ShipData.list)
+            foreach (var item in ModuleData.list)
             {
-                // Only ships the local player already holds at the maximum tech level are
-                // candidates; the pick below is drawn from this list by rarity.
-                if (tech.getLevel(lpf, ship.Value) >= tech.getMaxTechLevel()) upgradableItems.Add(ship.Value);
+                // Modules the local player already holds at the maximum tech level are left out
+                // of the pick below, which is drawn by rarity.
+                if (tech.getLevel(lpf, item.Value) >= tech.getMaxTechLevel()) upgradableItems.Add(item.Value);
             }
 
             module = GameDataLootable.getRandomWithRarity<ModuleData>(rarity, upgradableItems);
