@@ -67,6 +67,7 @@ namespace JALNERO.Core.Common {
 
 		public void prepare () {
 			if (rootStore != null) {
+				rootStore.name = "Object Pool (old)";
 				GameObject.Destroy(rootStore);
 			}
 
@@ -223,6 +224,10 @@ namespace JALNERO.Core.Common {
 			nullsFound.Clear ();
 
 			foreach (GameObject go in subPool) {
+				if (go == null) {
+					nullsFound.Add(go);
+					continue;
+				}
 				// Inactive means free: deactivate is the way objects are returned. The object is
 				// unparented from the pool root before use.
 				if (!go.activeSelf) {
