@@ -39,6 +39,7 @@ namespace JALNERO.Core.DFScript.Campaigns.Conditions
         {
             if (e.arrive.refName == starSystemRefName)
             {
+                eventFleet = e.fleet;
                 evaluate();
             }
         }
