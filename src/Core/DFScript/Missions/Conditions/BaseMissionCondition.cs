@@ -497,11 +497,12 @@ namespace JALNERO.Core.DFScript.Missions.Conditions
                 // counted and the result is Incomplete.
                 if (sourceShips[j].ops != null)
                 {
+                    destroyedCount = 0;
                     for (int k = 0; k < targetShips.Count; k++)
                     {
-                        // This count grows once per source ship that has ops, so with two such
-                        // source ships and one destroyed target it reaches 2; the comparison below
-                        // reads it against the target count.
+                        // This count restarts for each source ship that has ops, so it holds each
+                        // destroyed target once; the comparison below reads it against the target
+                        // count.
                         if (targetShips[k].isDestroyed())
                         {
                             destroyedCount++;
@@ -852,7 +853,7 @@ namespace JALNERO.Core.DFScript.Missions.Conditions
 
             // Fighters are left out, so only heavier ships must be gone; with none left the
             // objective completes.
-            IList<ShipStock> enemyShipsToBeDestroyed = ShipStock.getStock(mission.location.activeEnemyShips).Where(x => x.getGameData<ShipData>().weightClass != WeightClass.Fighter).ToList();
+            IList<ShipStock> enemyShipsToBeDestroyed = ShipStock.getStock(mission.location.activeEnemyShips).Where(x => x.getGameData<ShipData>().weightClass != WeightClass.Fighter && x.getFaction().factionId == this.faction.factionId).ToList();
 
             // This never sets Failed or Incomplete; the state only moves to Complete.
             if (enemyShipsToBeDestroyed.Count == 0)
@@ -900,7 +901,7 @@ namespace JALNERO.Core.DFScript.Missions.Conditions
 
         public override IList<ShipStock> getTargetShips()
         {
-            IList<ShipStock> enemyShipsToBeDestroyed = ShipStock.getStock(mission.location.activeEnemyShips).Where(x => x.getGameData<ShipData>().weightClass != WeightClass.Fighter).ToList();
+            IList<ShipStock> enemyShipsToBeDestroyed = ShipStock.getStock(mission.location.activeEnemyShips).Where(x => x.getGameData<ShipData>().weightClass != WeightClass.Fighter && x.getFaction().factionId == this.faction.factionId).ToList();
 
             return enemyShipsToBeDestroyed;
         }
