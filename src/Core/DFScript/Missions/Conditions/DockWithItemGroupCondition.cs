@@ -133,8 +133,8 @@ namespace JALNERO.Core.DFScript.Missions.Conditions
         {
             targetShips = mission.missionItemGroups[missionConditionData.parameterData.getValue("itemGroupToDockWith")].createdShips;
             bool shouldEvaluate = false;
-            // Any docking whose source is not of the docking faction is recorded as a foreign
-            // docking, whatever ships it involves.
+            // A docking whose source is not of the docking faction is recorded as a foreign
+            // docking when it involves a ship of the target group.
             if (args.source.databaseShip.shipStock.getFaction() == test_dockingFaction)
             {
                 for (int i = 0; i < args.ops.Count; i++)
@@ -154,8 +154,14 @@ namespace JALNERO.Core.DFScript.Missions.Conditions
             }
             else
             {
-                otherDockingOccurred = true;
-                shouldEvaluate = true;
+                for (int i = 0; i < args.ops.Count; i++)
+                {
+                    if (targetShips.Contains(args.ops[i].databaseShip.shipStock))
+                    {
+                        otherDockingOccurred = true;
+                        shouldEvaluate = true;
+                    }
+                }
             }
             if (shouldEvaluate)
             {
