@@ -143,9 +143,9 @@ namespace JALNERO.Core.DFScript.Missions.Conditions
                     }     
                 }
                 Debug.Log("Total targets:" + relevantShips.ToString() + " -- Counthyperspace:" + countHyperspace.ToString() + " -- CountRequired:" + countRequired.ToString());
-                // Fails when the ships still counted plus those escaped cannot reach the required
+                // Fails when the counted ships, escaped ones included, cannot reach the required
                 // number.
-                if (relevantShips + countHyperspace < countRequired)
+                if (relevantShips < countRequired)
                 {
                     setConditionCompletionState(ConditionCompletionState.Failed);
                 }
