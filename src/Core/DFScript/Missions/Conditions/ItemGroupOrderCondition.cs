@@ -73,9 +73,8 @@ namespace JALNERO.Core.DFScript.Missions.Conditions
             {
                 bool oURS = false;
 
-                // Each target ship is counted once per source ship that has ops. With 2 such
-                // sources and 3 targets, destroyedCount can reach 6, so the >= test below still
-                // compares against a count of 3.
+                // destroyedCount is reset for each source ship that has ops, so each target ship
+                // is counted at most once when compared against the target count below.
                 targetShips = mission.missionItemGroups[missionConditionData.parameterData.getValue("itemGroupToBeIntercepted")].createdShips;
 
 
@@ -83,6 +82,7 @@ namespace JALNERO.Core.DFScript.Missions.Conditions
                 {
                     if (sourceShips[a].ops != null)
                     {
+                        destroyedCount = 0;
                         for (int b = 0; b < targetShips.Count; b++)
                         {
                             if (targetShips[b].isDestroyed())
