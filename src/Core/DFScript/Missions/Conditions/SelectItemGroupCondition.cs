@@ -36,9 +36,8 @@ namespace JALNERO.Core.DFScript.Missions.Conditions
                 List<GameState.Stock.ShipStock> ourShips = new List<GameState.Stock.ShipStock>();
                 for (int a = 0; a < missionConditionData.itemGroups.Count; a++)
                 {
-                    // Destroyed ships are filtered out here, so destroyedCount below stays 0 and
-                    // this branch never reports Failed.
-                    ourShips.AddRange(mission.missionItemGroups[missionConditionData.itemGroups[a]].createdShips.Where(x => !x.isDestroyed()).ToList());
+                    // Destroyed ships are kept here so they can be counted below.
+                    ourShips.AddRange(mission.missionItemGroups[missionConditionData.itemGroups[a]].createdShips.ToList());
                 }
 
                 //check to see if any of our ships are yet to be selected
@@ -52,7 +51,7 @@ namespace JALNERO.Core.DFScript.Missions.Conditions
                     {
                         // Every live group ship must be selected. Selecting extra ships does not
                         // prevent completion.
-                        if (!ShipSelection.selectedShipOps.Contains(ourShips[b].ops))
+                        if (!ourShips[b].isDestroyed() && !ShipSelection.selectedShipOps.Contains(ourShips[b].ops))
                         {
                             complete = false;
                         }
