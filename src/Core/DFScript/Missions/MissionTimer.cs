@@ -37,6 +37,11 @@ namespace JALNERO.Core.DFScript.Missions
             {
                 activatedOnce = false;
             }
+            else
+            {
+                SupervisorService.GetInstance().events.MissionTimerFinish -= finishHandler;
+                SupervisorService.GetInstance().events.MissionTimerFinish += finishHandler;
+            }
         }
 
         //startedAt is set to mission time again.
@@ -69,6 +74,7 @@ namespace JALNERO.Core.DFScript.Missions
 
             // Subscribes on every activation, including a resume from load, so the finish handler
             // is still wired after a restore.
+            SupervisorService.GetInstance().events.MissionTimerFinish -= finishHandler;
             SupervisorService.GetInstance().events.MissionTimerFinish += finishHandler;
         }
 
