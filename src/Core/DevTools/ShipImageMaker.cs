@@ -239,7 +239,10 @@ namespace JALNERO.Core.DevTools
                     }
                 }
 
-                op.updateBounds();
+                if (op != null)
+                {
+                    op.updateBounds();
+                }
                 
                 // Collider bounds come from the physics scene, so transforms are synced before
                 // reading them.
@@ -288,7 +291,7 @@ namespace JALNERO.Core.DevTools
                 }
 
                 Bounds chassisBounds = new Bounds(Vector3.zero, Vector3.one);
-                if (shipPrefabInfo.shipModel != null)
+                if (shipPrefabInfo != null && shipPrefabInfo.shipModel != null)
                 {
                     chassisBounds = shipPrefabInfo.shipModel.GetComponentInChildren<Renderer>().bounds;
                 }
