@@ -124,6 +124,13 @@ namespace JALNERO.Core {
 						mapController.gameplayUiReferences.photoModeController.FrameAdvance());
 				}
 				// Camera movement and rotation during photo mode
+				if (GBInputManager.getDown("GiveOrder") || GBInputManager.getDown("ScrollVertical")) {
+					MousePointer.movementStart = Input.mousePosition;
+					MousePointer.movementEnd = Input.mousePosition;
+				}
+				if (GBInputManager.get("GiveOrder") || GBInputManager.get("ScrollVertical")) {
+					MousePointer.movementEnd = Input.mousePosition;
+				}
 				checkCameraMovementControls();
 			}
 		}
