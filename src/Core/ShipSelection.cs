@@ -849,7 +849,7 @@ namespace JALNERO.Core {
      }
 
      //Maintain clear queue for first one; then queue after that
-     if (parts.Count > 0) {
+     if (selectedShipOpsPlayer.Count > 0) {
       for (int j = 0; j < selectedShipOpsPlayer.Count; j++) {
        JALNERO.Core.Tactical.TacticalAI.Orders.giveOrders(new List<OperationsControl> { selectedShipOpsPlayer[j] }, new List<GameObject> { target[i] }, Job.RepairHull, newQueue);
        if (parts.Count > 0) {
