@@ -31,8 +31,8 @@ namespace JALNERO.Core.Starmap
         /// </summary>
         public StarSystem[] populateEnemies()
         {
-            // Shared across all factions, so a second faction picking a system already used would
-            // throw on Add. Each fleet arrives once per faction pass.
+            // Shared across all factions, so a system already used by an earlier faction is skipped.
+            // Each fleet arrives once, in the pass of its own faction.
             Dictionary<StarSystem, StarFleet> fleetsByLocation = new Dictionary<StarSystem, StarFleet>();
 
             if (state.gameOptions.enemyStartingValue > 0)
@@ -47,6 +47,7 @@ namespace JALNERO.Core.Starmap
                     allowedShips.RemoveAll(item => item.canMine);
                     
                     List<StarSystem> usableLocations = getUsableLocations();
+                    List<StarSystem> placedThisPass = new List<StarSystem>();
                     if (usableLocations.Count > 0)
                     {
                         // Chance of a fleet by distance fraction: zero up to 5% of the way out,
@@ -81,7 +82,7 @@ namespace JALNERO.Core.Starmap
                             // Example: fraction 0.5 with 750 per faction gives a budget of about
                             // 375 trade cost.
                             int averageStrength = Mathf.RoundToInt(percentStrength * strengthPerFaction);
-                            if (UnityEngine.Random.Range(0f, 1f) < percentageChance)
+                            if (!fleetsByLocation.ContainsKey(usableLocations[j]) && UnityEngine.Random.Range(0f, 1f) < percentageChance)
                             {
                                 StarFleet newFleet = new StarFleet(usableLocations[j], factions[i]);
                                 // The name bands follow the strength fraction, not the real ship
@@ -145,6 +146,7 @@ namespace JALNERO.Core.Starmap
                                 if (newFleet.shipCount() > 0)
                                 {
                                     fleetsByLocation.Add(usableLocations[j], newFleet);
+                                    placedThisPass.Add(usableLocations[j]);
                                 }
                                 else
                                 {
@@ -153,11 +155,10 @@ namespace JALNERO.Core.Starmap
                             }
                         }
 
-                        // This runs inside the faction loop, so fleets from earlier factions have
-                        // processArrival called again on each later pass.
-                        foreach (KeyValuePair<StarSystem, StarFleet> locationAndFleet in fleetsByLocation)
+                        // This runs inside the faction loop, for the fleets placed in this pass only.
+                        foreach (StarSystem placedLocation in placedThisPass)
                         {
-                            locationAndFleet.Key.processArrival(locationAndFleet.Value, false);
+                            placedLocation.processArrival(fleetsByLocation[placedLocation], false);
                         }
                     }
                 }
