@@ -84,9 +84,9 @@ namespace JALNERO.Core.Starmap
                             List<ModuleStock> consumingModules = orderedConsumers[k].station.getAllAttached<ModuleStock>().Values.OrderByDescending(x=> GameDataGlobal.find<ModuleData>(x.getPrefabName()).ability.strategicEffect.powerNetwork).ToList();
                             for (int l = 0; l < consumingModules.Count; l++)
                             {
-                                int moduleCost = Mathf.Abs(GameDataGlobal.find<ModuleData>(consumingModules[l].getPrefabName()).ability.strategicEffect.powerNetwork);
-                                // Only the absolute value is compared, so supplier modules here
-                                // also take from the available power.
+                                int moduleCost = Mathf.Max(0, -GameDataGlobal.find<ModuleData>(consumingModules[l].getPrefabName()).ability.strategicEffect.powerNetwork);
+                                // Supplier modules cost nothing here and do not take from the
+                                // available power.
                                 if(moduleCost == 0 || availablePower >= moduleCost)
                                 {
                                     if (!consumingModules[l].isPowered && moduleCost > 0)
