@@ -189,9 +189,8 @@ namespace JALNERO.Core.Supervisor {
         loadingScreen = GameObject.FindGameObjectWithTag("LoadingScreen");
         loadingScreen.SetActive(true);
 
-        // Scene.name on a missing scene may be null or empty depending on the engine, so this test
-        // decides whether the unload is attempted.
-        if (SceneManager.GetSceneByName(forceInitialiseSceneName).name != null) {
+        // A missing scene is not valid, so this test decides whether the unload is attempted.
+        if (SceneManager.GetSceneByName(forceInitialiseSceneName).IsValid()) {
           Debug.Log("Unloading " + forceInitialiseSceneName);
           SceneManager.UnloadSceneAsync(forceInitialiseSceneName);
         }
