@@ -131,16 +131,16 @@ namespace JALNERO.Core.Tactical
                         if (ability.radiusSelectWeight.Count == 0 || ability.radiusSelectWeight.Contains(foundNearbyShips[i].getGameData<ShipData>().weightClass))
                         {
                             if (ability.radiusSelectFaction == RadiusSelectFaction.All) applyEffect = true;
-                            else if ((ability.radiusSelectFaction == RadiusSelectFaction.AlliesAndSelf || (ability.radiusSelectFaction == RadiusSelectFaction.EnemiesAndSelf && moduleStock.getAttachedShip() == foundNearbyShips[i]))) applyEffect = true;
+                            else if ((ability.radiusSelectFaction == RadiusSelectFaction.AlliesAndSelf || ability.radiusSelectFaction == RadiusSelectFaction.EnemiesAndSelf) && moduleStock.getAttachedShip() == foundNearbyShips[i]) applyEffect = true;
                             else if (moduleStock.getAttachedShip() != foundNearbyShips[i])
                             {
                                 // Own faction or a declared ally; the carrier itself is excluded
                                 // by the check above.
-                                if (ability.radiusSelectFaction == RadiusSelectFaction.Allies && (moduleStock.getAttachedShip().getFaction() == foundNearbyShips[i].getFaction() || moduleStock.getAttachedShip().getFaction().hasAlly(foundNearbyShips[i].getFaction().factionId)))
+                                if ((ability.radiusSelectFaction == RadiusSelectFaction.Allies || ability.radiusSelectFaction == RadiusSelectFaction.AlliesAndSelf) && (moduleStock.getAttachedShip().getFaction() == foundNearbyShips[i].getFaction() || moduleStock.getAttachedShip().getFaction().hasAlly(foundNearbyShips[i].getFaction().factionId)))
                                 {
                                     applyEffect = true;
                                 }
-                                if (ability.radiusSelectFaction == RadiusSelectFaction.Enemies && moduleStock.getAttachedShip().getFaction().hasEnemy(foundNearbyShips[i].getFaction().factionId))
+                                if ((ability.radiusSelectFaction == RadiusSelectFaction.Enemies || ability.radiusSelectFaction == RadiusSelectFaction.EnemiesAndSelf) && moduleStock.getAttachedShip().getFaction().hasEnemy(foundNearbyShips[i].getFaction().factionId))
                                 {
                                     applyEffect = true;
                                 }
