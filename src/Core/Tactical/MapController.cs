@@ -108,7 +108,7 @@ namespace JALNERO.Core.Tactical
 				if (missionTestData != null)
 				{
 					// The mission test holder starts a tactical match in its configured system and
-					// runs setup at once. OnSceneLoaded can run setup a second time.
+					// runs setup at once, so OnSceneLoaded does not run setup again.
 					if(missionTestData.runMission)
 					{
                         CampaignData campaignData = CampaignPackage.getCampaign(missionTestData.campaignData).campaignData;
@@ -119,6 +119,7 @@ namespace JALNERO.Core.Tactical
                         battleReportService = Service<BattleReportService>.GetInstance();
 
 						runSetup();
+						abortInit = true;
 					}					
 				}
                 else if(gameType == GameType.TitleScreen)
