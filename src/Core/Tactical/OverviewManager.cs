@@ -54,8 +54,11 @@ namespace JALNERO.Core.Tactical
 
             // Detached from its parent and placed at the origin, so the plane stays fixed to the
             // map instead of following its parent.
-            pancake.transform.SetParent(null);
-            pancake.transform.position = Vector3.zero;
+            if (Application.isPlaying)
+            {
+                pancake.transform.SetParent(null);
+                pancake.transform.position = Vector3.zero;
+            }
 
             // The off colours keep the same RGB with alpha 0, so the fades only change
             // transparency.
