@@ -59,7 +59,7 @@ namespace JALNERO.Core.Tactical.PhotoMode
         }
 
         // Publish screenshot to DustFleet public channel
-        public void ShareToDiscord()
+        public async void ShareToDiscord()
         {
             string discordWebHook = "https://discord.com/api/webhooks/YOUR_WEBHOOK_ID/YOUR_WEBHOOK_TOKEN";
             string fullPath = screenshotFilename;
@@ -75,7 +75,7 @@ namespace JALNERO.Core.Tactical.PhotoMode
                 form.Add(new ByteArrayContent(fileToWrite, 0, fileToWrite.Length), "Document", "dust-fleet-photo.png");
 
                 // Upload to webhook
-                client.PostAsync(discordWebHook, form).Wait();
+                await client.PostAsync(discordWebHook, form);
             }
         }
 
