@@ -644,6 +644,7 @@ namespace JALNERO.Core.Tactical.Ship.AI {
 										{
 											used.Add(ii);
 											found = true;
+											break;
 										}
 									}
 
