@@ -157,8 +157,8 @@ namespace JALNERO.Core.Tactical.Ship.AI
             return gcsd;
         }
         /// <summary>
-        /// Goals are appended to the existing list, and activeGoal is restored as a separate object
-        /// rather than one of those entries.
+        /// Goals are appended to the existing list, and activeGoal is restored as the entry among them
+        /// with the same targets, or as a separate object when none matches.
         /// </summary>
         public void importStateData(GoalCollectionStateData gcsd)
         {
@@ -176,6 +176,12 @@ namespace JALNERO.Core.Tactical.Ship.AI
                 tempGoal = new Goal(null, this, ops.aiControl);
                 tempGoal.importStateData(gcsd.goals[i]);
                 goals.Add(tempGoal);
+            }
+            if (gcsd.activeGoal != null && activeGoal != null)
+            {
+                Goal match = goals.FirstOrDefault(g => g.singleTarget == activeGoal.singleTarget && g.singleTargetOps == activeGoal.singleTargetOps && Equals(g.targettedPart, activeGoal.targettedPart));
+                if (match != null)
+                    activeGoal = match;
             }
         }
     }
