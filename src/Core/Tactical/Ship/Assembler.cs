@@ -218,8 +218,9 @@ namespace JALNERO.Core.Tactical.Ship
         {
             foreach (Transform child in replaceMeGo.transform)
             {
-                // Destroy is deferred to the end of the frame, so old children still exist during
-                // the rest of this assemble.
+                // Destroy is deferred to the end of the frame, so the child is deactivated first and
+                // is no longer found under the ship during the rest of this assemble.
+                child.gameObject.SetActive(false);
                 Object.Destroy(child.gameObject);
             }
         }
@@ -236,7 +237,12 @@ namespace JALNERO.Core.Tactical.Ship
 
                 for (int i = 0; i < ops.unitPrefabInfo.engines.Length; i++)
                 {
-                    ops.engineBillboards[i] = ops.unitPrefabInfo.engines[i].gameObject.AddComponent<Billboard>();
+                    var billboard = ops.unitPrefabInfo.engines[i].gameObject.GetComponent<Billboard>();
+                    if (billboard == null)
+                    {
+                        billboard = ops.unitPrefabInfo.engines[i].gameObject.AddComponent<Billboard>();
+                    }
+                    ops.engineBillboards[i] = billboard;
 
                     ops.engineBillboards[i].init(
                         ops.unitPrefabInfo.engines[i].billboardInfo, null);
@@ -244,7 +250,11 @@ namespace JALNERO.Core.Tactical.Ship
 
                 if (ops.unitPrefabInfo.enableEngineFlicker)
                 {
-                    var flicker = ops.unitPrefabInfo.engineContainer.AddComponent<Flicker>();
+                    var flicker = ops.unitPrefabInfo.engineContainer.GetComponent<Flicker>();
+                    if (flicker == null)
+                    {
+                        flicker = ops.unitPrefabInfo.engineContainer.AddComponent<Flicker>();
+                    }
 
                     flicker.init(ops.unitPrefabInfo.engineFlickerInfo);
 
