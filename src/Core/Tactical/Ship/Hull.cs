@@ -245,11 +245,12 @@ namespace JALNERO.Core.Tactical.Ship
 		/// </summary>
 		public void takeHit(float damage, Modifier modifier, RaycastHit hit, ShipStock hitBy)
 		{
-			// A repair on an already full turret hull is also forwarded to the parent hull object,
-			// then still applied to the turret below.
+			// A repair on an already full turret hull is forwarded to the parent hull object
+			// instead of being applied to the turret.
 			if(damage < 0 && stockHull.getHull() >= stockHull.getMaxHull() && ops != null && stockHull is TurretStock) {
 				//special repair hit on a turret, send it to the small hull of the turret
 				ops.getHullObject().takeHit(damage,modifier,hit,hitBy);
+				return;
 			}
 
 			float weightClassMod = modifier.getModifier(getMyWeightClass());
