@@ -27,6 +27,11 @@ namespace JALNERO.Core.Tactical.Ship
 				ops.mesh.GetVertices(vertices);
 				ops.mesh.GetNormals(normals);
 			}
+			// Without a mesh, fires are placed at the ship's origin.
+			if(vertices.Count == 0) {
+				vertices.Add(Vector3.zero);
+				normals.Add(Vector3.forward);
+			}
 
 			checkTick = new Ticker(1f);
 
@@ -92,7 +97,6 @@ namespace JALNERO.Core.Tactical.Ship
 			else {
 				hf.transform.SetParent(ops.transform);
 			}
-			// Needs a mesh; with no vertices loaded this indexing fails.
 			hf.transform.localPosition = vertices[index];
 			hf.transform.localRotation = Quaternion.FromToRotation(Vector3.forward,normals[index]);
 			return hf.GetComponent<HullFire>();
