@@ -206,8 +206,12 @@ namespace JALNERO.Core.Tactical.Ship
                         minedOre = capRemaining;
                     }
                 }
-                // The draw is not limited by the deposit's remaining ore, so the deposit can end
-                // below zero; endMining and mineTargetIsEmpty test for exactly 0.
+                // The draw is limited by the deposit's remaining ore, so the deposit ends at
+                // exactly 0; endMining and mineTargetIsEmpty test for exactly 0.
+                if (mineTarget.databaseShip.shipStock.getOre() < minedOre)
+                {
+                    minedOre = mineTarget.databaseShip.shipStock.getOre();
+                }
                 mineTarget.databaseShip.shipStock.setOre(mineTarget.databaseShip.shipStock.getOre() - minedOre);
                 
                 ops.databaseShip.shipStock.setOre(ops.databaseShip.shipStock.getOre() + minedOre);
@@ -251,8 +255,8 @@ namespace JALNERO.Core.Tactical.Ship
         }
 
         /// <summary>
-        /// Funds are credited as the rounded tick amount even when the hold holds less, so stored
-        /// ore can go negative; endDropoff treats &lt;= 0 as finished.
+        /// Funds are credited as the rounded amount actually unloaded, which never exceeds the
+        /// hold, so stored ore stops at 0; endDropoff treats &lt;= 0 as finished.
         /// </summary>
         public void dropTo(OperationsControl dropTarget)
         {
@@ -261,6 +265,10 @@ namespace JALNERO.Core.Tactical.Ship
                 // Figure out how much ore we drop this tick
                 float drop = 0;
                 drop = dropRate * tickRate;
+                if (ops.databaseShip.shipStock.getOre() < drop)
+                {
+                    drop = ops.databaseShip.shipStock.getOre();
+                }
                 state.factionStates.addToFunds(ops.databaseShip.shipStock.getFaction().factionId, Mathf.RoundToInt(drop), false);
                 ops.databaseShip.shipStock.setOre(ops.databaseShip.shipStock.getOre() - drop);
                 SupervisorService.GetInstance().events.FireOreDrop(ops.databaseShip.shipStock.getFaction(), Mathf.RoundToInt(drop));
