@@ -99,7 +99,7 @@ namespace JALNERO.Core.Tactical.Ship
 
                 for (int i = 0; i < rendererList.Length; i++)
                 {
-                    rendererList[i].material.SetColor("_OutlineColor", Color.Lerp(pulseColor1, pulseColor2, perc));
+                    rendererList[i].materials[rendererList[i].materials.Length - 1].SetColor("_OutlineColor", Color.Lerp(pulseColor1, pulseColor2, perc));
                 }
             }
 
