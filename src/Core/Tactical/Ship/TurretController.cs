@@ -259,7 +259,7 @@ namespace JALNERO.Core.Tactical.Ship
 								//
 								// If notarget then find a hull that needs repair.
 								//
-								if (targetOps == null || !targetHittable(targetPoint) ||
+								if (targetOps == null || targetPoint == null || !targetHittable(targetPoint) ||
 								    targetOps.getHullObject().stockHull.isHullRepaired())
 								{
 									findTarget();
@@ -659,7 +659,7 @@ namespace JALNERO.Core.Tactical.Ship
 				}
 
 				doRotation(barrel.transform, weaponTargetPosition, getTurnRate(), "barrel");
-				float angle = Quaternion.Angle(barrel.transform.rotation, useTargetPoint.transform.rotation);
+				float angle = Vector3.Angle(barrel.transform.forward, weaponTargetPosition - barrel.transform.position);
 				gunner.angleToTarget = angle;
 			}
 		}
