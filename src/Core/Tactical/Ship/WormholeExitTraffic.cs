@@ -36,8 +36,8 @@ namespace JALNERO.Core.Tactical.Ship
 				float thisEta;
 				foreach (KeyValuePair<OperationsControl, Vector3> item in jumpOutPositions)
 				{
-					// Despite the name, this is distance multiplied by speed.
-					thisEta = Vector3.Distance(item.Key.myTransform.position, item.Value) * item.Key.databaseShip.shipData.flightCharacteristics.movementSpeed;
+					// The time to arrive is distance divided by speed.
+					thisEta = Vector3.Distance(item.Key.myTransform.position, item.Value) / item.Key.databaseShip.shipData.flightCharacteristics.movementSpeed;
 					if (thisEta > slowestEta)
 					{
 						slowestEta = thisEta;
