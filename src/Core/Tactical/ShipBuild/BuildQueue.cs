@@ -48,7 +48,8 @@ namespace JALNERO.Core.Tactical.ShipBuild
 			if (buildQueueItems.Count > 0)
 			{
 				if (buildQueueItems[buildQueueItems.Count - 1].shipData.prefabName ==
-				    loadoutData.shipPresetData.shipPrefabName)
+				    loadoutData.shipPresetData.shipPrefabName &&
+				    buildQueueItems[buildQueueItems.Count - 1].loadoutData == loadoutData)
 				{
 					buildQueueItems[buildQueueItems.Count - 1].addCount();
 					foundMatch = true;
