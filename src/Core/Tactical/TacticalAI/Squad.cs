@@ -54,6 +54,7 @@ namespace JALNERO.Core.Tactical.TacticalAI
         private void setUpLists()
         {
             memberGameObjects.Clear();
+            aqRange = float.PositiveInfinity;
             for (int i=0;i<members.Count;i++)
             {
                 memberGameObjects.Add(members[i].gameObject);
@@ -119,12 +120,12 @@ namespace JALNERO.Core.Tactical.TacticalAI
         /// </summary>
         private void updatePosition()
         {
+            members.RemoveAll(item => item == null);
             if (members.Count>0)
             {
                 Vector3 totalOfPositions = new Vector3(0, 0, 0);
-                // Destroyed members are removed before averaging; this can leave the list empty
-                // and the division below would then give NaN.
-                members.RemoveAll(item => item == null);
+                // Destroyed members are removed before the count check, so an empty list is
+                // never averaged.
                 for (int i = 0; i < members.Count; i++)
                 {
                     totalOfPositions += members[i].transform.position;
@@ -144,8 +145,8 @@ namespace JALNERO.Core.Tactical.TacticalAI
             // Members whose faction no longer matches f are dropped; if f is never assigned, every
             // member with a faction is removed.
             members.RemoveAll(x => x.databaseShip.shipStock.getFaction() != f);
-            // Rebuilds every derived list; aqRange is not reset, so it can only get smaller over
-            // the squad's life.
+            // Rebuilds every derived list; aqRange is reset and worked out again from the current
+            // members.
             setUpLists();
             
         }
