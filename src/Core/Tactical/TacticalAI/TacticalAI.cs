@@ -171,6 +171,8 @@ namespace JALNERO.Core.Tactical.TacticalAI
 				{
 					newMySquads = AITools.createSquads(shipsByGroup(getMyShips(), true));
 					newEnemySquads = AITools.createSquads(shipsByGroup(getVisibleEnemyShips()));
+					arrivedMyShips.Clear();
+					arrivedEnemyShips.Clear();
 					firstUpdateComplete = true;
 				}
 				else
