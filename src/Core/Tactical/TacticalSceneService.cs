@@ -124,6 +124,7 @@ namespace JALNERO.Core.Tactical {
              // The cubemap uses mipmaps and matches the probe's size and HDR format, which
              // Graphics.CopyTexture requires.
              this.cubemap = new Cubemap(this.reflectionProbe.resolution, this.reflectionProbe.hdr ? TextureFormat.RGBAHalf : TextureFormat.RGBA32, true);
+             this.renderId = -1;
              this.cubemapNeedsUpdate = true;
         }
 
