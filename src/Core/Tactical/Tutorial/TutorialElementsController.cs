@@ -78,7 +78,7 @@ namespace JALNERO.Core.Tactical.Tutorial {
                 List<TutorialElement> tutorialElementsToClearHighlights = highlightsToClearOnTriggerComplete[e.campaignCondition.getRefName()];
 
                 for (int i = 0; i < tutorialElementsToClearHighlights.Count; i++) {
-                    tutorialElementsToClearHighlights[i].highlightOff();
+                    highlightHandler(null, new GameEventArgsTutorialElement() { elementName = tutorialElementsToClearHighlights[i].tutorialTag, setting = false });
                 }
 
                 highlightsToClearOnTriggerComplete.Remove(e.campaignCondition.getRefName());
@@ -112,7 +112,7 @@ namespace JALNERO.Core.Tactical.Tutorial {
                     e.tutorialElement.init(this);
                     // A null entry marks a highlight that was asked for before the element
                     // existed, so it is applied now.
-                    if (highlightedTutorialElements.ContainsKey(e.tutorialItemTag) && highlightedTutorialElements[e.tutorialItemTag] != null) {
+                    if (highlightedTutorialElements.ContainsKey(e.tutorialItemTag) && highlightedTutorialElements[e.tutorialItemTag] == null) {
                         highlightHandler(null, new GameEventArgsTutorialElement() { elementName = e.tutorialItemTag, setting = true });
                     }
                 }
