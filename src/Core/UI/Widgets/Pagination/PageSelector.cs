@@ -68,14 +68,15 @@ namespace JALNERO.Core.UI.Widgets.Pagination {
       if (items.Count > pagesCount) {
         itemsToRemove.Clear();
         for (int a = 0; a < items.Count; a++) {
-          // Items at index pagesCount and beyond are dropped from the list only; their GameObjects
-          // are not destroyed here.
+          // Items at index pagesCount and beyond are dropped from the list and their GameObjects
+          // are destroyed.
           if (a + 1 > pagesCount) {
             itemsToRemove.Add(items[a]);
           }
         }
         for (int a = 0; a < itemsToRemove.Count; a++) {
           items.Remove(itemsToRemove[a]);
+          Destroy(itemsToRemove[a].gameObject);
         }
       } else if (items.Count < pagesCount) {
         int needed = pagesCount - items.Count;
