@@ -392,8 +392,7 @@ namespace JALNERO.Data {
         /// <summary>
         /// Every folder is loaded fully through the constructor. A later folder with the same
         /// campaignId replaces an earlier one, so folder order decides which one wins. A package
-        /// whose main.campaign failed to parse has null campaignData, and the key lookup then
-        /// throws.
+        /// whose main.campaign failed to parse has null campaignData and is skipped.
         /// </summary>
         static void loadCampaignList(List<string> folders, Dictionary<string, CampaignPackage> destinationList) {
 
@@ -404,6 +403,11 @@ namespace JALNERO.Data {
                 {
 
                     CampaignPackage cpack = new CampaignPackage(folders[i]);
+
+                    if (cpack.campaignData == null)
+                    {
+                        continue;
+                    }
 
                     if (destinationList.ContainsKey(cpack.campaignData.campaignId))
                     {
@@ -518,9 +522,12 @@ namespace JALNERO.Data {
                     factionData = newItem;
                 }
 
-                // Runs even when parsing failed. If factionData was null it throws, and if it is
-                // set it refers to the object from createFactionDataFile or an earlier load.
-                factionData.prepare();
+                // Skipped when no faction data was parsed. If it is set it refers to the object
+                // from createFactionDataFile or an earlier load.
+                if (factionData != null)
+                {
+                    factionData.prepare();
+                }
             }
 
                 if(File.Exists(folderFilename + "/stars.starmap")) {
@@ -555,8 +562,7 @@ namespace JALNERO.Data {
         public Dictionary<string, MissionData> missionData = new Dictionary<string, MissionData>();
 
         /// <summary>
-        /// A duplicate refName across mission files throws in Add, and the missions read after it
-        /// are not added.
+        /// A duplicate refName across mission files keeps the mission read last.
         /// </summary>
         public void refreshMissions() {
             missionData.Clear();
@@ -565,7 +571,7 @@ namespace JALNERO.Data {
 
                 for(int i = 0; i < retrievedList.Count; i++) {
                     retrievedList[i].setCampaignPackage(this);
-                    missionData.Add(retrievedList[i].refName, retrievedList[i]);
+                    missionData[retrievedList[i].refName] = retrievedList[i];
                 }
             }
         }
