@@ -142,13 +142,13 @@ namespace JALNERO.Data.DFScript
                 for (int i = 0; i < outputs.Count; i++)
                 {
                     // An output whose target refName matches no node yields null; that null is
-                    // added once like any other entry, and recursing into it would fail.
+                    // added once like any other entry, but is not recursed into.
                     DFScriptItemBase target = context.GetNode(outputs[i].targetRefName);
                     if (!results.Contains(target) && !previouslyFoundItems.Contains(target))
                     {
                         results.Add(target);
                         previouslyFoundItems.Add(target);
-                        if (recursive)
+                        if (recursive && target != null)
                         {
                             List<DFScriptItemBase> moreTargets = GetDownstreamNodes(context, target, true, previouslyFoundItems);
                             for (int j = 0; j < moreTargets.Count; j++)
@@ -468,8 +468,8 @@ namespace JALNERO.Data.DFScript
         }
 
         /// <summary>
-        /// Returns false for a refName that names no node. Outputs are matched on targetInputName
-        /// against the refName, not on targetRefName.
+        /// Returns false for a refName that names no node. Outputs are matched on targetRefName
+        /// against the refName.
         /// </summary>
         public bool HasInputs(string refName)
         {
@@ -488,7 +488,7 @@ namespace JALNERO.Data.DFScript
                 {
                     // Commands are checked through afterExecute directly, while conditions go
                     // through GetOutputs, which gathers all four event lists.
-                    if (commands[i].afterExecute.Where(x => x.targetInputName == refName).Count() > 0)
+                    if (commands[i].afterExecute.Where(x => x.targetRefName == refName).Count() > 0)
                     {
                         return true;
                     }
@@ -496,7 +496,7 @@ namespace JALNERO.Data.DFScript
 
                 for (int i = 0; i < conditions.Count; i++)
                 {
-                    if (conditions[i].GetOutputs().Where(x => x.targetInputName == refName).Count() > 0)
+                    if (conditions[i].GetOutputs().Where(x => x.targetRefName == refName).Count() > 0)
                     {
                         return true;
                     }
