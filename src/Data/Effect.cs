@@ -70,12 +70,15 @@ namespace JALNERO.Data
             magazineBuffPercent += b.magazineBuffPercent;
             ammoStorageBuffPoints += b.ammoStorageBuffPoints;
             capacitorBuffPercent += b.capacitorBuffPercent;
+            reactorBuffPercent += b.reactorBuffPercent;
             // Multiplier fields start at 1 and only the excess over 1 is summed, so 1.2 and 1.3
             // combine to 1.5 and not 1.56.
             hullBuff += (b.hullBuff-1);
             sensorBuffPercent += b.sensorBuffPercent;
             rateOfFireBuff += (b.rateOfFireBuff - 1);
             reloadTimeBuff += (b.reloadTimeBuff - 1); 
+            damageBuff += (b.damageBuff - 1);
+            accuracyBuff += (b.accuracyBuff - 1);
             // Hull regeneration and damage are scaled by the added effect's own modifier for the
             // given weight class.
             hullRegenPerSec += b.hullRegenPerSec * b.modifier.getModifier(weightClass);
@@ -164,9 +167,9 @@ namespace JALNERO.Data
             fieldToNameRef.Add("sensorBuffPercent", "Sensor range");
             fieldToNameRef.Add("damage",  "Damage");
             fieldToNameRef.Add("rateOfFireBuff", "Rate of fire");
-            // These entries use the key "reloadTimeBuffPercent", so they apply only to a field
+            // These entries use the key "reloadTimeBuff", so they apply only to a field
             // with exactly that name.
-            fieldToNameRef.Add("reloadTimeBuffPercent", "Reload time");
+            fieldToNameRef.Add("reloadTimeBuff", "Reload time");
             fieldToNameRef.Add("duration", "Effect duration");
             fieldToNameRef.Add("negateDamage", "Damage negated");
             fieldToNameRef.Add("maxSpeedBuff", "Speed");
@@ -182,7 +185,7 @@ namespace JALNERO.Data
             fieldUnitRef.Add("sensorBuffPercent", "%");
             fieldUnitRef.Add("damage", "");
             fieldUnitRef.Add("rateOfFireBuff", "");
-            fieldUnitRef.Add("reloadTimeBuffPercent", "%");
+            fieldUnitRef.Add("reloadTimeBuff", "%");
             fieldUnitRef.Add("duration", "s");
             fieldUnitRef.Add("negateDamage", "");
             fieldUnitRef.Add("maxSpeedBuff", "");
@@ -198,7 +201,7 @@ namespace JALNERO.Data
             fieldMaximumRef.Add("sensorBuffPercent", 200);
             fieldMaximumRef.Add("damage", 2000);
             fieldMaximumRef.Add("rateOfFireBuff", 5);
-            fieldMaximumRef.Add("reloadTimeBuffPercent", 200);
+            fieldMaximumRef.Add("reloadTimeBuff", 200);
             fieldMaximumRef.Add("duration", 10);
             fieldMaximumRef.Add("negateDamage", 1);
             fieldMaximumRef.Add("maxSpeedBuff", 2);
