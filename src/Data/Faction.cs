@@ -96,21 +96,23 @@ namespace JALNERO.Data
 		}
 
 		// Drops any existing ally or enemy entry for f first, so a faction is never both ally and
-		// enemy; clears the enemy cache so the next getEnemies rebuilds it.
+		// enemy; clears both caches so the next getEnemies and getAllies rebuild them.
 		public void addEnemy(Faction f)
 		{
 			removeRelationship(f);
 			enemies.Add(new FactionReference { factionId = f.factionId });
 			enemyLookUp = null;
+			allyLookUp = null;
 		}
 
-		// Same as addEnemy; only the ally cache is cleared, while removeRelationship may also have
-		// dropped f from enemies, leaving enemyLookUp as built before.
+		// Same as addEnemy; both caches are cleared, since removeRelationship may also have
+		// dropped f from enemies.
 		public void addAlly(Faction f)
 		{
 			removeRelationship(f);
 			allies.Add(new FactionReference { factionId = f.factionId });
 			allyLookUp = null;
+			enemyLookUp = null;
 		}
 
 		public bool hasAlly(int allyId)
