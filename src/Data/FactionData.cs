@@ -23,8 +23,7 @@ namespace JALNERO.Data
 
 		// Fills every id 0..15 not already used with a placeholder, e.g. with ids 0 and 3 present,
 		// 1, 2 and 4..15 become "Faction 1", "Faction 2" and so on, then sorts by id. Duplicate
-		// ids make listById.Add throw; activeFactions is appended without clearing, so a second
-		// call adds the active factions again.
+		// ids make listById.Add throw; activeFactions is cleared and rebuilt on each call.
 		public void prepare()
 		{
 			List<int> emptyIndex = new List<int>();
@@ -58,6 +57,7 @@ namespace JALNERO.Data
 			factions = factions.OrderBy(f => f.factionId).ToList();
 
 			listById.Clear();
+			activeFactions.Clear();
 
 			for (var k = 0; k < factions.Count; k++)
 			{
