@@ -191,8 +191,8 @@ namespace JALNERO.Data
             {
                 if (Directory.Exists(activePaths[i]))
                 {
-                    // Search all subfolders
-                    foreach (string subDirectory in Directory.GetDirectories(activePaths[i], "*", SearchOption.AllDirectories))
+                    // Search the path itself and all subfolders
+                    foreach (string subDirectory in new[] { activePaths[i] }.Concat(Directory.GetDirectories(activePaths[i], "*", SearchOption.AllDirectories)))
                     {
                         // Search for file
                         Dictionary<string, List<JSONObject>> fileMap = loadAllJSON<T>(subDirectory, "*");
@@ -242,8 +242,8 @@ namespace JALNERO.Data
             {
                 if (Directory.Exists(activePaths[i]))
                 {
-                    // Search all subfolders
-                    foreach (string subDirectory in Directory.GetDirectories(activePaths[i], "*", SearchOption.AllDirectories))
+                    // Search the path itself and all subfolders
+                    foreach (string subDirectory in new[] { activePaths[i] }.Concat(Directory.GetDirectories(activePaths[i], "*", SearchOption.AllDirectories)))
                     {
                         // Search for file
                         Dictionary<string, List<JSONObject>> fileMap = loadAllJSON<T>(subDirectory, "*");
@@ -589,9 +589,17 @@ namespace JALNERO.Data
                                             Debug.LogError("Could not process " + typeName + " field '" + field.Name + "' from GameData. Exception: " + e);
                                         }
                                     }
+                                    else if (fieldType.FullName == "System.Int32")
+                                    {
+                                        subObjectList.Add((int)fList[i]);
+                                    }
+                                    else if (fieldType.IsEnum)
+                                    {
+                                        subObjectList.Add(fList[i].ToString());
+                                    }
                                     else
                                     {
-                                        // List element types that are neither string nor GameData
+                                        // List element types that are neither string, int, enum nor GameData
                                         // make this cast fail with no catch, ending the whole
                                         // enumeration with an exception.
                                         var processEnumerator = (IEnumerator<JSONObject>)subParseMethod.Invoke((GameData)fList[i], new object[] { true, null, false });

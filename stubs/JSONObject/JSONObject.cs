@@ -301,6 +301,11 @@ namespace Defective.JSON
             Add(StringValue(value));
         }
 
+        public void Add(int value)
+        {
+            Add(IntValue(value));
+        }
+
         // ---- printing ----
 
         public string Print(bool pretty = false)
