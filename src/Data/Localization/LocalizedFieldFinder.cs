@@ -75,7 +75,7 @@ namespace JALNERO.Data.Localization
                     }
 
                     // If the field isn't diggable, we just ignore it
-                    if (fi.GetType().IsSubclassOf(typeof(GameData)))
+                    if (fi.FieldType.IsSubclassOf(typeof(GameData)) && fi.GetValue(gameDataObject) != null)
                     {
                         lookupTable.AddRange(findTextFieldsInObject((GameData)fi.GetValue(gameDataObject)));
                     }
