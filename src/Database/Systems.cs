@@ -113,6 +113,8 @@ namespace JALNERO.Database
 		public void tacticalinit()
 		{
 			temporaryBuffs.Clear();
+			this.clearBuffCache();
+			this.recalculateTemporaryBuffTotal();
 		}
 
 		/// <summary>
