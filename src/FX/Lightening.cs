@@ -53,7 +53,7 @@ namespace JALNERO.FX {
                     // jittered vertex, so offsets carry forward.
                     var nextPoint = Vector3.MoveTowards(currentPosition, endPos, Vector3.Distance(endPos, startPos) / pointsNeeded);
                     Debug.Log((dist / 2 - Vector3.Distance(nextPoint, back)) * jaggedness);
-                    currentPosition = jitter(nextPoint, (dist / 2 - Vector3.Distance(nextPoint, back)) * jaggedness, Vector3.MoveTowards(startPos, endPos, dist * (((float)i) / dist)));
+                    currentPosition = jitter(nextPoint, (dist / 2 - Vector3.Distance(nextPoint, back)) * jaggedness, Vector3.MoveTowards(startPos, endPos, dist * (((float)i) / pointsNeeded)));
                     line.SetPosition(i, currentPosition);
                 }
             }
