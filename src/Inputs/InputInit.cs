@@ -52,8 +52,8 @@ namespace JALNERO.Inputs
 
       GBInputManager.setHasActiveHoldState("OrderRepair", true);
       GBInputManager.set("OrderAttackTurrets", KeyCode.Z).setCategory("Orders");
-      // HoldFire reuses H, which OrderMineNearest already binds; both live in Orders.
-      GBInputManager.set("OrderHoldFire", KeyCode.H).setCategory("Orders");
+      // HoldFire uses K, which no other binding in Orders uses.
+      GBInputManager.set("OrderHoldFire", KeyCode.K).setCategory("Orders");
       GBInputManager.setHasActiveHoldState("OrderAttackTurrets", true);
 
       // Each modified binding lists left and right modifier variants as primary and alternate, so
