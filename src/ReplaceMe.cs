@@ -24,10 +24,12 @@ public class ReplaceMe : MonoBehaviour
 	// threads, so we have to do this stuff
 	public ReplaceMe bindToNewObject(GameObject newObject)
 	{
-		// portModuleType, portName and the other public fields are not copied onto the new
+		// portModuleType, portName and the other public fields are copied onto the new
 		// component.
 		var newReplaceMe = newObject.AddComponent<ReplaceMe>();
 		newReplaceMe.replaceWithPrefab = replaceWithPrefab;
+		newReplaceMe.portModuleType = new List<PortModuleTypes>(portModuleType);
+		newReplaceMe.portName = portName;
 		newReplaceMe.subsystemType = subsystemType;
 		newReplaceMe.portSize = portSize;
 		newReplaceMe.portNumber = portNumber;
