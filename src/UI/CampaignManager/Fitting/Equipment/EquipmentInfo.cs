@@ -165,11 +165,15 @@ namespace JALNERO.UI.CampaignManager.Fitting.Equipment
             }
             else
             {
-                // The current panel shows only the plain cost; when nothing is attached the
-                // previous text is left in place.
+                // The current panel shows only the plain cost; when nothing is attached it
+                // shows "0".
                 if (showingEquipment != null)
                 {
                     costText.text = showingEquipment.getCost().ToString();
+                }
+                else
+                {
+                    costText.text = "0";
                 }
             }
 
