@@ -200,15 +200,15 @@ namespace JALNERO.UI.CampaignManager.Fitting.PortList
 
             foreach (KeyValuePair<global::ReplaceMe, PortButton> listedPort in listedPorts)
             {
-                if ((fittingShipSelectionController.getSelectedShip() == null) || 
-                    (!fittingShipSelectionController.getSelectedShipPorts().Contains(listedPort.Key) && !toRemove.Contains(listedPort.Key)))
+                if (!toRemove.Contains(listedPort.Key) && ((fittingShipSelectionController.getSelectedShip() == null) || 
+                    !fittingShipSelectionController.getSelectedShipPorts().Contains(listedPort.Key)))
                 {
                     toRemove.Add(listedPort.Key);
                 }
             }
 
-            // Only ports that are newly added are counted, so on a refresh where every port is
-            // already listed both counts stay 0 and both containers are hidden.
+            // Every port of the selected ship is counted, whether newly added or already listed,
+            // so a container is hidden only when the ship has no port of that kind.
             int moduleCount = 0;
             int turretCount = 0;
             if (fittingShipSelectionController.getSelectedShip() != null)
@@ -236,6 +236,7 @@ namespace JALNERO.UI.CampaignManager.Fitting.PortList
                     }
                     else
                     {
+                        if (fittingShipSelectionController.getSelectedShipPorts()[i].subsystemType == SubsystemTypes.Turret) turretCount++; else moduleCount++;
                         listedPorts[fittingShipSelectionController.getSelectedShipPorts()[i]].init(fittingShipSelectionController.getSelectedShipPorts()[i], fittingShipSelectionController);
                     }
                 }
