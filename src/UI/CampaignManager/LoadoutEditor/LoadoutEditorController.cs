@@ -217,7 +217,7 @@ namespace JALNERO.UI.CampaignManager.LoadoutEditor
             }
             // A different hull invalidates every fitting, so the editable preset is replaced by an
             // empty one for the new prefab while the stored loadout is left untouched.
-            if (selectedHull != null && selectedHull.prefabName != selectedLoadoutData.shipPresetData.shipPrefabName)
+            if (selectedHull != null && selectedHull.prefabName != selectedLoadoutDataEditableCopy.shipPresetData.shipPrefabName)
             {
                 Debug.Log("New hull, clearing preset data: " + selectedHull.prefabName + " vs " + selectedLoadoutDataEditableCopy.shipPresetData.shipPrefabName);
                 selectedLoadoutDataEditableCopy.shipPresetData = new ShipPresetData();
