@@ -154,6 +154,7 @@ namespace JALNERO.UI.CampaignManager.LoadoutEditor
             if (gameObject.activeSelf)
             {
                 loadShip();
+                Service<FittingUIService>.GetInstance().selectShip(displayingShip);
             }
         }
 
@@ -276,6 +277,7 @@ namespace JALNERO.UI.CampaignManager.LoadoutEditor
             getSelectedShip().configureFromLoadout(loadoutData);
             
             updateShipView();
+            Service<FittingUIService>.GetInstance().selectShip(displayingShip);
         }
 
         public Data.LoadoutData getSelectedLoadout()
