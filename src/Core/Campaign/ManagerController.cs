@@ -352,7 +352,7 @@ namespace JALNERO.Core.Campaign
 
             // When a mission is completed, the threat level drops by that mission's reduction
             // value. For example, a reduction of 5 changes the threat level by -5.
-            if (battleReport.mission.missionState == ConditionCompletionState.Complete)
+            if (battleReport.mission != null && battleReport.mission.missionState == ConditionCompletionState.Complete)
                 battleReport.mission.state.campaign.changeThreatLevel(0 - battleReport.mission.missionData.threatReduction);
         }
     }

@@ -20,14 +20,16 @@ namespace JALNERO.UI.CampaignManager.Modals
                 br.mission.postMissionResolve();
             }
 
-            this.missionReport.init(br);
+            if (br.mission != null)
+            {
+                this.missionReport.init(br);
+            }
             this.battleReport.init(br);
             this.salvageReport.init(br);
 
             // Auto battles and missions that hide the mission report open straight on the battle
-            // report. This line still reads br.mission, so a null mission fails here even though
-            // the check above skips it.
-            if (br.autoBattle || !br.mission.missionData.showMissionReport)
+            // report. A report without a mission also opens on the battle report.
+            if (br.autoBattle || br.mission == null || !br.mission.missionData.showMissionReport)
             {
                 this.showBattleReport();
             }

@@ -75,7 +75,7 @@ namespace JALNERO.UI.CampaignManager.Modals
             this.battleReport = battleReport;
             this.setUpList(this.salvageItemListContainer, battleReport.dropLogger.getList());
 
-            if (battleReport.mission.location != null)
+            if (battleReport.mission != null && battleReport.mission.location != null)
             {
                 this.systemName.setText(battleReport.mission.location.name);
             }
