@@ -77,17 +77,21 @@ namespace JALNERO.UI.CampaignManager.Modals
 
             this.setUpList(this.leftScrappedShipListContainer, battleReport.scrappedShips[this.match.state.factionStates.localPlayerFaction], true);
 
-            if (battleReport.mission.location != null)
+            if (battleReport.mission != null && battleReport.mission.location != null)
             {
                 string missionTitle = battleReport.mission.missionData.getCampaignPackage().starmapData.getStarmapDataTranslationKey(battleReport.mission.location.refName) + "/displayName";
                 this.systemName.setText(Localize.GetText(missionTitle, battleReport.mission.location.name));
             }
 
             // The back button only leads to the mission report, so it is hidden when that page is
-            // skipped. Nothing here turns it back on.
-            if (battleReport.autoBattle || !battleReport.mission.missionData.showMissionReport)
+            // skipped and shown again otherwise.
+            if (battleReport.autoBattle || battleReport.mission == null || !battleReport.mission.missionData.showMissionReport)
             {
                 this.backButton.SetActive(false);
+            }
+            else
+            {
+                this.backButton.SetActive(true);
             }
 
             // With no scrapped ships the whole scrapped box is hidden, not just emptied.
