@@ -218,7 +218,7 @@ namespace JALNERO.UI.CampaignManager.Starmap.HubData
             GameObject itemBeingDragged = FleetItemDragHandler.itemBeingDragged;
 
             // Only the local player's fleets accept dropped ships.
-            if (itemBeingDragged != null && this.fleet.faction == Service<SupervisorService>.GetInstance().match.state.factionStates.localPlayerFaction)
+            if (itemBeingDragged != null && this.fleet != null && this.fleet.faction == Service<SupervisorService>.GetInstance().match.state.factionStates.localPlayerFaction)
             {
                 FleetItem fleetItem = itemBeingDragged.gameObject.GetComponent<FleetItem>();
 
