@@ -93,6 +93,14 @@ namespace JALNERO.UI.CampaignManager.Starmap.Network
                     }
                 }
             }
+            // Icons for links no longer inside any network of this faction are switched off.
+            for (int i = 0; i < networkStatusIconList.Count; i++)
+            {
+                if (!initialisedThisUpdate.Contains(networkStatusIconList[i]))
+                {
+                    networkStatusIconList[i].DeactivateIfOn();
+                }
+            }
             // Hub low-power states refresh after every icon is initialised.
             for (int i = 0; i < starmapUI.hubs.Count; i++)
             {
