@@ -657,9 +657,12 @@ namespace JALNERO.UI.CampaignManager.Starmap
 
         void IScrollHandler.OnScroll(PointerEventData data)
         {
-            // Each scroll tick adds its delta straight to the zoom with no bounds, so the scale
-            // can reach zero or go negative.
-            scale += data.scrollDelta.y;
+            // Each scroll tick adds its delta straight to the zoom. A tick that would bring the
+            // scale to zero or below is ignored.
+            if (scale + data.scrollDelta.y > 0)
+            {
+                scale += data.scrollDelta.y;
+            }
             updateScale();
         }
 
@@ -798,9 +801,9 @@ namespace JALNERO.UI.CampaignManager.Starmap
             // Converts the click from view space into map space by removing the map's current
             // offset.
             localPoint = localPoint - (Vector2)starmapRT.localPosition;
-            // Removing the margin gives star-system coordinates, the reverse of the shift in
-            // updateScale.
-            Vector2 adjustedCoordinates = new Vector2(localPoint.x - displayMargin.x, localPoint.y - displayMargin.y);
+            // Dividing out the scale and removing the margin gives star-system coordinates, the
+            // reverse of the shift and scaling in updateScale.
+            Vector2 adjustedCoordinates = new Vector2(localPoint.x / scale - displayMargin.x, localPoint.y / scale - displayMargin.y);
             
             Debug.Log(localPoint);
             if (mode == Mode.StarmapEditor && state.starMap != null)
@@ -816,7 +819,7 @@ namespace JALNERO.UI.CampaignManager.Starmap
                     updateVisiblityUI(state.factionStates.localPlayerFaction);
                     // Shifts the view by however far fixMargins moved the new system, so it stays
                     // under the cursor.
-                    scrollBy(ss.coords-adjustedCoordinates,true);
+                    scrollBy((ss.coords-adjustedCoordinates) * scale,true);
                     return;
                 }
             }
