@@ -190,8 +190,12 @@ namespace JALNERO.UI.CampaignManager.TechTree
                 techTreeUiItems.Remove(itemsThatHaveBeenDeleted[i]);
             }
 
-            // Only existing rows are filled; an item with a treeLevel at or beyond the row count
-            // gets no UI item.
+            // Rows are added first so that every item's treeLevel has a row to be filled.
+            for(int j = 0; j < techTreeData.techTreeItems.Count; j++) {
+                while(techTreeData.techTreeItems[j].treeLevel >= techTreeRows.Count) {
+                    addRow();
+                }
+            }
             for(int i = 0; i < techTreeRows.Count; i++) {
                 for(int j = 0; j < techTreeData.techTreeItems.Count; j++) {
                     if(techTreeData.techTreeItems[j].treeLevel == i) {
