@@ -62,6 +62,7 @@ namespace JALNERO.UI.Common {
             state = Service<SupervisorService>.GetInstance().match.state;
             init(shipStock.getGameData<ShipData>(), shipListController);
             loadoutName.text = state.loadoutManager.getName(loadoutData, shipStock.getGameData<ShipData>());
+            loadoutName.gameObject.SetActive(true);
             // The hull name is only shown for custom loadouts, since a default loadout's name
             // already identifies the hull.
             if (loadoutData != null && state.loadoutManager.isDefault(loadoutData) == false)
@@ -74,9 +75,9 @@ namespace JALNERO.UI.Common {
                 hullName.gameObject.SetActive(false);
             }
 
-            // databaseShip is set after the inner init, so updateLockedState there still sees it
-            // as null.
+            // databaseShip is set after the inner init, so the locked state is updated again here.
             databaseShip = new DatabaseShip(shipStock);
+            updateLockedState();
 
             if (healthBarBg != null)
             {
