@@ -76,7 +76,8 @@ public class CustomCampaignListController : MonoBehaviour
 
 	private void addCampaignItemToList(CampaignPackage cp, Transform listParent)
 	{
-		GameObject newCampaignItem = UIController.createFromTemplate(stockCampaignItemTemplate.gameObject, true, true);
+		CustomCampaignItem template = (listParent == userCampaignListContainer.transform) ? userCampaignItemTemplate : stockCampaignItemTemplate;
+		GameObject newCampaignItem = UIController.createFromTemplate(template.gameObject, true, true);
 		newCampaignItem.transform.SetParent(listParent);
 
 		var itemCS = newCampaignItem.GetComponent<CustomCampaignItem>();
