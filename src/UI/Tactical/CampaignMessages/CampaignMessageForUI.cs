@@ -119,7 +119,7 @@ namespace JALNERO.UI.Tactical.CampaignMessages {
             }
             cm.showButton = result;
             cm.buttonText = Database.Localization.Localize.GetText(campaign.campaignData.getCommandTranslationKey(commandData.refName) + "/params/buttonText", commandData.parameterData.getValue("buttonText"));
-            if (!bool.TryParse(commandData.parameterData.getValue("showButton"), out bool otherResult)) {
+            if (!bool.TryParse(commandData.parameterData.getValue("closeOnButtonPress"), out bool otherResult)) {
                 otherResult = false;
             }
             cm.closeOnButtonPress = otherResult;
@@ -149,7 +149,7 @@ namespace JALNERO.UI.Tactical.CampaignMessages {
             }
             tm.showButton = result;
             tm.buttonText = Database.Localization.Localize.GetText(campaign.campaignData.getCommandTranslationKey(commandData.refName) + "/params/buttonText", commandData.parameterData.getValue("buttonText"));
-            // Unlike the campaign version, this reads its own closeOnButtonPress parameter.
+            // Like the campaign version, this reads its own closeOnButtonPress parameter.
             if (!bool.TryParse(commandData.parameterData.getValue("closeOnButtonPress"), out bool otherResult)) {
                 otherResult = false;
             }
