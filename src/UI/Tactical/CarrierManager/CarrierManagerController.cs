@@ -275,7 +275,7 @@ namespace JALNERO.UI.Tactical.CarrierManager
 
         /// <summary>
         /// Moves to the previous carrier and wraps to the last one. If the current carrier is no
-        /// longer listed, IndexOf gives -1 and the code jumps to index -2. An empty carrier list
+        /// longer listed, IndexOf gives -1, so it wraps to the last one. An empty carrier list
         /// throws.
         /// </summary>
         public void prevClick()
@@ -289,7 +289,7 @@ namespace JALNERO.UI.Tactical.CarrierManager
             else
             {
                 int index = carrierStocks.IndexOf(this.selectedCarrier[0]);
-                if (index != 0)
+                if (index > 0)
                 {
                     this.selectedCarrier[0] = carrierStocks[index - 1];
                 }
