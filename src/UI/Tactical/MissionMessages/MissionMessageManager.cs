@@ -144,8 +144,8 @@ namespace JALNERO.UI.Tactical.MissionMessages
         {
             currentMissionMessage = missionMessages.Dequeue();
 
-            // The lowered filter is compared against a mixed-case literal.
-            if (currentMissionMessage.mm.sourceFilter.ToLower() != "TutorialMessage")
+            // The lowered filter is compared against a lower-case literal.
+            if (currentMissionMessage.mm.sourceFilter.ToLower() != "tutorialmessage")
             {
                 messageBox.SetActive(true);
 
