@@ -76,6 +76,7 @@ namespace JALNERO.UI.Tactical.ShipBuild
             }
             else
             {
+                itemName.gameObject.SetActive(true);
                 itemName.text = buildQueueItem.buildCount.ToString();
             }
         }
