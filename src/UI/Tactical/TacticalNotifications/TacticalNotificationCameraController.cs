@@ -102,9 +102,15 @@ namespace JALNERO.UI.Tactical.TacticalNotifications
                 {
                     ctg.AddMember(opsController.transform, 1f, opsController.databaseShip.shipData.radius * 2);
                 }
+                else
+                {
+                    readyToDitchFocusObject = false;
+                    focusObjectDitched = true;
+                    return;
+                }
 
-                // Uses opsController here even though only the lines above check it for null, so
-                // focusItem must carry an OperationsControl.
+                // Uses opsController here; the lines above return early when focusItem carries
+                // no OperationsControl.
                 cameraStartPosition.transform.position = opsController.transform.position;
 
                 // Tilts the start view by ±15–35° in pitch and ±25–45° in yaw, with each sign
