@@ -34,10 +34,11 @@ namespace JALNERO.UI.Utility {
         void Update() {
             // Unscaled time keeps the scroll moving while the game is paused.
             this.tweener.Update(Time.unscaledDeltaTime);
-            // Page size in whole cells less one, taken from the ScrollRect width in both
-            // directions. For example width 500 with cellSize 100 gives 4 cells, or 400 units.
+            // Page size in whole cells less one, taken from the ScrollRect width or height to
+            // match the direction. For example width 500 with cellSize 100 gives 4 cells, or 400 units.
             // cellSize 0 gives an infinite result before the cast.
-            this.stepSize = (int)Mathf.Floor(((RectTransform)forScrollRect.transform).rect.width/(float)cellSize) - 1;
+            Rect scrollArea = ((RectTransform)forScrollRect.transform).rect;
+            this.stepSize = (int)Mathf.Floor((this.direction == Direction.Horizontal ? scrollArea.width : scrollArea.height)/(float)cellSize) - 1;
             if (this.stepSize < 0) this.stepSize = (int)0;
             // Negative when scrollDown is false, so the same button type scrolls the other way.
             if (!this.scrollDown) this.stepSize = 0 - this.stepSize;
