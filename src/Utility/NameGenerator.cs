@@ -187,7 +187,7 @@ namespace JALNERO.Utility {
                     newChar = getRandomLetter(availableLetters);
                 }
                 else if (letterGroups.ContainsKey(lastGen.Last())) {
-                    var letterGroup = letterGroups[lastGen.Last()];
+                    var letterGroup = letterGroups[lastGen.Last()].ToList();
                     // Don't allow more than two repeating letters; remove them as a possibility
                     if (i >= maxLetterRepetition) {
                         // Count the number of times this letter is repeated, starting at the end
@@ -209,7 +209,7 @@ namespace JALNERO.Utility {
                         // Remove it from the group, but only if it's not the only option?
                         if (repeatCount >= maxLetterRepetition) {
                             letterGroup.Remove(repeatedLetter);
-                            if(letterGroup.Count > 0) {
+                            if(letterGroup.Count == 0) {
                                 letterGroup = availableLetters.ToList<char>();
                                 letterGroup.Remove(repeatedLetter);
                             }
