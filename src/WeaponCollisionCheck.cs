@@ -130,7 +130,7 @@ public class WeaponCollisionCheck : MonoBehaviour, IWeapon, IPoolable, IGameStat
 		if (distanceToCheck > 0)
 		{
 			// RaycastAll returns hits in no set order. The first valid hit destroys the
-			// projectile, but the loop continues through the remaining hits.
+			// projectile and ends the loop.
 			RaycastHit[] hit = Physics.RaycastAll(transformToCheck.position, transformToCheck.forward, distanceToCheck, collsionLayers);
 
 			for (int i = 0; i < hit.Length; i++)
@@ -215,6 +215,7 @@ public class WeaponCollisionCheck : MonoBehaviour, IWeapon, IPoolable, IGameStat
 						}
 					}
 					destroy(pos, rot);
+					break;
 				}
 				else
 				{
@@ -273,7 +274,7 @@ public class WeaponCollisionCheck : MonoBehaviour, IWeapon, IPoolable, IGameStat
 					{
 						// Damage falls off linearly with distance to the hull. Example: radius 100
 						// at distance 25 gives 75% damage.
-						ihhs[k].getHullObject().takeHit(weaponData.effectToOther.damage * (1 - dist / weaponData.blastRadius), modifier, firedBy.databaseShip.shipStock);
+						ihhs[k].getHullObject().takeHit(weaponData.effectToOther.damage * (1 - dist / weaponData.blastRadius), modifier, (firedBy == null ? null : firedBy.databaseShip.shipStock));
 					}
 				}
 			}
