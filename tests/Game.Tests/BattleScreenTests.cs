@@ -3,6 +3,7 @@ using JALNERO.Core;
 using JALNERO.Core.DFScript;
 using JALNERO.Core.Tactical;
 using JALNERO.Core.Tactical.Ship;
+using JALNERO.Core.Tactical.Ship.AI;
 using TMPro;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -62,7 +63,8 @@ namespace Game.Tests
 
         /// The Repair bay researched (its research set by the console), fitted in the loadout editor to a new Knight loadout and the
         /// Knight refitted with it in Outfitting; in the battle, that Knight, damaged (console sethull), repairs its
-        /// hull from its ability button once the bay has charged.
+        /// hull from its ability button once the bay has charged. H, Mine Nearest's key, leaves its fire
+        /// alone and K holds it; the hull's two loadouts queued at Sol Gate are two items.
         [Fact]
         public void AKnightRefittedWithARepairBayRepairsItselfFromItsAbilityButton()
         {
@@ -87,6 +89,11 @@ namespace Game.Tests
             GameStart.line("click", 3);
             OperationsControl knight = Assert.Single(ShipSelection.selectedShipOps);
             AbilityTracker bay = Assert.Single(knight.abilityController.getTrackers());
+            // H is Mine Nearest's key alone; K holds the Knight's fire
+            GameStart.line("key H", 3);
+            Assert.Equal(WeaponBehaviours.FireAtWill, knight.aiControl.getWeaponBehaviour());
+            GameStart.line("key K", 3);
+            Assert.Equal(WeaponBehaviours.HoldFire, knight.aiControl.getWeaponBehaviour());
             foreach (string line in new[] { "`", "sethull 50", "`" })
             {
                 GameStart.line(line);
@@ -100,6 +107,12 @@ namespace Game.Tests
 
             GameStart.line("click Repair bay", 300);
             Assert.True(knight.databaseShip.shipStock.getHull() > damaged);
+
+            // the hull's two loadouts, queued one after the other at Sol Gate, are two items
+            GameStart.line("key B");
+            GameStart.line("click Sol Gate/Knight");
+            GameStart.line("click Sol Gate/<New loadout>");
+            Assert.Equal(2, Object.FindObjectsOfType<JALNERO.UI.Tactical.ShipBuild.BuildQueueUIItem>().Select(t => t.buildQueueItem).Distinct().Count());
         }
 
         /// Every ship ordered into the wormhole (Evacuate, J),
