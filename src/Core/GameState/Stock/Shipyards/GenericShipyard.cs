@@ -172,7 +172,7 @@ namespace JALNERO.Core.GameState.Stock.Shipyards
         {
             if (buildOrder != null)
             {
-                int timeNeeded = (int) Mathf.CeilToInt((float) getOrderBuildTimeHere() / (float) state.gameOptions.turnTime);
+                int timeNeeded = Mathf.CeilToInt((float) getOrderBuildTimeHere() / (float) state.gameOptions.turnTime);
                 buildOrder.currentBuildStartedTurn = state.turn - timeNeeded;
             }
         }
@@ -187,21 +187,20 @@ namespace JALNERO.Core.GameState.Stock.Shipyards
         public float getBuildProgress()
         {
             if (buildOrder == null) return 0.0f;
-            // Despite its name this holds the number of turns needed, not a percentage.
-            int percent = (int) Mathf.CeilToInt((float) getOrderBuildTimeHere() / (float) state.gameOptions.turnTime);
+            int turnsNeeded = Mathf.CeilToInt((float) getOrderBuildTimeHere() / (float) state.gameOptions.turnTime);
             int current = state.turn - buildOrder.currentBuildStartedTurn;
             if (current == 0)
                 return 0.0f;
-            return ((float) (current) / percent);
+            return ((float) (current) / turnsNeeded);
         }
 
         public int getBuildTurnsRemaining()
         {
             if (buildOrder == null) return 0;
-            int percent = (int) Mathf.CeilToInt((float) getOrderBuildTimeHere() / (float) state.gameOptions.turnTime);
+            int turnsNeeded = Mathf.CeilToInt((float) getOrderBuildTimeHere() / (float) state.gameOptions.turnTime);
             int current = state.turn - buildOrder.currentBuildStartedTurn;
             // May go negative once the build has overrun its turns.
-            return (int) (percent - current);
+            return turnsNeeded - current;
         }
 
         public int getBuildProtomatterCost()
@@ -210,13 +209,12 @@ namespace JALNERO.Core.GameState.Stock.Shipyards
             {
                 var shipBeingBuilt = GameDataGlobal.find<ShipData>(buildOrder.buildItemPrefabName);
 
-                float countDown = getBuildTurnsRemaining();
-                int percent = (int) Mathf.CeilToInt((float) getOrderBuildTimeHere() / (float) state.gameOptions.turnTime);
+                int turnsNeeded = Mathf.CeilToInt((float) getOrderBuildTimeHere() / (float) state.gameOptions.turnTime);
                 int current = state.turn - buildOrder.currentBuildStartedTurn;
 
                 // Rush cost is the unfinished fraction times 6% of trade cost, rounded up, e.g.
                 // tradeCost 1000 half done costs 30.
-                int cost = (int) Mathf.CeilToInt((1f - ((float) (current) / percent)) *
+                int cost = Mathf.CeilToInt((1f - ((float) (current) / turnsNeeded)) *
                                                  ((float) shipBeingBuilt.tradeCost * 0.06f)); // 6% or some
                 return cost;
             }
@@ -228,10 +226,10 @@ namespace JALNERO.Core.GameState.Stock.Shipyards
             if (buildOrder == null) return 0;
             // Covers all copies still counted in buildOrderCount, which includes the one being
             // built.
-            int percent = Mathf.CeilToInt((float) getOrderBuildTimeHere() / (float) state.gameOptions.turnTime) *
+            int turnsNeeded = Mathf.CeilToInt((float) getOrderBuildTimeHere() / (float) state.gameOptions.turnTime) *
                           buildOrderCount;
             int current = state.turn - buildOrder.currentBuildStartedTurn;
-            return (int) (percent - current);
+            return turnsNeeded - current;
         }
         #endregion
 
