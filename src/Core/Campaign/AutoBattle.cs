@@ -27,19 +27,18 @@ namespace JALNERO.Core.Campaign
 		{
 			
 			Dictionary<Faction, List<ShipStock>> shipsByFaction = ShipStock.organiseByFaction(ShipStock.getStock(location.anyShips),true);
-			Dictionary<Faction, List<ShipStock>> byFactionDps = new Dictionary<Faction, List<ShipStock>>();
+			Dictionary<Faction, List<ShipStock>> byFactionWeakestFirst = new Dictionary<Faction, List<ShipStock>>();
 			
 			foreach (var item in shipsByFaction)
 			{
-				// Each faction's list is sorted by hull, weakest first; despite the name, the map
-				// is not ordered by DPS.
-				byFactionDps.Add(item.Key, item.Value.OrderBy(o => o.getHull()).ToList());
+				// Each faction's list is sorted by hull, weakest first.
+				byFactionWeakestFirst.Add(item.Key, item.Value.OrderBy(o => o.getHull()).ToList());
 			}
 			Service<BattleReportService>.GetInstance().init(location.getPlayableMission(), location);
 			BattleReport battleReport = Service<BattleReportService>.GetInstance().getBattleReport();
 			battleReport.autoBattle = true;
 			
-			foreach (var item in byFactionDps)
+			foreach (var item in byFactionWeakestFirst)
 			{
 				Debug.Log(item.Key.name);
 				for (int i = 0; i < item.Value.Count; i++)
@@ -52,10 +51,10 @@ namespace JALNERO.Core.Campaign
 			int maxLoops = 10000;
 			for (int loop = 0; loop < maxLoops; loop++)
 			{
-				foreach (var item in byFactionDps) //turn for each faction
+				foreach (var item in byFactionWeakestFirst) //turn for each faction
 				{
 					List<ShipStock> firing = item.Value;
-					foreach (var enemy in byFactionDps)
+					foreach (var enemy in byFactionWeakestFirst)
 					{
 						if (item.Key.hasEnemy(enemy.Key.factionId))
 						{
@@ -66,7 +65,7 @@ namespace JALNERO.Core.Campaign
 				}
 
 				//clean up destroyed ships
-				foreach (var item in byFactionDps)
+				foreach (var item in byFactionWeakestFirst)
 				{
 					for (int i = 0; i < item.Value.Count; i++)
 					{
@@ -80,10 +79,10 @@ namespace JALNERO.Core.Campaign
 			}
 			// The faction with the most remaining non-station hull wins; a tie goes to whichever
 			// sorts first, and if no faction has ships, First() throws.
-			Dictionary<Faction, float> hullStrengths = (from entry in getHullStrengths(byFactionDps) orderby entry.Value descending select entry).ToDictionary(item => item.Key, item => item.Value);
+			Dictionary<Faction, float> hullStrengths = (from entry in getHullStrengths(byFactionWeakestFirst) orderby entry.Value descending select entry).ToDictionary(item => item.Key, item => item.Value);
 			UnityEngine.Debug.Log("Final hull strength of winner: " + hullStrengths.First().Key.name + " " + hullStrengths.First().Value);
 			Faction winner = hullStrengths.First().Key;
-			cleanUpShips(battleReport, winner, byFactionDps);
+			cleanUpShips(battleReport, winner, byFactionWeakestFirst);
 			
 			Debug.Log(winner.name);
 			Debug.Log(location.starMap.state.factionStates.localPlayerFaction.name);
