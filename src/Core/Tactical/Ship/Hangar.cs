@@ -679,19 +679,18 @@ namespace JALNERO.Core.Tactical.Ship
             float launchDistance = ops.radius * 1.25f;
                         
             Vector3 dirNorm = (ops.transform.position - fighterOps.transform.position).normalized;
-            bool frontLaunch = false;
+            bool facingCarrierCentre = false;
 
-            // True when the fighter is facing toward the carrier's centre, which is the opposite
-            // of what the name frontLaunch suggests.
+            // True when the fighter is facing toward the carrier's centre.
             if (Vector3.Dot(dirNorm, fighterOps.transform.forward) > 0)
             {
-                frontLaunch = true;
+                facingCarrierCentre = true;
             }
 
             Vector3 fighterOffset = ops.transform.InverseTransformPoint(fighterOps.transform.position);
 
             // add on offset towards the front of the carrier/target
-            if (frontLaunch)
+            if (facingCarrierCentre)
             {
                 launchDistance += fighterOffset.z;
             }
