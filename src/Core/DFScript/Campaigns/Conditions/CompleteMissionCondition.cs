@@ -68,7 +68,7 @@ namespace JALNERO.Core.DFScript.Campaigns.Conditions
 
             eventBattleReport = args.battleReport;
 
-            if (completedMissions.ContainsKey(eventBattleReport.mission.missionData.refName))
+            if (eventBattleReport.mission != null && completedMissions.ContainsKey(eventBattleReport.mission.missionData.refName))
             {
                 completedMissions[eventBattleReport.mission.missionData.refName] = eventBattleReport.mission.missionState;
                 blah = true;
