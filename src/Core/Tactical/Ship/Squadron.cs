@@ -301,9 +301,9 @@ namespace JALNERO.Core.Tactical.Ship
                 // Create more squadron members
                 for (int j = 0; j < ops.hangar.hangarGroupDocked[i].getGameData<ShipData>().squadronSize - 1; j++)
                 {
-                    var newshit = squadron.buildShip();
-                    newshit.setDemoItem(ops.databaseShip.shipStock.isDemoItem());
-                    socialGroup.Add(newshit);
+                    var newMember = squadron.buildShip();
+                    newMember.setDemoItem(ops.databaseShip.shipStock.isDemoItem());
+                    socialGroup.Add(newMember);
                 }
             }
 

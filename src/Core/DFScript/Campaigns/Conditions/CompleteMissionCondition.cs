@@ -64,17 +64,17 @@ namespace JALNERO.Core.DFScript.Campaigns.Conditions
         /// </summary>
         public override void missionStateEventHandler(object sender, PostMissionArgs args)
         {
-            Boolean blah = false;
+            Boolean missionTracked = false;
 
             eventBattleReport = args.battleReport;
 
             if (eventBattleReport.mission != null && completedMissions.ContainsKey(eventBattleReport.mission.missionData.refName))
             {
                 completedMissions[eventBattleReport.mission.missionData.refName] = eventBattleReport.mission.missionState;
-                blah = true;
+                missionTracked = true;
             }
 
-            if (blah)
+            if (missionTracked)
             {
                 this.evaluate();
             }

@@ -71,7 +71,7 @@ namespace JALNERO.Core.DFScript.Missions.Conditions
 
             if (orderTypeCheck == ConditionOrderType.Intercept)
             {
-                bool oURS = false;
+                bool orderObserved = false;
 
                 // destroyedCount is reset for each source ship that has ops, so each target ship
                 // is counted at most once when compared against the target count below.
@@ -91,7 +91,7 @@ namespace JALNERO.Core.DFScript.Missions.Conditions
                             }
                             else if (sourceShips[a].ops.aiControl.isIntercepting(targetShips[b].ops))
                             {
-                                oURS = true;
+                                orderObserved = true;
                             }
                         }
                     }
@@ -103,7 +103,7 @@ namespace JALNERO.Core.DFScript.Missions.Conditions
                 {
                     setConditionCompletionState(ConditionCompletionState.Failed);
                 }
-                else if (oURS)
+                else if (orderObserved)
                 {
                     setConditionCompletionState(ConditionCompletionState.Complete);
                 }
@@ -114,7 +114,7 @@ namespace JALNERO.Core.DFScript.Missions.Conditions
             }
             else if (orderTypeCheck == ConditionOrderType.Attack)
             {
-                bool oURS = false;
+                bool orderObserved = false;
 
                 targetShips = mission.missionItemGroups[missionConditionData.parameterData.getValue("itemGroupToBeAttacked")].createdShips;
 
@@ -138,7 +138,7 @@ namespace JALNERO.Core.DFScript.Missions.Conditions
                             }
                             else if (sourceShips[a].ops.aiControl.isAttacking(targetShips[b].ops))
                             {
-                                oURS = true;
+                                orderObserved = true;
                             }
                         }
                     }
@@ -146,13 +146,13 @@ namespace JALNERO.Core.DFScript.Missions.Conditions
 
                 if (srcShips > 0)
                 {
-                    Debug.Log("EVAL ATTACK: " + oURS);
+                    Debug.Log("EVAL ATTACK: " + orderObserved);
                     Debug.Log("Source ship count: " + sourceShips.Count);
                     Debug.Log("Dest: " + destroyedCount);
                     Debug.Log("Total: " + targetShips.Count);
                 }
 
-                if (oURS)
+                if (orderObserved)
                 {
                     setConditionCompletionState(ConditionCompletionState.Complete);
                 }
@@ -164,7 +164,7 @@ namespace JALNERO.Core.DFScript.Missions.Conditions
 
             else if (orderTypeCheck == ConditionOrderType.Drill)
             {
-                bool oURS = false;
+                bool orderObserved = false;
 
                 for (int a = 0; a < sourceShips.Count; a++)
                 {
@@ -172,12 +172,12 @@ namespace JALNERO.Core.DFScript.Missions.Conditions
                     {
                         if (sourceShips[a].ops.aiControl.isMining())
                         {
-                            oURS = true;
+                            orderObserved = true;
                         }
                     }
                 }
 
-                if (oURS)
+                if (orderObserved)
                 {
                     setConditionCompletionState(ConditionCompletionState.Complete);
                 }
@@ -188,7 +188,7 @@ namespace JALNERO.Core.DFScript.Missions.Conditions
             }
             else
             {
-                bool oURS = false;
+                bool orderObserved = false;
 
                 Debug.Log(sourceShips.Count);
 
@@ -198,13 +198,13 @@ namespace JALNERO.Core.DFScript.Missions.Conditions
                     {
                         if (sourceShips[a].ops.aiControl.state.job == Tactical.Ship.AI.Job.MoveToPosition)
                         {
-                            oURS = true;
+                            orderObserved = true;
                         }
                         Debug.Log(sourceShips[a].ops.aiControl.state.job);
                     }
                 }
 
-                if (oURS)
+                if (orderObserved)
                 {
                     setConditionCompletionState(ConditionCompletionState.Complete);
                 }
