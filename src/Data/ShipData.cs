@@ -280,46 +280,46 @@ namespace JALNERO.Data
 
                         // A direct float cast, so a listed field must be a float; an int field
                         // throws here.
-                        float l1 = (float)fieldsArray[i].GetValue(this);
+                        float baseValue = (float)fieldsArray[i].GetValue(this);
 
-                        float l2 = 0f;
+                        float buffTotal = 0f;
 
-                        float l3 = 0f;
+                        float addedModuleChange = 0f;
 
-                        float l4 = 0f;
+                        float removedModuleChange = 0f;
 
                         for (int j = 0; j < buffs.Count; j++)
                         {
-                            // Each buff is given the base value l1, so bonuses add up rather than
+                            // Each buff is given the base value, so bonuses add up rather than
                             // compound. Example: hull 1000 with two +10% buffs gives 1200, not
                             // 1210.
-                            l2 += buffs[j].getBuff(fieldsArray[i], l1);
+                            buffTotal += buffs[j].getBuff(fieldsArray[i], baseValue);
                         }
                         
                         for (int j = 0; j < msl.Count; j++)
                         {
-                            l2 += msl[j].getGameData<ModuleData>().ability.effect.getBuff(fieldsArray[i], l1);
+                            buffTotal += msl[j].getGameData<ModuleData>().ability.effect.getBuff(fieldsArray[i], baseValue);
                         }
 
                         if (moduleToAdd != null)
                         {
-                            l3 += moduleToAdd.getGameData<ModuleData>().ability.effect.getBuff(fieldsArray[i], l1);
+                            addedModuleChange += moduleToAdd.getGameData<ModuleData>().ability.effect.getBuff(fieldsArray[i], baseValue);
                         }
 
                         if (moduleToRemove != null)
                         {
                             // Removal is subtracted, so a module with a positive bonus gives a
                             // negative change.
-                            l4 -= moduleToRemove.getGameData<ModuleData>().ability.effect.getBuff(fieldsArray[i], l1);
+                            removedModuleChange -= moduleToRemove.getGameData<ModuleData>().ability.effect.getBuff(fieldsArray[i], baseValue);
                         }
 
-                        float max = l1 + l2;
+                        float max = baseValue + buffTotal;
                         
                         hbData.value = max;
 
                         hbData.maximum = fieldMaximum(fieldsArray[i]);
                         
-                        hbData.change = l3 + l4;
+                        hbData.change = addedModuleChange + removedModuleChange;
                         
                         // The text shows the previewed value, for example 1200 plus a change of
                         // -100 gives "1100" with the unit added.
