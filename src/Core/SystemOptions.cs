@@ -253,68 +253,68 @@ namespace JALNERO.Core
     public void save()
     {
       JSONObject root = new JSONObject(JSONObject.Type.OBJECT);
-      JSONObject jsonObject = new JSONObject(JSONObject.Type.OBJECT);
-      jsonObject.AddField("language", this.locale);
-      JSONObject jsonObject2 = new JSONObject(JSONObject.Type.OBJECT);
-      jsonObject2.AddField("screenWidth", this.screenWidth);
-      jsonObject2.AddField("screenHeight", this.screenHeight);
-      jsonObject2.AddField("fullScreen", this.fullScreen);
-      JSONObject jsonObject3 = new JSONObject(JSONObject.Type.OBJECT);
-      jsonObject3.AddField("qualitySettingPreset", this.qualitySettingPreset);
-      jsonObject3.AddField("masterTextureLimit", this.masterTextureLimit);
-      jsonObject3.AddField("antiAliasing", this.antiAliasing);
-      jsonObject3.AddField("shadowMode", this.shadowMode);
-      jsonObject3.AddField("shadowResolution", this.shadowResolution);
-      jsonObject3.AddField("vSyncCount", this.vSyncCount);
-      JSONObject jsonObject4 = new JSONObject(JSONObject.Type.OBJECT);
+      JSONObject gameSection = new JSONObject(JSONObject.Type.OBJECT);
+      gameSection.AddField("language", this.locale);
+      JSONObject screenSection = new JSONObject(JSONObject.Type.OBJECT);
+      screenSection.AddField("screenWidth", this.screenWidth);
+      screenSection.AddField("screenHeight", this.screenHeight);
+      screenSection.AddField("fullScreen", this.fullScreen);
+      JSONObject gfxSection = new JSONObject(JSONObject.Type.OBJECT);
+      gfxSection.AddField("qualitySettingPreset", this.qualitySettingPreset);
+      gfxSection.AddField("masterTextureLimit", this.masterTextureLimit);
+      gfxSection.AddField("antiAliasing", this.antiAliasing);
+      gfxSection.AddField("shadowMode", this.shadowMode);
+      gfxSection.AddField("shadowResolution", this.shadowResolution);
+      gfxSection.AddField("vSyncCount", this.vSyncCount);
+      JSONObject soundSection = new JSONObject(JSONObject.Type.OBJECT);
       // titleMusicVolume is not written, so it is never persisted.
-      jsonObject4.AddField("overallVolume", this.overallVolume);
-      jsonObject4.AddField("soundFXVolume", this.soundFXVolume);
-      jsonObject4.AddField("messageVoiceVolume", this.messageVoiceVolume);
-      jsonObject4.AddField("unitVoiceVolume", this.unitVoiceVolume);
-      jsonObject4.AddField("musicVolume", this.musicVolume);
-      jsonObject4.AddField("ambientVolume", this.ambientVolume);
-      jsonObject4.AddField("uiVolume", this.uiVolume);
-      JSONObject jsonObject5 = new JSONObject(JSONObject.Type.OBJECT);
+      soundSection.AddField("overallVolume", this.overallVolume);
+      soundSection.AddField("soundFXVolume", this.soundFXVolume);
+      soundSection.AddField("messageVoiceVolume", this.messageVoiceVolume);
+      soundSection.AddField("unitVoiceVolume", this.unitVoiceVolume);
+      soundSection.AddField("musicVolume", this.musicVolume);
+      soundSection.AddField("ambientVolume", this.ambientVolume);
+      soundSection.AddField("uiVolume", this.uiVolume);
+      JSONObject keyBindingsSection = new JSONObject(JSONObject.Type.OBJECT);
       foreach (KeyValuePair<string, GBInput.GBInput> current in this.keyBindings)
       {
-        JSONObject jsonObject6 = new JSONObject(JSONObject.Type.OBJECT);
-        jsonObject5.AddField(current.Key.ToString(), jsonObject6);
-        List<JSONObject> list = new List<JSONObject>()
+        JSONObject bindingJson = new JSONObject(JSONObject.Type.OBJECT);
+        keyBindingsSection.AddField(current.Key.ToString(), bindingJson);
+        List<JSONObject> bindingSlots = new List<JSONObject>()
         {
             new JSONObject(JSONObject.Type.OBJECT),
             new JSONObject(JSONObject.Type.OBJECT)
         };
-        List<UnityEngine.KeyCode> list2;
+        List<UnityEngine.KeyCode> modifierKeys;
         for (int i = 0; i < 2; i++)
         {
           if (i == 0)
           {
-            jsonObject6.AddField("primary", list[i]);
+            bindingJson.AddField("primary", bindingSlots[i]);
             // KeyCode names are written as strings; load parses them back case-insensitively.
-            list[i].AddField("key", current.Value.keyCode.ToString());
-            list2 = current.Value.modifiers;
+            bindingSlots[i].AddField("key", current.Value.keyCode.ToString());
+            modifierKeys = current.Value.modifiers;
           }
           else
           {
-            jsonObject6.AddField("secondary", list[i]);
-            list[i].AddField("key", current.Value.keyCode2.ToString());
-            list2 = current.Value.modifiers2;
+            bindingJson.AddField("secondary", bindingSlots[i]);
+            bindingSlots[i].AddField("key", current.Value.keyCode2.ToString());
+            modifierKeys = current.Value.modifiers2;
           }
-          JSONObject jsonObject7 = new JSONObject(JSONObject.Type.ARRAY);
-          list[i].AddField("modifiers", jsonObject7);
-          for (int j = 0; j < list2.Count; j++)
+          JSONObject modifiersJson = new JSONObject(JSONObject.Type.ARRAY);
+          bindingSlots[i].AddField("modifiers", modifiersJson);
+          for (int j = 0; j < modifierKeys.Count; j++)
           {
-            jsonObject7.Add(list2[j].ToString());
+            modifiersJson.Add(modifierKeys[j].ToString());
           }
         }
       }
-      root.AddField("game", jsonObject);
-      root.AddField("screen", jsonObject2);
-      root.AddField("gfxQuality", jsonObject3);
-      root.AddField("sound", jsonObject4);
+      root.AddField("game", gameSection);
+      root.AddField("screen", screenSection);
+      root.AddField("gfxQuality", gfxSection);
+      root.AddField("sound", soundSection);
       // The key is "keyBindings2"; load reads the same name.
-      root.AddField("keyBindings2", jsonObject5);
+      root.AddField("keyBindings2", keyBindingsSection);
       string text = root.Print(true);
       // The whole file is rewritten each time.
       StreamWriter streamWriter = new StreamWriter(Application.persistentDataPath + "/settings.cfg");
@@ -329,21 +329,21 @@ namespace JALNERO.Core
         StreamReader streamReader = new StreamReader(Application.persistentDataPath + "/settings.cfg");
         string str = streamReader.ReadToEnd();
         streamReader.Close();
-        JSONObject jsonObject1 = new JSONObject(str);
-        JSONObject field1 = jsonObject1.GetField("game");
-        if (field1 != null)
+        JSONObject root = new JSONObject(str);
+        JSONObject gameSection = root.GetField("game");
+        if (gameSection != null)
         {
-          JSONObject field2 = field1.GetField("language");
-          if (field2 != null)
-            locale = field2.stringValue;
+          JSONObject languageField = gameSection.GetField("language");
+          if (languageField != null)
+            locale = languageField.stringValue;
         }
-        JSONObject field3 = jsonObject1.GetField("screen");
+        JSONObject screenSection = root.GetField("screen");
         try
         {
           // A missing "screen" section throws here and is handled by the catch like a bad value.
-          screenWidth = ((JSONObject) field3.GetField("screenWidth")).intValue;
-          screenHeight = ((JSONObject) field3.GetField("screenHeight")).intValue;
-          fullScreen = ((JSONObject) field3.GetField("fullScreen")).boolValue;
+          screenWidth = screenSection.GetField("screenWidth").intValue;
+          screenHeight = screenSection.GetField("screenHeight").intValue;
+          fullScreen = screenSection.GetField("fullScreen").boolValue;
         }
         catch (System.Exception ex)
         {
@@ -355,37 +355,37 @@ namespace JALNERO.Core
           screenHeight = systemOptions.screenHeight;
           fullScreen = systemOptions.fullScreen;
         }
-        JSONObject field4 = jsonObject1.GetField("gfxQuality");
-        if (field4 != null)
+        JSONObject gfxSection = root.GetField("gfxQuality");
+        if (gfxSection != null)
         {
           try
           {
             // Fields are read in order, so a failure keeps the values already read and defaults
             // for the rest.
-            qualitySettingPreset = ((JSONObject)field4.GetField("qualitySettingPreset")).intValue;
-            masterTextureLimit = ((JSONObject)field4.GetField("masterTextureLimit")).intValue;
-            antiAliasing = ((JSONObject)field4.GetField("antiAliasing")).intValue;
-            shadowMode = ((JSONObject)field4.GetField("shadowMode")).intValue;
-            shadowResolution = ((JSONObject)field4.GetField("shadowResolution")).intValue;
-            vSyncCount = ((JSONObject)field4.GetField("vSyncCount")).intValue;
+            qualitySettingPreset = gfxSection.GetField("qualitySettingPreset").intValue;
+            masterTextureLimit = gfxSection.GetField("masterTextureLimit").intValue;
+            antiAliasing = gfxSection.GetField("antiAliasing").intValue;
+            shadowMode = gfxSection.GetField("shadowMode").intValue;
+            shadowResolution = gfxSection.GetField("shadowResolution").intValue;
+            vSyncCount = gfxSection.GetField("vSyncCount").intValue;
           }
           catch (System.Exception ex)
           {
             Service<Console.ConsoleController>.GetInstance().logException("Error reading graphics settings, some defaults may be used.", ex);
           }
         }
-        JSONObject field5 = jsonObject1.GetField("sound");
-        if (field5 != null)
+        JSONObject soundSection = root.GetField("sound");
+        if (soundSection != null)
         {
           try
           {
-            overallVolume = ((JSONObject)field5.GetField("overallVolume")).floatValue;
-            soundFXVolume = ((JSONObject)field5.GetField("soundFXVolume")).floatValue;
-            messageVoiceVolume = ((JSONObject)field5.GetField("messageVoiceVolume")).floatValue;
-            unitVoiceVolume = ((JSONObject)field5.GetField("unitVoiceVolume")).floatValue;
-            musicVolume = ((JSONObject)field5.GetField("musicVolume")).floatValue;
-            ambientVolume = ((JSONObject)field5.GetField("ambientVolume")).floatValue;
-            uiVolume = ((JSONObject)field5.GetField("uiVolume")).floatValue;
+            overallVolume = soundSection.GetField("overallVolume").floatValue;
+            soundFXVolume = soundSection.GetField("soundFXVolume").floatValue;
+            messageVoiceVolume = soundSection.GetField("messageVoiceVolume").floatValue;
+            unitVoiceVolume = soundSection.GetField("unitVoiceVolume").floatValue;
+            musicVolume = soundSection.GetField("musicVolume").floatValue;
+            ambientVolume = soundSection.GetField("ambientVolume").floatValue;
+            uiVolume = soundSection.GetField("uiVolume").floatValue;
           }
           catch (System.Exception ex)
           {
@@ -393,7 +393,7 @@ namespace JALNERO.Core
           }
         }
         // This is the new custom format of this field which allows mods to add key bindings 
-        JSONObject field6 = jsonObject1.GetField("keyBindings2");
+        JSONObject keyBindingsSection = root.GetField("keyBindings2");
         List<KeyCode> primaryModifiers = new List<KeyCode>();
         List<KeyCode> secondaryModifiers = new List<KeyCode>();
 
@@ -420,7 +420,7 @@ namespace JALNERO.Core
                 string bindingName = bindingPair.Key.ToString();
                 // Only bindings already registered are loaded; unknown names in the file are
                 // ignored.
-                JSONObject keybinding = field6.GetField(bindingName);
+                JSONObject keybinding = keyBindingsSection.GetField(bindingName);
 
                 primaryBinding = keybinding.GetField("primary");
                 primaryKey = (UnityEngine.KeyCode) System.Enum.Parse(
