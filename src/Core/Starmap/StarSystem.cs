@@ -700,16 +700,16 @@ namespace JALNERO.Core.Starmap{
 			return contestedMission;
 		}
 		public float getUnminedValue() {
-			ShipStockSearch stuff = new ShipStockSearch();
-			stuff.setFaction(starMap.state.factionStates.worldFaction);
-			stuff.setLocation(this);
+			ShipStockSearch worldStockSearch = new ShipStockSearch();
+			worldStockSearch.setFaction(starMap.state.factionStates.worldFaction);
+			worldStockSearch.setLocation(this);
 			// A null status is passed so that stock of every status is included.
-			stuff.setStatus(null);
-			stuff.make();
-			IList<ShipStock> minedStuff = ShipStock.getStock(stuff);
+			worldStockSearch.setStatus(null);
+			worldStockSearch.make();
+			IList<ShipStock> unminedStock = ShipStock.getStock(worldStockSearch);
 			float value = 0.0f;
-			for (int i = 0; i < minedStuff.Count; i++) {
-				value += minedStuff[i].getOre();
+			for (int i = 0; i < unminedStock.Count; i++) {
+				value += unminedStock[i].getOre();
 			}
 			return value;
 		}
@@ -745,14 +745,14 @@ namespace JALNERO.Core.Starmap{
 		/// </summary>
 		public void takeUnminedValue (Faction f) {
 			starMap.state.factionStates.addToFunds(f.factionId, Mathf.CeilToInt(getUnminedValue()));
-			ShipStockSearch stuff = new ShipStockSearch();
-			stuff.setFaction(starMap.state.factionStates.worldFaction);
-			stuff.setLocation(this);
-			stuff.setStatus(null);
-			stuff.make();
-			IList<ShipStock> minedStuff = ShipStock.getStock(stuff);
-			for (int i = 0; i < minedStuff.Count; i++) {
-				minedStuff[i].setOre(0);
+			ShipStockSearch worldStockSearch = new ShipStockSearch();
+			worldStockSearch.setFaction(starMap.state.factionStates.worldFaction);
+			worldStockSearch.setLocation(this);
+			worldStockSearch.setStatus(null);
+			worldStockSearch.make();
+			IList<ShipStock> unminedStock = ShipStock.getStock(worldStockSearch);
+			for (int i = 0; i < unminedStock.Count; i++) {
+				unminedStock[i].setOre(0);
 			}
 		}
 		/// <summary>

@@ -83,15 +83,15 @@ namespace JALNERO.Core.DFScript.Missions.Conditions {
         /// targets are ignored, so a group cannot count as approaching itself.
         /// </summary>
         private void doEvaluationForShips(IList<ShipStock> approachingShips) {
-            int ok = 0;
-            int notOk = 0;
+            int approachCount = 0;
+            int destroyedTargetCount = 0;
             List<ShipStock> targetShips = new List<ShipStock>();
             for (int q = 0; q < missionConditionData.itemGroups.Count; q++) {
                 targetShips.AddRange(mission.missionItemGroups[missionConditionData.itemGroups[q]].createdShips);
             }
             for (int h = 0; h < targetShips.Count; h++) {
                 if (targetShips[h].isDestroyed()) {
-                    notOk++;
+                    destroyedTargetCount++;
                 }
                 if (targetShips[h].getStatus() == StockItemStatus.Active) {
                     for (int i = 0; i < approachingShips.Count; i++) {
@@ -99,7 +99,7 @@ namespace JALNERO.Core.DFScript.Missions.Conditions {
                             calculatedDistance = UnityEngine.Vector3.Distance(targetShips[h].position, approachingShips[i].position);
                             if (calculatedDistance < approachDistance) {
                                 UnityEngine.Debug.Log("Apprached by:" + approachingShips[i].getPrefabName() + " " + calculatedDistance + " vs " + approachDistance);
-                                ok++;
+                                approachCount++;
                             }
                         }
                     }
@@ -107,9 +107,9 @@ namespace JALNERO.Core.DFScript.Missions.Conditions {
             }
             // Destroyed targets only fail the condition in item-group mode; in faction mode a loss
             // does not fail it.
-            if (notOk > 0 && mode != ApproachTargetsType.Faction) {
+            if (destroyedTargetCount > 0 && mode != ApproachTargetsType.Faction) {
                 setConditionCompletionState(ConditionCompletionState.Failed);
-            } else if (ok > 0) {
+            } else if (approachCount > 0) {
                 setConditionCompletionState(ConditionCompletionState.Complete);
                 UnityEngine.Debug.Log("APPROACH COMPLETE");
             } else {
