@@ -39,7 +39,7 @@ namespace JALNERO.UI.Utility {
             // cellSize 0 gives an infinite result before the cast.
             Rect scrollArea = ((RectTransform)forScrollRect.transform).rect;
             this.stepSize = (int)Mathf.Floor((this.direction == Direction.Horizontal ? scrollArea.width : scrollArea.height)/(float)cellSize) - 1;
-            if (this.stepSize < 0) this.stepSize = (int)0;
+            if (this.stepSize < 0) this.stepSize = 0;
             // Negative when scrollDown is false, so the same button type scrolls the other way.
             if (!this.scrollDown) this.stepSize = 0 - this.stepSize;
         }

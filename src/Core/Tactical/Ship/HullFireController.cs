@@ -109,8 +109,7 @@ namespace JALNERO.Core.Tactical.Ship
 
 		public int getPointIndex()
 		{
-			int index = Random.Range(0, vertices.Count);
-			return index;
+			return Random.Range(0, vertices.Count);
 		}
 	}
 }

@@ -123,7 +123,7 @@ namespace JALNERO.Core.Tactical.ShipBuild
 		public float getCompletionAmount()
 		{
 			// Progress toward the current ship, from 0 to 1.
-			return ((float)cashSpent / loadoutManager.getPresetCost(loadoutData.shipPresetData));
+			return (cashSpent / loadoutManager.getPresetCost(loadoutData.shipPresetData));
 		}
 
 		public bool isFinished()

@@ -88,7 +88,7 @@ namespace JALNERO.Core.Tactical.TacticalAI
 			
 			// Income is scaled up when the player outweighs the faction; e.g. 3000 against 2000
 			// gives 3000/2000*1.25 = 1.875. It is clamped to at least 1.
-			advantageMultiplier = (float)localPlayerCreditValues / (float)systemCredits *
+			advantageMultiplier = localPlayerCreditValues / systemCredits *
 				advantageMultiplierMultiplier;
 			if (advantageMultiplier < 1)
 			{

@@ -42,7 +42,7 @@ namespace JALNERO.UI.Tactical.ShipList
 
         public void Update() {
             if (ss != null) {
-                float percent = (float)hull / (float)ss.getMaxHull();
+                float percent = hull / ss.getMaxHull();
                 healthBar.fillAmount = percent;
                 healthBar.color = Colors.getBarColor(percent, Bars.Hull);
             }
