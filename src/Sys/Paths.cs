@@ -34,7 +34,7 @@ namespace JALNERO.Sys {
             // folder.
             p.Add("Custom starmaps", Application.persistentDataPath + "/customData/campaigns");
             if (includeStock) {
-                p.Add("Built-in starmaps", Application.streamingAssetsPath + "/Data/campaigns");
+                p.Add("Built-in starmaps", Application.streamingAssetsPath + campaignStockFragment);
             }
             return p;
         }

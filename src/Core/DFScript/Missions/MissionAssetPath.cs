@@ -26,7 +26,7 @@ namespace JALNERO.Core.DFScript.Missions
 
         public static string GetCampaignPath()
         {
-            return Application.streamingAssetsPath + "/Data/campaigns";
+            return Application.streamingAssetsPath + JALNERO.Sys.Paths.campaignStockFragment;
         }
     }
 }
