@@ -18,10 +18,6 @@ namespace JALNERO.UI.CampaignManager.Modals
                 // MissionReportUI.init calls postMissionResolve again and lists the drops that
                 // second call returns.
                 br.mission.postMissionResolve();
-            }
-
-            if (br.mission != null)
-            {
                 this.missionReport.init(br);
             }
             this.battleReport.init(br);
