@@ -20,7 +20,7 @@ namespace JALNERO.Core.DFScript.Campaigns.Commands
     [MapsToParameter(1)]
     [ValidationIsRequiredField]
     [EditorFieldName("AI movement chance")]
-    public int aiMovementChance;
+    public float aiMovementChance;
 
     /// <summary>
     /// Defaults to true, so a newly added command changes the value relative to the current one
@@ -38,7 +38,7 @@ namespace JALNERO.Core.DFScript.Campaigns.Commands
     [MapsToParameter(3)]
     [ValidationIsRequiredField]
     [EditorFieldName("AI station build chance")]
-    public int aiStationBuildChance;
+    public float aiStationBuildChance;
 
     /// <summary>
     /// Defaults to true, so a new command adds to the existing chance rather than replacing it.
@@ -55,7 +55,7 @@ namespace JALNERO.Core.DFScript.Campaigns.Commands
     [MapsToParameter(5)]
     [ValidationIsRequiredField]
     [EditorFieldName("AI ship build chance")]
-    public int aiShipBuildChance;
+    public float aiShipBuildChance;
 
     /// <summary>
     /// Defaults to true, so a new command adds to the existing chance rather than replacing it.
