@@ -150,6 +150,8 @@ namespace JALNERO.Core.DFScript.Missions.Conditions
             DFScriptController.CommandData commandData = new DFScriptController.CommandData();
             commandData.command = "AddToMustNotFailObjectives";
             commandData.parameterData.setValue("missionObjective", objectiveData.refName);
+            // Registered with the mission, where nodeDispatcher looks the output's target up.
+            mission.missionCommands.Add(commandData.refName, commandData);
             // The onActivate output points at the command's refName and its "execute" input, so
             // activating the objective is linked to running that command.
             objectiveData.onActivate.Add(new DFScriptController.Output()
