@@ -67,11 +67,17 @@ namespace Game.Tests
             Host.RunFrames(5);
 
             state.factionStates.setFunds(0, 777);
+            // A seasoned ship, damaged but above its recruit's max hull, keeps its hull.
+            var ship = state.starMap.starSystems.SelectMany(s => s.fleets).First(f => f.getFaction() == state.factionStates.localPlayerFaction).ships[0];
+            ship.setXp(250);
+            ship.setHull(ship.getMaxHull() * 0.98f);
+            float hull = ship.getHull();
             Assert.True(autosave.startAutoSave());
             Host.RunFrames(5);
 
             load(systemMenus(), "autosave.save");
             Assert.Equal(777, Service<SupervisorService>.GetInstance().match.state.factionStates.getFunds(0));
+            Assert.Equal(hull, JALNERO.Core.GameState.Stock.ShipStock.findByRefName(ship.refName).getHull(), 3);
         }
 
         [Fact]

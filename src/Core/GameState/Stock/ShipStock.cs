@@ -313,8 +313,8 @@ namespace JALNERO.Core.GameState.Stock {
         /// <summary>
         /// Overwrites this ship's fields from a save record. Attachments are added on top of any
         /// already attached, and attachItem rejects a port that is already taken. xp is assigned
-        /// directly and then updateVeterancy runs at the end, so the rank is rebuilt only once
-        /// everything is attached.
+        /// directly and then updateVeterancy runs after the attachments, so the rank is rebuilt
+        /// only once everything is attached.
         /// </summary>
         public void configureFromState(JALNERO.Data.GameState.ShipStateData shipStateData) {
             TurretStock ts = null;
@@ -335,10 +335,6 @@ namespace JALNERO.Core.GameState.Stock {
             this.setOre(shipStateData.ore);
             this.setPosition(shipStateData.position, Quaternion.Euler(shipStateData.rotation));
             this.allowNewOrders = shipStateData.allowNewOrders;
-            // The hull is clamped against the max of the attachments present at this point, before
-            // the saved turrets and modules are attached. minHull is also still the old value when
-            // the clamp runs.
-            this.setHull(shipStateData.hull);
             this.minHull                        = shipStateData.minhull;
             this.jumpQueued                     = shipStateData.jumpQueued;
             this.missionTemporary               = shipStateData.missionTemporary;
@@ -406,6 +402,9 @@ namespace JALNERO.Core.GameState.Stock {
             this.uiLabel = shipStateData.uiLabel;
 
             updateVeterancy();
+            // The hull is set last, so it is clamped against the max of the saved attachments and
+            // rank, and raised to the saved minHull.
+            this.setHull(shipStateData.hull);
         }
 
         /// <summary>
