@@ -144,10 +144,16 @@ namespace Game.Tests
 
             GameStart.line("click Withdraw", 400);
             Assert.Equal(ConditionCompletionState.Failed, map.currentMission.missionState);
+            var battleAis = map.tacticalAi.ToList();
+            Assert.NotEmpty(battleAis);
             GameStart.line("click Quit");
             GameStart.line("click Confirm", 120);
             Assert.False(SceneManager.GetSceneByName("battle").isLoaded);
             Assert.True(SceneManager.GetSceneByName(Player.Scenes.mainMenu).isLoaded);
+            // The battle's AIs no longer hear of new ships once the battle is gone.
+            var newShip = (System.Delegate)typeof(JALNERO.Core.Events.GameEvents).GetField("NewShip", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                .GetValue(JALNERO.Core.Supervisor.SupervisorService.GetInstance().events);
+            Assert.DoesNotContain(newShip?.GetInvocationList() ?? new System.Delegate[0], d => battleAis.Contains(d.Target));
         }
     }
 }

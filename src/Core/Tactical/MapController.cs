@@ -202,6 +202,14 @@ namespace JALNERO.Core.Tactical
 
             Service<ExclusiveTargetService>.GetInstance().deinit();
 
+            if (tacticalAi != null)
+            {
+                for (int i = 0; i < tacticalAi.Count; i++)
+                {
+                    tacticalAi[i].destroy();
+                }
+            }
+
             if(currentMission != null)
             {
                 currentMission.endMission();

@@ -77,10 +77,10 @@ namespace JALNERO.Core.Tactical.TacticalAI
 		}
 
 		/// <summary>
-		/// Unsubscribes from the supervisor events on finalisation; while the subscriptions stand,
-		/// the supervisor's events keep this instance reachable.
+		/// Unsubscribes from the supervisor events when the battle's map is destroyed; while the
+		/// subscriptions stand, the supervisor's events keep this instance reachable.
 		/// </summary>
-		~TacticalAI()
+		public void destroy()
 		{
 			Service<SupervisorService>.GetInstance().events.NewShip -= shipAddEventHandler;
 			Service<SupervisorService>.GetInstance().events.ShipDestroyed -= shipLeaveEventHandler;
